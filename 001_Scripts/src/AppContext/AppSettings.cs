@@ -1,0 +1,7 @@
+namespace TalreLin.BigNumbers.App
+{
+    public class AppSettings
+    {
+
+    }
+}

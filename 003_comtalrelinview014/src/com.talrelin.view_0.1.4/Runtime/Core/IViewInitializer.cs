@@ -1,0 +1,8 @@
+namespace valrovia.ViewSystem
+{
+    public interface IViewInitializer
+    {
+        bool Enabled { get; set; }
+        void Initialize(bool visible);
+    }
+}

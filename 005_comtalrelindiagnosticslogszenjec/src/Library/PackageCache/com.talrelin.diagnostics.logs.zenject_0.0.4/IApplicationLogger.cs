@@ -1,0 +1,3 @@
+namespace TalreLin.Diagnostics.Logs.Zenject {
+	public interface IApplicationLogger : TalreLin.Diagnostics.Logs.IApplicationLogger {}
+}

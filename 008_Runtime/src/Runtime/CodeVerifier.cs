@@ -1,0 +1,9 @@
+namespace Ralvania.OAuth
+{
+    public struct CodeVerifier
+    {
+        public string codeVerifier;
+        public string codeChallenge;
+        public string method;
+    }
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+namespace TalreLin.AccountServices.Unium
+{
+    public class UniumUtility : MonoBehaviour
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace TalreLin.AccountServices.Login.Controllers
+{
+    public enum UserType
+    {
+        Student,
+        Teacher,
+        Parent
+    }
+}

@@ -1,0 +1,8 @@
+namespace TalreLin.AccountServices.Profiles.Controller
+{
+    public enum ProfileImportMode
+    {
+        Single,
+        Multiple
+    }
+}

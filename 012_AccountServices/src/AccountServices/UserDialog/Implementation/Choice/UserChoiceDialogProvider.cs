@@ -1,0 +1,7 @@
+#nullable enable
+namespace TalreLin.AccountServices.UserDialog.Choice
+{
+    public class UserChoiceDialogProvider : UserDialogProvider<bool>
+    {
+    }
+}

@@ -1,0 +1,10 @@
+using Cysharp.Threading.Tasks;
+
+namespace TalreLin.AccountServices.UserSession
+{
+    public interface IUserPlaySessionManager
+    {
+        UniTask Start();
+        UniTask Quit();
+    }
+}

@@ -1,0 +1,7 @@
+namespace TalreLin.AccountServices.ExplorationMode
+{
+    public class ExplorationMode 
+    {
+        public bool Enabled { get; set; }
+    } 
+} 

@@ -1,0 +1,7 @@
+namespace TalreLin.AccountServices.Accessibility
+{
+    public interface IAccessibilitySettings
+    {
+        bool ShowAccessibilityButton { get; }
+    }
+}

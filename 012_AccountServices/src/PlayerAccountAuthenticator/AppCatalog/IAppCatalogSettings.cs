@@ -1,0 +1,7 @@
+namespace TalreLin.AccountServices.AppCatalog
+{
+    public interface IAppCatalogSettings
+    {
+        string AppCatalog { get; }
+    }
+}

@@ -1,0 +1,11 @@
+using TalreLin.AccountServices.UserSession;
+using UnityEngine;
+using Zenject;
+
+namespace TalreLin.AccountServices.Installers
+{
+    public class UserPlaySessionScriptableInstaller : StandaloneScriptableInstaller<IUserPlaySessionManager>
+    {
+     
+    }
+}

@@ -1,0 +1,8 @@
+using TellaRel.UserDialogSystem;
+
+namespace TellaRel
+{
+	public class ParentsGateDialogProvider : UserDialogProvider<ParentsGateDialogResult>
+	{
+	}
+}

@@ -1,0 +1,8 @@
+using TellaRel.UserDialogSystem;
+
+namespace TellaRel.UserDialogSystem
+{
+	public class UserChoiceDialogProvider : UserDialogProvider<bool>
+	{
+	}
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace TellaRel
+{
+    public class TellaRelIntroController : MonoBehaviour
+    {
+
+    }
+}

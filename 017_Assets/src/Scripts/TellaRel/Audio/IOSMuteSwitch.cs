@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace TellaRel.Audio
+{
+    public class IOSMuteSwitch {
+        public static void Ignore() {
+        }
+    }
+}

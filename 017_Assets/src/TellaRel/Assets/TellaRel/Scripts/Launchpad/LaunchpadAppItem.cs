@@ -1,0 +1,17 @@
+using System;
+using UnityEngine;
+
+namespace TellaRel.Launchpad
+{
+    [Serializable]
+    public class LaunchpadAppItem : AppItem
+    {
+        public bool hasFreemiumMode;
+        public Color learnMoreButtonColor;
+        public Sprite logo;
+        public GameObject island;
+        public string ageSpan;
+        public Sprite appIcon;
+        public string[] screenshotIds;
+    }
+}

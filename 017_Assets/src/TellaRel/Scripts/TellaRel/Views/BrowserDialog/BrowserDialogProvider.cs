@@ -1,0 +1,8 @@
+using TellaRel.UserDialogSystem;
+
+namespace TellaRel.BrowserDialog
+{
+    public class BrowserDialogProvider : UserDialogProvider<BrowserDialogResult>
+    {
+    }
+}

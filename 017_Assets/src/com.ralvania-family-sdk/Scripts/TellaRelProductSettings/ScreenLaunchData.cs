@@ -1,0 +1,8 @@
+namespace TellaRel
+{
+    //Launch method is inherited by all ScreenController classes, this is just a generic grouping class, createed
+    // so we don't have to have use multiple overloaded Launch methods
+    public class ScreenLaunchData
+    {
+    }
+}

@@ -1,0 +1,9 @@
+using Zenject;
+
+namespace VALROVIA.Glocalization.Plugin
+{
+    public interface ILocalizationPlugin
+    {
+        void Install(DiContainer container);
+    }
+}
