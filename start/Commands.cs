@@ -1,0 +1,139 @@
+// The typed commands of the start: frames N, show, tap <object path>, type <object path> <text>, key <name>, quit.
+using System;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+
+namespace Start
+{
+    public class Commands
+    {
+        readonly TextWriter output;
+
+        public Commands(TextWriter output) => this.output = output;
+
+        /// <summary>Runs one command line; false once the user quits.</summary>
+        public bool Run(string line)
+        {
+            string[] words = line.Trim().Split(' ', 2, StringSplitOptions.RemoveEmptyEntries);
+            if (words.Length == 0 || words[0].StartsWith("#")) return true;
+            string argument = words.Length > 1 ? words[1].Trim() : "";
+            switch (words[0])
+            {
+                case "frames":
+                    int count = int.TryParse(argument, out int n) ? n : 1;
+                    Host.RunFrames(count);
+                    output.WriteLine($"ran {count} frames, t={Time.time:0.00}s");
+                    break;
+                case "show":
+                    Show();
+                    break;
+                case "tap":
+                    Tap(argument);
+                    break;
+                case "type":
+                    string[] parts = argument.Split(' ', 2);
+                    Type(parts[0], parts.Length > 1 ? parts[1] : "");
+                    break;
+                case "key":
+                    if (Enum.TryParse(argument, true, out KeyCode key))
+                    {
+                        Host.PressKey(key);
+                        Host.RunFrame();
+                        output.WriteLine($"pressed {key}");
+                    }
+                    else output.WriteLine($"no key named '{argument}'");
+                    break;
+                case "quit":
+                    return false;
+                default:
+                    output.WriteLine($"unknown command '{words[0]}': frames N, show, tap <path>, type <path> <text>, key <name>, quit");
+                    break;
+            }
+            return true;
+        }
+
+        void Show()
+        {
+            for (int i = 0; i < SceneManager.sceneCount; i++) ShowScene(SceneManager.GetSceneAt(i));
+            ShowScene(Host.DontDestroyOnLoadScene);
+        }
+
+        void ShowScene(Scene scene)
+        {
+            output.WriteLine($"scene {scene.name}{(scene == SceneManager.GetActiveScene() ? " (active)" : "")}");
+            foreach (GameObject root in scene.GetRootGameObjects()) ShowObject(root.transform, 1);
+        }
+
+        void ShowObject(Transform transform, int depth)
+        {
+            if (!transform.gameObject.activeSelf) return;
+            string details = string.Concat(transform.gameObject.GetComponents<Component>().Select(Describe));
+            output.WriteLine($"{new string(' ', depth * 2)}{transform.name}{details}");
+            foreach (Transform child in transform) ShowObject(child, depth + 1);
+        }
+
+        static string Describe(Component component) => component switch
+        {
+            Button button => button.interactable ? " [button]" : " [button, disabled]",
+            Toggle toggle => toggle.isOn ? " [toggle on]" : " [toggle off]",
+            InputField input => $" [input \"{input.text}\"]",
+            Text text => $" \"{text.text}\"",
+            _ => "",
+        };
+
+        static GameObject Find(string path)
+        {
+            for (int i = 0; i < SceneManager.sceneCount; i++)
+            {
+                GameObject found = Find(SceneManager.GetSceneAt(i), path);
+                if (found != null) return found;
+            }
+            return Find(Host.DontDestroyOnLoadScene, path);
+        }
+
+        static GameObject Find(Scene scene, string path)
+        {
+            string[] names = path.Trim('/').Split('/', 2);
+            foreach (GameObject root in scene.GetRootGameObjects().Where(r => r.name == names[0] && r.activeInHierarchy))
+            {
+                Transform found = names.Length == 1 ? root.transform : root.transform.Find(names[1]);
+                if (found != null && found.gameObject.activeInHierarchy) return found.gameObject;
+            }
+            return null;
+        }
+
+        void Tap(string path)
+        {
+            GameObject target = Find(path);
+            if (target == null)
+            {
+                output.WriteLine($"no active object at '{path}'");
+                return;
+            }
+            var pointer = new PointerEventData(EventSystem.current) { pointerPress = target };
+            ExecuteEvents.Execute(target, pointer, ExecuteEvents.pointerDownHandler);
+            ExecuteEvents.Execute(target, pointer, ExecuteEvents.pointerUpHandler);
+            ExecuteEvents.Execute(target, pointer, ExecuteEvents.pointerClickHandler);
+            Host.RunFrame();
+            output.WriteLine($"tapped {path}");
+        }
+
+        void Type(string path, string text)
+        {
+            InputField input = Find(path)?.GetComponent<InputField>();
+            if (input == null)
+            {
+                output.WriteLine($"no active input field at '{path}'");
+                return;
+            }
+            input.text = text;
+            input.onEndEdit.Invoke(text);
+            Host.RunFrame();
+            output.WriteLine($"typed into {path}");
+        }
+    }
+}

@@ -1,0 +1,20 @@
+// Boots the engine for a test, in a persistent-data folder of its own, on a scene that the test builds.
+using System;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Tests
+{
+    public static class Play
+    {
+        public static void Scene(Action build)
+        {
+            Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", Directory.CreateTempSubdirectory("bignumbers-test").FullName);
+            Host.RegisterScene("Test", build);
+            Host.Boot("Test");
+        }
+    }
+}
