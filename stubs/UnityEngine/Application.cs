@@ -199,7 +199,7 @@ namespace UnityEngine
     public static class Resources
     {
         static readonly Dictionary<string, Object> registered = new();
-        static readonly Dictionary<(string, Type), Object> loaded = new();
+        static readonly Dictionary<string, List<Object>> loaded = new();
 
         static string Root => Path.Combine(AppContext.BaseDirectory, "Resources");
 
@@ -218,14 +218,16 @@ namespace UnityEngine
                 if (type.IsInstanceOfType(asset)) return asset;
                 return asset is GameObject go ? go.GetComponent(type) : null;
             }
-            if (loaded.TryGetValue((path, type), out asset) && asset) return asset;
+            if (!loaded.TryGetValue(path, out List<Object> assets)) loaded[path] = assets = new List<Object>();
+            asset = assets.FirstOrDefault(a => a && type.IsInstanceOfType(a));
+            if (asset != null) return asset;
             string file = FindFile(path);
             if (file == null) return null;
             asset = Read(file, type);
             if (asset != null)
             {
                 asset.name = Path.GetFileName(path);
-                loaded[(path, type)] = asset;
+                assets.Add(asset);
             }
             return asset;
         }

@@ -10,10 +10,16 @@ namespace UnityEngine
     {
         GameObject owner;
 
-        internal virtual void Attach(GameObject gameObject)
+        internal virtual void Attach(GameObject gameObject) => owner = gameObject;
+
+        public override string name
         {
-            owner = gameObject;
-            name = gameObject.name;
+            get => owner != null ? owner.name : base.name;
+            set
+            {
+                if (owner != null) owner.name = value;
+                else base.name = value;
+            }
         }
 
         public GameObject gameObject => owner;

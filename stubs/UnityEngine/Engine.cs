@@ -199,6 +199,11 @@ namespace UnityEngine
             switch (target)
             {
                 case GameObject go:
+                    foreach (Transform t in go.transform.SelfAndDescendants())
+                    {
+                        t.gameObject.destroying = true;
+                        foreach (Component c in t.gameObject.components) c.destroying = true;
+                    }
                     foreach (Transform child in go.transform.children.ToList()) DestroyNow(child.gameObject);
                     bool active = go.activeInHierarchy;
                     foreach (Component component in go.components.ToList()) DestroyComponent(component, active);
@@ -223,6 +228,7 @@ namespace UnityEngine
         static void DestroyComponent(Component component, bool active)
         {
             if (!component) return;
+            component.destroying = true;
             if (component is Behaviour behaviour && awoken.Contains(behaviour))
             {
                 if (active && behaviour.enabled) Message(behaviour, "OnDisable");

@@ -30,9 +30,11 @@ namespace UnityEngine
             PlayerPrefs.Reload();
             Application.Reset();
             Input.Reset();
-            context = new MainThreadContext(Thread.CurrentThread.ManagedThreadId);
+            // One context and one player loop for the process, as in a player: what UniTask captured and inserted at the first boot stays.
+            context ??= new MainThreadContext();
+            context.MainThreadId = Thread.CurrentThread.ManagedThreadId;
             SynchronizationContext.SetSynchronizationContext(context);
-            LowLevel.PlayerLoop.SetPlayerLoop(LowLevel.PlayerLoop.GetDefaultPlayerLoop());
+            if (LowLevel.PlayerLoop.GetCurrentPlayerLoop().subSystemList == null) LowLevel.PlayerLoop.SetPlayerLoop(LowLevel.PlayerLoop.GetDefaultPlayerLoop());
             RuntimeInitialize(t => t != RuntimeInitializeLoadType.AfterSceneLoad);
             beforeSceneLoad?.Invoke();
             if (firstScene != null) SceneState.LoadNow(firstScene, new LoadSceneParameters(LoadSceneMode.Single));
@@ -153,10 +155,9 @@ namespace UnityEngine
         // The main thread's SynchronizationContext, pumped once a frame like Unity's.
         sealed class MainThreadContext : SynchronizationContext
         {
-            readonly int mainThreadId;
             readonly ConcurrentQueue<(SendOrPostCallback, object)> queue = new();
 
-            public MainThreadContext(int mainThreadId) => this.mainThreadId = mainThreadId;
+            public int MainThreadId { get; set; }
 
             public override SynchronizationContext CreateCopy() => this;
 
@@ -164,7 +165,7 @@ namespace UnityEngine
 
             public override void Send(SendOrPostCallback callback, object state)
             {
-                if (Thread.CurrentThread.ManagedThreadId == mainThreadId)
+                if (Thread.CurrentThread.ManagedThreadId == MainThreadId)
                 {
                     callback(state);
                     return;

@@ -12,8 +12,10 @@ namespace UnityEngine
 
         readonly int instanceId = ++nextInstanceId;
         internal bool destroyed;
+        internal bool destroying;
+        string objectName = "";
 
-        public string name { get; set; } = "";
+        public virtual string name { get => objectName; set => objectName = value; }
         public HideFlags hideFlags { get; set; }
 
         public int GetInstanceID() => instanceId;
@@ -78,7 +80,7 @@ namespace UnityEngine
             Engine.SceneObjects()
                 .Where(go => go.activeInHierarchy)
                 .SelectMany<GameObject, Object>(go => type == typeof(GameObject) ? new Object[] { go } : go.components.Where(c => type.IsInstanceOfType(c) && !(c is Behaviour b && !b.enabled)))
-                .Where(o => o)
+                .Where(o => o && !o.destroying)
                 .ToArray();
     }
 
