@@ -85,30 +85,9 @@ namespace Start
             _ => "",
         };
 
-        static GameObject Find(string path)
-        {
-            for (int i = 0; i < SceneManager.sceneCount; i++)
-            {
-                GameObject found = Find(SceneManager.GetSceneAt(i), path);
-                if (found != null) return found;
-            }
-            return Find(Host.DontDestroyOnLoadScene, path);
-        }
-
-        static GameObject Find(Scene scene, string path)
-        {
-            string[] names = path.Trim('/').Split('/', 2);
-            foreach (GameObject root in scene.GetRootGameObjects().Where(r => r.name == names[0] && r.activeInHierarchy))
-            {
-                Transform found = names.Length == 1 ? root.transform : root.transform.Find(names[1]);
-                if (found != null && found.gameObject.activeInHierarchy) return found.gameObject;
-            }
-            return null;
-        }
-
         void Tap(string path)
         {
-            GameObject target = Find(path);
+            GameObject target = GameObject.Find(path);
             if (target == null)
             {
                 output.WriteLine($"no active object at '{path}'");
@@ -124,7 +103,7 @@ namespace Start
 
         void Type(string path, string text)
         {
-            InputField input = Find(path)?.GetComponent<InputField>();
+            InputField input = GameObject.Find(path)?.GetComponent<InputField>();
             if (input == null)
             {
                 output.WriteLine($"no active input field at '{path}'");

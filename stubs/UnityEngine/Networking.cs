@@ -21,6 +21,7 @@ namespace UnityEngine.Networking
         readonly Dictionary<string, string> requestHeaders = new();
         Dictionary<string, string> responseHeaders;
         CancellationTokenSource abort;
+        bool aborted;
 
         public UnityWebRequest() { }
 
@@ -112,8 +113,6 @@ namespace UnityEngine.Networking
                 };
             }
         }
-
-        bool aborted;
 
         public void Abort()
         {
