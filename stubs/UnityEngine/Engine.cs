@@ -283,7 +283,7 @@ namespace UnityEngine
             if (original is ScriptableObject asset)
             {
                 var copy = (ScriptableObject)Activator.CreateInstance(asset.GetType(), true);
-                Serialization.CopySerializedFields(asset, copy, new Dictionary<Object, Object>());
+                FieldSerializer.CopySerializedFields(asset, copy, new Dictionary<Object, Object>());
                 copy.name = asset.name + "(Clone)";
                 Message(copy, "Awake");
                 Message(copy, "OnEnable");
@@ -302,7 +302,7 @@ namespace UnityEngine
                 clone.name = source.name + "(Clone)";
                 foreach (var pair in map.Where(p => p.Key is Component && !(p.Key is Transform)))
                 {
-                    Serialization.CopySerializedFields(pair.Key, pair.Value, map);
+                    FieldSerializer.CopySerializedFields(pair.Key, pair.Value, map);
                 }
             }
             finally
@@ -339,7 +339,7 @@ namespace UnityEngine
             foreach (Component component in source.components.Where(c => !(c is Transform)))
             {
                 var copy = (Component)Activator.CreateInstance(component.GetType(), true);
-                Serialization.FillDefaults(copy);
+                FieldSerializer.FillDefaults(copy);
                 copy.Attach(clone);
                 if (component is Behaviour behaviour) ((Behaviour)copy).enabled = behaviour.enabled;
                 clone.components.Add(copy);

@@ -143,7 +143,7 @@ namespace UnityEngine
                 }
             }
             var component = (Component)Activator.CreateInstance(type, true);
-            Serialization.FillDefaults(component);
+            FieldSerializer.FillDefaults(component);
             component.Attach(this);
             components.Add(component);
             Engine.ComponentAdded(component);
@@ -198,7 +198,7 @@ namespace UnityEngine
         internal static ScriptableObject CreateUnawoken(Type type)
         {
             var instance = (ScriptableObject)Activator.CreateInstance(type, true);
-            Serialization.FillDefaults(instance);
+            FieldSerializer.FillDefaults(instance);
             return instance;
         }
 

@@ -10,7 +10,7 @@ using Newtonsoft.Json.Serialization;
 
 namespace UnityEngine
 {
-    internal static class Serialization
+    internal static class FieldSerializer
     {
         const int MaxDepth = 7;
 
@@ -120,6 +120,17 @@ namespace UnityEngine
                 .Cast<MemberInfo>()
                 .ToList();
 
+            protected override JsonObjectContract CreateObjectContract(Type objectType)
+            {
+                JsonObjectContract contract = base.CreateObjectContract(objectType);
+                if (typeof(ISerializationCallbackReceiver).IsAssignableFrom(objectType))
+                {
+                    contract.OnSerializingCallbacks.Add((o, _) => ((ISerializationCallbackReceiver)o).OnBeforeSerialize());
+                    contract.OnDeserializedCallbacks.Add((o, _) => ((ISerializationCallbackReceiver)o).OnAfterDeserialize());
+                }
+                return contract;
+            }
+
             protected override JsonProperty CreateProperty(MemberInfo member, MemberSerialization memberSerialization)
             {
                 JsonProperty property = base.CreateProperty(member, memberSerialization);
@@ -135,17 +146,17 @@ namespace UnityEngine
         public static string ToJson(object obj) => ToJson(obj, false);
 
         public static string ToJson(object obj, bool prettyPrint) =>
-            obj == null ? "" : JsonConvert.SerializeObject(obj, prettyPrint ? Formatting.Indented : Formatting.None, Serialization.JsonSettings);
+            obj == null ? "" : JsonConvert.SerializeObject(obj, prettyPrint ? Formatting.Indented : Formatting.None, FieldSerializer.JsonSettings);
 
         public static T FromJson<T>(string json) => (T)FromJson(json, typeof(T));
 
         public static object FromJson(string json, Type type)
         {
             if (typeof(Object).IsAssignableFrom(type)) throw new ArgumentException($"Cannot deserialize JSON to new instances of type '{type.Name}.'");
-            return JsonConvert.DeserializeObject(json, type, Serialization.JsonSettings);
+            return JsonConvert.DeserializeObject(json, type, FieldSerializer.JsonSettings);
         }
 
         public static void FromJsonOverwrite(string json, object objectToOverwrite) =>
-            JsonConvert.PopulateObject(json, objectToOverwrite, Serialization.JsonSettings);
+            JsonConvert.PopulateObject(json, objectToOverwrite, FieldSerializer.JsonSettings);
     }
 }
