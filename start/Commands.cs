@@ -1,4 +1,4 @@
-// The typed commands of the start: frames N, show, tap <object path>, type <object path> <text>, key <name>, quit.
+// The typed commands of the start: frames N, show, tap <object path>, type <object path> <text>, key <name>, link <url>, quit.
 using System;
 using System.IO;
 using System.Linq;
@@ -47,10 +47,15 @@ namespace Start
                     }
                     else output.WriteLine($"no key named '{argument}'");
                     break;
+                case "link":
+                    Host.OpenDeepLink(argument);
+                    Host.RunFrame();
+                    output.WriteLine($"opened link {argument}");
+                    break;
                 case "quit":
                     return false;
                 default:
-                    output.WriteLine($"unknown command '{words[0]}': frames N, show, tap <path>, type <path> <text>, key <name>, quit");
+                    output.WriteLine($"unknown command '{words[0]}': frames N, show, tap <path>, type <path> <text>, key <name>, link <url>, quit");
                     break;
             }
             return true;

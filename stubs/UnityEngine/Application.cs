@@ -17,6 +17,7 @@ namespace UnityEngine
 
         public static event Action quitting;
         public static event Application.LogCallback logMessageReceived;
+        public static event Action<string> deepLinkActivated;
 
         public delegate void LogCallback(string condition, string stackTrace, LogType type);
 
@@ -47,13 +48,26 @@ namespace UnityEngine
 
         public static IReadOnlyList<string> OpenedUrls => openedUrls;
 
+        /// <summary>The deep link the application was launched or last activated with ("" if none): the host hands it in.</summary>
+        public static string absoluteURL { get; private set; } = "";
+
+        internal static void ActivateDeepLink(string url)
+        {
+            absoluteURL = url;
+            deepLinkActivated?.Invoke(url);
+        }
+
         public static void Quit() => Host.Quit();
 
         internal static void RaiseQuitting() => quitting?.Invoke();
 
         internal static void RaiseLog(string condition, string stackTrace, LogType type) => logMessageReceived?.Invoke(condition, stackTrace, type);
 
-        internal static void Reset() => openedUrls.Clear();
+        internal static void Reset()
+        {
+            openedUrls.Clear();
+            absoluteURL = "";
+        }
     }
 
     public static class Time

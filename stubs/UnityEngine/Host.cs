@@ -29,6 +29,7 @@ namespace UnityEngine
             Resources.Reset();
             PlayerPrefs.Reload();
             Application.Reset();
+            AndroidJavaObject.Reset();
             Input.Reset();
             // One context and one player loop for the process, as in a player: what UniTask captured and inserted at the first boot stays.
             context ??= new MainThreadContext();
@@ -127,6 +128,9 @@ namespace UnityEngine
 
         /// <summary>The key is down during the next frame, released in the frame after.</summary>
         public static void PressKey(KeyCode key) => Input.Press(key);
+
+        /// <summary>The OS hands the application a deep link: before the code reads it, the launch URL; later, a link while running.</summary>
+        public static void OpenDeepLink(string url) => Application.ActivateDeepLink(url);
 
         public static void Pause(bool paused) => Engine.Broadcast("OnApplicationPause", paused);
 
