@@ -14,6 +14,7 @@ namespace UnityEngine
     public static class Application
     {
         static readonly List<string> openedUrls = new();
+        static readonly System.Net.Http.HttpClient browser = new();
 
         public static event Action quitting;
         public static event Application.LogCallback logMessageReceived;
@@ -38,11 +39,13 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>The OS browser's stand-in: the URL is printed and kept.</summary>
+        /// <summary>The OS browser's stand-in: the URL is printed and kept; a loopback http URL is fetched as a browser would, following redirects.</summary>
         public static void OpenURL(string url)
         {
             openedUrls.Add(url);
             Console.WriteLine($"[OpenURL] {url}");
+            if (Uri.TryCreate(url, UriKind.Absolute, out Uri uri) && uri.Scheme == "http" && uri.IsLoopback)
+                System.Threading.Tasks.Task.Run(() => browser.GetAsync(uri)).ContinueWith(t => t.Exception);
         }
 
         public static IReadOnlyList<string> OpenedUrls => openedUrls;

@@ -1,0 +1,5 @@
+namespace VALROVIA.Backend.OAuth
+{
+    public delegate void AuthorizationTokenEvent(AuthorizationToken token);
+    public delegate void AuthenticationEvent();
+}
