@@ -260,7 +260,7 @@ namespace UnityEngine
 
         public static void UnloadAsset(Object asset) { }
 
-        static string FindFile(string path)
+        internal static string FindFile(string path)
         {
             string folder = Path.Combine(Root, Path.GetDirectoryName(path) ?? "");
             if (!Directory.Exists(folder)) return null;
@@ -268,9 +268,10 @@ namespace UnityEngine
             return Directory.GetFiles(folder).FirstOrDefault(f => Path.GetFileNameWithoutExtension(f) == name);
         }
 
-        // A .json file holds a ScriptableObject (its "m_Script" names the class when the caller asks for a base type); any file is a TextAsset.
+        // A .json file holds a ScriptableObject (its "m_Script" names the class when the caller asks for a base type); a .wav an AudioClip; any file is a TextAsset.
         static Object Read(string file, Type type)
         {
+            if (type == typeof(AudioClip)) return Path.GetExtension(file) == ".wav" ? AudioClip.FromWav(File.ReadAllBytes(file)) : null;
             if (type == typeof(TextAsset) || (type == typeof(Object) && Path.GetExtension(file) != ".json")) return new TextAsset(File.ReadAllBytes(file));
             if (Path.GetExtension(file) != ".json") return null;
             string json = File.ReadAllText(file);

@@ -1,5 +1,6 @@
 // Stand-in for Unity's art and audio (part of the Unity engine stand-in): blank placeholders. Nothing is drawn and no
 // sound is heard; a clip keeps its length and a source plays it for that long in the simulated time.
+using System;
 using System.Linq;
 
 namespace UnityEngine
@@ -7,6 +8,8 @@ namespace UnityEngine
     public class Sprite : Object { }
 
     public class Font : Object { }
+
+    public enum AudioType { MPEG = 13 }
 
     public class AudioClip : Object
     {
@@ -16,6 +19,13 @@ namespace UnityEngine
 
         public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream) =>
             new AudioClip { name = name, clipLength = (float)lengthSamples / frequency };
+
+        /// <summary>A clip as long as the samples of WAV data (canonical 44-byte header); the samples are not kept.</summary>
+        internal static AudioClip FromWav(byte[] wav)
+        {
+            int channels = BitConverter.ToInt16(wav, 22), frequency = BitConverter.ToInt32(wav, 24), sampleBytes = BitConverter.ToInt16(wav, 34) / 8;
+            return Create("", BitConverter.ToInt32(wav, 40) / (channels * sampleBytes), channels, frequency, false);
+        }
     }
 
     public class AudioSource : Behaviour

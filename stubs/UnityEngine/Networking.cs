@@ -27,6 +27,8 @@ namespace UnityEngine.Networking
 
         public UnityWebRequest(string url) => this.url = url;
 
+        public UnityWebRequest(Uri uri) : this(uri.AbsoluteUri) { }
+
         public UnityWebRequest(string url, string method) : this(url) => this.method = method;
 
         public UnityWebRequest(string url, string method, DownloadHandler downloadHandler, UploadHandler uploadHandler) : this(url, method)
@@ -151,6 +153,14 @@ namespace UnityEngine.Networking
     }
 
     public sealed class DownloadHandlerBuffer : DownloadHandler { }
+
+    /// <summary>The stand-in's audio is WAV data, whatever the type named.</summary>
+    public sealed class DownloadHandlerAudioClip : DownloadHandler
+    {
+        public DownloadHandlerAudioClip(Uri uri, AudioType audioType) { }
+
+        public static AudioClip GetContent(UnityWebRequest www) => www.downloadHandler.data is byte[] wav ? AudioClip.FromWav(wav) : null;
+    }
 
     public abstract class UploadHandler : IDisposable
     {

@@ -1,0 +1,49 @@
+// Stand-in for Unity's Addressables package: an address is the path of a file under the parts' Resources/ folders
+// (copied to the output's Resources/), and its asset is loaded as Resources.Load loads it.
+using System;
+using System.Collections.Generic;
+using UnityEngine.ResourceManagement.AsyncOperations;
+using UnityEngine.ResourceManagement.ResourceLocations;
+
+namespace UnityEngine.ResourceManagement.ResourceLocations
+{
+    public interface IResourceLocation
+    {
+        string PrimaryKey { get; }
+    }
+}
+
+namespace UnityEngine.AddressableAssets
+{
+    public static class Addressables
+    {
+        sealed class ResourceLocation : IResourceLocation
+        {
+            public string PrimaryKey { get; init; }
+        }
+
+        /// <summary>The location of the address if a file under Resources/ has it, else none.</summary>
+        public static AsyncOperationHandle<IList<IResourceLocation>> LoadResourceLocationsAsync(object key)
+        {
+            var locations = new List<IResourceLocation>();
+            if (Resources.FindFile(key.ToString()) != null) locations.Add(new ResourceLocation { PrimaryKey = key.ToString() });
+            return Completed<IList<IResourceLocation>>(locations, null);
+        }
+
+        public static AsyncOperationHandle<TObject> LoadAssetAsync<TObject>(IResourceLocation location)
+        {
+            Object asset = Resources.Load(location.PrimaryKey, typeof(TObject));
+            return Completed<TObject>(asset, asset == null ? new Exception($"Unable to load {typeof(TObject).Name} at {location.PrimaryKey}") : null);
+        }
+
+        /// <summary>Assets stay in Resources' cache, as after Resources.UnloadAsset: there is nothing to free.</summary>
+        public static void Release<TObject>(TObject obj) { }
+
+        static AsyncOperationHandle<TObject> Completed<TObject>(object result, Exception error)
+        {
+            var operation = new ResourceOperation();
+            operation.Finish(result, error);
+            return new AsyncOperationHandle<TObject>(operation);
+        }
+    }
+}
