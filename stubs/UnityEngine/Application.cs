@@ -268,7 +268,8 @@ namespace UnityEngine
             return Directory.GetFiles(folder).FirstOrDefault(f => Path.GetFileNameWithoutExtension(f) == name);
         }
 
-        // A .json file holds a ScriptableObject (its "m_Script" names the class when the caller asks for a base type); any file is a TextAsset.
+        // A .json file holds a ScriptableObject (its "m_Script" names the class when the caller asks for a base type; a string
+        // names a referenced asset by its Resources path); any file is a TextAsset.
         static Object Read(string file, Type type)
         {
             if (type == typeof(TextAsset) || (type == typeof(Object) && Path.GetExtension(file) != ".json")) return new TextAsset(File.ReadAllBytes(file));
@@ -278,7 +279,7 @@ namespace UnityEngine
             Type concrete = script != null ? AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(script)).FirstOrDefault(t => t != null) : type;
             if (concrete == null || !typeof(ScriptableObject).IsAssignableFrom(concrete) || !type.IsAssignableFrom(concrete)) return null;
             ScriptableObject asset = ScriptableObject.CreateUnawoken(concrete);
-            JsonUtility.FromJsonOverwrite(json, asset);
+            JsonConvert.PopulateObject(json, asset, FieldSerializer.AssetJsonSettings);
             return ScriptableObject.Wake(asset);
         }
     }

@@ -209,4 +209,10 @@ namespace UnityEngine
             return instance;
         }
     }
+
+    /// <summary>Thrown for a reference to an object that is missing, e.g. an empty field the code needs.</summary>
+    public class MissingReferenceException : Exception
+    {
+        public MissingReferenceException(string message) : base(message) { }
+    }
 }

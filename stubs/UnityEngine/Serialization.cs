@@ -109,14 +109,38 @@ namespace UnityEngine
             ObjectCreationHandling = ObjectCreationHandling.Replace,
         };
 
+        // A Resources .json asset names the assets that its fields reference by their Resources paths.
+        internal static readonly JsonSerializerSettings AssetJsonSettings = new()
+        {
+            ContractResolver = new UnityContractResolver { WithReferences = true },
+            MissingMemberHandling = MissingMemberHandling.Ignore,
+            ObjectCreationHandling = ObjectCreationHandling.Replace,
+            Converters = { new AssetReferenceConverter() },
+        };
+
+        sealed class AssetReferenceConverter : JsonConverter
+        {
+            public override bool CanConvert(Type objectType) => typeof(Object).IsAssignableFrom(objectType);
+            public override bool CanWrite => false;
+            public override void WriteJson(JsonWriter writer, object value, JsonSerializer serializer) => throw new NotSupportedException();
+            public override object ReadJson(JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer)
+            {
+                if (reader.Value is string path) return Resources.Load(path, objectType);
+                reader.Skip();
+                return null;
+            }
+        }
+
         // JsonUtility's rules: the serialized fields only, no properties, no references to engine objects.
         sealed class UnityContractResolver : DefaultContractResolver
         {
+            internal bool WithReferences;
+
             protected override List<MemberInfo> GetSerializableMembers(Type objectType) =>
                 (objectType.Assembly == typeof(Object).Assembly && objectType.IsValueType
                     ? objectType.GetFields(BindingFlags.Instance | BindingFlags.Public).Where(f => !f.IsNotSerialized)
                     : SerializedFields(objectType))
-                .Where(f => !typeof(Object).IsAssignableFrom(f.FieldType))
+                .Where(f => WithReferences || !typeof(Object).IsAssignableFrom(f.FieldType))
                 .Cast<MemberInfo>()
                 .ToList();
 

@@ -133,7 +133,7 @@ namespace VALROVIA.Glocalization.Plugin
         public virtual void Add(ILocalizationBundle<T> bundle, Glocale locale)
         {
             LocalizationRepository<T> repository = ObtainRepository(locale);
-            foreach (ILocalization<T> localization in bundle)
+            foreach (ILocalization<T> localization in (IEnumerable<ILocalization<T>>)bundle)
             {
                 repository.Add(localization);
             }
@@ -145,7 +145,7 @@ namespace VALROVIA.Glocalization.Plugin
             {   
                 throw new ArgumentException("Impossible to remove Localization Bundle " + bundle.name + ": no repository found for " + (string)locale + " locale");
             }
-            foreach (ILocalization<T> localization in bundle)
+            foreach (ILocalization<T> localization in (IEnumerable<ILocalization<T>>)bundle)
             {
                 repository.Remove(localization);
             }

@@ -8,7 +8,7 @@ namespace VALROVIA.Glocalization {
 		#region Serialized fields
 		[SerializeField] Glocale defaultLocale = null;
 		[SerializeField] Glocale defaultLocaleUI = null;
-		[SerializeField] LocaleManagementPolicy localeManagementPolicy = null;
+		[SerializeField] LocaleManagementPolicy localeManagementPolicy = 0;
 		[SerializeField] List<Glocale> locales;
 		[SerializeField] List<RemoteLocale> remoteLocales;
 		#endregion
