@@ -11,6 +11,7 @@ using Object = System.Object;
 using TalreLin.SceneFieldUtility;
 using Zenject;
 using Type = System.Type;
+using AsyncOperation = UnityEngine.AsyncOperation;
 
 namespace TalreLin.Zenject.SceneContextHierarchy
 {
