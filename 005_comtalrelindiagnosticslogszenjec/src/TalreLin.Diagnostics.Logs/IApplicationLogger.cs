@@ -1,0 +1,3 @@
+namespace TalreLin.Diagnostics.Logs {
+	public interface IApplicationLogger {}
+}

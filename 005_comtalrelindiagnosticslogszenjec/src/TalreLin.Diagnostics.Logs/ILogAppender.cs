@@ -1,0 +1,7 @@
+using UnityEngine;
+
+namespace TalreLin.Diagnostics.Logs {
+	public interface ILogAppender {
+		void Append(string condition, string stackTrace, LogType type);
+	}
+}
