@@ -10,22 +10,22 @@ namespace Ralvania.OAuth
     public class AuthorizationToken
     {
         [SerializeField]
-        private string access_token;
+        protected string access_token;
 
         [SerializeField]
-        private int expires_in;
+        protected int expires_in;
 
         [SerializeField]
-        private string refresh_token;
+        protected string refresh_token;
 
         [SerializeField]
-        private string scope;
+        protected string scope;
 
         [SerializeField]
-        private string token_type;
+        protected string token_type;
 
         [SerializeField]
-        private long issued_at = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+        protected long issued_at = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
 
         public AuthorizationToken() { }
 
