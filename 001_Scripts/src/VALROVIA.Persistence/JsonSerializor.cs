@@ -1,0 +1,17 @@
+using System;
+
+namespace VALROVIA.Persistence
+{
+    public class JsonSerializor : ISerializor<string>
+    {
+        public string Serialize(object value)
+        {
+            throw new NotImplementedException();
+        }
+
+        public TObject Deserialize<TObject>(string data)
+        {
+            throw new NotImplementedException();
+        }
+    }
+}

@@ -1,0 +1,9 @@
+namespace VALROVIA.Core
+{
+    public interface IStateable<T>
+    {
+        T GetState();
+
+        void SetState(T state);
+    }
+}
