@@ -1,0 +1,7 @@
+namespace VALROVIA.Backend.Authenticator
+{
+    public interface IAuthenticable
+    {
+        IAuthenticator Authenticator { get; set; }
+    }
+}

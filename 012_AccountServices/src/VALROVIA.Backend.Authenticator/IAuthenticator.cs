@@ -1,0 +1,11 @@
+using System.Collections.Generic;
+
+namespace VALROVIA.Backend.Authenticator
+{
+    public interface IAuthenticator
+    {
+        bool CanAuthenticate { get; }
+
+        void AuthenticateRequestHeaders(Dictionary<string, string> headers);
+    }
+}

@@ -1,0 +1,9 @@
+namespace VALROVIA.Backend.UserBackend
+{
+    public interface IUserInfo
+    {
+        string Id { get; }
+
+        string UserName { get; }
+    }
+}
