@@ -46,7 +46,10 @@ namespace UnityEngine
             openedUrls.Add(url);
             Console.WriteLine($"[OpenURL] {url}");
             if (Uri.TryCreate(url, UriKind.Absolute, out Uri uri) && uri.Scheme == "http" && uri.IsLoopback)
-                System.Threading.Tasks.Task.Run(() => browser.GetAsync(uri)).ContinueWith(t => t.Exception);
+            {
+                Host.BeginWork();
+                System.Threading.Tasks.Task.Run(() => browser.GetAsync(uri)).ContinueWith(t => { Host.EndWork(); return t.Exception; });
+            }
         }
 
         public static IReadOnlyList<string> OpenedUrls => openedUrls;

@@ -83,8 +83,26 @@ namespace UnityEngine
             return seen.Values;
         }
 
-        /// <summary>Runs one frame: every system of the current player loop, in order.</summary>
-        public static void RunFrame() => Run(LowLevel.PlayerLoop.GetCurrentPlayerLoop());
+        /// <summary>Runs one frame: every system of the current player loop, in order. Web work in flight (requests,
+        /// the browser's fetch) is first let finish, up to 10 s of real time, so that a frame sees what a player would
+        /// see a moment later.</summary>
+        public static void RunFrame()
+        {
+            var clock = System.Diagnostics.Stopwatch.StartNew();
+            while (pendingWork > 0 && clock.Elapsed.TotalSeconds < 10)
+            {
+                context?.Pump();
+                Thread.Sleep(1);
+            }
+            Run(LowLevel.PlayerLoop.GetCurrentPlayerLoop());
+        }
+
+        static int pendingWork;
+
+        /// <summary>Web work that runs off the main thread: begun, and ended before its result is posted.</summary>
+        internal static void BeginWork() => Interlocked.Increment(ref pendingWork);
+
+        internal static void EndWork() => Interlocked.Decrement(ref pendingWork);
 
         public static void RunFrames(int count)
         {

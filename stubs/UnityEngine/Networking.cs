@@ -64,9 +64,11 @@ namespace UnityEngine.Networking
             SynchronizationContext mainThread = SynchronizationContext.Current;
             abort = new CancellationTokenSource();
             if (timeout > 0) abort.CancelAfter(TimeSpan.FromSeconds(timeout));
+            Host.BeginWork();
             Task.Run(async () =>
             {
                 Action complete = await Send(abort.Token);
+                Host.EndWork();
                 void Finish(object _)
                 {
                     complete();
