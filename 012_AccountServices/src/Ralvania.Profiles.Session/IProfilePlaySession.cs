@@ -1,0 +1,13 @@
+namespace Ralvania.Profiles.Session
+{
+    public interface IProfilePlaySession
+    {
+        IProfile Profile { get; }
+
+        bool Paused { get; }
+
+        void Pause();
+
+        void Resume();
+    }
+}

@@ -1,0 +1,3 @@
+namespace Ralvania.Profiles.Synchronization.CloudStorage
+{
+}

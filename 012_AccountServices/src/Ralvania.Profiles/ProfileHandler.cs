@@ -1,0 +1,4 @@
+namespace Ralvania.Profiles
+{
+    public delegate void ProfileHandler(IProfile profile);
+}
