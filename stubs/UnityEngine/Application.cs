@@ -25,6 +25,7 @@ namespace UnityEngine
         public static bool isPlaying => true;
         public static bool isEditor => false;
         public static RuntimePlatform platform => RuntimePlatform.LinuxPlayer;
+        public static string version => "1.0.0";
         public static string dataPath => AppContext.BaseDirectory;
         public static string streamingAssetsPath => Path.Combine(AppContext.BaseDirectory, "StreamingAssets");
 

@@ -1,0 +1,6 @@
+namespace TalreLin.ApplicationEvents
+{
+    public interface IApplicationEventHandler
+    {
+    }
+}

@@ -1,0 +1,9 @@
+using System;
+
+namespace TalreLin.ApplicationEvents
+{
+    public interface IApplicationResumeHandler : IApplicationEventHandler
+    {
+        void OnApplicationResume(TimeSpan inactivity);
+    }
+}
