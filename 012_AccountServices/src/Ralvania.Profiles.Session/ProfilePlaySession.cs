@@ -1,20 +1,24 @@
-using System;
-
 namespace Ralvania.Profiles.Session
 {
     public class ProfilePlaySession : IProfilePlaySession
     {
         public ProfilePlaySession(IProfile profile)
         {
-            throw new NotImplementedException();
+            Profile = profile;
         }
 
-        public IProfile Profile => throw new NotImplementedException();
+        public IProfile Profile { get; }
 
-        public bool Paused => throw new NotImplementedException();
+        public bool Paused { get; private set; }
 
-        public void Pause() => throw new NotImplementedException();
+        public void Pause()
+        {
+            Paused = true;
+        }
 
-        public void Resume() => throw new NotImplementedException();
+        public void Resume()
+        {
+            Paused = false;
+        }
     }
 }

@@ -1,7 +1,6 @@
-using System;
-
 namespace Ralvania.Profiles.Session
 {
+    // Sessions that only open and close their play session, with no command behind them
     public class ProfileSessionManagerStub : ProfileSessionManager
     {
         public ProfileSessionManagerStub(IProfileManager profileManager)
@@ -9,6 +8,9 @@ namespace Ralvania.Profiles.Session
         {
         }
 
-        protected override IProfileSession CreateProfileContext(IProfile profile) => throw new NotImplementedException();
+        protected override IProfileSession CreateProfileContext(IProfile profile)
+        {
+            return new ProfileSession(profile);
+        }
     }
 }

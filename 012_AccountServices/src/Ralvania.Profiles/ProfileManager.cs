@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using Ralvania.Profiles.Storage;
 
 namespace Ralvania.Profiles
@@ -14,46 +15,220 @@ namespace Ralvania.Profiles
         public event ProfileHandler onSelected;
         public event ProfileHandler onUpdated;
 
+        private readonly List<IProfile> profiles = new List<IProfile>();
+        private readonly List<IObserver<ProfileManagerState>> observers = new List<IObserver<ProfileManagerState>>();
+        private IProfile current;
+
         public ProfileManager(int capacity = DefaultCapacity)
         {
-            throw new NotImplementedException();
+            Capacity = capacity;
         }
 
         public ProfileManager(IEnumerable<IProfile> profiles, int capacity = DefaultCapacity)
+            : this(capacity)
         {
-            throw new NotImplementedException();
+            this.profiles.AddRange(profiles.Where(p => p != null));
         }
 
         public IProfile Current
         {
-            get => throw new NotImplementedException();
-            set => throw new NotImplementedException();
+            get => current;
+            set
+            {
+                if (value != null && !Contains(value))
+                {
+                    throw new ArgumentException($"Profile {value} is unknown");
+                }
+
+                var profile = value == null ? null : Get(value.Id);
+                if (ReferenceEquals(current, profile))
+                {
+                    return;
+                }
+
+                current = profile;
+                if (current != null)
+                {
+                    onSelected?.Invoke(current);
+                }
+
+                Notify();
+            }
         }
 
-        public int Count => throw new NotImplementedException();
+        public int Count => profiles.Count;
 
-        public int Capacity => throw new NotImplementedException();
+        public int Capacity { get; }
 
-        public IProfile Get(string id) => throw new NotImplementedException();
+        public IProfile Get(string id)
+        {
+            return profiles.FirstOrDefault(p => p.Id == id);
+        }
 
-        public bool Contains(IProfile profile) => throw new NotImplementedException();
+        public bool Contains(IProfile profile)
+        {
+            return profile != null && Get(profile.Id) != null;
+        }
 
-        public void Add(IProfile profile) => throw new NotImplementedException();
+        public void Add(IProfile profile)
+        {
+            if (profile == null)
+            {
+                throw new ArgumentNullException(nameof(profile));
+            }
 
-        public void Remove(IProfile profile) => throw new NotImplementedException();
+            if (Contains(profile))
+            {
+                throw new ArgumentException($"Profile {profile} is already added");
+            }
 
-        public void Update(IProfile profile) => throw new NotImplementedException();
+            if (Count >= Capacity)
+            {
+                throw new InvalidOperationException($"Profile capacity ({Capacity}) reached, cannot add {profile}");
+            }
 
-        public void Clear() => throw new NotImplementedException();
+            profiles.Add(profile);
+            onAdded?.Invoke(profile);
+            Notify();
+        }
 
-        public IDisposable Subscribe(IObserver<ProfileManagerState> observer) => throw new NotImplementedException();
+        public void Remove(IProfile profile)
+        {
+            var removed = profile == null ? null : Get(profile.Id);
+            if (removed == null)
+            {
+                return;
+            }
 
-        public IEnumerator<IProfile> GetEnumerator() => throw new NotImplementedException();
+            profiles.Remove(removed);
+            if (ReferenceEquals(current, removed))
+            {
+                current = null;
+            }
 
-        public ProfileManagerState GetState() => throw new NotImplementedException();
+            onRemoved?.Invoke(removed);
+            Notify();
+        }
 
-        public void SetState(ProfileManagerState state) => throw new NotImplementedException();
+        // The profile replaces the one with the same id
+        public void Update(IProfile profile)
+        {
+            var index = profile == null ? -1 : profiles.FindIndex(p => p.Id == profile.Id);
+            if (index < 0)
+            {
+                throw new ArgumentException($"Profile {profile} is unknown");
+            }
 
-        IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
+            if (ReferenceEquals(current, profiles[index]))
+            {
+                current = profile;
+            }
+
+            profiles[index] = profile;
+            onUpdated?.Invoke(profile);
+            Notify();
+        }
+
+        public void Clear()
+        {
+            var removed = profiles.ToList();
+            profiles.Clear();
+            current = null;
+            foreach (var profile in removed)
+            {
+                onRemoved?.Invoke(profile);
+            }
+
+            Notify();
+        }
+
+        public ProfileManagerState GetState()
+        {
+            return new ProfileManagerState
+            {
+                profiles = profiles.Select(ToStorable).ToList(),
+                current = current?.Id
+            };
+        }
+
+        public void SetState(ProfileManagerState state)
+        {
+            profiles.Clear();
+            current = null;
+            if (state?.profiles != null)
+            {
+                profiles.AddRange(state.profiles.Where(p => p != null && !string.IsNullOrEmpty(p.Id)).GroupBy(p => p.Id).Select(g => g.First()));
+            }
+
+            current = state?.current == null ? null : Get(state.current);
+            Notify();
+        }
+
+        public IDisposable Subscribe(IObserver<ProfileManagerState> observer)
+        {
+            if (!observers.Contains(observer))
+            {
+                observers.Add(observer);
+            }
+
+            return new Subscription(observers, observer);
+        }
+
+        public IEnumerator<IProfile> GetEnumerator()
+        {
+            return profiles.ToList().GetEnumerator();
+        }
+
+        IEnumerator IEnumerable.GetEnumerator()
+        {
+            return GetEnumerator();
+        }
+
+        private static Profile ToStorable(IProfile profile)
+        {
+            if (profile is Profile storable)
+            {
+                return storable;
+            }
+
+            var copy = new Profile(profile.Id, profile.Nickname);
+            foreach (var entry in profile.Metadata)
+            {
+                copy.Metadata[entry.Key] = entry.Value;
+            }
+
+            return copy;
+        }
+
+        private void Notify()
+        {
+            if (observers.Count == 0)
+            {
+                return;
+            }
+
+            var state = GetState();
+            foreach (var observer in observers.ToList())
+            {
+                observer.OnNext(state);
+            }
+        }
+
+        private class Subscription : IDisposable
+        {
+            private readonly List<IObserver<ProfileManagerState>> observers;
+            private readonly IObserver<ProfileManagerState> observer;
+
+            public Subscription(List<IObserver<ProfileManagerState>> observers, IObserver<ProfileManagerState> observer)
+            {
+                this.observers = observers;
+                this.observer = observer;
+            }
+
+            public void Dispose()
+            {
+                observers.Remove(observer);
+            }
+        }
     }
 }
