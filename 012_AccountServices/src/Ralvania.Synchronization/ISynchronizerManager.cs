@@ -1,0 +1,15 @@
+using Cysharp.Threading.Tasks;
+
+namespace Ralvania.Synchronization
+{
+    public interface ISynchronizerManager<T>
+    {
+        ISynchronizer<T> Get(T entity);
+
+        ISynchronizer<T> GetOrCreate(T entity);
+
+        SynchronizationState GetState();
+
+        IUniTaskAsyncEnumerable<SynchronizationState> GetStateStream();
+    }
+}

@@ -1,0 +1,12 @@
+namespace Ralvania.Synchronization
+{
+    public enum SynchronizationState
+    {
+        AwaitingSynchronization,
+        Synchronizing,
+        Synchronized,
+        RemotelyOutOfDate,
+        RestoringNewest,
+        SuccessButSkipped
+    }
+}
