@@ -2,12 +2,26 @@
 // Nothing is drawn: a click is raised the way the event system raises it, through the handlers of the clicked object.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
 
 namespace UnityEngine
 {
     public sealed class Canvas : Behaviour { }
+
+    public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
+
+    [Serializable]
+    public class RectOffset
+    {
+        [SerializeField] int m_Left, m_Right, m_Top, m_Bottom;
+
+        public int left { get => m_Left; set => m_Left = value; }
+        public int right { get => m_Right; set => m_Right = value; }
+        public int top { get => m_Top; set => m_Top = value; }
+        public int bottom { get => m_Bottom; set => m_Bottom = value; }
+    }
 
     public sealed class CanvasGroup : Behaviour
     {
@@ -159,6 +173,41 @@ namespace UnityEngine.EventSystems
         }
     }
 
+    public enum EventTriggerType
+    {
+        PointerEnter, PointerExit, PointerDown, PointerUp, PointerClick, Drag, Drop, Scroll, UpdateSelected, Select, Deselect,
+        Move, InitializePotentialDrag, BeginDrag, EndDrag, Submit, Cancel,
+    }
+
+    /// <summary>Calls the callbacks of its entries for the pointer events its object receives.</summary>
+    public class EventTrigger : MonoBehaviour, IPointerDownHandler, IPointerUpHandler, IPointerClickHandler
+    {
+        [Serializable] public class TriggerEvent : UnityEvent<BaseEventData> { }
+
+        [Serializable]
+        public class Entry
+        {
+            public EventTriggerType eventID = EventTriggerType.PointerClick;
+            public TriggerEvent callback = new();
+        }
+
+        [SerializeField] List<Entry> m_Delegates = new();
+
+        public List<Entry> triggers { get => m_Delegates; set => m_Delegates = value; }
+
+        void Execute(EventTriggerType id, BaseEventData eventData)
+        {
+            foreach (Entry entry in m_Delegates.ToArray())
+            {
+                if (entry.eventID == id) entry.callback?.Invoke(eventData);
+            }
+        }
+
+        public virtual void OnPointerDown(PointerEventData eventData) => Execute(EventTriggerType.PointerDown, eventData);
+        public virtual void OnPointerUp(PointerEventData eventData) => Execute(EventTriggerType.PointerUp, eventData);
+        public virtual void OnPointerClick(PointerEventData eventData) => Execute(EventTriggerType.PointerClick, eventData);
+    }
+
     public abstract class UIBehaviour : MonoBehaviour
     {
         public virtual bool IsActive() => isActiveAndEnabled;
@@ -208,25 +257,103 @@ namespace UnityEngine.UI
         [Serializable] public class ToggleEvent : UnityEvent<bool> { }
 
         [SerializeField] bool m_IsOn;
+        [SerializeField] ToggleGroup m_Group;
         public ToggleEvent onValueChanged = new();
 
         public bool isOn
         {
             get => m_IsOn;
+            set => Set(value, true);
+        }
+
+        /// <summary>Its group keeps one toggle on: turning this one on turns the others off.</summary>
+        public ToggleGroup group
+        {
+            get => m_Group;
             set
             {
-                if (m_IsOn == value) return;
-                m_IsOn = value;
-                onValueChanged.Invoke(value);
+                if (m_Group != null) m_Group.UnregisterToggle(this);
+                m_Group = value;
+                if (m_Group == null) return;
+                m_Group.RegisterToggle(this);
+                if (m_IsOn) m_Group.NotifyToggleOn(this);
             }
         }
 
-        public void SetIsOnWithoutNotify(bool value) => m_IsOn = value;
+        public void SetIsOnWithoutNotify(bool value) => Set(value, false);
+
+        void Set(bool value, bool sendCallback)
+        {
+            if (m_IsOn == value) return;
+            // The last toggle on in a group that may not be switched off stays on.
+            if (!value && m_Group != null && !m_Group.allowSwitchOff && !m_Group.ActiveToggles().Any(t => t != this)) return;
+            m_IsOn = value;
+            if (value && m_Group != null) m_Group.NotifyToggleOn(this, sendCallback);
+            if (sendCallback) onValueChanged.Invoke(value);
+        }
 
         public virtual void OnPointerClick(PointerEventData eventData)
         {
             if (IsActive() && IsInteractable()) isOn = !isOn;
         }
+    }
+
+    public class ToggleGroup : UIBehaviour
+    {
+        [SerializeField] bool m_AllowSwitchOff;
+        readonly List<Toggle> toggles = new();
+
+        public bool allowSwitchOff { get => m_AllowSwitchOff; set => m_AllowSwitchOff = value; }
+
+        public void RegisterToggle(Toggle toggle)
+        {
+            if (!toggles.Contains(toggle)) toggles.Add(toggle);
+        }
+
+        public void UnregisterToggle(Toggle toggle) => toggles.Remove(toggle);
+
+        public void NotifyToggleOn(Toggle toggle, bool sendCallback = true)
+        {
+            foreach (Toggle other in toggles.Where(t => t != toggle && t.isOn).ToList())
+            {
+                if (sendCallback) other.isOn = false;
+                else other.SetIsOnWithoutNotify(false);
+            }
+        }
+
+        public IEnumerable<Toggle> ActiveToggles() => toggles.Where(t => t.isOn);
+    }
+
+    /// <summary>Keeps its padding and spacing; nothing is laid out, since nothing is drawn.</summary>
+    public abstract class LayoutGroup : UIBehaviour
+    {
+        [SerializeField] protected RectOffset m_Padding = new();
+
+        public RectOffset padding { get => m_Padding; set => m_Padding = value; }
+    }
+
+    public abstract class HorizontalOrVerticalLayoutGroup : LayoutGroup
+    {
+        [SerializeField] protected float m_Spacing;
+
+        public float spacing { get => m_Spacing; set => m_Spacing = value; }
+    }
+
+    public class VerticalLayoutGroup : HorizontalOrVerticalLayoutGroup { }
+
+    public class GridLayoutGroup : LayoutGroup
+    {
+        [SerializeField] protected Vector2 m_CellSize = new(100, 100);
+        [SerializeField] protected Vector2 m_Spacing;
+
+        public Vector2 cellSize { get => m_CellSize; set => m_CellSize = value; }
+        public Vector2 spacing { get => m_Spacing; set => m_Spacing = value; }
+    }
+
+    public static class LayoutRebuilder
+    {
+        public static void MarkLayoutForRebuild(RectTransform rect) { }
+        public static void ForceRebuildLayoutImmediate(RectTransform layoutRoot) { }
     }
 
     public class Graphic : UIBehaviour
