@@ -1,4 +1,5 @@
 using System;
+using Newtonsoft.Json;
 
 namespace VALROVIA.Backend.UserBackend
 {
@@ -11,8 +12,10 @@ namespace VALROVIA.Backend.UserBackend
         public string name;
         public string type;
 
+        [JsonIgnore]
         public string Name { get => name; set => name = value; }
 
+        [JsonIgnore]
         public string Type { get => type; set => type = value; }
     }
 }

@@ -1,4 +1,5 @@
 using System;
+using Newtonsoft.Json;
 
 namespace VALROVIA.Backend.UserBackend
 {
@@ -12,10 +13,13 @@ namespace VALROVIA.Backend.UserBackend
         public string name;
         public string code;
 
+        [JsonIgnore]
         public string Id { get => id; set => id = value; }
 
+        [JsonIgnore]
         public string Name { get => name; set => name = value; }
 
+        [JsonIgnore]
         public string Code { get => code; set => code = value; }
     }
 }

@@ -1,4 +1,5 @@
 using System;
+using Newtonsoft.Json;
 
 namespace VALROVIA.Backend.UserBackend
 {
@@ -18,8 +19,10 @@ namespace VALROVIA.Backend.UserBackend
             this.userName = userName;
         }
 
+        [JsonIgnore]
         public string Id => id;
 
+        [JsonIgnore]
         public string UserName => userName;
 
         public override bool Equals(object obj) => obj is UserTeacherInfo other && id == other.id && userName == other.userName;
