@@ -1,16 +1,82 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
+using Newtonsoft.Json;
+using UnityEngine;
 
 namespace VALROVIA.Persistence
 {
+    // The key-value model of a data storage. Json.NET writes the dictionary as it is; JsonUtility, which cannot,
+    // writes the entries list: each value as its type's name and its text.
     [Serializable]
-    public class DataPersistenceObjectModel
+    public class DataPersistenceObjectModel : ISerializationCallbackReceiver
     {
+        [Serializable]
+        private class Entry
+        {
+            public string key;
+            public string type;
+            public string value;
+        }
+
+        [JsonProperty("data")]
         private Dictionary<string, object> data = new Dictionary<string, object>();
+
+        [SerializeField]
+        private List<Entry> entries = new List<Entry>();
 
         public Dictionary<string, object> GetData()
         {
             return data;
+        }
+
+        public void OnBeforeSerialize()
+        {
+            entries = new List<Entry>();
+
+            foreach (var pair in data)
+            {
+                if (pair.Value == null)
+                    continue;
+
+                var type = pair.Value.GetType();
+
+                entries.Add(new Entry
+                {
+                    key = pair.Key,
+                    type = type.FullName + ", " + type.Assembly.GetName().Name,
+                    value = IsText(type) ? Convert.ToString(pair.Value, CultureInfo.InvariantCulture) : JsonUtility.ToJson(pair.Value)
+                });
+            }
+        }
+
+        public void OnAfterDeserialize()
+        {
+            data = new Dictionary<string, object>();
+
+            foreach (var entry in entries ?? new List<Entry>())
+            {
+                var type = Type.GetType(entry.type);
+
+                if (type == null)
+                {
+                    Debug.LogWarning($"{nameof(DataPersistenceObjectModel)}: unknown type {entry.type} of {entry.key}, kept as text");
+                    data[entry.key] = entry.value;
+                }
+                else if (type.IsEnum)
+                    data[entry.key] = Enum.Parse(type, entry.value);
+                else if (IsText(type))
+                    data[entry.key] = Convert.ChangeType(entry.value, type, CultureInfo.InvariantCulture);
+                else
+                    data[entry.key] = JsonUtility.FromJson(entry.value, type);
+            }
+
+            entries = new List<Entry>();
+        }
+
+        private static bool IsText(Type type)
+        {
+            return type.IsPrimitive || type.IsEnum || type == typeof(string) || type == typeof(decimal);
         }
     }
 }

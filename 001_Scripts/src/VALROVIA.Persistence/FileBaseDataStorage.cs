@@ -1,11 +1,17 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using Newtonsoft.Json.Linq;
 
 namespace VALROVIA.Persistence
 {
+    // Key-value data kept in memory and written to one file by Save; Load reads the file back.
     public class FileBaseDataStorage : IFullDataStorage
     {
         private readonly IObjectFileStorer storer;
+
+        private DataPersistenceObjectModel model = new DataPersistenceObjectModel();
 
         public FileBaseDataStorage(IObjectFileStorer storer)
         {
@@ -14,26 +20,88 @@ namespace VALROVIA.Persistence
 
         public event Action<IFullDataStorage> onDataChanged;
 
-        public bool HasKey(string key) => throw new NotImplementedException();
+        private Dictionary<string, object> Data => model.GetData();
 
-        public string GetString(string key, string defaultValue = "") => throw new NotImplementedException();
+        public bool HasKey(string key)
+        {
+            return Data.ContainsKey(key);
+        }
 
-        public void SetString(string key, string value) => throw new NotImplementedException();
+        public string GetString(string key, string defaultValue = "")
+        {
+            return Data.TryGetValue(key, out var value) && value != null
+                ? Convert.ToString(value, CultureInfo.InvariantCulture)
+                : defaultValue;
+        }
 
-        public void DeleteKey(string key) => throw new NotImplementedException();
+        public void SetString(string key, string value)
+        {
+            Set(key, value);
+        }
 
-        public void DeleteAll() => throw new NotImplementedException();
+        public void DeleteKey(string key)
+        {
+            if (Data.Remove(key))
+                onDataChanged?.Invoke(this);
+        }
 
-        public object Get(string key) => throw new NotImplementedException();
+        public void DeleteAll()
+        {
+            Data.Clear();
+            onDataChanged?.Invoke(this);
+        }
 
-        public T Get<T>(string key) => throw new NotImplementedException();
+        public object Get(string key)
+        {
+            return Data.TryGetValue(key, out var value) ? value : null;
+        }
 
-        public void Set(string key, object value) => throw new NotImplementedException();
+        // Throws InvalidOperationException when the value held is not a T.
+        public T Get<T>(string key)
+        {
+            var value = Get(key);
 
-        public IEnumerable<string> GetAllKeys() => throw new NotImplementedException();
+            switch (value)
+            {
+                case null:
+                    return default;
+                case T typed:
+                    return typed;
+                case JToken token:
+                    return token.ToObject<T>();
+                case IConvertible _ when typeof(IConvertible).IsAssignableFrom(typeof(T)) && !typeof(T).IsEnum:
+                    return (T)Convert.ChangeType(value, typeof(T), CultureInfo.InvariantCulture);
+                case IConvertible _ when typeof(T).IsEnum:
+                    return (T)Enum.ToObject(typeof(T), Convert.ToInt64(value, CultureInfo.InvariantCulture));
+                default:
+                    throw new InvalidOperationException($"{key} holds a {value.GetType().Name}, not a {typeof(T).Name}");
+            }
+        }
 
-        public void Load() => throw new NotImplementedException();
+        public void Set(string key, object value)
+        {
+            Data[key] = value;
+            onDataChanged?.Invoke(this);
+        }
 
-        public void Save() => throw new NotImplementedException();
+        public IEnumerable<string> GetAllKeys()
+        {
+            return Data.Keys.ToList();
+        }
+
+        public void Load()
+        {
+            model = storer.LoadObject<DataPersistenceObjectModel>() ?? new DataPersistenceObjectModel();
+        }
+
+        public void Save()
+        {
+            storer.SaveObject(model);
+        }
+
+        public override string ToString()
+        {
+            return $"{GetType().Name} {storer.GetPath()}";
+        }
     }
 }

@@ -1,4 +1,4 @@
-using System;
+using UnityEngine;
 
 namespace VALROVIA.Persistence
 {
@@ -6,12 +6,12 @@ namespace VALROVIA.Persistence
     {
         public string Serialize(object value)
         {
-            throw new NotImplementedException();
+            return JsonUtility.ToJson(value);
         }
 
         public TObject Deserialize<TObject>(string data)
         {
-            throw new NotImplementedException();
+            return JsonUtility.FromJson<TObject>(data);
         }
     }
 }

@@ -111,7 +111,7 @@ namespace TalreLin.Analytics.AmplitudeWeb
                     }
                     catch (UnityWebRequestException exception)
                     {
-                        Debug.LogError($"Analytics events refused: {exception.Message} {exception.Text}");
+                        Debug.LogError($"Analytics events refused: {exception.Message}");
                     }
                 }
             }
