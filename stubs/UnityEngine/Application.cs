@@ -25,7 +25,9 @@ namespace UnityEngine
         public static bool isPlaying => true;
         public static bool isEditor => false;
         public static RuntimePlatform platform => RuntimePlatform.LinuxPlayer;
+        // The player settings' bundle version and identifier.
         public static string version => "1.0.0";
+        public static string identifier => "com.talrelin.bignumbers";
         public static string dataPath => AppContext.BaseDirectory;
         public static string streamingAssetsPath => Path.Combine(AppContext.BaseDirectory, "StreamingAssets");
 

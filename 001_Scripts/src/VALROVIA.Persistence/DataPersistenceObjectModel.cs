@@ -6,8 +6,8 @@ using UnityEngine;
 
 namespace VALROVIA.Persistence
 {
-    // The key-value model of a data storage. Json.NET writes the dictionary as it is; JsonUtility, which cannot,
-    // writes the entries list: each value as its type's name and its text.
+    // The key-value model of a data storage. Json.NET writes the dictionary, each value with its type's name, so that
+    // it reads back the classes it was given; JsonUtility, which cannot write a dictionary, writes the entries list.
     [Serializable]
     public class DataPersistenceObjectModel : ISerializationCallbackReceiver
     {
@@ -19,7 +19,7 @@ namespace VALROVIA.Persistence
             public string value;
         }
 
-        [JsonProperty("data")]
+        [JsonProperty("data", ItemTypeNameHandling = TypeNameHandling.Auto)]
         private Dictionary<string, object> data = new Dictionary<string, object>();
 
         [SerializeField]
