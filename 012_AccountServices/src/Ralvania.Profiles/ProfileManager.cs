@@ -19,6 +19,7 @@ namespace Ralvania.Profiles
         private readonly List<IObserver<ProfileManagerState>> observers = new List<IObserver<ProfileManagerState>>();
         private IProfile current;
 
+        [Zenject.Inject]
         public ProfileManager(int capacity = DefaultCapacity)
         {
             Capacity = capacity;

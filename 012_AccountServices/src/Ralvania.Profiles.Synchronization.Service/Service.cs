@@ -1,3 +1,0 @@
-namespace Ralvania.Profiles.Synchronization.Service
-{
-}
