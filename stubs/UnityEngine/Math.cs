@@ -607,6 +607,15 @@ namespace UnityEngine
         public override string ToString() => string.Format(CultureInfo.InvariantCulture, "RGBA({0}, {1}, {2}, {3})", r, g, b, a);
     }
 
+    public static class ColorUtility
+    {
+        public static string ToHtmlStringRGB(Color color)
+        {
+            Color32 c = color;
+            return $"{c.r:X2}{c.g:X2}{c.b:X2}";
+        }
+    }
+
     [Serializable]
     public struct Rect : IEquatable<Rect>
     {

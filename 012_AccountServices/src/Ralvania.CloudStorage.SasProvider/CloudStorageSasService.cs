@@ -5,6 +5,7 @@ using Ralvania.CloudStorage.Models;
 
 namespace Ralvania.CloudStorage.SasProvider
 {
+    /// <summary>The cloud storage through SAS URIs: the provider signs each call, the blob storage makes it.</summary>
     public class CloudStorageSasService : ICloudStorageService
     {
         private readonly ISasProviderService sasProviderService;
@@ -16,34 +17,42 @@ namespace Ralvania.CloudStorage.SasProvider
             this.blobStorageService = blobStorageService;
         }
 
-        public UniTask<UpdateResult> Create(CreateRequest create, string resourcePath, IProgress<float> progress = null, CancellationToken cancellationToken = default)
+        public async UniTask<UpdateResult> Create(CreateRequest create, string resourcePath, IProgress<float> progress = null, CancellationToken cancellationToken = default)
         {
-            throw new NotImplementedException();
+            var sas = await sasProviderService.GetBlobSas(resourcePath, cancellationToken);
+            return await blobStorageService.PutBlob(sas, create.Data, create.Metadata, null, progress, cancellationToken);
         }
 
-        public UniTask<ReadResult> Read(string resourcePath, IProgress<float> progress = null, CancellationToken cancellationToken = default)
+        public async UniTask<ReadResult> Read(string resourcePath, IProgress<float> progress = null, CancellationToken cancellationToken = default)
         {
-            throw new NotImplementedException();
+            var sas = await sasProviderService.GetBlobSas(resourcePath, cancellationToken);
+            return await blobStorageService.GetBlob(sas, progress, cancellationToken);
         }
 
-        public UniTask<UpdateResult> Update(UpdateRequest update, string resourcePath, IProgress<float> progress = null, CancellationToken cancellationToken = default)
+        public async UniTask<UpdateResult> Update(UpdateRequest update, string resourcePath, IProgress<float> progress = null, CancellationToken cancellationToken = default)
         {
-            throw new NotImplementedException();
+            var sas = await sasProviderService.GetBlobSas(resourcePath, cancellationToken);
+            return await blobStorageService.PutBlob(sas, update.Data, update.Metadata, update.Md5Hash, progress, cancellationToken);
         }
 
-        public UniTask<MetadataResult> GetMetadata(string resourcePath, IProgress<float> progress = null, CancellationToken cancellationToken = default)
+        public async UniTask<MetadataResult> GetMetadata(string resourcePath, IProgress<float> progress = null, CancellationToken cancellationToken = default)
         {
-            throw new NotImplementedException();
+            var sas = await sasProviderService.GetBlobSas(resourcePath, cancellationToken);
+            var metadata = await blobStorageService.GetBlobMetadata(sas, progress, cancellationToken);
+            metadata.ResourcePath = resourcePath;
+            return metadata;
         }
 
-        public UniTask Delete(string resourcePath, string md5Hash, IProgress<float> progress = null, CancellationToken cancellationToken = default)
+        public async UniTask Delete(string resourcePath, string md5Hash, IProgress<float> progress = null, CancellationToken cancellationToken = default)
         {
-            throw new NotImplementedException();
+            var sas = await sasProviderService.GetBlobSas(resourcePath, cancellationToken);
+            await blobStorageService.DeleteBlob(sas, md5Hash, progress, cancellationToken);
         }
 
-        public UniTask<MetadataListResult> GetMetadataList(IProgress<float> progress = null, CancellationToken cancellationToken = default)
+        public async UniTask<MetadataListResult> GetMetadataList(IProgress<float> progress = null, CancellationToken cancellationToken = default)
         {
-            throw new NotImplementedException();
+            var sas = await sasProviderService.GetContainerSas(cancellationToken);
+            return await blobStorageService.ListBlobs(sas, progress, cancellationToken);
         }
     }
 }

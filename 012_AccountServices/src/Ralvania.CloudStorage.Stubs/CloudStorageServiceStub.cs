@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Threading;
 using Cysharp.Threading.Tasks;
 using Ralvania.CloudStorage.Models;
@@ -19,34 +20,61 @@ namespace Ralvania.CloudStorage.Stubs
             this.storageStub = storageStub;
         }
 
-        public UniTask<UpdateResult> Create(CreateRequest create, string resourcePath, IProgress<float> progress = null, CancellationToken cancellationToken = default)
+        public async UniTask<UpdateResult> Create(CreateRequest create, string resourcePath, IProgress<float> progress = null, CancellationToken cancellationToken = default)
         {
-            throw new NotImplementedException();
+            await networkStub.Send(progress, cancellationToken);
+            if (storageStub.Get(authToken, resourcePath) != null)
+            {
+                throw new CloudStorageException(409, $"{resourcePath} already exists");
+            }
+
+            return new UpdateResult { Md5Hash = storageStub.Set(authToken, resourcePath, create.Data, create.Metadata) };
         }
 
-        public UniTask<ReadResult> Read(string resourcePath, IProgress<float> progress = null, CancellationToken cancellationToken = default)
+        public async UniTask<ReadResult> Read(string resourcePath, IProgress<float> progress = null, CancellationToken cancellationToken = default)
         {
-            throw new NotImplementedException();
+            await networkStub.Send(progress, cancellationToken);
+            return GetBlob(resourcePath);
         }
 
-        public UniTask<UpdateResult> Update(UpdateRequest update, string resourcePath, IProgress<float> progress = null, CancellationToken cancellationToken = default)
+        public async UniTask<UpdateResult> Update(UpdateRequest update, string resourcePath, IProgress<float> progress = null, CancellationToken cancellationToken = default)
         {
-            throw new NotImplementedException();
+            await networkStub.Send(progress, cancellationToken);
+            CheckVersion(GetBlob(resourcePath), update.Md5Hash);
+            return new UpdateResult { Md5Hash = storageStub.Set(authToken, resourcePath, update.Data, update.Metadata) };
         }
 
-        public UniTask<MetadataResult> GetMetadata(string resourcePath, IProgress<float> progress = null, CancellationToken cancellationToken = default)
+        public async UniTask<MetadataResult> GetMetadata(string resourcePath, IProgress<float> progress = null, CancellationToken cancellationToken = default)
         {
-            throw new NotImplementedException();
+            await networkStub.Send(progress, cancellationToken);
+            var blob = GetBlob(resourcePath);
+            return new MetadataResult { ResourcePath = resourcePath, Metadata = blob.Metadata, Md5Hash = blob.Md5Hash };
         }
 
-        public UniTask Delete(string resourcePath, string md5Hash, IProgress<float> progress = null, CancellationToken cancellationToken = default)
+        public async UniTask Delete(string resourcePath, string md5Hash, IProgress<float> progress = null, CancellationToken cancellationToken = default)
         {
-            throw new NotImplementedException();
+            await networkStub.Send(progress, cancellationToken);
+            CheckVersion(GetBlob(resourcePath), md5Hash);
+            storageStub.Remove(authToken, resourcePath);
         }
 
-        public UniTask<MetadataListResult> GetMetadataList(IProgress<float> progress = null, CancellationToken cancellationToken = default)
+        public async UniTask<MetadataListResult> GetMetadataList(IProgress<float> progress = null, CancellationToken cancellationToken = default)
         {
-            throw new NotImplementedException();
+            await networkStub.Send(progress, cancellationToken);
+            return new MetadataListResult { Items = storageStub.List(authToken).ToList() };
+        }
+
+        private ReadResult GetBlob(string resourcePath)
+        {
+            return storageStub.Get(authToken, resourcePath) ?? throw new CloudStorageException(404, $"{resourcePath} not found");
+        }
+
+        private static void CheckVersion(ReadResult blob, string md5Hash)
+        {
+            if (!string.IsNullOrEmpty(md5Hash) && blob.Md5Hash != md5Hash)
+            {
+                throw new CloudStorageException(412, $"The blob is not at the version {md5Hash}");
+            }
         }
     }
 }

@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Threading;
 using Cysharp.Threading.Tasks;
+using UnityEngine;
 
 namespace Ralvania.Synchronization
 {
@@ -17,35 +19,120 @@ namespace Ralvania.Synchronization
             public bool enabled;
         }
 
+        private readonly List<ISynchronizationTrigger> triggers;
+        private readonly DebugSettings debugSettings;
+        private readonly AsyncReactiveProperty<SynchronizationState> state = new AsyncReactiveProperty<SynchronizationState>(SynchronizationState.AwaitingSynchronization);
+        private Exception fault;
+        private bool initialized;
+        private bool disposed;
+
         protected SynchronizerBase(IEnumerable<ISynchronizationTrigger> triggers, DebugSettings debugSettings = null)
         {
-            throw new NotImplementedException();
+            this.triggers = triggers?.ToList() ?? new List<ISynchronizationTrigger>();
+            this.debugSettings = debugSettings ?? new DebugSettings();
         }
 
-        public bool IsSynchronizing => throw new NotImplementedException();
+        public bool IsSynchronizing { get; private set; }
 
-        public Exception Fault => throw new NotImplementedException();
+        public virtual Exception Fault => fault;
 
-        public SynchronizationState State => throw new NotImplementedException();
+        public SynchronizationState State => state.Value;
 
-        public IUniTaskAsyncEnumerable<SynchronizationState> StateStream => throw new NotImplementedException();
+        public IUniTaskAsyncEnumerable<SynchronizationState> StateStream => state;
 
-        public UniTask<SynchronizationState> Synchronize(CancellationToken cancellationToken = default)
+        public async UniTask<SynchronizationState> Synchronize(CancellationToken cancellationToken = default)
         {
-            throw new NotImplementedException();
+            while (IsSynchronizing)
+            {
+                await UniTask.WaitWhile(() => IsSynchronizing, cancellationToken: cancellationToken);
+            }
+
+            IsSynchronizing = true;
+            var previous = State;
+            SetState(SynchronizationState.Synchronizing);
+            try
+            {
+                var result = await DoSynchronize(cancellationToken);
+                fault = null;
+                SetState(result == SynchronizationState.RestoringNewest || result == SynchronizationState.SuccessButSkipped ? SynchronizationState.Synchronized : result);
+                Log($"synchronized: {result}");
+                return result;
+            }
+            catch (OperationCanceledException)
+            {
+                SetState(previous);
+                Log("synchronization cancelled");
+                throw;
+            }
+            catch (Exception exception)
+            {
+                fault = exception as AggregateException ?? new AggregateException(exception);
+                SetState(GetFaultState(exception));
+                Log($"synchronization failed: {exception.GetType().Name}: {exception.Message}");
+                throw;
+            }
+            finally
+            {
+                IsSynchronizing = false;
+            }
         }
 
         /// <summary>One synchronization; returns the state it ends in, throws what made it fail.</summary>
         protected abstract UniTask<SynchronizationState> DoSynchronize(CancellationToken cancellationToken);
 
-        public void Initialize()
+        /// <summary>The state after a failed synchronization.</summary>
+        protected virtual SynchronizationState GetFaultState(Exception exception)
         {
-            throw new NotImplementedException();
+            return SynchronizationState.AwaitingSynchronization;
+        }
+
+        protected void SetState(SynchronizationState value)
+        {
+            if (!disposed)
+            {
+                state.Value = value;
+            }
+        }
+
+        protected virtual void Log(string message)
+        {
+            if (debugSettings.enabled)
+            {
+                Debug.Log($"{GetType().Name}: {message}");
+            }
+        }
+
+        public virtual void Initialize()
+        {
+            if (initialized)
+            {
+                return;
+            }
+
+            initialized = true;
+            foreach (var trigger in triggers)
+            {
+                trigger.Initialize(this);
+            }
         }
 
         public virtual void Dispose()
         {
-            throw new NotImplementedException();
+            if (disposed)
+            {
+                return;
+            }
+
+            disposed = true;
+            if (initialized)
+            {
+                foreach (var trigger in triggers)
+                {
+                    trigger.Dispose();
+                }
+            }
+
+            state.Dispose();
         }
     }
 }
