@@ -40,6 +40,8 @@ namespace UnityEngine
 
         public void Stop() => startTime = float.NegativeInfinity;
 
+        public static void PlayClipAtPoint(AudioClip clip, Vector3 position) => PlayClipAtPoint(clip, position, 1f);
+
         public static void PlayClipAtPoint(AudioClip clip, Vector3 position, float volume)
         {
             var gameObject = new GameObject("One shot audio");
