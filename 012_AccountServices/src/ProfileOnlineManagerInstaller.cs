@@ -96,7 +96,7 @@ namespace TalreLin.AccountServices.Installers
 
             // Profile Synchronizers
             Container.BindIFactory<IProfile, ISynchronizer<IProfile>>()
-                .To<ProfileStateCloudSynchronizer>().WhenInjectedInto<ProfileSynchronizer>();
+                .To<Profiles.Synchronization.ProfileStateCloudSynchronizer>().WhenInjectedInto<ProfileSynchronizer>();
 
             Container.BindIFactory<IProfile, ISynchronizer<IProfile>>()
                 .To<ProfileMetadataCloudSynchronizer>().WhenInjectedInto<ProfileSynchronizer>();
@@ -124,8 +124,8 @@ namespace TalreLin.AccountServices.Installers
             Container.Bind<ProfileSyncStorageOnResume.Settings>()
                 .FromInstance(!debugSettings.debug ? syncStorageOnResumeTriggerSettings : new ProfileSyncStorageOnResume.Settings() { inactivityTimeBeforeTrigger = 5} )
                 .WhenInjectedInto<ProfileSyncStorageOnResume>();
-			Container.Bind<ISynchronizationTrigger>().To<ProfileSyncStorageOnStateChanged>().AsTransient().WhenInjectedInto<ProfileStateCloudSynchronizer>();
-            Container.Bind<ISynchronizationTrigger>().To<ProfileSyncStorageOnResume>().AsTransient().WhenInjectedInto<ProfileStateCloudSynchronizer>();
+			Container.Bind<ISynchronizationTrigger>().To<ProfileSyncStorageOnStateChanged>().AsTransient().WhenInjectedInto<Profiles.Synchronization.ProfileStateCloudSynchronizer>();
+            Container.Bind<ISynchronizationTrigger>().To<ProfileSyncStorageOnResume>().AsTransient().WhenInjectedInto<Profiles.Synchronization.ProfileStateCloudSynchronizer>();
 
             //ProfileMetadataCloudSynchronizer triggers
             Container.Bind<SynchronizeOnResumeTrigger.Settings>()

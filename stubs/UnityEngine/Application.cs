@@ -31,6 +31,10 @@ namespace UnityEngine
         public static string dataPath => AppContext.BaseDirectory;
         public static string streamingAssetsPath => Path.Combine(AppContext.BaseDirectory, "StreamingAssets");
 
+        /// <summary>The language of the machine's user interface culture (Unknown for the invariant culture).</summary>
+        public static SystemLanguage systemLanguage =>
+            Enum.TryParse(System.Globalization.CultureInfo.CurrentUICulture.EnglishName.Split(' ', '(')[0], out SystemLanguage language) ? language : SystemLanguage.Unknown;
+
         /// <summary>Set by the environment variable UNITY_PERSISTENT_DATA_PATH (the tests give each test its own folder).</summary>
         public static string persistentDataPath
         {
@@ -113,6 +117,8 @@ namespace UnityEngine
     public static class Debug
     {
         public static bool isDebugBuild => false;
+
+        public static ILogger unityLogger { get; } = new Logger();
 
         public static void Log(object message) => Write(LogType.Log, message);
         public static void Log(object message, Object context) => Write(LogType.Log, message);

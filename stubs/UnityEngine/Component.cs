@@ -279,5 +279,17 @@ namespace UnityEngine
                 return new Rect(-Vector2.Scale(size, pivot), size);
             }
         }
+
+        public enum Axis { Horizontal = 0, Vertical = 1 }
+
+        /// <summary>Sizes the rect along the axis to the size, keeping its anchors (and so its parent's share).</summary>
+        public void SetSizeWithCurrentAnchors(Axis axis, float size)
+        {
+            int i = (int)axis;
+            Vector2 parentSize = parent is RectTransform p ? p.rect.size : new Vector2(Screen.width, Screen.height);
+            Vector2 delta = sizeDelta;
+            delta[i] = size - parentSize[i] * (anchorMax[i] - anchorMin[i]);
+            sizeDelta = delta;
+        }
     }
 }

@@ -735,6 +735,12 @@ namespace UnityEngine
             return HsvToRgb(h, s, v);
         }
 
+        public static Color ColorHSV(float hueMin, float hueMax, float saturationMin, float saturationMax, float valueMin, float valueMax)
+        {
+            float h = Range(hueMin, hueMax), s = Range(saturationMin, saturationMax), v = Range(valueMin, valueMax);
+            return HsvToRgb(h, s, v);
+        }
+
         private static Color HsvToRgb(float h, float s, float v)
         {
             float h6 = Mathf.Repeat(h, 1f) * 6f;

@@ -12,6 +12,14 @@ namespace UnityEngine
 
     public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
 
+    /// <summary>What a text's last layout used; nothing is laid out here.</summary>
+    public sealed class TextGenerator
+    {
+        public TextGenerator(int fontSizeUsedForBestFit) => this.fontSizeUsedForBestFit = fontSizeUsedForBestFit;
+
+        public int fontSizeUsedForBestFit { get; }
+    }
+
     [Serializable]
     public class RectOffset
     {
@@ -369,8 +377,15 @@ namespace UnityEngine.UI
     public class Text : MaskableGraphic
     {
         [SerializeField] protected string m_Text = "";
+        [SerializeField] int m_FontSize = 14;
+        [SerializeField] int m_ResizeTextMaxSize = 40;
 
         public virtual string text { get => m_Text; set => m_Text = value ?? ""; }
+        public int fontSize { get => m_FontSize; set => m_FontSize = value; }
+        public int resizeTextMaxSize { get => m_ResizeTextMaxSize; set => m_ResizeTextMaxSize = value; }
+
+        /// <summary>Nothing is laid out: the best fit is the font size, up to the maximum.</summary>
+        public TextGenerator cachedTextGenerator => new TextGenerator(Math.Min(m_FontSize, m_ResizeTextMaxSize));
     }
 
     public class Slider : Selectable
@@ -408,6 +423,10 @@ namespace UnityEngine.UI
 
         public ScrollEvent onValueChanged { get => m_OnValueChanged; set => m_OnValueChanged = value; }
 
+        [SerializeField] int m_NumberOfSteps;
+
+        public int numberOfSteps { get => m_NumberOfSteps; set => m_NumberOfSteps = value; }
+
         public float value
         {
             get => m_Value;
@@ -429,6 +448,10 @@ namespace UnityEngine.UI
         [SerializeField] ScrollRectEvent m_OnValueChanged = new();
 
         public ScrollRectEvent onValueChanged { get => m_OnValueChanged; set => m_OnValueChanged = value; }
+
+        [SerializeField] RectTransform m_Content;
+
+        public RectTransform content { get => m_Content; set => m_Content = value; }
 
         public Vector2 normalizedPosition
         {

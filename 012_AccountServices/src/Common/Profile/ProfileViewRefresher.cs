@@ -6,7 +6,7 @@ using Ralvania.Profiles;
 
 namespace TalreLin.AccountServices.Profiles.Controller
 {
-    public class ProfileViewRefresher : Zenject.IInitializable, System.IDisposable
+    public class ProfileViewRefresher : global::Zenject.IInitializable, System.IDisposable
     {
         private readonly IProfile profile;
         private readonly IProfileManager profileManager;

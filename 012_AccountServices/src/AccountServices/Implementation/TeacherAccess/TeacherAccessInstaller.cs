@@ -1,5 +1,5 @@
 using TalreLin.AccountServices.ModeComponents;
-using TalreLin.View;
+using TalreLin.Views;
 using UnityEngine;
 using Zenject;
 

@@ -4,6 +4,10 @@ namespace TalreLin.AccountServices.Login.Controllers
     {
         Student,
         Teacher,
-        Parent
+        Parent,
+        None,
+        Educator,
+        Foundation,
+        Schoolbag
     }
 }

@@ -1,6 +1,6 @@
 using UnityEngine;
 using Zenject;
-using TalreLin.AccountServices.TeacherAccess.TeacherWeb;
+using static TalreLin.AccountServices.TeacherAccess.TeacherWeb;
 
 namespace TalreLin.AccountServices.ModeComponents
 {

@@ -13,9 +13,9 @@ namespace TalreLin.AccountServices.Profiles.Views
 {
     public class ProfileImportView : valrovia.ViewSystem.View
     {
-        [SerializeField] [Zenject.InjectOptional] private BackendSettings backendSettings;
-        [SerializeField] [Zenject.InjectOptional] private ProfileImportSettings settings;
-        [SerializeField] [Zenject.InjectOptional] private ProfileImportViewSettings viewSettings;
+        [SerializeField] [global::Zenject.InjectOptional] private BackendSettings backendSettings;
+        [SerializeField] [global::Zenject.InjectOptional] private ProfileImportSettings settings;
+        [SerializeField] [global::Zenject.InjectOptional] private ProfileImportViewSettings viewSettings;
         [SerializeField] private ProfileMultiList profileList;
         [SerializeField] private Button importMultiple;
         [SerializeField] private State state;

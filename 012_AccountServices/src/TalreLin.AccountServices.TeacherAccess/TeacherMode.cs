@@ -1,0 +1,11 @@
+namespace TalreLin.AccountServices.TeacherAccess
+{
+    public partial class TeacherMode
+    {
+        public void Initialize()
+        {
+            if (dataStorage.HasKey(storageKey))
+                SetState(dataStorage.Get<State>(storageKey));
+        }
+    }
+}
