@@ -298,10 +298,11 @@ namespace UnityEngine
         }
 
         // A .json file holds a ScriptableObject (its "m_Script" names the class when the caller asks for a base type; a string
-        // names a referenced asset by its Resources path); a .wav an AudioClip; any file is a TextAsset.
+        // names a referenced asset by its Resources path); a .wav an AudioClip; a .png a blank Sprite; any file is a TextAsset.
         static Object Read(string file, Type type)
         {
             if (type == typeof(AudioClip)) return Path.GetExtension(file) == ".wav" ? AudioClip.FromWav(File.ReadAllBytes(file)) : null;
+            if (type == typeof(Sprite)) return Path.GetExtension(file) == ".png" ? new Sprite() : null;
             if (type == typeof(TextAsset) || (type == typeof(Object) && Path.GetExtension(file) != ".json")) return new TextAsset(File.ReadAllBytes(file));
             if (Path.GetExtension(file) != ".json") return null;
             string json = File.ReadAllText(file);

@@ -132,6 +132,16 @@ namespace Zenject
             return this;
         }
 
+        /// <summary>The first component of the concrete type under the roots of the container's context (its scene, or the project context).</summary>
+        public ConcreteBinder<TContract> FromComponentInHierarchy(bool includeInactive = true)
+        {
+            Binding.Method = context => Binding.Owner.ContextRoots()
+                .SelectMany(root => root.GetComponentsInChildren<UnityEngine.Component>(includeInactive))
+                .FirstOrDefault(component => Binding.Concrete.IsInstanceOfType(component))
+                ?? throw new ZenjectException($"Found no '{DiContainer.PrettyName(Binding.Concrete)}' in the hierarchy of the context.");
+            return this;
+        }
+
         public ConcreteBinder<TContract> AsSingle() => As(Scope.Single);
 
         public ConcreteBinder<TContract> AsCached() => As(Scope.Cached);

@@ -207,6 +207,15 @@ namespace Zenject
             return null;
         }
 
+        /// <summary>The root objects of the context that owns this container: its scene's, or the project context's object.</summary>
+        internal IEnumerable<GameObject> ContextRoots()
+        {
+            if (!ProjectContext.HasInstance) return Enumerable.Empty<GameObject>();
+            if (ProjectContext.Instance.Container == this) return new[] { ProjectContext.Instance.gameObject };
+            SceneContext context = ProjectContext.Instance.Container.Resolve<SceneContextRegistry>().SceneContexts.FirstOrDefault(c => c.Container == this);
+            return context != null ? context.gameObject.scene.GetRootGameObjects() : Enumerable.Empty<GameObject>();
+        }
+
         IEnumerable<DiContainer> SelfAndAncestors()
         {
             var seen = new HashSet<DiContainer> { this };

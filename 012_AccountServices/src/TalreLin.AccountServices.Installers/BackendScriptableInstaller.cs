@@ -78,7 +78,7 @@ namespace TalreLin.AccountServices.Installers
             Container.BindInterfacesTo<ExternalAuthorizationProviderService>().AsSingle().WithArguments(host, serializor);
         }
 
-        // The backend in memory; teachers have no stub, their service stays the backend's.
+        // The backend in memory, and the network the cloud storage's stubs see; teachers have no stub, their service stays the backend's.
         private void InstallServiceStubs(string host)
         {
             ISerializor<string> serializor = new JsonSerializor();
@@ -86,6 +86,7 @@ namespace TalreLin.AccountServices.Installers
             Container.Bind<IBackendStub>().To<BackendStub>().AsSingle();
             Container.Bind<IAuthenticatorStub>().FromInstance(new AuthenticatorStub(true));
             Container.Bind<INetworkStub>().To<NetworkStub>().AsSingle();
+            Container.Bind<Ralvania.CloudStorage.Stubs.INetworkStub>().FromInstance(new Ralvania.CloudStorage.Stubs.NetworkStub(0.05f));
 
             Container.BindInterfacesTo<VALROVIA.Backend.UserBackend.Stubs.UserStudentService>().AsSingle().WithArguments(string.Empty, serializor);
             Container.BindInterfacesTo<UserTeacherService>().AsSingle().WithArguments(host, serializor);
