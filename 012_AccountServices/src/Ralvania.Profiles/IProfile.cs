@@ -1,14 +1,12 @@
-using System.Collections.Generic;
+using Ralvania.Synchronization;
 
 namespace Ralvania.Profiles
 {
-    public interface IProfile
+    // Its metadata is the profile's free key/value data (avatar, culture, groups...), stored and synchronized with it
+    public interface IProfile : IMetadataHolder
     {
         string Id { get; }
 
         string Nickname { get; set; }
-
-        // Free key/value data of the profile (avatar, culture, groups...), stored and synchronized with it
-        IDictionary<string, string> Metadata { get; }
     }
 }

@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using Ralvania.Profiles.Storage;
+using Ralvania.Synchronization;
 
 namespace Ralvania.Profiles
 {
@@ -172,7 +173,7 @@ namespace Ralvania.Profiles
                 observers.Add(observer);
             }
 
-            return new Subscription(observers, observer);
+            return new Unsubscriber<ProfileManagerState>(observers, observer);
         }
 
         public IEnumerator<IProfile> GetEnumerator()
@@ -212,23 +213,6 @@ namespace Ralvania.Profiles
             foreach (var observer in observers.ToList())
             {
                 observer.OnNext(state);
-            }
-        }
-
-        private class Subscription : IDisposable
-        {
-            private readonly List<IObserver<ProfileManagerState>> observers;
-            private readonly IObserver<ProfileManagerState> observer;
-
-            public Subscription(List<IObserver<ProfileManagerState>> observers, IObserver<ProfileManagerState> observer)
-            {
-                this.observers = observers;
-                this.observer = observer;
-            }
-
-            public void Dispose()
-            {
-                observers.Remove(observer);
             }
         }
     }
