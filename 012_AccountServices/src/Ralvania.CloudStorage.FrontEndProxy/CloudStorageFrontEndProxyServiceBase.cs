@@ -20,7 +20,7 @@ namespace Ralvania.CloudStorage.FrontEndProxy
 
         protected CloudStorageFrontEndProxyServiceBase(string uri, int timeout)
         {
-            this.uri = uri.TrimEnd('/');
+            this.uri = uri?.TrimEnd('/');
             this.timeout = timeout;
         }
 

@@ -19,7 +19,7 @@ namespace Ralvania.CloudStorage.SasProvider
 
         public SasProviderService(string uri, int timeout)
         {
-            this.uri = uri.TrimEnd('/');
+            this.uri = uri?.TrimEnd('/');
             this.timeout = timeout;
         }
 
