@@ -28,6 +28,7 @@ namespace Ralvania.Profiles.Synchronization.Service
                 return SynchronizationState.Synchronized;
             }
 
+            Log($"nickname {Entity.Nickname} -> {remote.Nickname}");
             Entity.Nickname = remote.Nickname;
             return SynchronizationState.Synchronized;
         }

@@ -19,6 +19,7 @@ namespace Ralvania.Profiles.Synchronization
                 : base(Enumerable.Empty<ISynchronizationTrigger>())
             {
                 Entity = profile;
+                SetState(SynchronizationState.Synchronized);
             }
 
             public IProfile Entity { get; }
