@@ -242,6 +242,8 @@ namespace UnityEngine
 
     public class RectTransform : Transform
     {
+        public enum Axis { Horizontal = 0, Vertical = 1 }
+
         public Vector2 anchorMin { get; set; } = new Vector2(0.5f, 0.5f);
         public Vector2 anchorMax { get; set; } = new Vector2(0.5f, 0.5f);
         public Vector2 anchoredPosition { get; set; }
@@ -268,6 +270,15 @@ namespace UnityEngine
                 sizeDelta += offset;
                 anchoredPosition += Vector2.Scale(offset, pivot);
             }
+        }
+
+        /// <summary>Sizes the rect along the axis, its anchors kept.</summary>
+        public void SetSizeWithCurrentAnchors(Axis axis, float size)
+        {
+            Vector2 parentSize = parent is RectTransform p ? p.rect.size : new Vector2(Screen.width, Screen.height);
+            Vector2 delta = sizeDelta;
+            delta[(int)axis] = size - parentSize[(int)axis] * (anchorMax[(int)axis] - anchorMin[(int)axis]);
+            sizeDelta = delta;
         }
 
         public Rect rect

@@ -10,6 +10,11 @@ namespace UnityEngine
 {
     public sealed class Canvas : Behaviour { }
 
+    public class TextGenerator
+    {
+        public int fontSizeUsedForBestFit { get; internal set; }
+    }
+
     public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
 
     [Serializable]
@@ -369,8 +374,13 @@ namespace UnityEngine.UI
     public class Text : MaskableGraphic
     {
         [SerializeField] protected string m_Text = "";
+        [SerializeField] int m_MaxSize = 40;
 
         public virtual string text { get => m_Text; set => m_Text = value ?? ""; }
+        public int resizeTextMaxSize { get => m_MaxSize; set => m_MaxSize = value; }
+
+        /// <summary>Nothing is laid out: the best fit is the largest size allowed.</summary>
+        public TextGenerator cachedTextGenerator => new() { fontSizeUsedForBestFit = m_MaxSize };
     }
 
     public class Slider : Selectable
@@ -404,9 +414,11 @@ namespace UnityEngine.UI
         [Serializable] public class ScrollEvent : UnityEvent<float> { }
 
         [SerializeField] float m_Value;
+        [SerializeField] int m_NumberOfSteps;
         [SerializeField] ScrollEvent m_OnValueChanged = new();
 
         public ScrollEvent onValueChanged { get => m_OnValueChanged; set => m_OnValueChanged = value; }
+        public int numberOfSteps { get => m_NumberOfSteps; set => m_NumberOfSteps = value; }
 
         public float value
         {
@@ -426,9 +438,11 @@ namespace UnityEngine.UI
         [Serializable] public class ScrollRectEvent : UnityEvent<Vector2> { }
 
         [SerializeField] Vector2 m_NormalizedPosition;
+        [SerializeField] RectTransform m_Content;
         [SerializeField] ScrollRectEvent m_OnValueChanged = new();
 
         public ScrollRectEvent onValueChanged { get => m_OnValueChanged; set => m_OnValueChanged = value; }
+        public RectTransform content { get => m_Content; set => m_Content = value; }
 
         public Vector2 normalizedPosition
         {

@@ -1,4 +1,4 @@
-// Part of the stand-in for Zenject: ModestTree's Assert and the string Join extension that the project calls.
+// Part of the stand-in for Zenject: ModestTree's Assert and the Join and IndexOf extensions that the project calls.
 using System.Collections.Generic;
 using Zenject;
 
@@ -35,5 +35,7 @@ namespace ModestTree
     public static class LinqExtensions
     {
         public static string Join(this IEnumerable<string> values, string separator) => string.Join(separator, values);
+
+        public static int IndexOf<T>(this IList<T> list, T item) => list.IndexOf(item);
     }
 }
