@@ -22,6 +22,9 @@ namespace TalreLin.AccountServices.Profiles
         /// <summary>The class of the profiles created on the device rather than by the backend.</summary>
         public const string LocalGroupId = "local";
 
+        private const string LocalGroupLabelKey = "TalreLin.Profiles.LocalClassLabel";
+        private const string LocalGroupLabel = "Local";
+
         [Serializable]
         private class GroupList
         {
@@ -87,7 +90,7 @@ namespace TalreLin.AccountServices.Profiles
             profile.AddGroup(new GroupInfo
             {
                 Id = LocalGroupId,
-                Name = LegacyLocalizationManager.GetWithFallback("TalreLin.Profiles.LocalClassLabel", "Local"),
+                Name = LegacyLocalizationManager.GetWithFallback(LocalGroupLabelKey, LocalGroupLabel) ?? LocalGroupLabel,
                 Code = string.Empty,
             });
         }
