@@ -47,6 +47,7 @@ namespace VALROVIA.LoginAccess
         private readonly Settings settings;
 
         private State state;
+        private bool granting;
 
         public LoginAccessController(VALROVIA.Backend.OAuth.IOAuthManager oauthManager, IUserService<IUserInfo> userService, IFullDataStorage storage, Settings settings)
         {
@@ -121,7 +122,7 @@ namespace VALROVIA.LoginAccess
             if (LoggingIn)
             {
                 if (!forceLogout)
-                    throw new LoginAccessException("A login is in progress");
+                    return UniTask.FromException<IUserInfo>(new LoginAccessException("A login is in progress"));
                 oauthManager.CancelAuthentication();
             }
 
@@ -145,13 +146,18 @@ namespace VALROVIA.LoginAccess
                 OnCurrentUserChanged?.Invoke(CurrentUser);
         }
 
-        // Starts a grant at the OAuth manager and waits for its token.
+        // Starts a grant at the OAuth manager and waits for its token, one grant at a time.
         private async UniTask<AuthorizationToken> Grant(Action start, CancellationToken cancellationToken)
         {
+            cancellationToken.ThrowIfCancellationRequested();
+            if (granting)
+                throw new LoginAccessException("An authorization is already in progress");
+
             var grant = new UniTaskCompletionSource<AuthorizationToken>();
             void OnReady(AuthorizationToken token) => grant.TrySetResult(token);
             void OnCancelled() => grant.TrySetException(new LoginAccessException("The authorization was cancelled or refused"));
 
+            granting = true;
             oauthManager.AuthorizationTokenReady += OnReady;
             oauthManager.AuthenticationCancelled += OnCancelled;
             try
@@ -168,6 +174,7 @@ namespace VALROVIA.LoginAccess
             }
             finally
             {
+                granting = false;
                 oauthManager.AuthorizationTokenReady -= OnReady;
                 oauthManager.AuthenticationCancelled -= OnCancelled;
             }
