@@ -49,6 +49,25 @@ namespace Zenject
             Container.Bind<DisposableManager>().AsSingle().NonLazy();
         }
 
+        /// <summary>Binds the components that the ZenjectBinding components under the roots name, before the installers run.</summary>
+        protected void InstallZenjectBindings(IEnumerable<GameObject> roots)
+        {
+            foreach (ZenjectBinding binding in roots.SelectMany(r => r.GetComponentsInChildren<ZenjectBinding>(true)))
+            {
+                foreach (Component component in binding.Components.Where(c => c != null))
+                {
+                    Type type = component.GetType();
+                    IEnumerable<Type> types = binding.BindType switch
+                    {
+                        ZenjectBinding.BindTypes.AllInterfaces => type.GetInterfaces(),
+                        ZenjectBinding.BindTypes.AllInterfacesAndSelf => type.GetInterfaces().Append(type),
+                        _ => new[] { type },
+                    };
+                    Container.Bind(types.ToArray()).FromInstance(component);
+                }
+            }
+        }
+
         protected void InstallInstallers()
         {
             foreach (InstallerBase installer in normalInstallers.Where(i => i != null && i.IsEnabled).ToList())
@@ -186,6 +205,7 @@ namespace Zenject
             BindKernel();
             container.Bind<ProjectContext>().FromInstance(this);
             container.Bind<SceneContextRegistry>().AsSingle();
+            InstallZenjectBindings(new[] { gameObject });
             InstallInstallers();
             QueueForInject(new[] { gameObject });
             ResolveRoots();
@@ -260,6 +280,7 @@ namespace Zenject
             container.Bind<SceneContext>().FromInstance(this);
             early?.Invoke(container);
             normal?.Invoke(container);
+            InstallZenjectBindings(gameObject.scene.GetRootGameObjects());
             InstallInstallers();
             late?.Invoke(container);
             QueueForInject(gameObject.scene.GetRootGameObjects());
@@ -327,5 +348,29 @@ namespace Zenject
 
         public DiContainer GetContainerForScene(Scene scene) =>
             TryGetContainerForScene(scene) ?? throw new ZenjectException($"Unable to find a DiContainer for scene '{scene.name}'.");
+    }
+}
+
+namespace Zenject
+{
+    /// <summary>Binds components of a context's objects, as set in the scene or prefab.</summary>
+    public class ZenjectBinding : MonoBehaviour
+    {
+        public enum BindTypes { Self, AllInterfaces, AllInterfacesAndSelf }
+
+        [SerializeField] Component[] _components = new Component[0];
+        [SerializeField] BindTypes _bindType = BindTypes.Self;
+
+        public Component[] Components
+        {
+            get => _components;
+            set => _components = value;
+        }
+
+        public BindTypes BindType
+        {
+            get => _bindType;
+            set => _bindType = value;
+        }
     }
 }
