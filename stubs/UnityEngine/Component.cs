@@ -242,8 +242,6 @@ namespace UnityEngine
 
     public class RectTransform : Transform
     {
-        public enum Axis { Horizontal = 0, Vertical = 1 }
-
         public Vector2 anchorMin { get; set; } = new Vector2(0.5f, 0.5f);
         public Vector2 anchorMax { get; set; } = new Vector2(0.5f, 0.5f);
         public Vector2 anchoredPosition { get; set; }
@@ -272,15 +270,6 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>Sizes the rect along the axis, its anchors kept.</summary>
-        public void SetSizeWithCurrentAnchors(Axis axis, float size)
-        {
-            Vector2 parentSize = parent is RectTransform p ? p.rect.size : new Vector2(Screen.width, Screen.height);
-            Vector2 delta = sizeDelta;
-            delta[(int)axis] = size - parentSize[(int)axis] * (anchorMax[(int)axis] - anchorMin[(int)axis]);
-            sizeDelta = delta;
-        }
-
         public Rect rect
         {
             get
@@ -289,6 +278,18 @@ namespace UnityEngine
                 Vector2 size = Vector2.Scale(parentSize, anchorMax - anchorMin) + sizeDelta;
                 return new Rect(-Vector2.Scale(size, pivot), size);
             }
+        }
+
+        public enum Axis { Horizontal = 0, Vertical = 1 }
+
+        /// <summary>Sizes the rect along the axis to the size, keeping its anchors (and so its parent's share).</summary>
+        public void SetSizeWithCurrentAnchors(Axis axis, float size)
+        {
+            int i = (int)axis;
+            Vector2 parentSize = parent is RectTransform p ? p.rect.size : new Vector2(Screen.width, Screen.height);
+            Vector2 delta = sizeDelta;
+            delta[i] = size - parentSize[i] * (anchorMax[i] - anchorMin[i]);
+            sizeDelta = delta;
         }
     }
 }

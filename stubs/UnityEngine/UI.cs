@@ -10,12 +10,15 @@ namespace UnityEngine
 {
     public sealed class Canvas : Behaviour { }
 
-    public class TextGenerator
-    {
-        public int fontSizeUsedForBestFit { get; internal set; }
-    }
-
     public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
+
+    /// <summary>What a text's last layout used; nothing is laid out here.</summary>
+    public sealed class TextGenerator
+    {
+        public TextGenerator(int fontSizeUsedForBestFit) => this.fontSizeUsedForBestFit = fontSizeUsedForBestFit;
+
+        public int fontSizeUsedForBestFit { get; }
+    }
 
     [Serializable]
     public class RectOffset
@@ -374,13 +377,15 @@ namespace UnityEngine.UI
     public class Text : MaskableGraphic
     {
         [SerializeField] protected string m_Text = "";
-        [SerializeField] int m_MaxSize = 40;
+        [SerializeField] int m_FontSize = 14;
+        [SerializeField] int m_ResizeTextMaxSize = 40;
 
         public virtual string text { get => m_Text; set => m_Text = value ?? ""; }
-        public int resizeTextMaxSize { get => m_MaxSize; set => m_MaxSize = value; }
+        public int fontSize { get => m_FontSize; set => m_FontSize = value; }
+        public int resizeTextMaxSize { get => m_ResizeTextMaxSize; set => m_ResizeTextMaxSize = value; }
 
-        /// <summary>Nothing is laid out: the best fit is the largest size allowed.</summary>
-        public TextGenerator cachedTextGenerator => new() { fontSizeUsedForBestFit = m_MaxSize };
+        /// <summary>Nothing is laid out: the best fit is the font size, up to the maximum.</summary>
+        public TextGenerator cachedTextGenerator => new TextGenerator(Math.Min(m_FontSize, m_ResizeTextMaxSize));
     }
 
     public class Slider : Selectable
@@ -414,10 +419,12 @@ namespace UnityEngine.UI
         [Serializable] public class ScrollEvent : UnityEvent<float> { }
 
         [SerializeField] float m_Value;
-        [SerializeField] int m_NumberOfSteps;
         [SerializeField] ScrollEvent m_OnValueChanged = new();
 
         public ScrollEvent onValueChanged { get => m_OnValueChanged; set => m_OnValueChanged = value; }
+
+        [SerializeField] int m_NumberOfSteps;
+
         public int numberOfSteps { get => m_NumberOfSteps; set => m_NumberOfSteps = value; }
 
         public float value
@@ -438,10 +445,12 @@ namespace UnityEngine.UI
         [Serializable] public class ScrollRectEvent : UnityEvent<Vector2> { }
 
         [SerializeField] Vector2 m_NormalizedPosition;
-        [SerializeField] RectTransform m_Content;
         [SerializeField] ScrollRectEvent m_OnValueChanged = new();
 
         public ScrollRectEvent onValueChanged { get => m_OnValueChanged; set => m_OnValueChanged = value; }
+
+        [SerializeField] RectTransform m_Content;
+
         public RectTransform content { get => m_Content; set => m_Content = value; }
 
         public Vector2 normalizedPosition

@@ -1,4 +1,4 @@
-// Part of the stand-in for Zenject: ModestTree's Assert and the Join and IndexOf extensions that the project calls.
+// Part of the stand-in for Zenject: ModestTree's Assert and the list extensions (Join, IndexOf) that the project calls.
 using System.Collections.Generic;
 using Zenject;
 
