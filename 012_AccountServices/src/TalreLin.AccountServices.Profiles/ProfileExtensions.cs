@@ -15,12 +15,12 @@ namespace TalreLin.AccountServices.Profiles
     /// </summary>
     public static class ProfileExtensions
     {
-        public const string AvatarKey = "avatar";
-        public const string CultureKey = "culture";
-        public const string GroupsKey = "groups";
+        private const string AvatarKey = "avatar";
+        private const string CultureKey = "culture";
+        private const string GroupsKey = "groups";
 
         /// <summary>The class of the profiles created on the device rather than by the backend.</summary>
-        public const string LocalGroupId = "local";
+        private const string LocalGroupId = "local";
 
         private const string LocalGroupLabelKey = "TalreLin.Profiles.LocalClassLabel";
         private const string LocalGroupLabel = "Local";
