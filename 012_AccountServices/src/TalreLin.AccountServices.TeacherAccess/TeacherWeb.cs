@@ -1,12 +1,14 @@
 using System;
 using UnityEngine;
+using Zenject;
 
 namespace TalreLin.AccountServices.TeacherAccess
 {
     /// <summary>
-    /// The teachers' web pages the app opens.
+    /// The teachers' web pages that a scene links to (contact form, teacher guide), installed into that scene.
     /// </summary>
-    public static class TeacherWeb
+    [CreateAssetMenu(menuName = "TalreLin/Account Services/Create TeacherWeb", fileName = "TeacherWeb")]
+    public class TeacherWeb : ScriptableObjectInstaller
     {
         [Serializable]
         public class Settings
@@ -18,6 +20,13 @@ namespace TalreLin.AccountServices.TeacherAccess
             public string ContactForm => contactForm;
             public string ExplorationTeacherGuide => explorationTeacherGuide;
             public bool EnableTeacherGuide => enableTeacherGuide;
+        }
+
+        [SerializeField] private Settings settings;
+
+        public override void InstallBindings()
+        {
+            Container.BindInstance(settings);
         }
     }
 }
