@@ -47,7 +47,8 @@ namespace TalreLin.AccountServices.Profiles.Synchronization
         protected override async UniTask<SynchronizationState> DoSynchronize(CancellationToken cancellationToken)
         {
             var user = loginAccess.CurrentUser;
-            if (!loginAccess.LoggedIn || userTypeManager.UserType != UserType.Student || user == null || user.Id != Entity.Id)
+            var student = userTypeManager.UserType == UserType.Student || userTypeManager.UserType == UserType.None;
+            if (!loginAccess.LoggedIn || !student || user == null || user.Id != Entity.Id)
                 return SynchronizationState.SuccessButSkipped;
 
             if (user.UserName != Entity.Nickname)

@@ -22,7 +22,9 @@ namespace TalreLin.AccountServices.UserSession
         }
 
         private IUserPlaySessionManager Current =>
-            userTypeManager.UserType == UserType.Student ? (IUserPlaySessionManager)studentPlaySessionManager : teacherPlaySessionManager;
+            userTypeManager.UserType == UserType.Student || userTypeManager.UserType == UserType.None
+                ? (IUserPlaySessionManager)studentPlaySessionManager
+                : teacherPlaySessionManager;
 
         public UniTask Start() => Current.Start();
 
