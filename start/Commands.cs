@@ -1,4 +1,5 @@
-// The typed commands of the start: frames N, show, tap <object path>, type <object path> <text>, key <name>, link <url>, quit.
+// The typed commands of the start: frames N, show, tap <object path>, type <object path> <text>, key <name>, link <url>,
+// signin <user> (who signs in at the sign-in server's page, the browser's stand-in), quit.
 using System;
 using System.IO;
 using System.Linq;
@@ -52,10 +53,18 @@ namespace Start
                     Host.RunFrame();
                     output.WriteLine($"opened link {argument}");
                     break;
+                case "signin":
+                    if (Servers.SignIn == null) output.WriteLine("this product has no sign-in server");
+                    else
+                    {
+                        Servers.SignIn.User = argument;
+                        output.WriteLine($"the sign-in page signs in {argument}");
+                    }
+                    break;
                 case "quit":
                     return false;
                 default:
-                    output.WriteLine($"unknown command '{words[0]}': frames N, show, tap <path>, type <path> <text>, key <name>, link <url>, quit");
+                    output.WriteLine($"unknown command '{words[0]}': frames N, show, tap <path>, type <path> <text>, key <name>, link <url>, signin <user>, quit");
                     break;
             }
             return true;
@@ -75,7 +84,7 @@ namespace Start
 
         void ShowObject(Transform transform, int depth)
         {
-            if (!transform.gameObject.activeSelf) return;
+            if (!transform.gameObject.activeSelf || transform.GetComponent<Canvas>()?.enabled == false) return;
             string details = string.Concat(transform.gameObject.GetComponents<Component>().Select(Describe));
             output.WriteLine($"{new string(' ', depth * 2)}{transform.name}{details}");
             foreach (Transform child in transform) ShowObject(child, depth + 1);
@@ -90,10 +99,14 @@ namespace Start
             _ => "",
         };
 
+        // Under a canvas that is switched off: nothing of it is drawn, nor can be tapped.
+        static bool Hidden(Transform transform) =>
+            transform != null && (transform.GetComponent<Canvas>()?.enabled == false || Hidden(transform.parent));
+
         void Tap(string path)
         {
             GameObject target = GameObject.Find(path);
-            if (target == null)
+            if (target == null || Hidden(target.transform))
             {
                 output.WriteLine($"no active object at '{path}'");
                 return;

@@ -8,16 +8,17 @@ namespace Start
     {
         public static int Main(string[] args)
         {
-            if (args.Length != 1 || !Products.Exists(args[0]))
+            if (args.Length < 1 || args.Length > 2 || !Products.Exists(args[0]))
             {
-                Console.Error.WriteLine($"usage: dotnet run --project start -- <{string.Join("|", Products.Names)}>");
+                Console.Error.WriteLine($"usage: dotnet run --project start -- <{string.Join("|", Products.Names)}> [backend seed file]");
                 return 2;
             }
-            Products.Boot(args[0]);
+            Products.Boot(args[0], args.Length > 1 ? args[1] : null);
             var commands = new Commands(Console.Out);
             string line;
             while ((line = Console.In.ReadLine()) != null && commands.Run(line)) { }
             Host.Quit();
+            Servers.Stop();
             return 0;
         }
     }

@@ -8,21 +8,24 @@ namespace Start
 {
     public static class Products
     {
-        static readonly Dictionary<string, (string firstScene, Action registerScenes)> products = new()
+        static readonly Dictionary<string, (string firstScene, Action registerScenes, bool servers)> products = new()
         {
-            ["game"] = ("ScIntroPuzzle", Scenes.RegisterGame),
+            ["game"] = ("ScIntroPuzzle", Scenes.RegisterGame, false),
+            ["account"] = ("ScLoginAccess", Scenes.RegisterAccount, true),
         };
 
         public static IEnumerable<string> Names => products.Keys;
 
         public static bool Exists(string product) => products.ContainsKey(product);
 
-        /// <summary>Boots the engine, creates the ProjectContext and loads the product's first scene.</summary>
-        public static void Boot(string product)
+        /// <summary>Starts the servers' stand-ins that the product calls (the backend from the seed file, if one is named),
+        /// boots the engine, creates the ProjectContext and loads the product's first scene.</summary>
+        public static void Boot(string product, string seedPath = null)
         {
-            (string firstScene, Action registerScenes) = products[product];
-            registerScenes();
+            (string firstScene, Action registerScenes, bool servers) = products[product];
+            if (servers) Servers.Start(seedPath);
             Host.RegisterResource("ProjectContext", Host.Asset(() => new GameObject("ProjectContext", typeof(ProjectContext))));
+            registerScenes();
             Host.Boot(firstScene, ProjectContext.EnsureIsInitialized);
             Host.RunFrame();
         }

@@ -71,7 +71,7 @@ namespace TalreLin.AccountServices.Installers
                 switch (settings.backendVersion)
                 {
                     case BackendVersion.FrontEndProxy:
-                        Container.BindInstance("http://127.0.0.1:5103")
+                        Container.BindInstance("https://profiles-backend.example")
                             .WhenInjectedInto<AuthenticableCloudStorageFrontEndProxyService>();
                         Container.BindInterfacesAndSelfTo<AuthenticableCloudStorageFrontEndProxyService>().AsTransient();
                         break;
@@ -79,7 +79,7 @@ namespace TalreLin.AccountServices.Installers
                     case BackendVersion.Sas:
                     default:
                         Container.Bind<IBlobStorageService>().To<BlobStorageService>().AsSingle();
-                        Container.BindInstance("http://127.0.0.1:5103").WhenInjectedInto<AuthenticableSasProviderService>();
+                        Container.BindInstance("https://profiles-backend.example").WhenInjectedInto<AuthenticableSasProviderService>();
                         Container.BindInstance(20).WhenInjectedInto<AuthenticableSasProviderService>();
                         Container.BindInterfacesTo<AuthenticableSasProviderService>().AsTransient();
                         Container.BindInterfacesTo<AuthenticableCloudStorageSasService>().AsTransient();

@@ -99,6 +99,17 @@ namespace UnityEngine
 
         static int pendingWork;
 
+        static readonly Dictionary<string, Uri> hosts = new();
+
+        /// <summary>Like a hosts file: the web requests to this host name go to the given address instead (a loopback stand-in).</summary>
+        public static void MapHost(string hostName, string address) => hosts[hostName] = new Uri(address);
+
+        internal static string Resolve(string url)
+        {
+            if (!Uri.TryCreate(url, UriKind.Absolute, out Uri uri) || !hosts.TryGetValue(uri.Host, out Uri address)) return url;
+            return new UriBuilder(uri) { Scheme = address.Scheme, Host = address.Host, Port = address.Port }.Uri.ToString();
+        }
+
         /// <summary>Web work that runs off the main thread: begun, and ended before its result is posted.</summary>
         internal static void BeginWork() => Interlocked.Increment(ref pendingWork);
 

@@ -85,7 +85,7 @@ namespace UnityEngine.Networking
         {
             try
             {
-                using var message = new HttpRequestMessage(new HttpMethod(method), url);
+                using var message = new HttpRequestMessage(new HttpMethod(method), Host.Resolve(url));
                 if (uploadHandler?.data != null)
                 {
                     message.Content = new ByteArrayContent(uploadHandler.data);

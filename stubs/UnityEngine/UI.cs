@@ -174,7 +174,9 @@ namespace UnityEngine.EventSystems
             foreach (T handler in target.GetComponents<T>())
             {
                 if (handler is Behaviour behaviour && !behaviour.isActiveAndEnabled) continue;
-                functor(handler, eventData);
+                // As Unity's: a handler's exception is logged, and the event goes on.
+                try { functor(handler, eventData); }
+                catch (System.Exception e) { Debug.LogException(e); }
                 handled = true;
             }
             return handled;
