@@ -13,6 +13,7 @@ namespace Tests
         public static void Scene(Action build)
         {
             Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", Directory.CreateTempSubdirectory("bignumbers-test").FullName);
+            Host.RegisterResource("ProjectContext", Host.Asset(() => new GameObject("ProjectContext", typeof(Zenject.ProjectContext))));
             Host.RegisterScene("Test", build);
             Host.Boot("Test");
         }
