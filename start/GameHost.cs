@@ -38,20 +38,20 @@ namespace Start
 
             public StateManager(IProfileSession session) => this.session = session;
 
-            public ICommit GetState() => States.TryGetValue(session.Profile.Id, out ICommit state) ? state : new Commit(Array.Empty<byte>(), null);
+            public ICommit GetState() => States.TryGetValue(session.Profile.Id, out ICommit state) ? state : new Save(new Commit(Array.Empty<byte>(), null));
 
             public void SetState(ICommit state)
             {
                 if (state != null && session.IsPlaying())
                     throw new ProfileStateSynchronizationException(session.Profile, "unable to restore commit during profile play session");
                 if (state == null) States.Remove(session.Profile.Id);
-                else States[session.Profile.Id] = state;
+                else States[session.Profile.Id] = new Save(state);
             }
 
             /// <summary>What the game does when it saves the profile: the new state, told to the synchronizer's triggers.</summary>
             public void UpdateState(ICommit commit)
             {
-                States[session.Profile.Id] = commit;
+                States[session.Profile.Id] = new Save(commit);
                 foreach (IObserver<ICommit> observer in observers.ToArray()) observer.OnNext(commit);
             }
 
@@ -62,6 +62,25 @@ namespace Start
             }
 
             public void Dispose() { }
+        }
+
+        /// <summary>A state as the game ranks its saves (its ProfileStateManager.Commit): the higher "data_generation" is the newer.</summary>
+        public class Save : ICommit
+        {
+            readonly ICommit commit;
+
+            public Save(ICommit commit) => this.commit = commit;
+
+            public byte[] Data => commit.Data;
+
+            public IDictionary<string, string> Metadata => commit.Metadata;
+
+            public bool Equals(ICommit other) => commit.Equals(other);
+
+            public int CompareTo(ICommit other) => -Generation(this).CompareTo(Generation(other));
+
+            static int Generation(ICommit commit) =>
+                commit != null && commit.Metadata.TryGetValue("data_generation", out string value) && int.TryParse(value, out int generation) ? generation : -1;
         }
 
         public class SceneCommand : CommandScriptableObject

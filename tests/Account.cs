@@ -47,6 +47,16 @@ namespace Tests
             Tap($"Canvas/UserType/{userType}", frames);
         }
 
+        /// <summary>Ada, a student of the seed, logs in for the first time: she joins the class NUM4B, keeps the avatar
+        /// she is given and plays.</summary>
+        public static void PlayAsAda()
+        {
+            LogIn("Student", "student-ada");
+            Type("Canvas/JoinClass/Code", "NUM4B");
+            Tap("Canvas/JoinClass/Join");
+            Tap("Canvas/AvatarSelection/Editor/Validate", 120);
+        }
+
         public static string ActiveScene => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name;
 
         /// <summary>The dialog on screen (title, message), if one is.</summary>
