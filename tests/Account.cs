@@ -3,6 +3,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using Cysharp.Threading.Tasks;
 using Start;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -55,6 +56,14 @@ namespace Tests
             Type("Canvas/JoinClass/Code", "NUM4B");
             Tap("Canvas/JoinClass/Join");
             Tap("Canvas/AvatarSelection/Editor/Validate", 120);
+        }
+
+        /// <summary>Runs frames until the task ends, as the program's callers await it; its result, or its exception thrown.</summary>
+        public static T Await<T>(UniTask<T> task)
+        {
+            var awaiter = task.GetAwaiter();
+            Assert.True(Host.RunUntil(() => awaiter.IsCompleted), "the task did not end");
+            return awaiter.GetResult();
         }
 
         public static string ActiveScene => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name;

@@ -20,7 +20,7 @@ namespace TalreLin.AccountServices.Localization
         {
             FieldInfo defaultLocaleUI = localeSettings.GetType().GetField("defaultLocaleUI", BindingFlags.NonPublic | BindingFlags.Instance);
             FieldInfo defaultLocale = localeSettings.GetType().GetField("defaultLocale", BindingFlags.NonPublic | BindingFlags.Instance);
-            Glocale startUpLocale = GetStartupLocale();
+            Glocale startUpLocale = GetStartupLocale() ?? localeSettings.DefaultLocaleUI;
             defaultLocaleUI.SetValue(localeSettings, startUpLocale);
             defaultLocale.SetValue(localeSettings, startUpLocale);
         }
