@@ -1,3 +1,4 @@
+using System.Net;
 using System;
 using Cysharp.Threading.Tasks;
 using UnityEngine;

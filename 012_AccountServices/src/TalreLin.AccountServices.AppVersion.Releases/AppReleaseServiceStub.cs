@@ -1,5 +1,6 @@
 using System.Linq;
 using Cysharp.Threading.Tasks;
+using System.Net;
 using VALROVIA.Backend;
 using Zenject;
 

@@ -1,3 +1,5 @@
+using System.Net;
+
 namespace VALROVIA.Backend.UserBackend.Testing
 {
     public class AuthenticatorStub : IAuthenticatorStub

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Net;
 using System.Threading;
 using Cysharp.Threading.Tasks;
 using VALROVIA.Backend.UserBackend.Testing;

@@ -42,7 +42,7 @@ namespace TalreLin.AccountServices.Profiles.Synchronization.CloudStorage
             }
 
             // HttpStatusCode 404 = NotFound
-            return UniTask.FromException<string>(new BackendException(HttpStatusCode.NotFound, $"UserId {userId} is not known"));
+            return UniTask.FromException<string>(new BackendException(System.Net.HttpStatusCode.NotFound, $"UserId {userId} is not known"));
         }
 
         public IAuthenticator Authenticator { get; set; }
