@@ -1,8 +1,17 @@
 // The scene stand-ins of the account services (012): the ProjectContext prefab, "ScLoginAccess" and "MainMenu", with the
 // objects that the code names in them; the game's first scene stays empty until the game comes in.
+using System.Collections.Generic;
+using TalreLin.AccountServices.Accessibility;
 using TalreLin.AccountServices.Installers;
+using TalreLin.AccountServices.Legal;
 using TalreLin.AccountServices.Login.Controllers;
 using TalreLin.AccountServices.Login.Views;
+using TalreLin.AccountServices.MainMenu;
+using TalreLin.AccountServices.MainMenu.CanvasPager;
+using TalreLin.AccountServices.MainMenu.Escape;
+using TalreLin.AccountServices.ModeComponents;
+using TalreLin.AccountServices.Profiles.Controller;
+using TalreLin.AccountServices.Profiles.Installers;
 using TalreLin.AccountServices.Profiles.Views;
 using TalreLin.AccountServices.StatusMenu.Controllers;
 using TalreLin.AccountServices.StatusMenu.Views;
@@ -24,6 +33,7 @@ namespace Start
             Host.RegisterResource("ProjectContext", Host.Asset(AccountProjectContext));
             Host.RegisterScene("ScLoginAccess", LoginAccessScene);
             Host.RegisterScene("MainMenu", MainMenuScene);
+            Host.RegisterResource("Navigation/Title_UI", Host.Asset(() => new GameObject("Title_UI", typeof(RectTransform))));
             Host.RegisterScene("ScIntroPuzzle", () => { });
         }
 
@@ -161,8 +171,207 @@ namespace Start
             return view;
         }
 
+        // The profiles' menu: the profile selector and its launch, the logged-in user with their status menu (profiles'
+        // management, accessibility settings, legal information, logout), and quit on Escape.
         static void MainMenuScene()
         {
+            var installer = Resources.Load<AccountServicesScriptableInstaller>("TalreLin/AccountServices/AccountServicesScriptableInstaller");
+            var context = new GameObject("SceneContext").AddComponent<SceneContext>();
+            var installers = new List<ScriptableObjectInstaller>();
+            foreach (AccountServicesScriptableInstaller.SceneInstaller scene in installer.SceneInstallers)
+            {
+                if (scene.sceneField.SceneName == "MainMenu") installers.AddRange(scene.installers);
+            }
+            installers.Add(ScriptableObject.CreateInstance<QuitApplicationOnEscapeControllerInstaller>());
+            context.ScriptableObjectInstallers = installers;
+            var fullLogin = Resources.Load<LoginAccessMode>("TalreLin/AccountServices/FullLogin");
+            context.Installers = new MonoInstaller[]
+            {
+                Set(context.gameObject.AddComponent<ProfileSessionMonoInstaller>(), "profileAvatarBundle", Resources.Load<ProfileAvatarBundle>("TalreLin/AccountServices/ProfileAvatarBundle")),
+                Set(context.gameObject.AddComponent<LoginAccessUserViewControllerInstaller>(), "fullLogin", fullLogin),
+            };
+            MainCamera();
+            Transform canvas = Object("Canvas").transform;
+
+            var title = Object("Title", canvas);
+            var decor = Object("Decor", canvas);
+            var pedestal = Add<Image>("Pedestal", canvas);
+            var tutorArrow = Object("TutorArrow", canvas);
+            var selector = Add<ProfileSelectorView>("ProfileSelector", canvas);
+            Set(selector, "profilePrefab", SelectorItem());
+            var menu = Add<MainMenuController>("MainMenuController", canvas);
+            Set(menu, "titleContainer", title);
+            Set(menu, "tutorArrow", tutorArrow);
+            Set(menu, "profileSelector", selector);
+            Set(menu, "pedestal", pedestal);
+            Set(menu, "customDecorContainer", decor.transform);
+            Set(menu, "start", AudioClip.Create("Start", 22050, 1, 44100, false));
+            Set(Add<ProfileSelectorController>("ProfileSelectorController", canvas), "profileSelectorView", selector);
+
+            var management = ProfileManagement(canvas);
+            var accessibility = AccessibilitySettings(canvas);
+            var legal = Legal(canvas);
+            var logout = SimpleDialog("Logout", canvas);
+
+            var statusMenu = Hidden(Add<LoginAccessStatusMenuView>("StatusMenu", canvas));
+            var profiles = Add<Button>("Profiles", statusMenu.transform);
+            profiles.onClick.AddListener(() => management.SetVisible(true));
+            Set(profiles.gameObject.AddComponent<UserTypeModeComponent>(), "enableMask", new List<UserType> { UserType.Teacher });
+            var accessibilityButton = Add<Button>("Accessibility", statusMenu.transform);
+            Set(accessibilityButton.gameObject.AddComponent<AccessibilitySettingMenuViewSwitcher>(), "settingMenuView", accessibility);
+            accessibilityButton.gameObject.AddComponent<AccessibilityModeComponent>();
+            var legalButton = Add<Button>("Legal", statusMenu.transform);
+            legalButton.onClick.AddListener(() => legal.panel.SetVisible(true));
+            legalButton.onClick.AddListener(() => legal.viewer.Header = "This application uses the following third-party components:");
+            Add<Button>("Logout", statusMenu.transform).onClick.AddListener(() => logout.SetVisible(true));
+
+            var user = Add<LoginAccessUserView>("User", canvas);
+            var status = Add<LoginAccessStatusView>("Status", user.transform);
+            Set(status, "progress", Object("Progress", status.transform));
+            Set(status, "error", Object("Error", status.transform));
+            Set(status, "ok", Object("Ok", status.transform));
+            Set(user, "status", status);
+            var toggler = user.gameObject.AddComponent<ViewToggler>();
+            Set(toggler, "target", statusMenu);
+            Set(toggler, "toggle", Add<Toggle>("Menu", user.transform));
+            Set(user.gameObject.AddComponent<LoginAccessModeComponent>(), "enableMask", new List<LoginAccessMode> { fullLogin });
+
+            context.gameObject.AddComponent<ZenjectBinding>().Components = new Component[] { user, logout, statusMenu };
+        }
+
+        // A button of the profile selector: the profile's avatar, its name and a mark while it is selected.
+        static Button SelectorItem() => Host.Asset(() =>
+        {
+            var item = new GameObject("Profile", typeof(RectTransform), typeof(Image)).AddComponent<Button>();
+            Add<Text>("Name", item.transform);
+            Object("Selected", item.transform);
+            return item;
+        });
+
+        // The profiles' management panel, shown by the status menu's button: the list of profiles with their actions, the
+        // creator and the editor, the import; back reloads the menu.
+        static View ProfileManagement(Transform canvas)
+        {
+            var panel = Add<View>("ProfileManagement", canvas);
+            Set(panel, "visible", false);
+            panel.gameObject.SetActive(false);
+            var controller = panel.gameObject.AddComponent<ProfileManagementController>();
+            Set(controller, "settings", new ProfileManagementController.Settings { localProfilesEnabled = true });
+            Set(controller, "backButton", Add<Button>("Back", panel.transform));
+            Set(controller, "createProfileButton", Add<Button>("Create", panel.transform));
+            Set(controller, "profileList", ProfileList("List", panel.transform, ProfileItem("ProfileItem", false, "edit", "delete", "synchronize")));
+            var creator = Hidden(EditorView("Creator", panel.transform));
+            Set(creator, "randomizeAvatarOnOpen", true);
+            Set(controller, "creatorView", creator);
+            Set(controller, "editorView", Hidden(EditorView("Editor", panel.transform)));
+            Set(controller, "removeProfileAudioClip", AudioClip.Create("RemoveProfile", 11025, 1, 44100, false));
+
+            var importView = Hidden(Add<ProfileImportView>("Import", panel.transform));
+            var tabs = Add<ToggleGroup>("Tabs", importView.transform);
+            var importList = Add<ProfileMultiList>("Profiles", importView.transform);
+            Set(importList, "profileList", ProfileList("List", importList.transform, null));
+            Set(importList, "toggleGroup", tabs);
+            Set(importList, "settings", new ProfileMultiList.Settings { tabPrefab = Tab(), listSettings = new ProfileListView.Settings() });
+            Set(importView, "profileList", importList);
+            Set(importView, "viewSettings", new ProfileImportViewSettings { importSingleItemPrefab = ProfileItem("ImportItem", false, "import"), importMultipleItemPrefab = ProfileItem("ImportItem", true) });
+            Set(importView, "importMultiple", Add<Button>("ImportSelected", importView.transform));
+            Set(importView, "waiting", Add<View>("Waiting", importView.transform));
+            Set(importView, "link", Add<Button>("Link", importView.transform));
+            Set(importView, "linkDisplay", Add<Text>("Address", importView.transform));
+            importView.gameObject.AddComponent<ViewOverlay>();
+            Set(importView.GetComponent<ViewOverlay>(), "overlay", Add<Button>("Overlay", importView.transform));
+            var import = Add<ProfileImportController>("ImportController", panel.transform);
+            Set(import, "importButton", Add<Button>("ImportProfiles", panel.transform));
+            Set(import, "importView", importView);
+            Set(controller, "importController", import);
+            return panel;
+        }
+
+        // A tab of the import list: a class, by its name.
+        static Toggle Tab() => Host.Asset(() =>
+        {
+            var tab = new GameObject("Tab", typeof(RectTransform)).AddComponent<Toggle>();
+            Add<Text>("Label", tab.transform);
+            return tab;
+        });
+
+        // A list of profiles: a scroll view whose content lays the items out in a grid, and a message when it is empty.
+        static ProfileListView ProfileList(string name, Transform parent, ProfileListItemView itemPrefab)
+        {
+            var list = Add<ProfileListView>(name, parent);
+            var scroll = list.gameObject.AddComponent<ScrollRect>();
+            var content = Rect("Content", list.transform).gameObject.AddComponent<GridLayoutGroup>();
+            scroll.content = (RectTransform)content.transform;
+            Set(list, "scrollRect", scroll);
+            Set(list, "fadeContent", content.gameObject.AddComponent<CanvasGroup>());
+            var empty = Add<Text>("Empty", list.transform);
+            empty.text = "No profiles yet";
+            Set(list, "fadeEmptyMessage", empty.gameObject.AddComponent<CanvasGroup>());
+            Set(list, "settings", new ProfileListView.Settings { profileListItemPrefab = itemPrefab, emptyMessageEnabled = true });
+            return list;
+        }
+
+        // A profile of a list: its avatar, name and classes, its actions (by name), and a selection toggle if asked.
+        static ProfileListItemView ProfileItem(string name, bool selectable, params string[] actions) => Host.Asset(() =>
+        {
+            var item = new GameObject(name, typeof(RectTransform)).AddComponent<ProfileListItemView>();
+            Set(item, "canvasGroup", item.gameObject.AddComponent<CanvasGroup>());
+            Set(item, "background", item.gameObject.AddComponent<Image>());
+            Set(item, "profileAvatar", Add<Image>("Avatar", item.transform));
+            Set(item, "profileName", Add<Text>("Name", item.transform));
+            Set(item, "groupContainer", Rect("Classes", item.transform));
+            Set(item, "groupViewPrefab", Host.Asset(() => new GameObject("Class", typeof(RectTransform)).AddComponent<GroupView>()));
+            var container = Rect("Actions", item.transform);
+            foreach (string action in actions)
+            {
+                var view = Add<ProfileListItemActionView>(char.ToUpper(action[0]) + action.Substring(1), container);
+                Set(view, "action", action);
+                Set(view, "button", view.gameObject.AddComponent<Button>());
+                Set(view, "icon", view.gameObject.AddComponent<Image>());
+            }
+            Set(item, "actionContainer", container);
+            if (selectable) Set(item, "selection", Add<Toggle>("Selection", item.transform));
+            return item;
+        });
+
+        static RectTransform Rect(string name, Transform parent)
+        {
+            var rect = new GameObject(name, typeof(RectTransform));
+            rect.transform.SetParent(parent, false);
+            return (RectTransform)rect.transform;
+        }
+
+        // The accessibility settings: navigation on or off, the screen reader on or off, the speech rate.
+        static AccessibilitySettingMenuView AccessibilitySettings(Transform canvas)
+        {
+            var view = Hidden(Add<AccessibilitySettingMenuView>("AccessibilitySettings", canvas));
+            Set(view, "accessibilityToggler", Add<Toggle>("Navigation", view.transform));
+            Set(view, "accessibilityReaderToggler", Add<Toggle>("Reader", view.transform));
+            Set(view, "speechRatioSlider", Add<Slider>("SpeechRate", view.transform));
+            Set(view.gameObject.AddComponent<ViewOverlay>(), "overlay", Add<Button>("Close", view.transform));
+            return view;
+        }
+
+        // The legal information: the third-party components' licences, cut into pages that the pager turns.
+        static (View panel, LegalInfoViewer viewer) Legal(Transform canvas)
+        {
+            var panel = Add<View>("Legal", canvas);
+            Set(panel, "visible", false);
+            panel.gameObject.SetActive(false);
+            Set(panel.gameObject.AddComponent<ViewOverlay>(), "overlay", Add<Button>("Close", panel.transform));
+            var text = Rect("Text", panel.transform).gameObject.AddComponent<Text>();
+            var pager = panel.gameObject.AddComponent<CanvasPager>();
+            Set(pager, "textContainer", text);
+            var viewer = Add<LegalInfoViewer>("Pages", panel.transform);
+            Set(viewer, "canvasPager", pager);
+            Set(viewer, "verticalLayoutGroup", (RectTransform)text.transform);
+            Set(viewer, "legalInformation", Resources.Load<LegalInformation>("TalreLin/AccountServices/Legal/LegalInformation"));
+            var pagerView = Add<CanvasPagerView>("Pager", viewer.transform);
+            Set(pagerView, "canvasPager", pager);
+            Set(pagerView, "pageIndex", Add<Text>("Index", pagerView.transform));
+            Add<Button>("Previous", pagerView.transform).onClick.AddListener(() => pagerView.IncrementPage(-1));
+            Add<Button>("Next", pagerView.transform).onClick.AddListener(() => pagerView.IncrementPage(1));
+            return (panel, viewer);
         }
     }
 }

@@ -25,8 +25,13 @@ namespace Start
             (string firstScene, Action registerScenes, bool servers) = products[product];
             if (servers) Servers.Start(seedPath);
             Host.RegisterResource("ProjectContext", Host.Asset(() => new GameObject("ProjectContext", typeof(ProjectContext))));
-            registerScenes();
-            Host.Boot(firstScene, ProjectContext.EnsureIsInitialized);
+            // After the engine's reset, so that the prefabs and the scenes load the same assets (Resources' cache is reset at boot).
+            Host.Boot(firstScene, () =>
+            {
+                FrameClockScheduler.Install();
+                registerScenes();
+                ProjectContext.EnsureIsInitialized();
+            });
             Host.RunFrame();
         }
     }
