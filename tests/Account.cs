@@ -47,6 +47,17 @@ namespace Tests
             Tap($"Canvas/UserType/{userType}", frames);
         }
 
+        /// <summary>Quits the app and launches it again on the data it saved; the servers keep running.</summary>
+        public static void Relaunch()
+        {
+            Host.Quit();
+            Host.Boot("ScLoginAccess", Zenject.ProjectContext.EnsureIsInitialized);
+            Host.RunFrames(30);
+        }
+
+        /// <summary>The account services' local file storage (their installer asset's file path).</summary>
+        public static string DataFile => Path.Combine(Application.persistentDataPath, "data/accountservices.json");
+
         public static string ActiveScene => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name;
 
         /// <summary>The dialog on screen (title, message), if one is.</summary>
