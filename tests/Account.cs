@@ -3,6 +3,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using Newtonsoft.Json.Linq;
 using Start;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -27,6 +28,11 @@ namespace Tests
         {
             GameObject target = GameObject.Find(path);
             Assert.True(target != null, $"no active object at {path}");
+            Tap(target, frames);
+        }
+
+        static void Tap(GameObject target, int frames)
+        {
             var pointer = new PointerEventData(EventSystem.current) { pointerPress = target };
             ExecuteEvents.Execute(target, pointer, ExecuteEvents.pointerClickHandler);
             Host.RunFrames(frames);
@@ -58,14 +64,42 @@ namespace Tests
         /// <summary>The account services' local file storage (their installer asset's file path).</summary>
         public static string DataFile => Path.Combine(Application.persistentDataPath, "data/accountservices.json");
 
+        /// <summary>The token of the session saved in the local file (null if no one is logged in).</summary>
+        public static JToken SavedToken()
+        {
+            JToken entry = JObject.Parse(File.ReadAllText(DataFile))["entries"].FirstOrDefault(e => (string)e["key"] == "LoginAccess.Save");
+            return entry == null ? null : JObject.Parse((string)entry["value"])["token"];
+        }
+
+        /// <summary>The object at the path is on screen: active, and under no canvas that is switched off.</summary>
+        public static bool Shows(string path)
+        {
+            GameObject target = GameObject.Find(path);
+            for (Transform t = target?.transform; t != null; t = t.parent)
+            {
+                if (t.GetComponent<Canvas>()?.enabled == false) return false;
+            }
+            return target != null;
+        }
+
         public static string ActiveScene => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name;
 
         /// <summary>The dialog on screen (title, message), if one is.</summary>
         public static (string title, string message)? Dialog()
         {
-            Transform dialog = GameObject.Find("ProjectContext/Dialogs/Choice")?.transform.Cast<Transform>().LastOrDefault();
+            Transform dialog = LastDialog();
             if (dialog == null) return null;
             return (dialog.Find("Title").GetComponent<Text>().text, dialog.Find("Message").GetComponent<Text>().text);
         }
+
+        /// <summary>Taps a button of the dialog on screen (Ok, Cancel, Close or Overlay), then runs frames.</summary>
+        public static void TapDialog(string button, int frames = 60)
+        {
+            Transform dialog = LastDialog();
+            Assert.True(dialog != null, "no dialog on screen");
+            Tap(dialog.Find(button).gameObject, frames);
+        }
+
+        static Transform LastDialog() => GameObject.Find("ProjectContext/Dialogs/Choice")?.transform.Cast<Transform>().LastOrDefault();
     }
 }

@@ -38,11 +38,11 @@ namespace TalreLin.AccountServices.UserSession
             if (session != null && session.IsPlaying())
             {
                 await profileSessionManager.Quit(session.Profile);
-            }
 
-            // The profile's quit command may have gone back to the login already
-            if (SceneManager.GetActiveScene().name == LoginScene)
-                return;
+                // The profile's quit command may have gone back to the login already
+                if (SceneManager.GetActiveScene().name == LoginScene)
+                    return;
+            }
 
             await transitionerManager.Transition(async _ => {
                 await SceneManager.LoadSceneAsync(LoginScene);

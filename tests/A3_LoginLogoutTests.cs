@@ -1,0 +1,65 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Net.Http;
+using Newtonsoft.Json.Linq;
+using UnityEngine;
+using Xunit;
+
+namespace Tests
+{
+    public class A3_LoginLogoutTests
+    {
+        // Whether the sign-in server still takes the access token (its introspection endpoint, as the backend asks it).
+        static bool Active(string accessToken)
+        {
+            using var client = new HttpClient();
+            var form = new FormUrlEncodedContent(new Dictionary<string, string> { ["token"] = accessToken });
+            string answer = client.PostAsync(Start.Servers.SignIn.Url + "introspect", form).Result.Content.ReadAsStringAsync().Result;
+            return (bool)JObject.Parse(answer)["active"];
+        }
+
+        [Fact]
+        public void A3_LogInAndOut_TheStudentLogsInWithTheDialog_AndNotYouLogsThemOut()
+        {
+            Account.Boot();
+            Account.LogIn("Student", "student-ada", 1);
+            Assert.Equal("Logging in", Account.Dialog()?.title);
+            Host.RunFrames(60);
+            Account.Type("Canvas/JoinClass/Code", "NUM4B");
+            Account.Tap("Canvas/JoinClass/Join");
+            Account.Tap("Canvas/AvatarSelection/Editor/Validate", 120);
+            string accessToken = (string)Account.SavedToken()["access_token"];
+            Assert.True(Active(accessToken));
+
+            Account.Relaunch();
+            Account.Tap("Canvas/WelcomeBack/WrongUser", 120);
+            Assert.True(Account.Shows("Canvas/UserType/Student"));
+            Assert.Null(Account.SavedToken());
+            Assert.False(Active(accessToken));
+        }
+    
+
+        [Fact]
+        public void A3_LogIn_ACancelOrAFailureGoesBackToTheUserTypes_WithTheReasonShown()
+        {
+            Account.Boot();
+            Account.LogIn("Student", "student-ada", 1);
+            Account.TapDialog("Ok");
+            Assert.True(Account.Shows("Canvas/UserType/Student"));
+            Assert.Null(Account.SavedToken());
+
+            Account.LogIn("Student", "teacher-lin");
+            Assert.Equal("Something went wrong. Please try again.", Account.Dialog()?.message);
+            Account.TapDialog("Ok");
+            Assert.True(Account.Shows("Canvas/UserType/Student"));
+            Assert.Null(Account.SavedToken());
+
+            Start.Servers.Backend.Dispose();
+            Account.LogIn("Teacher", "teacher-lin");
+            Assert.Equal("No internet connection. Check your connection and try again.", Account.Dialog()?.message);
+            Account.TapDialog("Ok");
+            Assert.True(Account.Shows("Canvas/UserType/Teacher"));
+            Assert.Null(Account.SavedToken());
+        }
+    }
+}
