@@ -65,9 +65,9 @@ namespace TalreLin.AccountServices.Login
             }
             switch (userTypeManager.UserType)
             {
-                case UserType.None:
+                case UserType.Student or UserType.None:
                     return studentController;
-                case UserType.Educator:
+                case UserType.Teacher or UserType.Educator:
                 case UserType.Foundation:
                     return teacherController;
                 default: return fallbackController;
