@@ -54,7 +54,7 @@ namespace Tests
             Account.LogIn("Teacher", "teacher-lin");
 
             using (File.Open(Account.DataFile, FileMode.Open, FileAccess.ReadWrite, FileShare.None))
-                Assert.ThrowsAny<IOException>(Account.Relaunch);
+                Assert.ThrowsAny<IOException>(() => Account.Relaunch());
 
             var inUse = File.Open(Account.DataFile, FileMode.Open, FileAccess.ReadWrite, FileShare.None);
             Task.Delay(1000).ContinueWith(_ => inUse.Dispose());

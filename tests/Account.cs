@@ -53,11 +53,11 @@ namespace Tests
             Tap($"Canvas/UserType/{userType}", frames);
         }
 
-        /// <summary>Quits the app and launches it again on the data it saved; the servers keep running.</summary>
-        public static void Relaunch()
+        /// <summary>Quits the app and launches it again (on its first scene, or the one named) on the data it saved; the servers keep running.</summary>
+        public static void Relaunch(string firstScene = "ScLoginAccess")
         {
             Host.Quit();
-            Host.Boot("ScLoginAccess", Zenject.ProjectContext.EnsureIsInitialized);
+            Host.Boot(firstScene, Zenject.ProjectContext.EnsureIsInitialized);
             Host.RunFrames(30);
         }
 
