@@ -2,8 +2,10 @@ using System.Collections.Generic;
 using System.IO;
 using System.Net.Http;
 using Newtonsoft.Json.Linq;
+using TalreLin.AccountServices.TeacherAccess;
 using UnityEngine;
 using Xunit;
+using Zenject;
 
 namespace Tests
 {
@@ -60,6 +62,22 @@ namespace Tests
             Account.TapDialog("Ok");
             Assert.True(Account.Shows("Canvas/UserType/Teacher"));
             Assert.Null(Account.SavedToken());
+        }
+    
+
+        [Fact]
+        public void A3_Routing_ATeacherLogsInWithTheTeacherMode_AStudentWithout()
+        {
+            Account.Boot();
+            var teacherMode = ProjectContext.Instance.Container.Resolve<TeacherMode>();
+            Account.LogIn("Teacher", "teacher-lin");
+            Assert.True(teacherMode.Active);
+
+            Account.Boot();
+            teacherMode = ProjectContext.Instance.Container.Resolve<TeacherMode>();
+            teacherMode.ForceActivation();
+            Account.LogIn("Student", "student-ada");
+            Assert.False(teacherMode.Active);
         }
     }
 }

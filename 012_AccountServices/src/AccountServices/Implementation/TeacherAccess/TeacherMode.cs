@@ -61,7 +61,7 @@ namespace TalreLin.AccountServices.TeacherAccess
 
         private void SaveState()
         {
-            this.dataStorage.Set(TeacherMode.storageKey, this.MyState);
+            this.dataStorage.Set(TeacherMode.storageKey, this.MyState); this.dataStorage.Save();
         }
 
         private void SetActive(bool active)
