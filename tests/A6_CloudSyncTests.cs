@@ -9,6 +9,8 @@ using Ralvania.Profiles.Synchronization;
 using Ralvania.Profiles.Synchronization.State;
 using Ralvania.Synchronization;
 using Start;
+using TalreLin.AccountServices.Profiles;
+using TalreLin.AccountServices.Profiles.Views;
 using TalreLin.Views.Spinners;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -20,9 +22,10 @@ namespace Tests
     public class A6_CloudSyncTests
     {
         const string StatePath = "com.talrelin.bignumbers/student-ada/state";
+        const string MetadataPath = "com.talrelin.bignumbers/student-ada/metadata";
 
         [Fact]
-        public void A6_CloudSync_TheGameSavedWhilePlayingReachesTheStudentsCloudStorage()
+        public void A6_CloudSync_TheStudentsProfileAndTheGameSheSavesReachHerCloudStorage()
         {
             Account.Boot();
             Account.PlayAsAda();
@@ -30,6 +33,12 @@ namespace Tests
             Game().UpdateState(Save("apples=3", 1));
             Host.RunFrames(10);
 
+            IProfile ada = ProjectContext.Instance.Container.Resolve<ISyncProfileManager>().Current;
+            JsonElement metadata = Cloud.Metadata(MetadataPath);
+            Assert.Equal("Ada", ada.Nickname);
+            Assert.NotNull(Resources.Load<ProfileAvatarBundle>("TalreLin/AccountServices/ProfileAvatarBundle").GetAvatar(ada.GetAvatar()));
+            Assert.Equal(ada.GetAvatar(), metadata.GetProperty("avatar").GetString());
+            Assert.Contains("class-4b", metadata.GetProperty("groups").GetString());
             Assert.Equal("apples=3", Cloud.Read(StatePath));
         }
 
@@ -102,6 +111,9 @@ namespace Tests
 
             public static string Read(string path) =>
                 Encoding.UTF8.GetString(JsonDocument.Parse(Client().GetStringAsync("blobs/" + path).Result).RootElement.GetProperty("data").GetBytesFromBase64());
+
+            public static JsonElement Metadata(string path) =>
+                JsonDocument.Parse(Client().GetStringAsync("metadata/" + path).Result).RootElement.GetProperty("metadata");
 
             public static void Create(string path, string data, int generation) =>
                 Send(HttpMethod.Post, path, new { data = Encoding.UTF8.GetBytes(data), metadata = new Dictionary<string, string> { ["data_generation"] = generation.ToString() } });

@@ -36,11 +36,13 @@ namespace Ralvania.Profiles.Synchronization
         public ISynchronizer<IProfile> GetOrCreate(IProfile profile)
         {
             var synchronizer = Get(profile);
-            if (synchronizer != null)
+            if (synchronizer != null && ReferenceEquals(synchronizer.Entity, profile))
             {
                 return synchronizer;
             }
 
+            // The profile manager replaced the profile: its synchronizers must sync the new one, not keep the old one
+            (synchronizer as IDisposable)?.Dispose();
             synchronizer = synchronizers[profile.Id] = create(profile);
             (synchronizer as SynchronizerBase)?.Initialize();
             synchronizer.StateStream.ForEachAsync(_ => RefreshState(), disposeCancellation.Token).Forget();
