@@ -1,6 +1,12 @@
+using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using Servers.Analytics;
+using TalreLin.AccountServices.Analytics;
+using TalreLin.AccountServices.Installers;
+using UnityEngine;
 using Xunit;
+using Zenject;
 
 namespace Tests
 {
@@ -22,6 +28,30 @@ namespace Tests
             Assert.Equal("Ada", added.Json.GetProperty("event_properties").GetProperty("profile_name").GetString());
             Assert.All(events, e => Assert.Equal(ApiKey, e.ApiKey));
         }
+
+        [Fact]
+        public void A12_Analytics_InDebugTheEventsGoToTheLogInsteadOfTheServer()
+        {
+            Account.Boot();
+            var installer = Resources.Load<GameObject>("ProjectContext").GetComponent<ProjectContext>().ScriptableObjectInstallers.OfType<AccountServicesScriptableInstaller>().Single();
+            var analytics = Field<AnalyticsScriptableInstaller>(installer, "analyticsInstaller");
+            Field<AnalyticsInstaller.Settings>(analytics, "installerSettings").debug = true;
+            Account.Relaunch();
+            int sent = Start.Servers.Analytics.Events.Count;
+            var log = new List<string>();
+            Application.LogCallback keep = (message, stackTrace, type) => log.Add(message);
+            Application.logMessageReceived += keep;
+
+            Account.LogIn("Student", "student-ada");
+            Application.logMessageReceived -= keep;
+
+            Assert.Contains("[Analytics] LogEvent Try Login {user_type: Student}", log);
+            Assert.Equal(sent, Start.Servers.Analytics.Events.Count);
+        }
+
+        // A serialized field of the asset, as the inspector shows it.
+        static T Field<T>(object asset, string name) =>
+            (T)asset.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(asset);
 
         [Fact]
         public void A12_Analytics_EventsRaisedOfflineAreSentOnceTheServerAnswersAgain()
