@@ -66,6 +66,7 @@ namespace Tests
 
             Resume(after: 6);
             Assert.Equal(0, loads);
+            Assert.False(ProjectContext.Instance.Container.Resolve<SpinnerView>().Visible);
 
             Cloud.Update(StatePath, "apples=9", 2);
             Resume(after: 6);
@@ -74,7 +75,6 @@ namespace Tests
             Assert.Equal("apples=9", Encoding.UTF8.GetString(GameHost.States["student-ada"].Data));
             Assert.Equal("apples=9", Cloud.Read(StatePath));
             Assert.True(ProjectContext.Instance.Container.Resolve<IProfileSessionManager>().GetCurrent().IsPlaying());
-            Assert.False(ProjectContext.Instance.Container.Resolve<SpinnerView>().Visible);
         }
 
         static ICommit Save(string data, int generation) =>
