@@ -216,7 +216,7 @@ namespace Start
             var statusMenu = Hidden(Add<LoginAccessStatusMenuView>("StatusMenu", canvas));
             var profiles = Add<Button>("Profiles", statusMenu.transform);
             profiles.onClick.AddListener(() => management.SetVisible(true));
-            Set(profiles.gameObject.AddComponent<UserTypeModeComponent>(), "enableMask", new List<UserType> { UserType.Teacher });
+            Set(profiles.gameObject.AddComponent<UserTypeModeComponent>(), "enableMask", new List<UserType> { UserType.Teacher, UserType.Educator, UserType.Foundation, UserType.Schoolbag });
             var accessibilityButton = Add<Button>("Accessibility", statusMenu.transform);
             Set(accessibilityButton.gameObject.AddComponent<AccessibilitySettingMenuViewSwitcher>(), "settingMenuView", accessibility);
             accessibilityButton.gameObject.AddComponent<AccessibilityModeComponent>();
@@ -295,7 +295,7 @@ namespace Start
             return tab;
         });
 
-        // A list of profiles: a scroll view whose content lays the items out in a grid, and a message when it is empty.
+        // A list of profiles: a scroll view whose content lays the items out in a grid, and a message (art) when it is empty.
         static ProfileListView ProfileList(string name, Transform parent, ProfileListItemView itemPrefab)
         {
             var list = Add<ProfileListView>(name, parent);
@@ -304,9 +304,7 @@ namespace Start
             scroll.content = (RectTransform)content.transform;
             Set(list, "scrollRect", scroll);
             Set(list, "fadeContent", content.gameObject.AddComponent<CanvasGroup>());
-            var empty = Add<Text>("Empty", list.transform);
-            empty.text = "No profiles yet";
-            Set(list, "fadeEmptyMessage", empty.gameObject.AddComponent<CanvasGroup>());
+            Set(list, "fadeEmptyMessage", Add<CanvasGroup>("Empty", list.transform));
             Set(list, "settings", new ProfileListView.Settings { profileListItemPrefab = itemPrefab, emptyMessageEnabled = true });
             return list;
         }
