@@ -1,0 +1,46 @@
+using System.IO;
+using System.Linq;
+using Newtonsoft.Json.Linq;
+using Xunit;
+using Zenject;
+
+namespace Tests
+{
+    public class A10_ExplorationModeTests
+    {
+        static bool ExplorationMode => ProjectContext.Instance.Container.Resolve<TalreLin.AccountServices.ExplorationMode.ExplorationMode>().Enabled;
+
+        // The seed, with the teacher's account holding a claim of this name.
+        static string SeedWithTeacherClaim(string claim)
+        {
+            JObject seed = JObject.Parse(File.ReadAllText(Account.Seed));
+            seed["users"].First(u => (string)u["id"] == "teacher-lin")["claims"] = new JArray(new JObject { ["name"] = claim, ["type"] = "plan" });
+            string path = Path.GetTempFileName();
+            File.WriteAllText(path, seed.ToString());
+            return path;
+        }
+
+        [Fact]
+        public void A10_ExplorationMode_TheTeachersClaimTurnsItOnAtLogin()
+        {
+            Account.Boot(SeedWithTeacherClaim("exploration-trial"));
+            Assert.False(ExplorationMode);
+            Account.LogIn("Teacher", "teacher-lin");
+            Assert.True(ExplorationMode);
+            Assert.Equal("MainMenu", Account.ActiveScene);
+        }
+
+        [Fact]
+        public void A10_ExplorationMode_AnotherClaimLeavesItOff_AndOfflineTheTeacherGoesOnWithoutIt()
+        {
+            Account.Boot(SeedWithTeacherClaim("premium"));
+            Account.LogIn("Teacher", "teacher-lin");
+            Assert.False(ExplorationMode);
+
+            Start.Servers.Backend.Dispose();
+            Account.Relaunch();
+            Assert.False(ExplorationMode);
+            Assert.Equal("MainMenu", Account.ActiveScene);
+        }
+    }
+}
