@@ -21,17 +21,37 @@ namespace Tests
         }
 
         [Fact]
-        public void A3_LogInAndOut_TheStudentLogsInWithTheDialog_AndNotYouLogsThemOut()
+        public void A3_LogInAndOut_TheTeacherLogsInWithTheDialog_AndOutWithTheStatusMenusOne()
         {
             Account.Boot();
-            Account.LogIn("Student", "student-ada", 1);
+            Account.LogIn("Teacher", "teacher-lin", 1);
             Assert.Equal("Logging in", Account.Dialog()?.title);
-            Host.RunFrames(60);
+            Host.RunFrames(120);
+            Assert.Equal("MainMenu", Account.ActiveScene);
+            string accessToken = (string)Account.SavedToken()["access_token"];
+
+            Account.Tap("Canvas/User/Menu");
+            Account.Tap("Canvas/StatusMenu/Logout");
+            Account.Tap("Canvas/Logout/Cancel");
+            Assert.Equal("MainMenu", Account.ActiveScene);
+            Assert.True(Active(accessToken));
+
+            Account.Tap("Canvas/StatusMenu/Logout");
+            Account.Tap("Canvas/Logout/Validate", 120);
+            Assert.True(Account.Shows("Canvas/UserType/Teacher"));
+            Assert.Null(Account.SavedToken());
+            Assert.False(Active(accessToken));
+        }
+
+        [Fact]
+        public void A3_ForceLogout_NotYouLogsTheStudentOutBackToTheUserTypes()
+        {
+            Account.Boot();
+            Account.LogIn("Student", "student-ada");
             Account.Type("Canvas/JoinClass/Code", "NUM4B");
             Account.Tap("Canvas/JoinClass/Join");
             Account.Tap("Canvas/AvatarSelection/Editor/Validate", 120);
             string accessToken = (string)Account.SavedToken()["access_token"];
-            Assert.True(Active(accessToken));
 
             Account.Relaunch();
             Account.Tap("Canvas/WelcomeBack/WrongUser", 120);
@@ -39,7 +59,6 @@ namespace Tests
             Assert.Null(Account.SavedToken());
             Assert.False(Active(accessToken));
         }
-    
 
         [Fact]
         public void A3_LogIn_ACancelOrAFailureGoesBackToTheUserTypes_WithTheReasonShown()

@@ -23,12 +23,11 @@ namespace Tests
             Host.RunFrames(30);
         }
 
-        /// <summary>Taps the active object at the path (as the start's tap does), then runs frames.</summary>
+        /// <summary>Taps the object on screen at the path (as the start's tap does), then runs frames.</summary>
         public static void Tap(string path, int frames = 60)
         {
-            GameObject target = GameObject.Find(path);
-            Assert.True(target != null, $"no active object at {path}");
-            Tap(target, frames);
+            Assert.True(Shows(path), $"no object on screen at {path}");
+            Tap(GameObject.Find(path), frames);
         }
 
         static void Tap(GameObject target, int frames)
