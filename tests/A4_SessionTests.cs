@@ -138,6 +138,7 @@ namespace Tests
             Account.TapDialog("Ok");
             Assert.True(Account.Shows("Canvas/TeacherLogin/Login"));
 
+            Start.Servers.SignIn.User = "teacher-lin";
             Account.Tap("Canvas/TeacherLogin/Login", 1);
             Assert.True(Account.Shows("Canvas/TeacherLogin/Cancel"));
             Account.Tap("Canvas/TeacherLogin/Cancel");
