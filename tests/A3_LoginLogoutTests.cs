@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Net.Http;
 using Newtonsoft.Json.Linq;
 using TalreLin.AccountServices.TeacherAccess;
@@ -97,6 +98,22 @@ namespace Tests
             teacherMode.ForceActivation();
             Account.LogIn("Student", "student-ada");
             Assert.False(teacherMode.Active);
+        }
+    
+
+        [Fact]
+        public void A3_LoadSession_ABrokenSavedSessionIsDropped()
+        {
+            Account.Boot();
+            Account.LogIn("Teacher", "teacher-lin");
+            JObject data = JObject.Parse(File.ReadAllText(Account.DataFile));
+            data["entries"].First(e => (string)e["key"] == "LoginAccess.Save")["value"] = "{\"userInfo\": {\"id\": ";
+            File.WriteAllText(Account.DataFile, data.ToString());
+
+            Account.Relaunch();
+            Assert.True(Account.Shows("Canvas/UserType/Teacher"));
+            Account.LogIn("Teacher", "teacher-lin");
+            Assert.Equal("MainMenu", Account.ActiveScene);
         }
     }
 }
