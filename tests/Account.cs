@@ -3,6 +3,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using Cysharp.Threading.Tasks;
 using Newtonsoft.Json.Linq;
 using Start;
 using UnityEngine;
@@ -50,6 +51,24 @@ namespace Tests
         {
             Start.Servers.SignIn.User = user;
             Tap($"Canvas/UserType/{userType}", frames);
+        }
+
+        /// <summary>Ada, a student of the seed, logs in for the first time: she joins the class NUM4B, keeps the avatar
+        /// she is given and plays.</summary>
+        public static void PlayAsAda()
+        {
+            LogIn("Student", "student-ada");
+            Type("Canvas/JoinClass/Code", "NUM4B");
+            Tap("Canvas/JoinClass/Join");
+            Tap("Canvas/AvatarSelection/Editor/Validate", 120);
+        }
+
+        /// <summary>Runs frames until the task ends, as the program's callers await it; its result, or its exception thrown.</summary>
+        public static T Await<T>(UniTask<T> task)
+        {
+            var awaiter = task.GetAwaiter();
+            Assert.True(Host.RunUntil(() => awaiter.IsCompleted), "the task did not end");
+            return awaiter.GetResult();
         }
 
         /// <summary>Quits the app and launches it again (on its first scene, or the one named) on the data it saved; the servers keep running.</summary>
