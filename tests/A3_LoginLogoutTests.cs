@@ -48,10 +48,7 @@ namespace Tests
         public void A3_ForceLogout_NotYouLogsTheStudentOutBackToTheUserTypes()
         {
             Account.Boot();
-            Account.LogIn("Student", "student-ada");
-            Account.Type("Canvas/JoinClass/Code", "NUM4B");
-            Account.Tap("Canvas/JoinClass/Join");
-            Account.Tap("Canvas/AvatarSelection/Editor/Validate", 120);
+            Account.PlayAsAda();
             string accessToken = (string)Account.SavedToken()["access_token"];
 
             Account.Relaunch();

@@ -60,10 +60,7 @@ namespace Tests
         public void A4_SessionRefresh_TheStudentIsLoggedOutOfTheGameBackToTheLogin_NotAfterAShortAbsence()
         {
             Account.Boot();
-            Account.LogIn("Student", "student-ada");
-            Account.Type("Canvas/JoinClass/Code", "NUM4B");
-            Account.Tap("Canvas/JoinClass/Join");
-            Account.Tap("Canvas/AvatarSelection/Editor/Validate", 120);
+            Account.PlayAsAda();
             ExpireSessions();
             EndSession((string)Account.SavedToken()["refresh_token"]);
 
