@@ -80,7 +80,6 @@ namespace Tests
             Assert.True(Account.Shows("Canvas/UserType/Teacher"));
             Assert.Null(Account.SavedToken());
         }
-    
 
         [Fact]
         public void A3_Routing_ATeacherLogsInWithTheTeacherMode_AStudentWithout()
@@ -96,7 +95,6 @@ namespace Tests
             Account.LogIn("Student", "student-ada");
             Assert.False(teacherMode.Active);
         }
-    
 
         [Fact]
         public void A3_LoadSession_ABrokenSavedSessionIsDropped()

@@ -19,7 +19,7 @@ namespace Tests
         // An hour passes: the session counts as expired from now on (the margin covers its tokens' whole life).
         static void ExpireSessions() => ProjectContext.Instance.Container.Resolve<LoginAccessController.Settings>().expirationMarginSeconds = 3600;
 
-        // The app is away longer than the refresh controller's interval, then comes back.
+        // The app goes to the background for a while (simulated time), then comes back.
         static void Away(float seconds)
         {
             Host.Pause(true);
@@ -54,7 +54,6 @@ namespace Tests
             Assert.True(Account.Shows("Canvas/UserType/Teacher"));
             Assert.Null(Account.SavedToken());
         }
-    
 
         [Fact]
         public void A4_SessionRefresh_TheStudentIsLoggedOutOfTheGameBackToTheLogin_NotAfterAShortAbsence()
@@ -74,7 +73,6 @@ namespace Tests
             Assert.Null(Account.SavedToken());
             Assert.DoesNotContain("student-ada", File.ReadAllText(Account.DataFile));
         }
-    
 
         // No scene of the program holds the teacher-only login screen: this one holds it as its installer names it.
         public class TeacherLoginInstaller : MonoInstaller

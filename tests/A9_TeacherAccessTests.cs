@@ -20,7 +20,6 @@ namespace Tests
             Assert.True(TeacherMode.Active);
             Assert.Equal(": 2", TeacherMode.GetHumanizedCodeIndex());
         }
-    
 
         [Fact]
         public void A9_TeacherAccess_AnEarlierCodeIsRefused_TheLastGoesBackToTheFirst()
