@@ -3,6 +3,8 @@
 using System;
 using System.IO;
 using System.Linq;
+using Cysharp.Threading.Tasks;
+using Newtonsoft.Json.Linq;
 using Start;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -22,11 +24,15 @@ namespace Tests
             Host.RunFrames(30);
         }
 
-        /// <summary>Taps the active object at the path (as the start's tap does), then runs frames.</summary>
+        /// <summary>Taps the object on screen at the path (as the start's tap does), then runs frames.</summary>
         public static void Tap(string path, int frames = 60)
         {
-            GameObject target = GameObject.Find(path);
-            Assert.True(target != null, $"no active object at {path}");
+            Assert.True(Shows(path), $"no object on screen at {path}");
+            Tap(GameObject.Find(path), frames);
+        }
+
+        static void Tap(GameObject target, int frames)
+        {
             var pointer = new PointerEventData(EventSystem.current) { pointerPress = target };
             ExecuteEvents.Execute(target, pointer, ExecuteEvents.pointerClickHandler);
             Host.RunFrames(frames);
@@ -47,14 +53,71 @@ namespace Tests
             Tap($"Canvas/UserType/{userType}", frames);
         }
 
+        /// <summary>Ada, a student of the seed, logs in for the first time: she joins the class NUM4B, keeps the avatar
+        /// she is given and plays.</summary>
+        public static void PlayAsAda()
+        {
+            LogIn("Student", "student-ada");
+            Type("Canvas/JoinClass/Code", "NUM4B");
+            Tap("Canvas/JoinClass/Join");
+            Tap("Canvas/AvatarSelection/Editor/Validate", 120);
+        }
+
+        /// <summary>Runs frames until the task ends, as the program's callers await it; its result, or its exception thrown.</summary>
+        public static T Await<T>(UniTask<T> task)
+        {
+            var awaiter = task.GetAwaiter();
+            Assert.True(Host.RunUntil(() => awaiter.IsCompleted), "the task did not end");
+            return awaiter.GetResult();
+        }
+
+        /// <summary>Quits the app and launches it again (on its first scene, or the one named) on the data it saved; the servers keep running.</summary>
+        public static void Relaunch(string firstScene = "ScLoginAccess")
+        {
+            Host.Quit();
+            Host.Boot(firstScene, Zenject.ProjectContext.EnsureIsInitialized);
+            Host.RunFrames(30);
+        }
+
+        /// <summary>The account services' local file storage (their installer asset's file path).</summary>
+        public static string DataFile => Path.Combine(Application.persistentDataPath, "data/accountservices.json");
+
+        /// <summary>The token of the session saved in the local file (null if no one is logged in).</summary>
+        public static JToken SavedToken()
+        {
+            JToken entry = JObject.Parse(File.ReadAllText(DataFile))["entries"].FirstOrDefault(e => (string)e["key"] == "LoginAccess.Save");
+            return entry == null ? null : JObject.Parse((string)entry["value"])["token"];
+        }
+
+        /// <summary>The object at the path is on screen: active, and under no canvas that is switched off.</summary>
+        public static bool Shows(string path)
+        {
+            GameObject target = GameObject.Find(path);
+            for (Transform t = target?.transform; t != null; t = t.parent)
+            {
+                if (t.GetComponent<Canvas>()?.enabled == false) return false;
+            }
+            return target != null;
+        }
+
         public static string ActiveScene => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name;
 
         /// <summary>The dialog on screen (title, message), if one is.</summary>
         public static (string title, string message)? Dialog()
         {
-            Transform dialog = GameObject.Find("ProjectContext/Dialogs/Choice")?.transform.Cast<Transform>().LastOrDefault();
+            Transform dialog = LastDialog();
             if (dialog == null) return null;
             return (dialog.Find("Title").GetComponent<Text>().text, dialog.Find("Message").GetComponent<Text>().text);
         }
+
+        /// <summary>Taps a button of the dialog on screen (Ok, Cancel, Close or Overlay), then runs frames.</summary>
+        public static void TapDialog(string button, int frames = 60)
+        {
+            Transform dialog = LastDialog();
+            Assert.True(dialog != null, "no dialog on screen");
+            Tap(dialog.Find(button).gameObject, frames);
+        }
+
+        static Transform LastDialog() => GameObject.Find("ProjectContext/Dialogs/Choice")?.transform.Cast<Transform>().LastOrDefault();
     }
 }
