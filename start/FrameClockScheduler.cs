@@ -11,8 +11,13 @@ namespace Start
         readonly IScheduler mainThread = Scheduler.MainThread;
         readonly DateTimeOffset boot = DateTimeOffset.UtcNow;
 
-        /// <summary>Makes it the scheduler of UniRx's time-based operators (Delay, Throttle, Timer, ...).</summary>
-        public static void Install() => Scheduler.DefaultSchedulers.TimeBasedOperations = new FrameClockScheduler();
+        /// <summary>Makes it the scheduler of UniRx's time-based operators (Delay, Throttle, Timer, ...). A boot is a new
+        /// launch for UniRx too: its dispatcher, which the last quit stopped for good, may start again.</summary>
+        public static void Install()
+        {
+            Scheduler.DefaultSchedulers.TimeBasedOperations = new FrameClockScheduler();
+            typeof(MainThreadDispatcher).GetField("isQuitting", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, false);
+        }
 
         public DateTimeOffset Now => boot + TimeSpan.FromSeconds(Time.time);
 
