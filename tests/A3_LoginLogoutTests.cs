@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Net.Http;
 using Newtonsoft.Json.Linq;
 using TalreLin.AccountServices.TeacherAccess;
@@ -21,17 +22,34 @@ namespace Tests
         }
 
         [Fact]
-        public void A3_LogInAndOut_TheStudentLogsInWithTheDialog_AndNotYouLogsThemOut()
+        public void A3_LogInAndOut_TheTeacherLogsInWithTheDialog_AndOutWithTheStatusMenusOne()
         {
             Account.Boot();
-            Account.LogIn("Student", "student-ada", 1);
+            Account.LogIn("Teacher", "teacher-lin", 1);
             Assert.Equal("Logging in", Account.Dialog()?.title);
-            Host.RunFrames(60);
-            Account.Type("Canvas/JoinClass/Code", "NUM4B");
-            Account.Tap("Canvas/JoinClass/Join");
-            Account.Tap("Canvas/AvatarSelection/Editor/Validate", 120);
+            Host.RunFrames(120);
+            Assert.Equal("MainMenu", Account.ActiveScene);
             string accessToken = (string)Account.SavedToken()["access_token"];
+
+            Account.Tap("Canvas/User/Menu");
+            Account.Tap("Canvas/StatusMenu/Logout");
+            Account.Tap("Canvas/Logout/Cancel");
+            Assert.Equal("MainMenu", Account.ActiveScene);
             Assert.True(Active(accessToken));
+
+            Account.Tap("Canvas/StatusMenu/Logout");
+            Account.Tap("Canvas/Logout/Validate", 120);
+            Assert.True(Account.Shows("Canvas/UserType/Teacher"));
+            Assert.Null(Account.SavedToken());
+            Assert.False(Active(accessToken));
+        }
+
+        [Fact]
+        public void A3_ForceLogout_NotYouLogsTheStudentOutBackToTheUserTypes()
+        {
+            Account.Boot();
+            Account.PlayAsAda();
+            string accessToken = (string)Account.SavedToken()["access_token"];
 
             Account.Relaunch();
             Account.Tap("Canvas/WelcomeBack/WrongUser", 120);
@@ -39,7 +57,6 @@ namespace Tests
             Assert.Null(Account.SavedToken());
             Assert.False(Active(accessToken));
         }
-    
 
         [Fact]
         public void A3_LogIn_ACancelOrAFailureGoesBackToTheUserTypes_WithTheReasonShown()
@@ -63,7 +80,6 @@ namespace Tests
             Assert.True(Account.Shows("Canvas/UserType/Teacher"));
             Assert.Null(Account.SavedToken());
         }
-    
 
         [Fact]
         public void A3_Routing_ATeacherLogsInWithTheTeacherMode_AStudentWithout()
@@ -78,6 +94,21 @@ namespace Tests
             teacherMode.ForceActivation();
             Account.LogIn("Student", "student-ada");
             Assert.False(teacherMode.Active);
+        }
+
+        [Fact]
+        public void A3_LoadSession_ABrokenSavedSessionIsDropped()
+        {
+            Account.Boot();
+            Account.LogIn("Teacher", "teacher-lin");
+            JObject data = JObject.Parse(File.ReadAllText(Account.DataFile));
+            data["entries"].First(e => (string)e["key"] == "LoginAccess.Save")["value"] = "{\"userInfo\": {\"id\": ";
+            File.WriteAllText(Account.DataFile, data.ToString());
+
+            Account.Relaunch();
+            Assert.True(Account.Shows("Canvas/UserType/Teacher"));
+            Account.LogIn("Teacher", "teacher-lin");
+            Assert.Equal("MainMenu", Account.ActiveScene);
         }
     }
 }

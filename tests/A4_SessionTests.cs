@@ -19,7 +19,7 @@ namespace Tests
         // An hour passes: the session counts as expired from now on (the margin covers its tokens' whole life).
         static void ExpireSessions() => ProjectContext.Instance.Container.Resolve<LoginAccessController.Settings>().expirationMarginSeconds = 3600;
 
-        // The app is away longer than the refresh controller's interval, then comes back.
+        // The app goes to the background for a while (simulated time), then comes back.
         static void Away(float seconds)
         {
             Host.Pause(true);
@@ -54,16 +54,12 @@ namespace Tests
             Assert.True(Account.Shows("Canvas/UserType/Teacher"));
             Assert.Null(Account.SavedToken());
         }
-    
 
         [Fact]
         public void A4_SessionRefresh_TheStudentIsLoggedOutOfTheGameBackToTheLogin_NotAfterAShortAbsence()
         {
             Account.Boot();
-            Account.LogIn("Student", "student-ada");
-            Account.Type("Canvas/JoinClass/Code", "NUM4B");
-            Account.Tap("Canvas/JoinClass/Join");
-            Account.Tap("Canvas/AvatarSelection/Editor/Validate", 120);
+            Account.PlayAsAda();
             ExpireSessions();
             EndSession((string)Account.SavedToken()["refresh_token"]);
 
@@ -77,7 +73,6 @@ namespace Tests
             Assert.Null(Account.SavedToken());
             Assert.DoesNotContain("student-ada", File.ReadAllText(Account.DataFile));
         }
-    
 
         // No scene of the program holds the teacher-only login screen: this one holds it as its installer names it.
         public class TeacherLoginInstaller : MonoInstaller
@@ -138,6 +133,7 @@ namespace Tests
             Account.TapDialog("Ok");
             Assert.True(Account.Shows("Canvas/TeacherLogin/Login"));
 
+            Start.Servers.SignIn.User = "teacher-lin";
             Account.Tap("Canvas/TeacherLogin/Login", 1);
             Assert.True(Account.Shows("Canvas/TeacherLogin/Cancel"));
             Account.Tap("Canvas/TeacherLogin/Cancel");
