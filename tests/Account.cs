@@ -3,7 +3,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using Cysharp.Threading.Tasks;
 using Newtonsoft.Json.Linq;
 using Start;
 using UnityEngine;
@@ -61,14 +60,6 @@ namespace Tests
             Type("Canvas/JoinClass/Code", "NUM4B");
             Tap("Canvas/JoinClass/Join");
             Tap("Canvas/AvatarSelection/Editor/Validate", 120);
-        }
-
-        /// <summary>Runs frames until the task ends, as the program's callers await it; its result, or its exception thrown.</summary>
-        public static T Await<T>(UniTask<T> task)
-        {
-            var awaiter = task.GetAwaiter();
-            Assert.True(Host.RunUntil(() => awaiter.IsCompleted), "the task did not end");
-            return awaiter.GetResult();
         }
 
         /// <summary>Quits the app and launches it again (on its first scene, or the one named) on the data it saved; the servers keep running.</summary>
