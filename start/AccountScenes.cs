@@ -99,6 +99,11 @@ namespace Start
             Set(welcome.view, "wrongUserButtonText", welcome.view.transform.Find("WrongUser/Label").GetComponent<Text>());
             Set(welcome.view, "wrongUserParent", welcome.view.transform);
             Set(welcome.view, "welcomeBackMessage", Add<Text>("Message", welcome.view.transform));
+            // The welcome shows the current profile, as the scene's profile-view refresher hands it on.
+            context.Installers = new MonoInstaller[] { context.gameObject.AddComponent<ProfileViewRefresherInstaller>() };
+            var binding = context.gameObject.AddComponent<ZenjectBinding>();
+            binding.Components = new Component[] { welcome.view };
+            binding.BindType = ZenjectBinding.BindTypes.AllInterfaces;
 
             var avatar = Screen<AvatarSelectionMenuController, AvatarSelectionMenuView>("AvatarSelection", canvas);
             Set(avatar.view, "profileEditorView", EditorView("Editor", avatar.view.transform));

@@ -36,6 +36,22 @@ namespace Tests
         }
 
         [Fact]
+        public void A8_ProfileLocale_TheProfilesLanguageIsTheAppsLanguage_AndAChoiceOfLanguageIsKeptInTheProfile()
+        {
+            Account.Boot();
+            Account.PlayAsAda();
+            var profiles = ProjectContext.Instance.Container.Resolve<ISyncProfileManager>();
+            var locales = ProjectContext.Instance.Container.Resolve<LocaleManager>();
+
+            profiles.Current.SetCulture(new CultureInfo("fr"));
+            profiles.Update(profiles.Current);
+            Assert.Equal("fr", locales.CurrentLocaleUI.CultureName);
+
+            locales.SetLocaleUI(new CultureInfo("en"));
+            Assert.Equal("en", profiles.Current.GetCultureName());
+        }
+
+        [Fact]
         public void A8_Locale_ADeviceInALanguageTheAppLacksGetsTheDefaultLocale()
         {
             OnDevice("nb-NO", () =>

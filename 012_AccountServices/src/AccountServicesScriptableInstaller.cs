@@ -164,6 +164,7 @@ namespace TalreLin.AccountServices.Installers
             }
             glocalizationInstaller.Install(Container);
             LegacyLocalizationManagerInstaller.Install(Container);
+            Container.BindInterfacesTo<ProfileLocaleManager>().AsSingle();
         }
 
         void InstallDiagnosticsServices()
