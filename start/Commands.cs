@@ -100,7 +100,7 @@ namespace Start
         };
 
         // Under a canvas that is switched off: nothing of it is drawn, nor can be tapped.
-        static bool Hidden(Transform transform) =>
+        public static bool Hidden(Transform transform) =>
             transform != null && (transform.GetComponent<Canvas>()?.enabled == false || Hidden(transform.parent));
 
         void Tap(string path)

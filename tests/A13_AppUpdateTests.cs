@@ -1,6 +1,5 @@
 using System.IO;
 using System.Linq;
-using Cysharp.Threading.Tasks;
 using TalreLin.AccountServices.AppVersion.Releases;
 using UnityEngine;
 using valrovia.ViewSystem;
@@ -42,23 +41,15 @@ namespace Tests
             Assert.True(GameObject.Find("Canvas/UserType").GetComponent<View>().Visible);
         }
 
-        // Runs frames until the task ends, as the program's callers await it: its result, or its exception thrown.
-        static T Await<T>(UniTask<T> task)
-        {
-            var awaiter = task.GetAwaiter();
-            Assert.True(Host.RunUntil(() => awaiter.IsCompleted), "the task did not end");
-            return awaiter.GetResult();
-        }
-
         [Fact]
         public void A13_AppUpdate_TheReleasesOfThisAppAndPlatformComeFromTheBackend()
         {
             Account.Boot(SeedFile());
             var releases = ProjectContext.Instance.Container.Resolve<IAppReleaseService>();
 
-            AppReleaseInfo[] found = Await(releases.GetReleases(Application.identifier, Application.platform.ToString()));
-            AppReleaseInfo release = Await(releases.GetRelease(Application.identifier, "Android", "2.0.0"));
-            var missing = Assert.Throws<BackendException>(() => Await(releases.GetRelease(Application.identifier, "Android", "1.0.0")));
+            AppReleaseInfo[] found = Play.Await(releases.GetReleases(Application.identifier, Application.platform.ToString()));
+            AppReleaseInfo release = Play.Await(releases.GetRelease(Application.identifier, "Android", "2.0.0"));
+            var missing = Assert.Throws<BackendException>(() => Play.Await(releases.GetRelease(Application.identifier, "Android", "1.0.0")));
 
             Assert.Equal(new[] { "1.0.0", "2.0.0" }, found.Select(r => r.version));
             Assert.Equal("First release", found[0].releaseNotes);

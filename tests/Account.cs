@@ -84,11 +84,7 @@ namespace Tests
         public static bool Shows(string path)
         {
             GameObject target = GameObject.Find(path);
-            for (Transform t = target?.transform; t != null; t = t.parent)
-            {
-                if (t.GetComponent<Canvas>()?.enabled == false) return false;
-            }
-            return target != null;
+            return target != null && !Commands.Hidden(target.transform);
         }
 
         public static string ActiveScene => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name;

@@ -34,13 +34,6 @@ namespace Tests
             return context;
         }
 
-        static T Run<T>(UniTask<T> task)
-        {
-            var running = task.AsTask();
-            Assert.True(Host.RunUntil(() => running.IsCompleted, 600));
-            return running.GetAwaiter().GetResult();
-        }
-
         [Fact]
         public void P4_SceneContext_LoadsChildSiblingAndAncestorContexts()
         {
@@ -74,20 +67,20 @@ namespace Tests
 
             // A single sibling load replaces Menu under the hub, and keeps the hub.
             var menuLoader = Loaded("Menu").Container.Resolve<ISceneContextLoader>();
-            var gameLoader = Run(menuLoader.LoadSceneAsync("Game", new LoadSceneParameters(LoadSceneMode.Single), LoadSceneRelationship.Sibling));
+            var gameLoader = Play.Await(menuLoader.LoadSceneAsync("Game", new LoadSceneParameters(LoadSceneMode.Single), LoadSceneRelationship.Sibling), 600);
             Assert.Null(Loaded("Menu"));
             Assert.True(hub.gameObject.scene.isLoaded);
             Assert.Same(Loaded("Game"), gameLoader.Context);
             Assert.Equal(new[] { hub.Container }, Loaded("Game").Container.ParentContainers);
 
             // Through the ancestor named by its contract: Menu comes back beside Game.
-            Run(gameLoader.LoadSceneInAncestorContext("hub", "Menu", new LoadSceneParameters(LoadSceneMode.Additive), LoadSceneRelationship.Child));
+            Play.Await(gameLoader.LoadSceneInAncestorContext("hub", "Menu", new LoadSceneParameters(LoadSceneMode.Additive), LoadSceneRelationship.Child), 600);
             Assert.NotNull(Loaded("Game"));
             Assert.Equal(new[] { hub.Container }, Loaded("Menu").Container.ParentContainers);
 
             // The component skips a scene that is loaded already: no second Menu, no transition.
             int scenes = SceneManager.sceneCount;
-            Run(monoLoader.LoadAsync().ContinueWith(() => 0));
+            Play.Await(monoLoader.LoadAsync().ContinueWith(() => 0), 600);
             Assert.Equal(scenes, SceneManager.sceneCount);
             Assert.Equal(2, shown.Count);
         }
