@@ -161,11 +161,47 @@ namespace UnityEngine
         }
     }
 
+    public enum ScreenOrientation { Portrait = 1, PortraitUpsideDown = 2, LandscapeLeft = 3, Landscape = 3, LandscapeRight = 4, AutoRotation = 5 }
+
+    public static class SleepTimeout
+    {
+        public const int NeverSleep = -1;
+        public const int SystemSetting = -2;
+    }
+
+    /// <summary>A 1920x1080 display without notch; turned to a portrait orientation, it is 1080 wide and 1920 high.</summary>
     public static class Screen
     {
-        public static int width => 1920;
-        public static int height => 1080;
+        static ScreenOrientation current = ScreenOrientation.LandscapeLeft;
+
+        static bool Portrait => current == ScreenOrientation.Portrait || current == ScreenOrientation.PortraitUpsideDown;
+
+        public static int width => Portrait ? 1080 : 1920;
+        public static int height => Portrait ? 1920 : 1080;
         public static float dpi => 96f;
+        public static Rect safeArea => new(0, 0, width, height);
+        public static int sleepTimeout { get; set; } = SleepTimeout.SystemSetting;
+        public static bool autorotateToPortrait { get; set; } = true;
+        public static bool autorotateToPortraitUpsideDown { get; set; } = true;
+        public static bool autorotateToLandscapeLeft { get; set; } = true;
+        public static bool autorotateToLandscapeRight { get; set; } = true;
+
+        /// <summary>AutoRotation keeps the current orientation: the device is not turned.</summary>
+        public static ScreenOrientation orientation
+        {
+            get => current;
+            set
+            {
+                if (value != ScreenOrientation.AutoRotation) current = value;
+            }
+        }
+
+        internal static void Reset()
+        {
+            current = ScreenOrientation.LandscapeLeft;
+            sleepTimeout = SleepTimeout.SystemSetting;
+            autorotateToPortrait = autorotateToPortraitUpsideDown = autorotateToLandscapeLeft = autorotateToLandscapeRight = true;
+        }
     }
 
     public static class PlayerPrefs
@@ -230,7 +266,7 @@ namespace UnityEngine
         static readonly Dictionary<string, Object> registered = new();
         static readonly Dictionary<string, List<Object>> loaded = new();
 
-        static string Root => Path.Combine(AppContext.BaseDirectory, "Resources");
+        internal static string Root => Path.Combine(AppContext.BaseDirectory, "Resources");
 
         internal static void Register(string path, Object asset) => registered[path] = asset;
 

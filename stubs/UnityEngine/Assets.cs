@@ -5,7 +5,14 @@ using System.Linq;
 
 namespace UnityEngine
 {
-    public class Sprite : Object { }
+    public class Sprite : Object
+    {
+        public Texture2D texture { get; private set; }
+        public Rect rect { get; private set; }
+        public Vector2 pivot { get; private set; }
+
+        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) => new() { texture = texture, rect = rect, pivot = pivot };
+    }
 
     public class Font : Object { }
 
@@ -73,5 +80,12 @@ namespace UnityEngine.UI
         [SerializeField] Sprite m_Sprite;
 
         public Sprite sprite { get => m_Sprite; set => m_Sprite = value; }
+    }
+
+    public class RawImage : MaskableGraphic
+    {
+        [SerializeField] Texture m_Texture;
+
+        public Texture texture { get => m_Texture; set => m_Texture = value; }
     }
 }

@@ -31,6 +31,9 @@ namespace UnityEngine
             Application.Reset();
             AndroidJavaObject.Reset();
             Input.Reset();
+            Screen.Reset();
+            Purchasing.StandardPurchasingModule.Reset();
+            Localization.Settings.LocalizationSettings.Reset();
             // One context and one player loop for the process, as in a player: what UniTask captured and inserted at the first boot stays.
             context ??= new MainThreadContext();
             context.MainThreadId = Thread.CurrentThread.ManagedThreadId;
@@ -158,6 +161,12 @@ namespace UnityEngine
         /// <summary>The key is down during the next frame, released in the frame after.</summary>
         public static void PressKey(KeyCode key) => Input.Press(key);
 
+        /// <summary>Fingers touching the screen at these points, all at once (e.g. the four-finger cheat).</summary>
+        public static void Touch(params Vector2[] positions)
+        {
+            foreach (Vector2 position in positions) Input.Touch(position);
+        }
+
         /// <summary>The OS hands the application a deep link: before the code reads it, the launch URL; later, a link while running.</summary>
         public static void OpenDeepLink(string url) => Application.ActivateDeepLink(url);
 
@@ -267,7 +276,12 @@ namespace UnityEngine.LowLevel
                         System<UnityEngine.PlayerLoop.Update.ScriptRunDelayedTasks>(Host.PumpMainThread)),
                     Phase<UnityEngine.PlayerLoop.PreLateUpdate>(System<UnityEngine.PlayerLoop.PreLateUpdate.ScriptRunBehaviourLateUpdate>(() => Engine.ForEachActive("LateUpdate"))),
                     Phase<UnityEngine.PlayerLoop.PostLateUpdate>(
-                        System<UnityEngine.PlayerLoop.PostLateUpdate.PlayerSendFrameComplete>(() => Engine.Coroutines.Tick(CoroutinePhase.EndOfFrame)),
+                        System<UnityEngine.PlayerLoop.PostLateUpdate.PlayerSendFrameComplete>(() =>
+                        {
+                            GUI.BeginPass();
+                            Engine.ForEachActive("OnGUI");
+                            Engine.Coroutines.Tick(CoroutinePhase.EndOfFrame);
+                        }),
                         System<UnityEngine.PlayerLoop.PostLateUpdate.ScriptRunDelayedDestroy>(Engine.ProcessDestroyQueue)),
                 },
             };

@@ -12,8 +12,26 @@ namespace UnityEngine
         RightShift = 303, LeftShift = 304, RightControl = 305, LeftControl = 306,
     }
 
+    public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
+
+    public struct Touch
+    {
+        public int fingerId { get; set; }
+        public Vector2 position { get; set; }
+        public TouchPhase phase { get; set; }
+    }
+
     public static class Input
     {
+        static readonly List<Touch> pendingTouches = new();
+        static Touch[] currentTouches = new Touch[0];
+
+        /// <summary>The fingers that touch the screen this frame: the host's touches begin in the next frame and end in the one after it.</summary>
+        public static Touch[] touches => (Touch[])currentTouches.Clone();
+        public static int touchCount => currentTouches.Length;
+
+        internal static void Touch(Vector2 position) => pendingTouches.Add(new Touch { fingerId = pendingTouches.Count, position = position, phase = TouchPhase.Began });
+
         static readonly HashSet<KeyCode> pending = new();
         static readonly HashSet<KeyCode> down = new();
         static readonly HashSet<KeyCode> up = new();
@@ -30,6 +48,11 @@ namespace UnityEngine
 
         internal static void NextFrame()
         {
+            var next = new List<Touch>();
+            foreach (Touch touch in currentTouches) if (touch.phase == TouchPhase.Began) next.Add(new Touch { fingerId = touch.fingerId, position = touch.position, phase = TouchPhase.Ended });
+            next.AddRange(pendingTouches);
+            currentTouches = next.ToArray();
+            pendingTouches.Clear();
             up.Clear();
             up.UnionWith(down);
             down.Clear();
@@ -39,6 +62,8 @@ namespace UnityEngine
 
         internal static void Reset()
         {
+            pendingTouches.Clear();
+            currentTouches = new Touch[0];
             pending.Clear();
             down.Clear();
             up.Clear();

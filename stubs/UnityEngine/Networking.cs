@@ -161,6 +161,8 @@ namespace UnityEngine.Networking
     {
         public DownloadHandlerAudioClip(Uri uri, AudioType audioType) { }
 
+        public DownloadHandlerAudioClip(string url, AudioType audioType) { }
+
         public static AudioClip GetContent(UnityWebRequest www) => www.downloadHandler.data is byte[] wav ? AudioClip.FromWav(wav) : null;
     }
 
@@ -174,5 +176,104 @@ namespace UnityEngine.Networking
     public sealed class UploadHandlerRaw : UploadHandler
     {
         public UploadHandlerRaw(byte[] data) => this.data = data;
+    }
+}
+
+namespace UnityEngine.Networking
+{
+    /// <summary>Writes what it receives to a file.</summary>
+    public sealed class DownloadHandlerFile : DownloadHandler
+    {
+        readonly string path;
+
+        public DownloadHandlerFile(string path) => this.path = path;
+
+        protected override bool ReceiveData(byte[] data, int dataLength)
+        {
+            System.IO.File.WriteAllBytes(path, data);
+            return true;
+        }
+    }
+
+    /// <summary>A blank texture of the image's size (read from a PNG's header); nothing is decoded.</summary>
+    public sealed class DownloadHandlerTexture : DownloadHandler
+    {
+        public DownloadHandlerTexture() { }
+
+        public DownloadHandlerTexture(bool readable) { }
+
+        public static Texture2D GetContent(UnityWebRequest www)
+        {
+            byte[] png = www.downloadHandler?.data;
+            if (png == null || png.Length < 24 || png[1] != 'P' || png[2] != 'N' || png[3] != 'G') throw new InvalidOperationException("The data is not an image");
+            static int BigEndian(byte[] b, int at) => b[at] << 24 | b[at + 1] << 16 | b[at + 2] << 8 | b[at + 3];
+            return new Texture2D { width = BigEndian(png, 16), height = BigEndian(png, 20) };
+        }
+    }
+
+    /// <summary>Receives an asset bundle's data; no bundle is loaded from it.</summary>
+    public sealed class DownloadHandlerAssetBundle : DownloadHandler
+    {
+        public DownloadHandlerAssetBundle(string url, uint crc) { }
+
+        public DownloadHandlerAssetBundle(string url, uint version, uint crc) { }
+
+        public DownloadHandlerAssetBundle(string url, CachedAssetBundle cachedBundle, uint crc) { }
+
+        public DownloadHandlerAssetBundle(string url, Hash128 hash, uint crc) { }
+    }
+
+    /// <summary>The base of a handler that gets the data as it arrives (here, all at once).</summary>
+    public abstract class DownloadHandlerScript : DownloadHandler
+    {
+        protected DownloadHandlerScript() { }
+
+        protected DownloadHandlerScript(byte[] preallocatedBuffer) { }
+    }
+
+    /// <summary>Sends a file's content.</summary>
+    public sealed class UploadHandlerFile : UploadHandler
+    {
+        public UploadHandlerFile(string filePath) => data = System.IO.File.ReadAllBytes(filePath);
+    }
+}
+
+namespace UnityEngine
+{
+    /// <summary>Form fields, URL-encoded as Unity sends a form without files.</summary>
+    public class WWWForm
+    {
+        readonly List<KeyValuePair<string, string>> fields = new();
+
+        public void AddField(string fieldName, string value) => fields.Add(new(fieldName, value ?? ""));
+
+        public void AddField(string fieldName, int i) => AddField(fieldName, i.ToString());
+
+        public byte[] data => System.Text.Encoding.UTF8.GetBytes(string.Join("&", fields.Select(f => $"{Uri.EscapeDataString(f.Key)}={Uri.EscapeDataString(f.Value)}")));
+    }
+
+    public struct Hash128
+    {
+        readonly string hash;
+
+        Hash128(string hash) => this.hash = hash;
+
+        public bool isValid => !string.IsNullOrEmpty(hash);
+
+        public static Hash128 Parse(string hashString) => new(hashString);
+
+        public override string ToString() => hash ?? "00000000000000000000000000000000";
+    }
+
+    public struct CachedAssetBundle
+    {
+        public CachedAssetBundle(string name, Hash128 hash)
+        {
+            this.name = name;
+            this.hash = hash;
+        }
+
+        public string name { get; set; }
+        public Hash128 hash { get; set; }
     }
 }

@@ -10,6 +10,21 @@ namespace UnityEngine
 
     public class Texture2D : Texture { }
 
+    /// <summary>A texture a camera or a video renders into; nothing is rendered.</summary>
+    public class RenderTexture : Texture
+    {
+        public RenderTexture(int width, int height, int depth)
+        {
+            this.width = width;
+            this.height = height;
+            this.depth = depth;
+        }
+
+        public int depth { get; set; }
+
+        public void Release() { }
+    }
+
     public class Material : Object
     {
         public Texture mainTexture { get; set; }

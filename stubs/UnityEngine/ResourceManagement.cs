@@ -1,5 +1,6 @@
 // Stand-in for the handles of Unity's Addressables ResourceManager (part of the Unity engine stand-in).
 using System;
+using System.Collections;
 using System.Threading.Tasks;
 
 namespace UnityEngine.ResourceManagement.AsyncOperations
@@ -55,11 +56,23 @@ namespace UnityEngine.ResourceManagement.AsyncOperations
         }
     }
 
-    public struct AsyncOperationHandle<TObject>
+    /// <summary>As Unity's, a coroutine may yield it: it runs until the operation is done.</summary>
+    public struct AsyncOperationHandle<TObject> : IEnumerator
     {
         internal readonly ResourceOperation operation;
 
         internal AsyncOperationHandle(ResourceOperation operation) => this.operation = operation;
+
+        internal static AsyncOperationHandle<TObject> FromResult(TObject result)
+        {
+            var operation = new ResourceOperation();
+            operation.Finish(result, null);
+            return new AsyncOperationHandle<TObject>(operation);
+        }
+
+        object IEnumerator.Current => null;
+        bool IEnumerator.MoveNext() => !IsDone;
+        void IEnumerator.Reset() { }
 
         public bool IsDone => operation?.IsDone ?? false;
         public AsyncOperationStatus Status => operation?.status ?? AsyncOperationStatus.None;
@@ -86,4 +99,18 @@ namespace UnityEngine.ResourceManagement.AsyncOperations
 
         public static implicit operator AsyncOperationHandle(AsyncOperationHandle<TObject> handle) => new(handle.operation);
     }
+}
+
+namespace UnityEngine.ResourceManagement.Exceptions
+{
+    public class OperationException : Exception
+    {
+        public OperationException(string message, Exception innerException = null) : base(message, innerException) { }
+    }
+}
+
+namespace UnityEngine.ResourceManagement.Util
+{
+    // The code names this namespace in a using line only.
+    public static class ResourceManagerConfig { }
 }

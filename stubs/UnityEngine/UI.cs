@@ -65,6 +65,17 @@ namespace UnityEngine
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) => new() { nameHash = state.GetHashCode() };
     }
 
+    /// <summary>The on-screen keyboard of a phone; a standalone player shows none.</summary>
+    public class TouchScreenKeyboard
+    {
+        public enum Status { Visible, Done, Canceled, LostFocus }
+
+        public static bool visible => false;
+
+        public Status status { get; set; }
+        public bool active { get; set; }
+    }
+
     public class Collider : Component
     {
         [SerializeField] bool m_Enabled = true;
@@ -351,6 +362,28 @@ namespace UnityEngine.UI
 
     public class VerticalLayoutGroup : HorizontalOrVerticalLayoutGroup { }
 
+    /// <summary>Keeps its sizes for the layout groups; nothing is laid out.</summary>
+    public class LayoutElement : UIBehaviour
+    {
+        [SerializeField] bool m_IgnoreLayout;
+        [SerializeField] float m_MinHeight = -1;
+
+        public bool ignoreLayout { get => m_IgnoreLayout; set => m_IgnoreLayout = value; }
+        public float minHeight { get => m_MinHeight; set => m_MinHeight = value; }
+    }
+
+    /// <summary>Keeps its mode and ratio; nothing is laid out.</summary>
+    public class AspectRatioFitter : UIBehaviour
+    {
+        public enum AspectMode { None, WidthControlsHeight, HeightControlsWidth, FitInParent, EnvelopeParent }
+
+        [SerializeField] AspectMode m_AspectMode;
+        [SerializeField] float m_AspectRatio = 1;
+
+        public AspectMode aspectMode { get => m_AspectMode; set => m_AspectMode = value; }
+        public float aspectRatio { get => m_AspectRatio; set => m_AspectRatio = value; }
+    }
+
     public class GridLayoutGroup : LayoutGroup
     {
         [SerializeField] protected Vector2 m_CellSize = new(100, 100);
@@ -477,6 +510,13 @@ namespace UnityEngine.UI
         [SerializeField] OnChangeEvent m_OnValueChanged = new();
 
         public SubmitEvent onEndEdit { get => m_OnEndEdit; set => m_OnEndEdit = value; }
+        public bool isFocused { get; private set; }
+        /// <summary>A standalone player has no on-screen keyboard.</summary>
+        public TouchScreenKeyboard touchScreenKeyboard => null;
+
+        public void ActivateInputField() => isFocused = true;
+
+        public void DeactivateInputField() => isFocused = false;
         public OnChangeEvent onValueChanged { get => m_OnValueChanged; set => m_OnValueChanged = value; }
 
         public string text
@@ -489,6 +529,48 @@ namespace UnityEngine.UI
                 m_Text = value;
                 m_OnValueChanged.Invoke(value);
             }
+        }
+    }
+
+    public class Dropdown : Selectable
+    {
+        [Serializable]
+        public class OptionData
+        {
+            [SerializeField] string m_Text = "";
+
+            public OptionData() { }
+
+            public OptionData(string text) => m_Text = text;
+
+            public string text { get => m_Text; set => m_Text = value; }
+        }
+
+        [Serializable] public class DropdownEvent : UnityEvent<int> { }
+
+        [SerializeField] List<OptionData> m_Options = new();
+        [SerializeField] int m_Value;
+        [SerializeField] DropdownEvent m_OnValueChanged = new();
+
+        public List<OptionData> options { get => m_Options; set => m_Options = value; }
+        public DropdownEvent onValueChanged { get => m_OnValueChanged; set => m_OnValueChanged = value; }
+
+        public int value
+        {
+            get => m_Value;
+            set => Set(value, true);
+        }
+
+        public void SetValueWithoutNotify(int input) => Set(input, false);
+
+        public void AddOptions(List<string> options) => m_Options.AddRange(options.Select(o => new OptionData(o)));
+
+        void Set(int input, bool sendCallback)
+        {
+            input = Mathf.Clamp(input, 0, Math.Max(0, m_Options.Count - 1));
+            if (input == m_Value) return;
+            m_Value = input;
+            if (sendCallback) m_OnValueChanged.Invoke(input);
         }
     }
 }

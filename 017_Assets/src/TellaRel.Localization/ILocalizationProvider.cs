@@ -1,0 +1,7 @@
+namespace TellaRel.Localization
+{
+    public interface ILocalizationProvider
+    {
+        string LocalizeText(string key, params object[] args);
+    }
+}
