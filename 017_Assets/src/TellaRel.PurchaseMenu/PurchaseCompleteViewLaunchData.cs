@@ -1,0 +1,9 @@
+using TellaRel.Service;
+
+namespace TellaRel.PurchaseMenu
+{
+    public class PurchaseCompleteViewLaunchData : ScreenLaunchData
+    {
+        public IAPProductType productType;
+    }
+}
