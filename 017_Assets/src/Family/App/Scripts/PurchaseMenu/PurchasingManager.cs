@@ -270,6 +270,11 @@ namespace TellaRel.PurchaseMenu
                     o.OnNext(plan);
                 }
 
+                void OnInvalidReceipt()
+                {
+                    o.OnError(new Exception(plan.planCode + " purchase failed: invalid receipt"));
+                }
+
                 void OnProcessPurchase(PurchaseData data)
                 {
                     Debug.Log("Purchase OnProcessPurchase productId:" + data.iapProductID);
@@ -303,9 +308,11 @@ namespace TellaRel.PurchaseMenu
                     store.onProcessPurchase -= OnProcessPurchase;
                     store.onPurchaseFailed -= OnPurchaseFailed;
                     store.onPurchaseComplete -= OnCompletePurchase;
+                    store.onInvalidReceipt -= OnInvalidReceipt;
                 }
 
                 store.onPurchaseFailed += OnPurchaseFailed;
+                store.onInvalidReceipt += OnInvalidReceipt;
 
                 store.onProcessPurchase += OnProcessPurchase;
                 Debug.Log($"PurchasingManager.Purchase plan.productType {plan.productType}   loginAccess.LoggedInAndSessionNotExpired:" + loginAccess.LoggedInAndSessionNotExpired());

@@ -92,7 +92,7 @@ namespace TellaRel.PurchaseMenu
 
             if (hasFreeTrail)
             {
-                var localizedPricingString = LocalizationUtility.GetLocalizedPricingString(trialProduct.isoCurrencyCode, trialProduct.localizedPriceString);
+                var localizedPricingString = LocalizationUtility.GetLocalizedPricingString(trialProduct.isoCurrencyCode, trialProduct.localizedPriceString, trialProduct.localizedPrice);
                 sellingPointsViewController.Initialize(showCrossButton, localizedPricingString, bundleId);
             }
             else

@@ -441,6 +441,7 @@ namespace TellaRel.PurchaseMenu
 			{
 				googlePlayStoreExtensions.RestoreTransactions(OnTransactionsRestored);
 			}
+			else OnTransactionsRestored(false);
 		}
 
 		/**
