@@ -25,6 +25,12 @@ namespace Ralvania.OAuth
         protected string token_type;
 
         [SerializeField]
+        protected string id_token;
+
+        [SerializeField]
+        protected string device_secret;
+
+        [SerializeField]
         protected long issued_at = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
 
         public AuthorizationToken() { }
@@ -43,5 +49,25 @@ namespace Ralvania.OAuth
         public string RefreshToken => refresh_token;
 
         public DateTime ExpiresAt => DateTimeOffset.FromUnixTimeSeconds(issued_at + expires_in).LocalDateTime;
+
+        // OpenID Connect's id token and the device secret of native SSO, which a token exchange trades for new tokens.
+        public string IdToken => id_token;
+
+        public string DeviceSecret => device_secret;
+
+        /// <summary>
+        /// Takes the tokens of a newer grant for the same session; the id token and device secret stay when it has none.
+        /// </summary>
+        public void Refresh(AuthorizationToken refreshed)
+        {
+            access_token = refreshed.access_token;
+            expires_in = refreshed.expires_in;
+            refresh_token = String.IsNullOrEmpty(refreshed.refresh_token) ? refresh_token : refreshed.refresh_token;
+            scope = refreshed.scope;
+            token_type = refreshed.token_type;
+            issued_at = refreshed.issued_at;
+            id_token = String.IsNullOrEmpty(refreshed.id_token) ? id_token : refreshed.id_token;
+            device_secret = String.IsNullOrEmpty(refreshed.device_secret) ? device_secret : refreshed.device_secret;
+        }
     }
 }

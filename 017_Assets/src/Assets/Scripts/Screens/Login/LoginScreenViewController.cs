@@ -34,7 +34,7 @@ namespace TellaRel.Login
 			Login,
 			Signup,
 			ChooseSignupLoginOrSkip,
-			SharedLoginOnly,
+			SharedLoginOnly,LogInAsStub,RegularLoginOnly,
 		}
 
 		public bool IgnoreBrowserLoginCookie { get; }
@@ -75,7 +75,7 @@ namespace TellaRel.Login
 			switch (loginScreenLaunchData.Action)
 			{
 				
-				case LoginScreenLaunchData.Actions.Login:
+				case LoginScreenLaunchData.Actions.Login:case LoginScreenLaunchData.Actions.LogInAsStub:case LoginScreenLaunchData.Actions.RegularLoginOnly:
 					await ScreenOrientationUtility.ForcePortrait();
 					OnAttemptLoginClick();
 					break;

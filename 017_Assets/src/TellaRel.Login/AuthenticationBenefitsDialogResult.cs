@@ -1,0 +1,9 @@
+namespace TellaRel.Login
+{
+    public enum AuthenticationBenefitsDialogResult
+    {
+        Login,
+        SignUp,
+        Skip
+    }
+}

@@ -1,0 +1,9 @@
+namespace TellaRel.Login
+{
+    public enum AuthenticationChoicesNonSubscriberDialogResult
+    {
+        Login,
+        Signup,
+        Skip
+    }
+}

@@ -1,0 +1,7 @@
+namespace TellaRel
+{
+    public interface IInternetReachabilityProvider
+    {
+        bool IsInternetReachable { get; }
+    }
+}

@@ -1,0 +1,11 @@
+using System;
+
+namespace TellaRel
+{
+    public interface IUserIdProvider
+    {
+        event Action<string> OnUserIdModified;
+
+        string GetUserIdOrDefault();
+    }
+}
