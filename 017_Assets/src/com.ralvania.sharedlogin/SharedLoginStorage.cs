@@ -9,16 +9,13 @@ namespace VALROVIA.RalvaniaSharedLogin
 
         public string GetUsersListJson()
         {
-            if (!UnityEngine.Application.isEditor) // if not in editor
-            {
-                UnityEngine.Debug.LogException(new Exception("Secure Storage not implemented on this platform"));
-            }
-            return ""; //in editor we dont have persistant memory
+            return UnityEngine.PlayerPrefs.GetString(accessGroup + "." + iosStorageKey, "");
         }
 
         public void SetUsersListJson(string jsonString)
         {
-            //Nothing to do
+            UnityEngine.PlayerPrefs.SetString(accessGroup + "." + iosStorageKey, jsonString);
+            UnityEngine.PlayerPrefs.Save();
         }
     }
 }

@@ -133,9 +133,9 @@ namespace TellaRel.Profiles.View
                 spinnerView.SetVisible(false, this);
                 await tellaRelManager.GoToTellaRelLoginMenu(
                     LoginScreenLaunchData.Actions.ChooseSignupLoginOrSkip,
-                    skipLoginIfPossible: false,
-                    canLogoutTemporaryUser: false,
-                    onLoggedIn: () =>
+                    skipSharedLogin: false,
+                    skipWebLogin: false,
+                    onLoginSuccess: () =>
                     {
                         if (tellaRelManager.AccessService.HasAccessToGame)
                         {
@@ -147,7 +147,7 @@ namespace TellaRel.Profiles.View
                             tellaRelManager.GoToPurchaseMenu("No access to game after logout");
                         }
                     },
-                    onCancelOrFail: () =>
+                    onLoginFailed: () =>
                     {
                         Debug.LogError("Login cancelled or failed");
                         SceneTransitioner.Start(async (token, progress) =>
