@@ -73,7 +73,7 @@ namespace Servers.SlackRelay
             byte[] file = null;
             foreach (var (headers, content) in Parts(stream.ToArray(), boundary))
             {
-                var disposition = Regex.Match(headers, "Content-Disposition:[^\r\n]*?name=\"([^\"]*)\"(?:[^\r\n]*?filename=\"([^\"]*)\")?", RegexOptions.IgnoreCase);
+                var disposition = Regex.Match(headers, "Content-Disposition:\\s*form-data;\\s*name=\"?([^\";\r\n]*)\"?(?:;\\s*filename=\"?([^\";\r\n]*)\"?)?", RegexOptions.IgnoreCase);
                 if (!disposition.Success)
                     return Refuse(response, 400, "invalid_part");
                 if (disposition.Groups[2].Success)
