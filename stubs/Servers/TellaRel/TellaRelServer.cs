@@ -82,7 +82,7 @@ namespace Servers.TellaRel
         const int ExpiresIn = 3600;
 
         readonly HttpListener listener = new();
-        readonly string clientId;
+        readonly HashSet<string> clientIds;
         readonly JsonObject plans;
         readonly List<User> users = new();
         readonly List<Video> videos;
@@ -99,11 +99,11 @@ namespace Servers.TellaRel
         readonly Dictionary<string, string> deviceSecrets = new();
         readonly object gate = new();
 
-        /// <summary>Serves the client <paramref name="clientId"/> on http://127.0.0.1:port/; the state is empty, or read from
-        /// the seed file <paramref name="seedPath"/>.</summary>
-        public TellaRelServer(int port, string clientId, string seedPath = null)
+        /// <summary>Serves the OAuth clients <paramref name="clientIds"/> (the app's browser sign-in and its shared login may
+        /// be two) on http://127.0.0.1:port/; the state is empty, or read from the seed file <paramref name="seedPath"/>.</summary>
+        public TellaRelServer(int port, IEnumerable<string> clientIds, string seedPath = null)
         {
-            this.clientId = clientId;
+            this.clientIds = new HashSet<string>(clientIds);
             Seed seed = seedPath == null ? new Seed() : JsonSerializer.Deserialize<Seed>(File.ReadAllText(seedPath), Json);
             plans = seed.Plans ?? new JsonObject();
             users.AddRange(seed.Users.Select(u => new User { Uuid = u.Uuid, Username = u.Username, Name = u.Name, Email = u.Email }));
@@ -307,7 +307,7 @@ namespace Servers.TellaRel
         object Authorize(NameValueCollection query, HttpListenerResponse response)
         {
             string redirectUri = query["redirect_uri"];
-            if (query["client_id"] != clientId || query["response_type"] != "code" || !Uri.TryCreate(redirectUri, UriKind.Absolute, out Uri uri) || uri.Scheme != "http" || !uri.IsLoopback)
+            if (!clientIds.Contains(query["client_id"] ?? "") || query["response_type"] != "code" || !Uri.TryCreate(redirectUri, UriKind.Absolute, out Uri uri) || uri.Scheme != "http" || !uri.IsLoopback)
                 throw new HttpError(400, "invalid_request");
             string state = Uri.EscapeDataString(query["state"] ?? "");
             string separator = redirectUri.Contains('?') ? "&" : "?";
@@ -334,7 +334,7 @@ namespace Servers.TellaRel
 
         object Token(NameValueCollection form)
         {
-            if (form["client_id"] != clientId)
+            if (!clientIds.Contains(form["client_id"] ?? ""))
                 throw new HttpError(401, "invalid_client", 91);
             string user, refreshToken = null;
             switch (form["grant_type"])
@@ -365,16 +365,16 @@ namespace Servers.TellaRel
                 default:
                     throw new HttpError(400, "unsupported_grant_type", 91);
             }
-            return Tokens(user, refreshToken);
+            return Tokens(user, refreshToken, form["client_id"]);
         }
 
-        object Tokens(string user, string refreshToken)
+        object Tokens(string user, string refreshToken, string client)
         {
             if (refreshToken == null)
                 refreshTokens[refreshToken = NewToken()] = user;
             string accessToken = NewToken();
             accessTokens[accessToken] = new Access(refreshToken, user, DateTimeOffset.UtcNow.AddSeconds(ExpiresIn));
-            string idToken = IdToken(user);
+            string idToken = IdToken(user, client);
             string deviceSecret = NewToken();
             idTokens[idToken] = user;
             deviceSecrets[deviceSecret] = user;
@@ -391,11 +391,11 @@ namespace Servers.TellaRel
         }
 
         // An unsigned JWT (RFC 7519 §6) that names the user.
-        string IdToken(string user)
+        string IdToken(string user, string client)
         {
             long now = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
             string header = Base64Url(JsonSerializer.SerializeToUtf8Bytes(new { alg = "none", typ = "JWT" }));
-            string payload = Base64Url(JsonSerializer.SerializeToUtf8Bytes(new { iss = Url, sub = user, aud = clientId, iat = now, exp = now + ExpiresIn, jti = NewToken() }));
+            string payload = Base64Url(JsonSerializer.SerializeToUtf8Bytes(new { iss = Url, sub = user, aud = client, iat = now, exp = now + ExpiresIn, jti = NewToken() }));
             return header + "." + payload + ".";
         }
 
