@@ -28,6 +28,9 @@ namespace UnityEngine
         // The player settings' bundle version and identifier.
         public static string version => "1.0.0";
         public static string identifier => "com.talrelin.bignumbers";
+        public static string productName => "BigNumbers";
+        /// <summary>-1: the platform's default; the simulated frames do not follow it.</summary>
+        public static int targetFrameRate { get; set; } = -1;
         public static string dataPath => AppContext.BaseDirectory;
         public static string streamingAssetsPath => Path.Combine(AppContext.BaseDirectory, "StreamingAssets");
 
@@ -80,6 +83,7 @@ namespace UnityEngine
         {
             openedUrls.Clear();
             absoluteURL = "";
+            targetFrameRate = -1;
         }
     }
 

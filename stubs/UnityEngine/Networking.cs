@@ -49,6 +49,37 @@ namespace UnityEngine.Networking
 
         public static UnityWebRequest Get(string uri) => new(uri, kHttpVerbGET, new DownloadHandlerBuffer(), null);
 
+        /// <summary>40 random letters and digits, as Unity's boundaries are.</summary>
+        public static byte[] GenerateBoundary()
+        {
+            const string characters = "abcdefghijklmnopqrstuvwxyzABCDEFGHIJKLMNOPQRSTUVWXYZ0123456789";
+            var random = new System.Random();
+            return Enumerable.Range(0, 40).Select(_ => (byte)characters[random.Next(characters.Length)]).ToArray();
+        }
+
+        /// <summary>A multipart/form-data body (RFC 7578) of the sections, in Unity's layout.</summary>
+        public static byte[] SerializeFormSections(List<IMultipartFormSection> multipartFormSections, byte[] boundary)
+        {
+            var body = new System.IO.MemoryStream();
+            void Write(string text)
+            {
+                byte[] bytes = System.Text.Encoding.UTF8.GetBytes(text);
+                body.Write(bytes, 0, bytes.Length);
+            }
+            string delimiter = System.Text.Encoding.ASCII.GetString(boundary);
+            foreach (IMultipartFormSection section in multipartFormSections)
+            {
+                Write($"\r\n--{delimiter}\r\n");
+                Write($"Content-Type: {section.contentType ?? "text/plain; encoding=utf-8"}\r\n");
+                Write($"Content-disposition: form-data; name=\"{section.sectionName}\"");
+                if (!string.IsNullOrEmpty(section.fileName)) Write($"; filename=\"{section.fileName}\"");
+                Write("\r\n\r\n");
+                body.Write(section.sectionData, 0, section.sectionData.Length);
+            }
+            Write($"\r\n--{delimiter}--");
+            return body.ToArray();
+        }
+
         public void SetRequestHeader(string name, string value) => requestHeaders[name] = value;
 
         public string GetRequestHeader(string name) => requestHeaders.TryGetValue(name, out string value) ? value : null;
@@ -229,6 +260,44 @@ namespace UnityEngine.Networking
         protected DownloadHandlerScript() { }
 
         protected DownloadHandlerScript(byte[] preallocatedBuffer) { }
+    }
+
+    public interface IMultipartFormSection
+    {
+        string sectionName { get; }
+        byte[] sectionData { get; }
+        string fileName { get; }
+        string contentType { get; }
+    }
+
+    public class MultipartFormDataSection : IMultipartFormSection
+    {
+        public MultipartFormDataSection(string name, string data)
+        {
+            sectionName = name;
+            sectionData = System.Text.Encoding.UTF8.GetBytes(data ?? "");
+        }
+
+        public string sectionName { get; }
+        public byte[] sectionData { get; }
+        public string fileName => null;
+        public string contentType => null;
+    }
+
+    public class MultipartFormFileSection : IMultipartFormSection
+    {
+        public MultipartFormFileSection(string name, byte[] data, string fileName, string contentType)
+        {
+            sectionName = name;
+            sectionData = data;
+            this.fileName = fileName;
+            this.contentType = contentType;
+        }
+
+        public string sectionName { get; }
+        public byte[] sectionData { get; }
+        public string fileName { get; }
+        public string contentType { get; }
     }
 
     /// <summary>Sends a file's content.</summary>

@@ -74,10 +74,11 @@ namespace UnityEngine.Purchasing
 
     public class Product
     {
-        public Product(ProductDefinition definition, ProductMetadata metadata)
+        public Product(ProductDefinition definition, ProductMetadata metadata, string receipt)
         {
             this.definition = definition;
             this.metadata = metadata;
+            this.receipt = receipt;
         }
 
         public ProductDefinition definition { get; }
@@ -204,7 +205,7 @@ namespace UnityEngine.Purchasing
         internal StandInStore(IStoreListener listener, IEnumerable<ProductDefinition> definitions)
         {
             this.listener = listener;
-            products = new ProductCollection(definitions.Select(d => new Product(d, new ProductMetadata("", d.id, "", "USD", 0m))).ToArray());
+            products = new ProductCollection(definitions.Select(d => new Product(d, new ProductMetadata("", d.id, "", "USD", 0m), null)).ToArray());
         }
 
         public ProductCollection products { get; }
@@ -237,7 +238,7 @@ namespace UnityEngine.Purchasing
         {
             Product product = products.WithID(productId);
             if (product != null) InitiatePurchase(product);
-            else Later(() => Fail(new Product(new ProductDefinition(productId, ProductType.Consumable), new ProductMetadata("", "", "", "", 0m)) { availableToPurchase = false }, PurchaseFailureReason.ProductUnavailable, "Unknown product"));
+            else Later(() => Fail(new Product(new ProductDefinition(productId, ProductType.Consumable), new ProductMetadata("", "", "", "", 0m), null) { availableToPurchase = false }, PurchaseFailureReason.ProductUnavailable, "Unknown product"));
         }
 
         public void InitiatePurchase(Product product)

@@ -162,6 +162,8 @@ namespace UnityEngine.SceneManagement
 
         public static Scene GetSceneAt(int index) => new(SceneState.Loaded[index]);
 
+        public static Scene[] GetAllScenes() => SceneState.Loaded.Select(s => new Scene(s)).ToArray();
+
         public static Scene GetSceneByName(string name) => new(SceneState.Loaded.FirstOrDefault(s => s.name == name));
 
         public static void LoadScene(string sceneName) => LoadScene(sceneName, LoadSceneMode.Single);

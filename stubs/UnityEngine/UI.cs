@@ -8,16 +8,32 @@ using UnityEngine.EventSystems;
 
 namespace UnityEngine
 {
-    public sealed class Canvas : Behaviour { }
+    public sealed class Canvas : Behaviour
+    {
+        public float scaleFactor { get; set; } = 1f;
+    }
 
     public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
 
-    /// <summary>What a text's last layout used; nothing is laid out here.</summary>
+    public struct UILineInfo
+    {
+        public int startCharIdx;
+        public int height;
+    }
+
+    /// <summary>What a text's last layout used; nothing is laid out here: a line is a line of the text.</summary>
     public sealed class TextGenerator
     {
-        public TextGenerator(int fontSizeUsedForBestFit) => this.fontSizeUsedForBestFit = fontSizeUsedForBestFit;
+        public TextGenerator(int fontSizeUsedForBestFit, string text = "")
+        {
+            this.fontSizeUsedForBestFit = fontSizeUsedForBestFit;
+            var starts = new List<UILineInfo> { new() { startCharIdx = 0, height = fontSizeUsedForBestFit } };
+            for (int i = text.IndexOf('\n'); i >= 0; i = text.IndexOf('\n', i + 1)) starts.Add(new UILineInfo { startCharIdx = i + 1, height = fontSizeUsedForBestFit });
+            lines = starts;
+        }
 
         public int fontSizeUsedForBestFit { get; }
+        public IList<UILineInfo> lines { get; }
     }
 
     [Serializable]
@@ -420,7 +436,10 @@ namespace UnityEngine.UI
         public int resizeTextMaxSize { get => m_ResizeTextMaxSize; set => m_ResizeTextMaxSize = value; }
 
         /// <summary>Nothing is laid out: the best fit is the font size, up to the maximum.</summary>
-        public TextGenerator cachedTextGenerator => new TextGenerator(Math.Min(m_FontSize, m_ResizeTextMaxSize));
+        public TextGenerator cachedTextGenerator => new TextGenerator(Math.Min(m_FontSize, m_ResizeTextMaxSize), m_Text);
+
+        /// <summary>No font is measured: a glyph is taken as half the font size wide, the width the longest line's.</summary>
+        public float preferredWidth => m_Text.Split('\n').Max(line => line.Length) * m_FontSize * 0.5f;
     }
 
     public class Slider : Selectable
@@ -485,6 +504,9 @@ namespace UnityEngine.UI
         public ScrollRectEvent onValueChanged { get => m_OnValueChanged; set => m_OnValueChanged = value; }
 
         [SerializeField] RectTransform m_Content;
+        [SerializeField] bool m_Vertical = true;
+
+        public bool vertical { get => m_Vertical; set => m_Vertical = value; }
 
         public RectTransform content { get => m_Content; set => m_Content = value; }
 
