@@ -14,7 +14,7 @@ namespace TellaRel.Video
 
         protected override void Launch(ScreenLaunchData screenLaunchData)
         {
-            productVideoSettings = new VideoSettings();
+            productVideoSettings = JsonUtility.FromJson<VideoSettings>(Resources.Load<TextAsset>("VideoSettings").text);
 
             settingForCurrentScreen = productVideoSettings.GetClosestVideoSettingToRatio((float)UnityEngine.Screen.width / UnityEngine.Screen.height);
             Screen.CanvasVideoPlayer.Size = new Vector2Int(settingForCurrentScreen.Width, settingForCurrentScreen.Height);
