@@ -5,7 +5,7 @@ using TalreLin.Net;
 using TellaRel.Login;
 using TellaRel.Service.HttpClients;
 using Ralvania.Profiles.Models;
-using Ralvania;
+using OAuth = Ralvania.OAuth;
 using Newtonsoft.Json;
 using UnityEngine.Networking;
 
