@@ -1,5 +1,6 @@
 using System;
 using UnityEngine;
+using OAuth = Ralvania.OAuth;
 
 namespace TellaRel.Backend
 {
@@ -122,7 +123,7 @@ namespace TellaRel.Backend
             set
             {
                 backendEnvironment = value;
-                if (backendEnvironment != BackendEnvironment.prod)
+                if (backendEnvironment != BackendEnvironment.production)
                 {
                     UpdateEndPoints(backendEnvironment);
                 }

@@ -1,0 +1,10 @@
+using System;
+
+namespace TellaRel.Service
+{
+    [Serializable]
+    public class AuthenticateData
+    {
+        public User user;
+    }
+}

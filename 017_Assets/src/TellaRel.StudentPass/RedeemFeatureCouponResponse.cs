@@ -1,0 +1,10 @@
+using System;
+
+namespace TellaRel.StudentPass
+{
+    [Serializable]
+    public class RedeemFeatureCouponResponse
+    {
+        public FeatureCoupon featureCoupon;
+    }
+}

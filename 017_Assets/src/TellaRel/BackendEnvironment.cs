@@ -1,0 +1,11 @@
+namespace TellaRel
+{
+    public enum BackendEnvironment
+    {
+        production,
+        qa,
+        experimental,
+        stage,
+        stub
+    }
+}
