@@ -2,6 +2,7 @@ using System;
 using Cysharp.Threading.Tasks;
 using TellaRel;
 using Ralvania.Profiles;
+using Ralvania.Profiles.Session;
 using Ralvania.Profiles.Synchronization.State;
 using Ralvania.Synchronization;
 
