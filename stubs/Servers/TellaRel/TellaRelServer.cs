@@ -1,6 +1,6 @@
 // Stand-in for the family app's (TellaRel's) backend on 127.0.0.1: OAuth (browser sign-in, refresh, shared-login token
-// exchange, stub users, revoke), user data with subscriptions, one-time purchases and student passes, family profiles, plans,
-// receipts, student-pass redemption, app reports and video subtitles (HLS playlists and VTT). It keeps its state in memory and
+// exchange, stub users, revoke), user data with subscriptions and student passes, family profiles, plans, receipts (which
+// keep one-time purchases too), student-pass redemption, app reports and video subtitles (HLS playlists and VTT). It keeps its state in memory and
 // starts empty or from a seed file, which holds plans, users and videos only: no subscription, purchase or pass comes from a
 // seed or a start, only from the store purchases and passes that a test adds with the public methods.
 using System;
@@ -460,32 +460,32 @@ namespace Servers.TellaRel
                 user = UserOf(user),
                 subscriptions = user.Subscriptions.Select(s => new
                 {
-                    planCode = s.PlanCode,
                     planName = s.PlanName,
-                    productId = s.ProductId,
+                    planCode = s.PlanCode,
                     valid = s.ExpiresAt > now,
-                    expiresAt = s.ExpiresAt.ToUnixTimeMilliseconds(),
+                    free = false,
                     features = Features(s.Features),
                 }).ToArray(),
-                purchases = user.Purchases.Select(p => new { productId = p.ProductId, features = Features(p.Features) }).ToArray(),
-                featureCoupons = user.Passes.Select(p => new { featureCoupon = Coupon(p.Pass, p.RedeemedAt) }).ToArray(),
+                featureCoupons = user.Passes.Select(p => new
+                {
+                    featureCoupon = Coupon(p.Pass),
+                    redeemedAt = p.RedeemedAt.ToUnixTimeMilliseconds(),
+                    validUntil = p.RedeemedAt.AddDays(p.Pass.Days).ToUnixTimeMilliseconds(),
+                }).ToArray(),
             };
         }
 
         static object[] Features(IEnumerable<string> names) => names.Select(name => (object)new { name }).ToArray();
 
-        static object Coupon(StudentPass pass, DateTimeOffset redeemedAt) => new
+        static object Coupon(StudentPass pass) => new
         {
             id = pass.Id,
             type = "STUDENT_PASS",
-            teacherId = pass.Teacher,
+            features = Features(pass.Features),
             remainingRedemptions = pass.Redemptions - pass.RedeemedBy.Count,
             redemptionLength = pass.Days,
             redemptionUnit = "DAY",
             trial = false,
-            features = Features(pass.Features),
-            redeemedAt = redeemedAt.ToUnixTimeMilliseconds(),
-            expiresAt = redeemedAt.AddDays(pass.Days).ToUnixTimeMilliseconds(),
         };
 
         // A stub user's subscriptions and purchases move to the account they signed up or in with.
@@ -553,7 +553,7 @@ namespace Servers.TellaRel
                 pass.RedeemedBy.Add(caller.Uuid);
                 caller.Passes.Add((pass, DateTimeOffset.UtcNow));
             }
-            return new { featureCoupon = Coupon(pass, caller.Passes.Last(p => p.Pass == pass).RedeemedAt) };
+            return new { featureCoupon = Coupon(pass) };
         }
 
         // The client's body names the user and the product; the store must know the purchase token, and a token belongs
