@@ -117,7 +117,7 @@ namespace TellaRel.Demo
             
             private readonly ICommit commit;
 
-            public Commit(DemoGame.State state) : this(new Synchronization.Commit(state.GetBytes(), GetMetadata(state))) { }
+            public Commit(DemoGame.State state) : this(new Ralvania.Synchronization.Commit(state.GetBytes(), GetMetadata(state))) { }
             public Commit(ICommit commit)
             {
                 this.commit = commit;

@@ -51,7 +51,7 @@ namespace TellaRel.Profiles.Test
 
                 var manager = new ProfileManager(storedProfiles);
                 profileManager = new SyncProfileManager(
-                    stateTransferor: null,
+                    profileStateManagerFactory: null,
                     manager,
                     new ProfileServiceStub(profiles.Where((ProfileStub p) => p.enabled).Select(p => p.profile), 0.1f),
                     new ProfileSynchronizerManager(new ProfileSynchronizerFactoryStub()));
@@ -62,7 +62,7 @@ namespace TellaRel.Profiles.Test
             else
             {
                 profileManager = new SyncProfileManager(
-                    stateTransferor: null,
+                    profileStateManagerFactory: null,
                     new ProfileManager(6),
                     new ProfileServiceStub(profiles.Where((ProfileStub p) => p.enabled).Select(p => p.profile), 0.1f),
                     new ProfileSynchronizerManager(new ProfileSynchronizerFactoryStub()));

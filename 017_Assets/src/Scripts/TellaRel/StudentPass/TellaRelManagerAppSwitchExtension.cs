@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using com.ralvania.familyapp.productdiscovery;
 using TellaRel.DeepLink;
 using UnityEngine;
 using VALROVIA.AppsInstalled;
@@ -32,7 +33,7 @@ namespace TellaRel.StudentPass
                 ralvania.GoTroughParentGate(() =>
                 {
                     OnParentGateVerified(ralvania, item);
-                });
+                }, null);
             }
             else
             {

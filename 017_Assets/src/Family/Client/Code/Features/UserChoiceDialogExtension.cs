@@ -36,7 +36,7 @@ namespace TellaRel.UserDialogSystem
 			});
 		}
 
-		public static IObservable<bool> RequestChoice(this IUserDialogManager manager, string title, string message, string ok, string cancel)
+		public static IObservable<bool> RequestChoice(this IUserDialogManager manager, string title, string message, string ok, string cancel = null)
 		{
 			return manager.Request<bool>(new System.Collections.Generic.Dictionary<string, object>
 			{

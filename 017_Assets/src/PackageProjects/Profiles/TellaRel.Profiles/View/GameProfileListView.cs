@@ -5,7 +5,7 @@ using UnityEngine.UI;
 using valrovia.ViewSystem;
 
 namespace TellaRel.Profiles.View {
-    public class GameProfileListView : View {
+    public class GameProfileListView : valrovia.ViewSystem.View {
         public event GameProfileViewEventHandler OnGameProfileClicked;
         public event Action OnGameProfileCreationRequest;
 

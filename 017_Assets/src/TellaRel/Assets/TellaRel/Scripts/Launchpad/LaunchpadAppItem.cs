@@ -1,4 +1,5 @@
 using System;
+using com.ralvania.familyapp.productdiscovery;
 using UnityEngine;
 
 namespace TellaRel.Launchpad

@@ -5,7 +5,7 @@ using System.Text.RegularExpressions;
 using Cysharp.Threading.Tasks;
 using TalreLin.Analytics;
 using TellaRel.Login;
-using TellaRel.Session;
+using static TellaRel.Session;
 using Ralvania.Profiles;
 using Ralvania.Profiles.Session;
 using UnityEngine;
@@ -309,8 +309,8 @@ namespace TellaRel.StudentPass
 
             tellaRelManager.GoToTellaRelLoginMenu(
                 LoginScreenLaunchData.Actions.ChooseSignupLoginOrSkip,
-                mayClearCurrentUsersJson: true,
-                defaultUnlockWithStudentPass: false,
+                true,
+                false,
                 onSignInComplete,
                 onLoginFailed).Forget();
         }

@@ -77,7 +77,7 @@ namespace TellaRel.StudentPass{
                    { DeepLinkParameters.UserId, this.manager.Session.Data.userId}, 
                 };
                 
-                manager.OpenApp(item,controller.CloseView, useParentGate: useParentGate, extraParams: extraParams);
+                manager.OpenApp(item,controller.CloseView, useParentGate: useParentGate, additionalQueryParams: extraParams);
 
             }
             catch (Exception e)

@@ -1,0 +1,8 @@
+namespace Ralvania.Browser
+{
+    public interface IBrowserDialog
+    {
+        void OpenURL(string url);
+        void Dismiss();
+    }
+}

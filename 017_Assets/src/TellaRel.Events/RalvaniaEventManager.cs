@@ -1,0 +1,6 @@
+namespace TellaRel.Events
+{
+    public class RalvaniaEventManager
+    {
+    }
+}

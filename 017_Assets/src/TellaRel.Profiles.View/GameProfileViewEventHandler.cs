@@ -1,0 +1,4 @@
+namespace TellaRel.Profiles.View
+{
+    public delegate void GameProfileViewEventHandler(ProfileViewData profile);
+}

@@ -1,0 +1,4 @@
+namespace TellaRel
+{
+    public delegate void ParentGateButtonEventHandler(ParentGateButton button);
+}

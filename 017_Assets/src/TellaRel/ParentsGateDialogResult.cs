@@ -1,0 +1,9 @@
+namespace TellaRel
+{
+    public enum ParentsGateDialogResult
+    {
+        AgeVerified,
+        CloseWithoutVerifyingAge,
+        Success = AgeVerified
+    }
+}

@@ -1,0 +1,6 @@
+namespace TellaRel
+{
+    public class ScreenCompletion
+    {
+    }
+}
