@@ -19,6 +19,8 @@ namespace TellaRel.Service
         public IAPProductType productType;
         public IapProductFeature[] features;
         public int discountPercent;
+        public string planIntervalUnit;
+        public int planIntervalLength;
         public string trialIntervalUnit;
         public int trialIntervalLength;
         public float localizedPrice;

@@ -3,7 +3,6 @@ using System.Threading;
 using Cysharp.Threading.Tasks;
 using Ralvania.OAuth;
 using UnityEngine;
-using UnityEngine.Networking;
 
 namespace TellaRel.Service
 {
@@ -66,7 +65,7 @@ namespace TellaRel.Service
             CancellationToken cancellationToken = default)
         {
             var request = RequestBuilder.BuildRequest("POST",
-                $"{userDataEndpoint}/{UnityWebRequest.EscapeURL(sourceUserId)}/migrate/{UnityWebRequest.EscapeURL(destinationUserId)}",
+                $"{userDataEndpoint}/{Uri.EscapeDataString(sourceUserId)}/migrate/{Uri.EscapeDataString(destinationUserId)}",
                 timeout);
             request.SetRequestHeader("Authorization", "Bearer " + sourceUserAccessToken);
             await request.SendWebRequest().WithCancellation(cancellationToken);

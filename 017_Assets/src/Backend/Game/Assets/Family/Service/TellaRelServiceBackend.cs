@@ -672,9 +672,9 @@ namespace TellaRel.Service
                     {
                         case 91:
                             throw new LoginException(
-                                "SharedLoginTokenExchange failed with unknown OAuth error: " + oauthError.error);
+                                "SharedLoginTokenExchange failed with unknown OAuth error: " + oauthError.error, false, false);
                         case 214:
-                            throw new LoginException("Login failed: Invalid device secret");
+                            throw new LoginException("Login failed: Invalid device secret", true, false);
                     }
                 }
                 LogUnityWebRequestException(uwre, "SharedLoginTokenExchange");
@@ -695,7 +695,7 @@ namespace TellaRel.Service
                 return await SharedLoginTokenExchange(idToken, deviceSecret, oauthClientId, retries: retries);
             }
 
-            throw new LoginException("SharedLoginTokenExchange failed");
+            throw new LoginException("SharedLoginTokenExchange failed", false, true);
         }
 
         public void AddXRalvaniaTrackingToHeaders(Dictionary<string, string> headers)

@@ -201,7 +201,7 @@ namespace TellaRel.Profiles
         {
             if (exception is Cysharp.Threading.Tasks.UnityWebRequestException uwrException)
             {
-                var statusCode = (HttpStatusCode)Convert.ToInt32(uwrException.ResponseCode);
+                var statusCode = (System.Net.HttpStatusCode)Convert.ToInt32(uwrException.ResponseCode);
 
                 Debug.LogException(new Exception("Error" + uwrException.Error + " | StatusCode : " + statusCode + " | Description : " + uwrException.Text));
 
