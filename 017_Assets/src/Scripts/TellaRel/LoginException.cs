@@ -29,6 +29,8 @@ namespace TellaRel
         public bool Retryable => retryable;
 
 
+        public LoginException(string message) : base(message) { }
+
         public LoginException(string message, bool exposeMessageToUser, bool retryable) : base(message)
         {
             this.exposeMessageToUser = exposeMessageToUser;
