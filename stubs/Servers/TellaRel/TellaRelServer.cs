@@ -1,8 +1,9 @@
 // Stand-in for the family app's (TellaRel's) backend on 127.0.0.1: OAuth (browser sign-in, refresh, shared-login token
-// exchange, stub users, revoke), user data with subscriptions and student passes, family profiles, plans, receipts (which
-// keep one-time purchases too), student-pass redemption, app reports and video subtitles (HLS playlists and VTT). It keeps its state in memory and
-// starts empty or from a seed file, which holds plans, users and videos only: no subscription, purchase or pass comes from a
-// seed or a start, only from the store purchases and passes that a test adds with the public methods.
+// exchange, revoke), stub users, user data with subscriptions (one-time purchases among them) and student passes, family
+// profiles, plans, receipts, student-pass redemption, app reports and video subtitles (HLS playlists and VTT). It keeps its
+// state in memory and starts empty or from a seed file, which holds plans, users and videos only: no subscription, purchase
+// or pass comes from a seed or a start, only from what a test adds with the public methods (a subscription, a purchase that
+// the store knows, so that its receipt is valid, a teacher's student pass).
 using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
@@ -44,7 +45,6 @@ namespace Servers.TellaRel
         }
 
         public record Subscription(string PlanCode, string PlanName, string ProductId, IReadOnlyList<string> Features, DateTimeOffset ExpiresAt);
-        public record Purchase(string ProductId, IReadOnlyList<string> Features);
         public record StudentPass(string Id, string Teacher, string Token, IReadOnlyList<string> Features, int Redemptions, int Days, List<string> RedeemedBy);
         public record Receipt(string Platform, string UserId, string ProductId, string PackageName, string PurchaseToken, bool NonConsumable);
         public record AppReport(string UserId, string ProfileId, string BundleId, string Json);
@@ -57,7 +57,6 @@ namespace Servers.TellaRel
             public string Email { get; set; }
             public bool Stub { get; set; }
             public List<Subscription> Subscriptions { get; } = new();
-            public List<Purchase> Purchases { get; } = new();
             /// <summary>The student passes this user redeemed, with the time each was redeemed.</summary>
             public List<(StudentPass Pass, DateTimeOffset RedeemedAt)> Passes { get; } = new();
             public List<JsonObject> Family { get; } = new();
@@ -117,7 +116,7 @@ namespace Servers.TellaRel
         public string Url { get; }
 
         /// <summary>The user (uuid or username) who signs in at the authorize endpoint, as if they typed their password in the
-        /// browser; at the sign-up page (authorize?signup=true) a new user of that username is made. Null refuses the sign-in.</summary>
+        /// browser; at the sign-up page (authorize?mode=signup) a new user of that username is made. Null refuses the sign-in.</summary>
         public string SignInUser { get; set; }
 
         public void Dispose() => listener.Close();
@@ -233,6 +232,8 @@ namespace Servers.TellaRel
                 return Revoke(Form(request));
             if (Is("GET plans"))
                 return new { content = plans };
+            if (Is("POST users/stub"))
+                return CreateStubUser(Form(request));
             if (Is("GET users/available"))
                 return UsernameAvailable(request.Headers["X-Ralvania-User-Identifier"]);
             if (Is("POST receipts"))
@@ -255,8 +256,8 @@ namespace Servers.TellaRel
                 return new { user = UserOf(caller) };
             if (Is("GET users/*/data"))
                 return UserData(Self(caller, id[0]));
-            if (Is("POST users/*/migrate"))
-                return Migrate(Self(caller, id[0]), Read<MigrateRequest>(request).DestinationUserId);
+            if (Is("POST users/*/migrate/*"))
+                return Migrate(Self(caller, id[0]), id[1]);
             if (Is("GET users/*/family"))
                 return new { profiles = Self(caller, id[0]).Family };
             if (Is("POST users/*/family"))
@@ -293,11 +294,6 @@ namespace Servers.TellaRel
             return true;
         }
 
-        class MigrateRequest
-        {
-            public string DestinationUserId { get; set; }
-        }
-
         class ProfileRequest
         {
             public string Nickname { get; set; }
@@ -312,7 +308,7 @@ namespace Servers.TellaRel
             string state = Uri.EscapeDataString(query["state"] ?? "");
             string separator = redirectUri.Contains('?') ? "&" : "?";
             User user = SignInUser == null ? null : users.FirstOrDefault(u => !u.Stub && (u.Uuid == SignInUser || u.Username == SignInUser));
-            if (query["signup"] == "true" && SignInUser != null)
+            if (query["mode"] == "signup" && SignInUser != null)
             {
                 if (user != null)
                 {
@@ -356,16 +352,22 @@ namespace Servers.TellaRel
                     if (!deviceSecrets.TryGetValue(form["actor_token"] ?? "", out string owner) || owner != user)
                         throw new HttpError(400, "invalid_grant", 214);
                     break;
-                // A new stub user: an account of the device alone, with no access, until they sign in or sign up.
-                case "urn:x-oath:params:oauth:grant-type:stub-user":
-                    var stub = new User { Uuid = Guid.NewGuid().ToString(), Stub = true };
-                    users.Add(stub);
-                    user = stub.Uuid;
-                    break;
                 default:
                     throw new HttpError(400, "unsupported_grant_type", 91);
             }
             return Tokens(user, refreshToken, form["client_id"]);
+        }
+
+        // A new stub user (an account of the device alone, with no access) and a code for its tokens, as the browser would get.
+        object CreateStubUser(NameValueCollection form)
+        {
+            if (!clientIds.Contains(form["client_id"] ?? ""))
+                throw new HttpError(401, "invalid_client", 91);
+            var stub = new User { Uuid = Guid.NewGuid().ToString(), Stub = true };
+            users.Add(stub);
+            string code = NewToken();
+            codes[code] = new Grant(form["redirect_uri"], null, null, "public", stub.Uuid);
+            return new { uuid = stub.Uuid, code };
         }
 
         object Tokens(string user, string refreshToken, string client)
@@ -484,11 +486,11 @@ namespace Servers.TellaRel
             features = Features(pass.Features),
             remainingRedemptions = pass.Redemptions - pass.RedeemedBy.Count,
             redemptionLength = pass.Days,
-            redemptionUnit = "DAY",
+            redemptionUnit = "DAYS",
             trial = false,
         };
 
-        // A stub user's subscriptions and purchases move to the account they signed up or in with.
+        // A stub user's subscriptions (one-time purchases among them) move to the account they signed up or in with.
         object Migrate(User stub, string destinationUserId)
         {
             if (!stub.Stub)
@@ -497,11 +499,9 @@ namespace Servers.TellaRel
             if (destination.Stub)
                 throw new HttpError(400, $"{destination.Uuid} is a stub user");
             destination.Subscriptions.AddRange(stub.Subscriptions);
-            destination.Purchases.AddRange(stub.Purchases);
             foreach (var owner in purchaseOwners.Where(o => o.Value == stub.Uuid).ToList())
                 purchaseOwners[owner.Key] = destination.Uuid;
             stub.Subscriptions.Clear();
-            stub.Purchases.Clear();
             return UserData(destination);
         }
 
@@ -576,7 +576,7 @@ namespace Servers.TellaRel
                 purchaseOwners[purchaseToken] = user.Uuid;
                 JsonObject plan = Plan(productId);
                 if (nonConsumable)
-                    user.Purchases.Add(new Purchase(productId, plan == null ? new List<string>() : FeatureNames(plan)));
+                    user.Subscriptions.Add(new Subscription(productId, productId, productId, plan == null ? new List<string>() : FeatureNames(plan), DateTimeOffset.MaxValue));
                 else if (plan != null)
                     user.Subscriptions.Add(SubscriptionOf(plan, productId, Days(plan)));
                 else
