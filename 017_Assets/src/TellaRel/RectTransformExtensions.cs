@@ -9,6 +9,11 @@ namespace TellaRel
             rectTransform.offsetMax = new Vector2(rectTransform.offsetMax.x, -top);
         }
 
+        public static float GetTop(this RectTransform rectTransform)
+        {
+            return -rectTransform.offsetMax.y;
+        }
+
         public static void SetBottom(this RectTransform rectTransform, float bottom)
         {
             rectTransform.offsetMin = new Vector2(rectTransform.offsetMin.x, bottom);

@@ -105,7 +105,7 @@ namespace TellaRel.Profiles {
         protected abstract IFactory<IProfile, IProfileStateManager> ResolveProfileStateManagerFactory();
 
         protected virtual ProfileManagerState ResolveInitialState() {
-            return initialState = initialState ?? (storage.HasKey(ProfileManagerStorer.storageKey) ? JsonUtility.FromJson<ProfileManagerState>(storage.GetString(ProfileManagerStorer.storageKey, "")) : new ProfileManagerState());
+            return initialState = initialState ?? (storage.HasKey(profileManagerStorageKey) ? JsonUtility.FromJson<ProfileManagerState>(storage.GetString(profileManagerStorageKey, "")) : new ProfileManagerState());
         }
 
         protected virtual IProfileSessionManager ResolveProfileSessionManager() {

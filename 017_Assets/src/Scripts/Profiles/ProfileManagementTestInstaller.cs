@@ -44,9 +44,9 @@ namespace TellaRel.Profiles.Test
                     persistence.DeleteAll();
                 }
 
-                var storedProfiles = persistence.HasKey(ProfileManagerStorer.storageKey)
+                var storedProfiles = persistence.HasKey(Ralvania.Profiles.ProfileManagerStorer.storageKey)
                     ? JsonUtility.FromJson<ProfileManagerState>(
-                        persistence.GetString(ProfileManagerStorer.storageKey)).profiles
+                        persistence.GetString(Ralvania.Profiles.ProfileManagerStorer.storageKey)).profiles
                     : Enumerable.Empty<Profile>();
 
                 var manager = new ProfileManager(storedProfiles);
