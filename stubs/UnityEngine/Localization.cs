@@ -86,8 +86,9 @@ namespace UnityEngine.Localization
         public string TableReference { get => m_TableReference; set => m_TableReference = value; }
         public string TableEntryReference { get => m_TableEntryReference; set => m_TableEntryReference = value; }
         public IList<object> Arguments { get; set; }
+        public bool IsEmpty => string.IsNullOrEmpty(m_TableReference) && string.IsNullOrEmpty(m_TableEntryReference);
 
-        /// <summary>A handler gets the text at once, and again whenever the locale changes or RefreshString is called.</summary>
+        /// <summary>A handler gets the text at once, and again whenever the locale changes or RefreshString is called (an empty reference has none).</summary>
         public event ChangeHandler StringChanged
         {
             add
@@ -95,7 +96,7 @@ namespace UnityEngine.Localization
                 bool first = changed == null;
                 changed += value;
                 if (first) LocalizationSettings.SelectedLocaleChanged += OnLocaleChanged;
-                value(GetLocalizedString());
+                if (!IsEmpty) value(GetLocalizedString());
             }
             remove
             {
@@ -108,7 +109,7 @@ namespace UnityEngine.Localization
 
         public bool RefreshString()
         {
-            if (changed == null) return false;
+            if (changed == null || IsEmpty) return false;
             changed(GetLocalizedString());
             return true;
         }

@@ -111,7 +111,7 @@ namespace TellaRel
                 shortDate = shortDate.Replace("Y", "").TrimStart('/').TrimEnd('/');
             }
 
-            shortDate = shortDate.Replace("/", " ");
+            shortDate = shortDate.Replace("/", " ").Replace(".", " ").Trim();
 
             if (shortDate.Contains("MM"))
             {
