@@ -124,7 +124,8 @@ namespace UnityEngine.Networking
                 }
                 foreach (var header in requestHeaders)
                 {
-                    if (!message.Headers.TryAddWithoutValidation(header.Key, header.Value)) message.Content?.Headers.TryAddWithoutValidation(header.Key, header.Value);
+                    // A content header set on the request (Content-Type) wins over the upload handler's, as in Unity.
+                    if (!message.Headers.TryAddWithoutValidation(header.Key, header.Value) && message.Content?.Headers.Remove(header.Key) != null) message.Content.Headers.TryAddWithoutValidation(header.Key, header.Value);
                 }
                 using HttpResponseMessage response = await client.SendAsync(message, cancellationToken);
                 byte[] body = await response.Content.ReadAsByteArrayAsync(cancellationToken);
