@@ -44,12 +44,12 @@ namespace Servers.TellaRel
             public List<Video> Videos { get; set; } = new();
         }
 
-        public record Subscription(string PlanCode, string PlanName, string ProductId, IReadOnlyList<string> Features, DateTimeOffset ExpiresAt);
-        public record StudentPass(string Id, string Teacher, string Token, IReadOnlyList<string> Features, int Redemptions, int Days, List<string> RedeemedBy);
+        record Subscription(string PlanCode, string PlanName, string ProductId, IReadOnlyList<string> Features, DateTimeOffset ExpiresAt);
+        record StudentPass(string Id, string Teacher, string Token, IReadOnlyList<string> Features, int Redemptions, int Days, List<string> RedeemedBy);
         public record Receipt(string Platform, string UserId, string ProductId, string PackageName, string PurchaseToken, bool NonConsumable);
         public record AppReport(string UserId, string ProfileId, string BundleId, string Json);
 
-        public class User
+        sealed class User
         {
             public string Uuid { get; set; }
             public string Username { get; set; }
@@ -121,10 +121,10 @@ namespace Servers.TellaRel
 
         public void Dispose() => listener.Close();
 
-        /// <summary>The user with this uuid or username, or null.</summary>
-        public User FindUser(string idOrName)
+        /// <summary>The uuid of the user with this username, or null.</summary>
+        public string UserId(string username)
         {
-            lock (gate) return users.FirstOrDefault(u => u.Uuid == idOrName || u.Username == idOrName);
+            lock (gate) return users.FirstOrDefault(u => u.Username == username)?.Uuid;
         }
 
         public IReadOnlyList<Receipt> Receipts
