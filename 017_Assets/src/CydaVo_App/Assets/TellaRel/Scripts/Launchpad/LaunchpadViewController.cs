@@ -93,6 +93,7 @@ namespace TellaRel.Launchpad
             Screen.OnDownload += Download;
             Screen.OnUnlockApp += UnlockApp;
             Screen.OnUnlockAllApps += UnlockAllApps;
+            Screen.OnProfileSelected += Manager.GoToProfileMenu;
         }
 
         private void Unsubscribe()
@@ -101,6 +102,7 @@ namespace TellaRel.Launchpad
             Screen.OnDownload -= Download;
             Screen.OnUnlockApp -= UnlockApp;
             Screen.OnUnlockAllApps -= UnlockAllApps;
+            Screen.OnProfileSelected -= Manager.GoToProfileMenu;
         }
 
         private void OnDestroy()
