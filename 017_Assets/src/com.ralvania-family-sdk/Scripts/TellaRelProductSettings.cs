@@ -108,7 +108,7 @@ namespace TellaRel
             internal set => backendSettings.BackendEnvironment = value;
         }
         public string GoogleAuthIOSReverseClientId => googleAuthIOSReverseClientId;
-        public string AmplitudeAPIKey => BackendEnvironment == BackendEnvironment.Production
+        public string AmplitudeAPIKey => BackendEnvironment == BackendEnvironment.production
             ? amplitudeProductionAPIKey
             : amplitudeExperimentalAPIKey;
         public bool QuickGameProfileOnFocusEnabled => quickGameProfileOnFocusEnabled;
