@@ -9,13 +9,16 @@ namespace VALROVIA.RalvaniaSharedLogin
 
         public string GetUsersListJson()
         {
-            return UnityEngine.PlayerPrefs.GetString(accessGroup + "." + iosStorageKey, "");
+            if (!UnityEngine.Application.isEditor) // if not in editor
+            {
+                UnityEngine.Debug.LogException(new Exception("Secure Storage not implemented on this platform"));
+            }
+            return ""; //in editor we dont have persistant memory
         }
 
         public void SetUsersListJson(string jsonString)
         {
-            UnityEngine.PlayerPrefs.SetString(accessGroup + "." + iosStorageKey, jsonString);
-            UnityEngine.PlayerPrefs.Save();
+            //Nothing to do
         }
     }
 }

@@ -24,7 +24,7 @@ namespace TellaRel.Profiles {
 
         public override async UniTask<IProfile> SynchronizedCreate(string nickname, CancellationToken cancellationToken = default(CancellationToken)) {
             var profile = await service.Create(nickname, cancellationToken);
-            if (Count == 0 && profileStateManagerFactory != null) {
+            if (Count == 0) {
                 new ProfileAutoStateTransferor(profileStateManagerFactory).TryAutoStateTransfer(profile);
             }
             Add(profile);

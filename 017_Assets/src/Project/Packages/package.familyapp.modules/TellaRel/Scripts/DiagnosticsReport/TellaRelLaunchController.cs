@@ -232,7 +232,7 @@ namespace TellaRel
 
             if (manager.StudentPassController.LaunchIsPending)
             {
-                manager.StudentPassController.ConfirmStudentPassUserIsSignedIn(onSuccess: this.Next, onSkip: this.Next);
+                manager.StudentPassController.ConfirmStudentPassUserIsSignedIn(this.Next, this.Next);
                 return;
             }
 
