@@ -111,7 +111,7 @@ namespace TellaRel.PurchaseMenu
                     Manager.LocalizeText("generic_error_unexpected_title"),
                     Manager.LocalizeText("generic_error_unexpected_message"),
                     Manager.LocalizeText("ok"))
-                .Subscribe()
+                .Subscribe(_ => { }, Debug.LogException)
                 .AddTo(this);
         }
 
