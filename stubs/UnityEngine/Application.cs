@@ -73,6 +73,9 @@ namespace UnityEngine
             deepLinkActivated?.Invoke(url);
         }
 
+        /// <summary>Whether the device is online: the host sets it (Host.SetOnline).</summary>
+        public static NetworkReachability internetReachability { get; internal set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
+
         public static void Quit() => Host.Quit();
 
         internal static void RaiseQuitting() => quitting?.Invoke();
@@ -84,7 +87,15 @@ namespace UnityEngine
             openedUrls.Clear();
             absoluteURL = "";
             targetFrameRate = -1;
+            internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
         }
+    }
+
+    public enum NetworkReachability
+    {
+        NotReachable,
+        ReachableViaCarrierDataNetwork,
+        ReachableViaLocalAreaNetwork
     }
 
     public static class Time

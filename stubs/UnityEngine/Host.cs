@@ -170,6 +170,9 @@ namespace UnityEngine
         /// <summary>The OS hands the application a deep link: before the code reads it, the launch URL; later, a link while running.</summary>
         public static void OpenDeepLink(string url) => Application.ActivateDeepLink(url);
 
+        /// <summary>The device goes offline or online again.</summary>
+        public static void SetOnline(bool online) => Application.internetReachability = online ? NetworkReachability.ReachableViaLocalAreaNetwork : NetworkReachability.NotReachable;
+
         public static void Pause(bool paused) => Engine.Broadcast("OnApplicationPause", paused);
 
         public static void Focus(bool focused) => Engine.Broadcast("OnApplicationFocus", focused);
