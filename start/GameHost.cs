@@ -24,6 +24,8 @@ namespace Start
             Host.RegisterResource("BigNumbers/ProfileStateManagerInstaller", ScriptableObject.CreateInstance<StateManagerInstaller>());
             Host.RegisterResource("BigNumbers/ProfileSessionStartCommand", SceneCommand.Create("ScIntroPuzzle"));
             Host.RegisterResource("BigNumbers/ProfileQuitCommand", SceneCommand.Create("MainMenu"));
+            Host.RegisterResource("BigNumbers/StartGameCommand", SceneCommand.Create("ScIntroPuzzle"));
+            Host.RegisterResource("BigNumbers/LoadGameSettingsMenuCommand", SceneCommand.Create("TellaRelGameMenu"));
         }
 
         /// <summary>Each profile's state, as the game last saved or a sync restored it.</summary>

@@ -8,10 +8,11 @@ namespace Start
 {
     public static class Products
     {
-        static readonly Dictionary<string, (string firstScene, Action registerScenes, bool servers)> products = new()
+        static readonly Dictionary<string, (string firstScene, Action registerScenes, Action<string> servers)> products = new()
         {
-            ["game"] = ("ScIntroPuzzle", Scenes.RegisterGame, false),
-            ["account"] = ("ScLoginAccess", Scenes.RegisterAccount, true),
+            ["game"] = ("ScIntroPuzzle", Scenes.RegisterGame, null),
+            ["account"] = ("ScLoginAccess", Scenes.RegisterAccount, Servers.Start),
+            ["family"] = ("TellaRelIntro", Scenes.RegisterFamily, Servers.StartFamily),
         };
 
         public static IEnumerable<string> Names => products.Keys;
@@ -22,8 +23,8 @@ namespace Start
         /// boots the engine, creates the ProjectContext and loads the product's first scene.</summary>
         public static void Boot(string product, string seedPath = null)
         {
-            (string firstScene, Action registerScenes, bool servers) = products[product];
-            if (servers) Servers.Start(seedPath);
+            (string firstScene, Action registerScenes, Action<string> servers) = products[product];
+            servers?.Invoke(seedPath);
             Host.RegisterResource("ProjectContext", Host.Asset(() => new GameObject("ProjectContext", typeof(ProjectContext))));
             // After the engine's reset, so that the prefabs and the scenes load the same assets (Resources' cache is reset at boot).
             Host.Boot(firstScene, () =>

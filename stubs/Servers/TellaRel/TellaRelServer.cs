@@ -115,6 +115,9 @@ namespace Servers.TellaRel
 
         public string Url { get; }
 
+        /// <summary>An access token (token, user id) was issued: the profiles' cloud storage takes the same bearer tokens.</summary>
+        public event Action<string, string> TokenIssued;
+
         /// <summary>The user (uuid or username) who signs in at the authorize endpoint, as if they typed their password in the
         /// browser; at the sign-up page (authorize?mode=signup) a new user of that username is made. Null refuses the sign-in.</summary>
         public string SignInUser { get; set; }
@@ -376,6 +379,7 @@ namespace Servers.TellaRel
                 refreshTokens[refreshToken = NewToken()] = user;
             string accessToken = NewToken();
             accessTokens[accessToken] = new Access(refreshToken, user, DateTimeOffset.UtcNow.AddSeconds(ExpiresIn));
+            TokenIssued?.Invoke(accessToken, user);
             string idToken = IdToken(user, client);
             string deviceSecret = NewToken();
             idTokens[idToken] = user;

@@ -1,0 +1,112 @@
+// The scene stand-ins of the family app (017): "TellaRelIntro" with the manager that the other scenes find (its spinner,
+// dialogs and composition root) and the launch controller, and the scenes that the manager loads, each with the root
+// component that the code names for it and the screens under it; the game's first scene stays empty until the game comes in.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using com.ralvania.familyapp.productdiscovery;
+using TalreLin.Views.Spinners;
+using TellaRel;
+using TellaRel.BrowserDialog;
+using TellaRel.GameProfiles;
+using TellaRel.Launchpad;
+using TellaRel.Login;
+using TellaRel.PurchaseMenu;
+using TellaRel.StudentPass;
+using TellaRel.Testing;
+using TellaRel.UserDialogSystem;
+using UnityEngine;
+using UnityEngine.Localization.Settings;
+using valrovia.ViewSystem;
+
+namespace Start
+{
+    public static partial class Scenes
+    {
+        public static void RegisterFamily()
+        {
+            GameHost.Register();
+            LocalizationSettings.StartupLocaleSelectors.Insert(0, new TellaRelSystemLocaleSelector());
+            Host.RegisterScene("TellaRelIntro", IntroScene);
+            Host.RegisterScene("TellaRelLoginMenu", () => Root<TellaRelLoginMenuController>("LoginMenu"));
+            Host.RegisterScene("TellaRelGameMenu", () => Root<TellaRelProfileMenuController>("GameMenu"));
+            Host.RegisterScene("TellaRelQuickGameMenu", () => Root<TellaRelQuickGameMenuController>("QuickGameMenu"));
+            Host.RegisterScene("TellaRelPurchaseMenu", () => Root<TellaRelPurchaseController>("PurchaseMenu"));
+            Host.RegisterScene("TellaRelLaunchpad", () => Set(Root<TellaRelLaunchpadController>("Launchpad").GetComponentInChildren<LaunchpadViewController>(true), "appItems", Apps<LaunchpadAppItem>()));
+            Host.RegisterScene("RalvaniaStudentPassMenu", () => Set(Root<RalvaniaStudentPassViewController>("StudentPassMenu"), "apps", Apps<AppStudentPassItem>()));
+            Host.RegisterScene("TellaRelTestConfiguration", () => Set(Root<TestConfigurationView>("TestConfiguration"), "testSettings", ScriptableObject.CreateInstance<TestSettings>()));
+            Host.RegisterScene("ScIntroPuzzle", () => { });
+        }
+
+        // The manager (kept across scenes once the composition root has run) and the launch controller that drives it.
+        static void IntroScene()
+        {
+            MainCamera();
+            var managerObject = Object("TellaRelManager");
+            var manager = managerObject.AddComponent<TellaRelManager>();
+            Set(manager, "spinnerView", Add<SpinnerView>("Spinner", managerObject.transform));
+            Set(manager, "userDialogManager", Wire(Add<UserDialogManager>("Dialogs", managerObject.transform), 4, Family));
+            foreach (Type provider in new[] { typeof(UserChoiceDialogProvider), typeof(ParentsGateDialogProvider), typeof(BrowserDialogProvider), typeof(AuthenticationBenefitsDialogProvider),
+                         typeof(AuthenticationChoicesSubscriberDialogProvider), typeof(AuthenticationChoicesNonSubscriberDialogProvider) })
+            {
+                Wire((Component)Object(provider.Name, managerObject.transform.Find("Dialogs")).AddComponent(provider), 3, Family);
+            }
+            var unaffected = ScriptableObject.CreateInstance<QuickMenuLauncherUnaffectedScenes>();
+            unaffected.scenes = new List<string>();
+            Set(managerObject.AddComponent<QuickGameProfileMenuLauncher>(), "tellaRelUnaffectedScenes", unaffected);
+            managerObject.AddComponent<TellaRelBootstrap>();
+            Add<TellaRelLaunchController>("LaunchController", null);
+        }
+
+        // A scene's root component on its canvas, with what it references.
+        static T Root<T>(string name) where T : Component
+        {
+            MainCamera();
+            return Wire(Add<T>(name, Object("Canvas").transform), 5, Family);
+        }
+
+        // What a family scene holds where a field names an abstract type or a screen: a screen controller gets the view
+        // of the type it is made for, faded out until the flow shows it; a dialog template, the dialog that its provider shows.
+        static Component Family(Type type, Transform at)
+        {
+            if (typeof(TellaRel.ScreenController).IsAssignableFrom(type))
+            {
+                Type concrete = type == typeof(TellaRel.ScreenController) ? ScreenFor(at.name) : type;
+                var controller = (TellaRel.ScreenController)at.gameObject.AddComponent(concrete);
+                Type viewType = typeof(View);
+                for (Type t = concrete; t != null; t = t.BaseType)
+                {
+                    if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(TellaRel.ScreenController<>)) viewType = t.GetGenericArguments()[0];
+                }
+                var view = (View)Object("Screen", at).AddComponent(viewType);
+                view.gameObject.AddComponent<Canvas>();
+                view.gameObject.AddComponent<CanvasGroup>();
+                view.gameObject.AddComponent<CanvasGroupViewAnimator>();
+                view.InvisibleOnStart = true;
+                Set(controller, "screen", Wire(view, 4, Family));
+                return controller;
+            }
+            if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(UserDialog<>))
+            {
+                Type dialog = typeof(UserChoiceDialog).Assembly.GetTypes().Single(t => !t.IsAbstract && type.IsAssignableFrom(t) && t.BaseType == type);
+                return at.gameObject.AddComponent(dialog);
+            }
+            return null;
+        }
+
+        // The screens that the scenes name by field: loading, login and the profile screen.
+        static Type ScreenFor(string field) => field switch
+        {
+            "LoadingScreen" => typeof(LoadingScreenViewController),
+            "LoginScreen" => typeof(LoginScreenViewController),
+            _ => typeof(GameProfileScreenController),
+        };
+
+        // The apps that the launchpad and the student-pass menu list: this one and the reading app.
+        static List<T> Apps<T>() where T : AppItem, new() => new()
+        {
+            new T { IOSBundleId = "com.talrelin.bignumbers", AndroidPackageName = "com.talrelin.bignumbers", DeepLink = "bignumbers://", FeatureName = "bignumbers" },
+            new T { IOSBundleId = "com.ralvania.read", AndroidPackageName = "com.ralvania.read", DeepLink = "ralvaniaread://", FeatureName = "read" },
+        };
+    }
+}
