@@ -27,11 +27,12 @@ namespace Start
         {
             GameHost.Register();
             LocalizationSettings.StartupLocaleSelectors.Insert(0, new TellaRelSystemLocaleSelector());
+            Host.RegisterResource("SceneTransitioner", Host.Asset(() => Wire(new GameObject("SceneTransitioner").AddComponent<SceneTransitioner>())));
             Host.RegisterScene("TellaRelIntro", IntroScene);
             Host.RegisterScene("TellaRelLoginMenu", () => Root<TellaRelLoginMenuController>("LoginMenu"));
             Host.RegisterScene("TellaRelGameMenu", () => Root<TellaRelProfileMenuController>("GameMenu"));
             Host.RegisterScene("TellaRelQuickGameMenu", () => Root<TellaRelQuickGameMenuController>("QuickGameMenu"));
-            Host.RegisterScene("TellaRelPurchaseMenu", () => Root<TellaRelPurchaseController>("PurchaseMenu"));
+            Host.RegisterScene("TellaRelPurchaseMenu", PurchaseMenuScene);
             Host.RegisterScene("TellaRelLaunchpad", () => Set(Root<TellaRelLaunchpadController>("Launchpad").GetComponentInChildren<LaunchpadViewController>(true), "appItems", Apps<LaunchpadAppItem>()));
             Host.RegisterScene("RalvaniaStudentPassMenu", () => Set(Root<RalvaniaStudentPassViewController>("StudentPassMenu"), "apps", Apps<AppStudentPassItem>()));
             Host.RegisterScene("TellaRelTestConfiguration", () => Set(Root<TestConfigurationView>("TestConfiguration"), "testSettings", ScriptableObject.CreateInstance<TestSettings>()));
@@ -57,6 +58,27 @@ namespace Start
             managerObject.AddComponent<TellaRelBootstrap>();
             Add<TellaRelLaunchController>("LaunchController", null);
         }
+
+        // The paywall, with the selling points that it shows for this app.
+        static void PurchaseMenuScene()
+        {
+            var menu = Root<TellaRelPurchaseController>("PurchaseMenu");
+            Set(menu.GetComponentInChildren<ChoosePlanView>(true), "PurchaseOptionPrefab", Prefab<PurchaseOption>());
+            Set(menu.GetComponentInChildren<PurchaseFlowController>(true), "Icons", new List<AppIcon> { new() { bundleId = Application.identifier } });
+            var sellingPoints = menu.GetComponentInChildren<SellingPointsView>(true);
+            Set(sellingPoints, "Apps", new List<SellingPointsView.AppInfo>
+            {
+                new()
+                {
+                    bundleId = Application.identifier, HeroText = "purchase_menu_hero_bignumbers",
+                    USPs = new() { new() { Header = "purchase_menu_usp_count_header", Text = "purchase_menu_usp_count_text" }, new() { Header = "purchase_menu_usp_profiles_header", Text = "purchase_menu_usp_profiles_text" } },
+                },
+            });
+            Set(sellingPoints, "USPPrefab", Prefab<USPElement>());
+        }
+
+        // A prefab that the scene names by its object: the component that the code takes from its copies.
+        static GameObject Prefab<T>() where T : Component => Host.Asset(() => Wire(new GameObject(typeof(T).Name).AddComponent<T>())).gameObject;
 
         // A scene's root component on its canvas, with what it references.
         static T Root<T>(string name) where T : Component
