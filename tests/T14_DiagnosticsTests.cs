@@ -1,0 +1,34 @@
+using Cysharp.Threading.Tasks;
+using Start;
+using UnityEngine;
+using Xunit;
+
+namespace Tests
+{
+    public class T14_DiagnosticsTests
+    {
+        [Fact]
+        public void T14_Diagnostics_ConfirmedReportReachesTheServer_AndTheUserIsTold()
+        {
+            Family.Boot();
+            Family.Manager.DiagnosticsManager.SendReportWithUserDialog("The basket froze").Forget();
+            Host.RunFrames(30);
+            FamilyDialogs.Tap("okButton");
+
+            Assert.True(Host.RunUntil(() => Start.Servers.Diagnostics.Reports.Count == 1 && FamilyDialogs.Shown != null, 600));
+            Assert.Equal("The basket froze", Start.Servers.Diagnostics.Reports[0].Message);
+            Assert.Equal("The report was sent. Thank you!", FamilyDialogs.Message);
+        }
+
+        [Fact]
+        public void T14_Diagnostics_DeclinedSendsNothing()
+        {
+            Family.Boot();
+            Family.Manager.DiagnosticsManager.SendReportWithUserDialog("never sent").Forget();
+            Host.RunFrames(30);
+            FamilyDialogs.Tap("cancelButton", 120);
+
+            Assert.Empty(Start.Servers.Diagnostics.Reports);
+        }
+    }
+}
