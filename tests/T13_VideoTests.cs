@@ -34,5 +34,14 @@ namespace Tests
             Assert.Equal("One", parser.GetForTime(1.2).Text);
             Assert.Equal("Three", parser.GetForTime(5.5).Text);
         }
+
+        [Fact]
+        public void T13_VttParser_KeepsACueWithSettingsAfterItsTime()
+        {
+            var parser = new VTTParser();
+            parser.LoadFromString("WEBVTT\n\n00:01.000 --> 00:03.000 align:start line:90%\nUnten links\n");
+
+            Assert.Equal("Unten links", parser.GetForTime(2).Text);
+        }
     }
 }

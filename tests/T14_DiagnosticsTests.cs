@@ -30,5 +30,17 @@ namespace Tests
 
             Assert.Empty(Start.Servers.Diagnostics.Reports);
         }
+
+        [Fact]
+        public void T14_Diagnostics_UnreachableServerTellsTheUserThereIsNoConnection()
+        {
+            Family.Boot();
+            Start.Servers.Diagnostics.Dispose();
+
+            Family.Manager.DiagnosticsManager.SendReportWithUserDialog("lost", confirmation: false).Forget();
+
+            Assert.True(Host.RunUntil(() => FamilyDialogs.Shown != null, 600));
+            Assert.Equal("You are not connected to the internet.", FamilyDialogs.Message);
+        }
     }
 }

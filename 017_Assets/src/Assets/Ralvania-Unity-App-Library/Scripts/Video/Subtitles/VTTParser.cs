@@ -67,7 +67,7 @@ namespace TellaRel.Video
                         }
 
                         words[0] = words[0].Replace(" ", "");
-                        words[1] = words[1].Replace(" ", "");
+                        words[1] = words[1].Trim().Split(' ')[0];
                         if (words[0].Length < 12)
                         {
                             words[0] = "00:" + words[0];
