@@ -98,7 +98,7 @@ namespace Start
                 Type viewType = typeof(View);
                 for (Type t = concrete; t != null; t = t.BaseType)
                 {
-                    if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(TellaRel.ScreenController<>)) viewType = t.GetGenericArguments()[0];
+                    if (t.IsGenericType && (t.GetGenericTypeDefinition() == typeof(TellaRel.ScreenController<>) || t.GetGenericTypeDefinition() == typeof(TellaRel.Login.BaseLoginScreenViewController<>))) viewType = t.GetGenericArguments()[0];
                 }
                 var view = (View)Object("Screen", at).AddComponent(viewType);
                 view.gameObject.AddComponent<Canvas>();
