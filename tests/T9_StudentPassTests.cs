@@ -1,0 +1,39 @@
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Tests
+{
+    public class T9_StudentPassTests
+    {
+        const string Link = "com.talrelin.bignumbers://studentpasses/teacher-lin/enroll?token=";
+
+        [Fact]
+        public void T9_StudentPass_FromADeepLink_IsRedeemedAndOpensTheStudentPassMenu()
+        {
+            Family.Boot();
+            Start.Servers.TellaRel.AddStudentPass("teacher-lin", "CLASS4B", new[] { "bignumbers" });
+
+            Host.OpenDeepLink(Link + "CLASS4B");
+            Host.RunFrames(300);
+
+            Assert.True(UnityEngine.SceneManagement.SceneManager.GetSceneByName("RalvaniaStudentPassMenu").isLoaded);
+            Assert.True(Family.Manager.AccessService.HasStudentPassAccessToCurrentApp);
+            Assert.True(Family.Manager.AccessService.HasAccessToGame);
+        }
+
+        [Fact]
+        public void T9_StudentPass_WithAnUnknownToken_ShowsTheInvalidPassError()
+        {
+            Family.Boot();
+
+            Host.OpenDeepLink(Link + "NOSUCH");
+            Host.RunFrames(300);
+
+            const string Dialog = "TellaRelManager/Dialogs/UserChoiceDialogProvider/UserDialogPrefab(Clone)";
+            Assert.Equal("Invalid student pass", GameObject.Find($"{Dialog}/Title").GetComponent<Text>().text);
+            Assert.Equal("This student pass is not valid.   Error #41", GameObject.Find($"{Dialog}/Message").GetComponent<Text>().text);
+            Assert.False(Family.Manager.AccessService.HasAccessToGame);
+        }
+    }
+}
