@@ -33,7 +33,19 @@ namespace Start
             Host.RegisterScene("TellaRelGameMenu", () => Root<TellaRelProfileMenuController>("GameMenu"));
             Host.RegisterScene("TellaRelQuickGameMenu", () => Root<TellaRelQuickGameMenuController>("QuickGameMenu"));
             Host.RegisterScene("TellaRelPurchaseMenu", PurchaseMenuScene);
-            Host.RegisterScene("TellaRelLaunchpad", () => Set(Root<TellaRelLaunchpadController>("Launchpad").GetComponentInChildren<LaunchpadViewController>(true), "appItems", Apps<LaunchpadAppItem>()));
+            Host.RegisterScene("TellaRelLaunchpad", () =>
+            {
+                var launchpad = Root<TellaRelLaunchpadController>("Launchpad");
+                List<LaunchpadAppItem> apps = Apps<LaunchpadAppItem>();
+                apps.ForEach(app => (app.island, app.screenshotIds) = (Host.Asset(() => new GameObject("Island")), new string[0]));
+                Set(launchpad.GetComponentInChildren<LaunchpadViewController>(true), "appItems", apps);
+                Set(launchpad.GetComponentInChildren<LaunchpadAppReel>(true), "appPrefab", Host.Asset(() =>
+                {
+                    var app = new GameObject(nameof(LaunchpadAppElement));
+                    app.AddComponent<RectTransform>();
+                    return Wire(app.AddComponent<LaunchpadAppElement>());
+                }).gameObject);
+            });
             Host.RegisterScene("RalvaniaStudentPassMenu", () => Set(Root<RalvaniaStudentPassViewController>("StudentPassMenu"), "apps", Apps<AppStudentPassItem>()));
             Host.RegisterScene("TellaRelTestConfiguration", () => Set(Root<TestConfigurationView>("TestConfiguration"), "testSettings", ScriptableObject.CreateInstance<TestSettings>()));
             Host.RegisterScene("ScIntroPuzzle", () => { });

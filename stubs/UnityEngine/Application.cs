@@ -24,7 +24,7 @@ namespace UnityEngine
 
         public static bool isPlaying => true;
         public static bool isEditor => false;
-        public static RuntimePlatform platform => RuntimePlatform.LinuxPlayer;
+        public static RuntimePlatform platform { get; internal set; } = RuntimePlatform.LinuxPlayer;
         // The player settings' bundle version and identifier.
         public static string version => "1.0.0";
         public static string identifier => "com.talrelin.bignumbers";
@@ -85,6 +85,7 @@ namespace UnityEngine
         internal static void Reset()
         {
             openedUrls.Clear();
+            platform = RuntimePlatform.LinuxPlayer;
             absoluteURL = "";
             targetFrameRate = -1;
             internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;

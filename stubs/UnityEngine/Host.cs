@@ -170,6 +170,9 @@ namespace UnityEngine
         /// <summary>The OS hands the application a deep link: before the code reads it, the launch URL; later, a link while running.</summary>
         public static void OpenDeepLink(string url) => Application.ActivateDeepLink(url);
 
+        /// <summary>The build runs on this platform (e.g. Android, to see what a phone opens).</summary>
+        public static void SetPlatform(RuntimePlatform platform) => Application.platform = platform;
+
         /// <summary>The device goes offline or online again.</summary>
         public static void SetOnline(bool online) => Application.internetReachability = online ? NetworkReachability.ReachableViaLocalAreaNetwork : NetworkReachability.NotReachable;
 
