@@ -1,4 +1,5 @@
 using Start;
+using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
@@ -16,6 +17,23 @@ namespace Tests
             Assert.False(Family.Manager.AccessService.HasAccessToGame);
             Assert.Equal("TellaRelPurchaseMenu", SceneManager.GetActiveScene().name);
             Assert.True(Account.Shows("Canvas/PurchaseMenu/PurchaseFlowController/SellingPointsViewController/Screen/Continue"));
+        }
+
+        [Fact]
+        public void T1_Launch_Offline_ContinuesToTheGameOnlyIfTheUserHadAccessLastTimeOnline()
+        {
+            Family.Boot();
+            Host.SetOnline(false);
+
+            Family.Manager.Session.Data.hadAccessToGameLastTimeOnline = true;
+            Family.Manager.GoToTellaRelIntro();
+            Host.RunFrames(200);
+            Assert.Equal("ScIntroPuzzle", SceneManager.GetActiveScene().name);
+
+            Family.Manager.Session.Data.hadAccessToGameLastTimeOnline = false;
+            Family.Manager.GoToTellaRelIntro();
+            Host.RunFrames(200);
+            Assert.Equal("TellaRelPurchaseMenu", SceneManager.GetActiveScene().name);
         }
     }
 }
