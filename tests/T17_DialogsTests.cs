@@ -16,13 +16,13 @@ namespace Tests
 
         public static string Message() => Shown()?.Find("Message").GetComponent<Text>().text;
 
-        public static void Tap(string button, string provider = "UserChoiceDialogProvider")
+        public static void Tap(string button, string provider = "UserChoiceDialogProvider", int frames = 60)
         {
             Transform target = Shown(provider)?.Find(button);
             Assert.True(target != null && target.gameObject.activeInHierarchy, $"no {button} on a dialog");
             var pointer = new PointerEventData(EventSystem.current) { pointerPress = target.gameObject };
             ExecuteEvents.Execute(target.gameObject, pointer, ExecuteEvents.pointerClickHandler);
-            Host.RunFrames(60);
+            Host.RunFrames(frames);
         }
     }
 
