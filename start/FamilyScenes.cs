@@ -10,6 +10,7 @@ using TellaRel;
 using TellaRel.BrowserDialog;
 using TellaRel.GameProfiles;
 using TellaRel.Launchpad;
+using TellaRel.Profiles.View;
 using TellaRel.Login;
 using TellaRel.PurchaseMenu;
 using TellaRel.StudentPass;
@@ -30,7 +31,7 @@ namespace Start
             Host.RegisterResource("SceneTransitioner", Host.Asset(() => Wire(new GameObject("SceneTransitioner").AddComponent<SceneTransitioner>())));
             Host.RegisterScene("TellaRelIntro", IntroScene);
             Host.RegisterScene("TellaRelLoginMenu", () => Root<TellaRelLoginMenuController>("LoginMenu"));
-            Host.RegisterScene("TellaRelGameMenu", () => Root<TellaRelProfileMenuController>("GameMenu"));
+            Host.RegisterScene("TellaRelGameMenu", GameMenuScene);
             Host.RegisterScene("TellaRelQuickGameMenu", () => Root<TellaRelQuickGameMenuController>("QuickGameMenu"));
             Host.RegisterScene("TellaRelPurchaseMenu", PurchaseMenuScene);
             Host.RegisterScene("TellaRelLaunchpad", () => Set(Root<TellaRelLaunchpadController>("Launchpad").GetComponentInChildren<LaunchpadViewController>(true), "appItems", Apps<LaunchpadAppItem>()));
@@ -57,6 +58,24 @@ namespace Start
             Set(managerObject.AddComponent<QuickGameProfileMenuLauncher>(), "tellaRelUnaffectedScenes", unaffected);
             managerObject.AddComponent<TellaRelBootstrap>();
             Add<TellaRelLaunchController>("LaunchController", null);
+        }
+
+        // The profile menu: its profile screen drives the view controller on its own object (RequireComponent), whose
+        // creator, hidden until asked for, takes nicknames of up to 12 characters and listens to its buttons once they are wired;
+        // the list has six slots for the profile buttons and the create button.
+        static void GameMenuScene()
+        {
+            var screen = Root<TellaRelProfileMenuController>("GameMenu").GetComponentInChildren<GameProfileScreenController>(true);
+            UnityEngine.Object.DestroyImmediate(screen.transform.Find("Controller").gameObject);
+            Set(screen, "controller", Wire(screen.GetComponent<GameProfileManagementViewController>(), 3, Family));
+            var creator = Set(screen.GetComponentInChildren<GameProfileCreatorView>(true), "nicknameMaxLength", 12);
+            creator.InvisibleOnStart = true;
+            creator.gameObject.SetActive(false);
+            creator.gameObject.SetActive(true);
+            var list = screen.GetComponentInChildren<GameProfileListView>(true);
+            Set(list, "slots", Enumerable.Range(0, 6).Select(i => Object($"Slot{i}", list.transform).transform).ToList());
+            Set(list, "gameProfileLaunchButtonPrefab", Prefab<GameProfileButton>().GetComponent<GameProfileButton>());
+            Set(list, "gameProfileCreateButtonPrefab", Prefab<UnityEngine.UI.Button>().GetComponent<UnityEngine.UI.Button>());
         }
 
         // The paywall, with the selling points that it shows for this app.
@@ -98,7 +117,7 @@ namespace Start
                 Type viewType = typeof(View);
                 for (Type t = concrete; t != null; t = t.BaseType)
                 {
-                    if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(TellaRel.ScreenController<>)) viewType = t.GetGenericArguments()[0];
+                    if (t.IsGenericType && (t.GetGenericTypeDefinition() == typeof(TellaRel.ScreenController<>) || t.GetGenericTypeDefinition() == typeof(BaseLoginScreenViewController<>))) viewType = t.GetGenericArguments()[0];
                 }
                 var view = (View)Object("Screen", at).AddComponent(viewType);
                 view.gameObject.AddComponent<Canvas>();

@@ -125,12 +125,10 @@ namespace TellaRel.Profiles.View
             SetSpinner(false);
 
             Debug.Log($"gameProfileListView.CreationEnabled: {gameProfileListView.CreationEnabled}");
-            gameProfileListView.Profiles = profiles.Take(profileViewCapacity).Select(GetViewData).ToList();
-
             gameProfileListView.OnGameProfileCreationRequest += OnGameProfileCreationRequest;
             gameProfileListView.OnGameProfileClicked += OnGameProfileClicked;
 
-            int profilesNumberOfRegisteredProfiles = gameProfileListView.Profiles.Count;
+            int profilesNumberOfRegisteredProfiles = profiles.Take(profileViewCapacity).Count();
 
             var tellaRelManager = TellaRelManager.Instance;
             if (tellaRelManager != null)
@@ -141,6 +139,7 @@ namespace TellaRel.Profiles.View
             {
                 gameProfileListView.CreationEnabled = !offlineMode;
             }
+            gameProfileListView.Profiles = profiles.Take(profileViewCapacity).Select(GetViewData).ToList();
 
             Manager.Subscribe(OnGameProfileStateChanged).AddTo(this);
 
