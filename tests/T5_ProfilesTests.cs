@@ -29,7 +29,7 @@ namespace Tests
             Host.RunFrames(100);
         }
 
-        static void CreateProfile(string nickname)
+        public static void CreateProfile(string nickname)
         {
             Account.Type($"{Creator}/Input", nickname);
             Account.Tap($"{Creator}/Validate", 200);
