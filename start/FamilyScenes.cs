@@ -62,7 +62,8 @@ namespace Start
 
         // The profile menu: its profile screen drives the view controller on its own object (RequireComponent), whose
         // creator, hidden until asked for, takes nicknames of up to 12 characters and listens to its buttons once they are wired;
-        // the list has six slots for the profile buttons and the create button; the account buttons' labels carry the email.
+        // the list has six slots for the profile buttons and the create button; the account buttons' labels carry the email;
+        // its controllers find the manager's dialogs.
         static void GameMenuScene()
         {
             var screen = Root<TellaRelProfileMenuController>("GameMenu").GetComponentInChildren<GameProfileScreenController>(true);
@@ -76,6 +77,7 @@ namespace Start
             Set(list, "slots", Enumerable.Range(0, 6).Select(i => Object($"Slot{i}", list.transform).transform).ToList());
             Set(list, "gameProfileLaunchButtonPrefab", Prefab<GameProfileButton>().GetComponent<GameProfileButton>());
             Set(list, "gameProfileCreateButtonPrefab", Prefab<UnityEngine.UI.Button>().GetComponent<UnityEngine.UI.Button>());
+            foreach (var dialogs in screen.GetComponentsInChildren<UserDialogManager>(true)) UnityEngine.Object.DestroyImmediate(dialogs.gameObject);
             foreach (var account in screen.GetComponentsInChildren<RalvaniaAccountManagementView>(true))
             {
                 Set(account, "logoutButtonLocalizedString", new UnityEngine.Localization.LocalizedString("TellaRel", "account_logout_button"));

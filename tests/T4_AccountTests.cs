@@ -33,5 +33,31 @@ namespace Tests
             Assert.NotEqual("user-ana", Family.Manager.Session.Data.userId);
             Assert.Equal("TellaRelLoginMenu", SceneManager.GetActiveScene().name);
         }
+    
+        [Fact]
+        public void T4_Account_LogOutOffline_WaitsForTheConnectionBeforeTheNewStubUser()
+        {
+            OpenAnasProfileScreen();
+            Host.SetOnline(false);
+            Account.Tap($"{Buttons}/LogoutButton");
+            FamilyDialog.Tap("OkButton", frames: 200);
+            Assert.Equal("Please check your internet connection.", FamilyDialog.Message());
+            Assert.False(Family.Manager.LoginAccessController.LoggedIn);
+
+            Host.SetOnline(true);
+            FamilyDialog.Tap("OkButton", frames: 200);
+            Assert.True(Family.Manager.Session.Data.IsStubUser);
+            Assert.Equal("TellaRelLoginMenu", SceneManager.GetActiveScene().name);
+        }
+
+        [Fact]
+        public void T4_Account_Delete_OpensTheDeletePage()
+        {
+            OpenAnasProfileScreen();
+
+            Account.Tap($"{Buttons}/DeleteAccountButton");
+
+            Assert.Equal("http://127.0.0.1:5105/account/delete", Application.OpenedUrls.Last());
+        }
     }
 }
