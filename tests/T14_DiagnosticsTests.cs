@@ -13,11 +13,11 @@ namespace Tests
             Family.Boot();
             Family.Manager.DiagnosticsManager.SendReportWithUserDialog("The basket froze").Forget();
             Host.RunFrames(30);
-            FamilyDialogs.Tap("okButton");
+            FamilyDialog.Tap("OkButton");
 
-            Assert.True(Host.RunUntil(() => Start.Servers.Diagnostics.Reports.Count == 1 && FamilyDialogs.Shown != null, 600));
+            Assert.True(Host.RunUntil(() => Start.Servers.Diagnostics.Reports.Count == 1 && FamilyDialog.Shown() != null, 600));
             Assert.Equal("The basket froze", Start.Servers.Diagnostics.Reports[0].Message);
-            Assert.Equal("The report was sent. Thank you!", FamilyDialogs.Message);
+            Assert.Equal("The report was sent. Thank you!", FamilyDialog.Message());
         }
 
         [Fact]
@@ -26,7 +26,7 @@ namespace Tests
             Family.Boot();
             Family.Manager.DiagnosticsManager.SendReportWithUserDialog("never sent").Forget();
             Host.RunFrames(30);
-            FamilyDialogs.Tap("cancelButton", 120);
+            FamilyDialog.Tap("CancelButton", frames: 120);
 
             Assert.Empty(Start.Servers.Diagnostics.Reports);
         }
@@ -39,8 +39,8 @@ namespace Tests
 
             Family.Manager.DiagnosticsManager.SendReportWithUserDialog("lost", confirmation: false).Forget();
 
-            Assert.True(Host.RunUntil(() => FamilyDialogs.Shown != null, 600));
-            Assert.Equal("You are not connected to the internet.", FamilyDialogs.Message);
+            Assert.True(Host.RunUntil(() => FamilyDialog.Shown() != null, 600));
+            Assert.Equal("You are not connected to the internet.", FamilyDialog.Message());
         }
     }
 }

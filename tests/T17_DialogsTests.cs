@@ -1,31 +1,10 @@
-using System.Linq;
 using TellaRel.UserDialogSystem;
 using UniRx;
 using UnityEngine;
-using UnityEngine.EventSystems;
-using UnityEngine.UI;
 using Xunit;
 
 namespace Tests
 {
-    /// <summary>The family app's dialogs on screen: the last one that a provider under the manager shows.</summary>
-    static class FamilyDialog
-    {
-        public static Transform Shown(string provider = "UserChoiceDialogProvider") =>
-            GameObject.Find($"TellaRelManager/Dialogs/{provider}").transform.Cast<Transform>().LastOrDefault(d => d.name.EndsWith("(Clone)") && d.gameObject.activeInHierarchy);
-
-        public static string Message() => Shown()?.Find("Message").GetComponent<Text>().text;
-
-        public static void Tap(string button, string provider = "UserChoiceDialogProvider", int frames = 60)
-        {
-            Transform target = Shown(provider)?.Find(button);
-            Assert.True(target != null && target.gameObject.activeInHierarchy, $"no {button} on a dialog");
-            var pointer = new PointerEventData(EventSystem.current) { pointerPress = target.gameObject };
-            ExecuteEvents.Execute(target.gameObject, pointer, ExecuteEvents.pointerClickHandler);
-            Host.RunFrames(frames);
-        }
-    }
-
     public class T17_DialogsTests
     {
         [Fact]
