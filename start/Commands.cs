@@ -54,10 +54,11 @@ namespace Start
                     output.WriteLine($"opened link {argument}");
                     break;
                 case "signin":
-                    if (Servers.SignIn == null) output.WriteLine("this product has no sign-in server");
+                    if (Servers.SignIn == null && Servers.TellaRel == null) output.WriteLine("this product has no sign-in server");
                     else
                     {
-                        Servers.SignIn.User = argument;
+                        if (Servers.SignIn != null) Servers.SignIn.User = argument;
+                        else Servers.TellaRel.SignInUser = argument;
                         output.WriteLine($"the sign-in page signs in {argument}");
                     }
                     break;

@@ -56,6 +56,7 @@ namespace Start
             Backend?.Dispose();
             CloudStorage?.Dispose();
             Analytics?.Dispose();
+            (SignIn, Backend, CloudStorage, Analytics, TellaRel, SlackRelay, Diagnostics) = (null, null, null, null, null, null, null);
         }
     }
 }
