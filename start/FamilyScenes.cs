@@ -40,12 +40,7 @@ namespace Start
                 List<LaunchpadAppItem> apps = Apps<LaunchpadAppItem>();
                 apps.ForEach(app => (app.island, app.screenshotIds) = (Host.Asset(() => new GameObject("Island")), new string[0]));
                 Set(launchpad.GetComponentInChildren<LaunchpadViewController>(true), "appItems", apps);
-                Set(launchpad.GetComponentInChildren<LaunchpadAppReel>(true), "appPrefab", Host.Asset(() =>
-                {
-                    var app = new GameObject(nameof(LaunchpadAppElement));
-                    app.AddComponent<RectTransform>();
-                    return Wire(app.AddComponent<LaunchpadAppElement>());
-                }).gameObject);
+                Set(launchpad.GetComponentInChildren<LaunchpadAppReel>(true), "appPrefab", Prefab<LaunchpadAppElement>());
             });
             Host.RegisterScene("RalvaniaStudentPassMenu", () => Set(Root<RalvaniaStudentPassViewController>("StudentPassMenu"), "apps", Apps<AppStudentPassItem>()));
             Host.RegisterScene("TellaRelTestConfiguration", () => Set(Root<TestConfigurationView>("TestConfiguration"), "testSettings", ScriptableObject.CreateInstance<TestSettings>()));
@@ -116,7 +111,7 @@ namespace Start
         }
 
         // A prefab that the scene names by its object: the component that the code takes from its copies.
-        static GameObject Prefab<T>() where T : Component => Host.Asset(() => Wire(new GameObject(typeof(T).Name).AddComponent<T>())).gameObject;
+        static GameObject Prefab<T>() where T : Component => Host.Asset(() => Wire(new GameObject(typeof(T).Name, typeof(RectTransform)).AddComponent<T>())).gameObject;
 
         // A scene's root component on its canvas, with what it references.
         static T Root<T>(string name) where T : Component
