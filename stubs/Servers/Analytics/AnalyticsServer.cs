@@ -6,30 +6,24 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Text.Json;
-using System.Threading.Tasks;
 
 namespace Servers.Analytics
 {
-    public sealed class AnalyticsServer : IDisposable
+    public sealed class AnalyticsServer : LoopbackServer
     {
         public record Event(string ApiKey, string EventType, string UserId, string DeviceId, string InsertId, JsonElement Json);
 
-        readonly HttpListener listener = new();
         readonly HashSet<string> apiKeys;
         readonly List<Event> events = new();
         readonly object gate = new();
 
         /// <summary>Serves Amplitude's upload endpoint on http://127.0.0.1:port/2/httpapi for the given API keys.</summary>
         public AnalyticsServer(int port, params string[] apiKeys)
+            : base(port)
         {
             this.apiKeys = new HashSet<string>(apiKeys);
-            Url = $"http://127.0.0.1:{port}/";
-            listener.Prefixes.Add(Url);
-            listener.Start();
-            Task.Run(Serve);
+            Listen();
         }
-
-        public string Url { get; }
 
         public string UploadUrl => Url + "2/httpapi";
 
@@ -39,24 +33,10 @@ namespace Servers.Analytics
             get { lock (gate) return events.ToList(); }
         }
 
-        public void Dispose() => listener.Close();
-
-        async Task Serve()
-        {
-            while (listener.IsListening)
-            {
-                HttpListenerContext context;
-                try { context = await listener.GetContextAsync(); }
-                catch (Exception) { return; }
-                HttpListenerResponse response = context.Response;
-                object body = context.Request.HttpMethod == "POST" && context.Request.Url.AbsolutePath == "/2/httpapi"
-                    ? Upload(new StreamReader(context.Request.InputStream).ReadToEnd(), response)
-                    : Refuse(response, 404, "Not found");
-                response.ContentType = "application/json";
-                response.OutputStream.Write(JsonSerializer.SerializeToUtf8Bytes(body));
-                response.Close();
-            }
-        }
+        protected override object Answer(HttpListenerRequest request, HttpListenerResponse response) =>
+            request.HttpMethod == "POST" && request.Url.AbsolutePath == "/2/httpapi"
+                ? Upload(new StreamReader(request.InputStream).ReadToEnd(), response)
+                : Refuse(response, 404, "Not found");
 
         object Upload(string text, HttpListenerResponse response)
         {

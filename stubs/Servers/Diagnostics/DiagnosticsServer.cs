@@ -7,28 +7,22 @@ using System.IO.Compression;
 using System.Linq;
 using System.Net;
 using System.Text.Json;
-using System.Threading.Tasks;
 
 namespace Servers.Diagnostics
 {
-    public sealed class DiagnosticsServer : IDisposable
+    public sealed class DiagnosticsServer : LoopbackServer
     {
         public record Report(byte[] Archive, string Message, IReadOnlyDictionary<string, string> Metadata, IReadOnlyList<string> Files);
 
-        readonly HttpListener listener = new();
         readonly List<Report> reports = new();
         readonly object gate = new();
 
         /// <summary>Serves the endpoint on http://127.0.0.1:port/diagnostics.</summary>
         public DiagnosticsServer(int port)
+            : base(port)
         {
-            Url = $"http://127.0.0.1:{port}/";
-            listener.Prefixes.Add(Url);
-            listener.Start();
-            Task.Run(Serve);
+            Listen();
         }
-
-        public string Url { get; }
 
         public string EndPoint => Url + "diagnostics";
 
@@ -38,25 +32,10 @@ namespace Servers.Diagnostics
             get { lock (gate) return reports.ToList(); }
         }
 
-        public void Dispose() => listener.Close();
-
-        async Task Serve()
-        {
-            while (listener.IsListening)
-            {
-                HttpListenerContext context;
-                try { context = await listener.GetContextAsync(); }
-                catch (Exception) { return; }
-                HttpListenerRequest request = context.Request;
-                HttpListenerResponse response = context.Response;
-                object body = request.HttpMethod == "POST" && request.Url.AbsolutePath == "/diagnostics"
-                    ? Take(request, response)
-                    : Refuse(response, 404, "not_found");
-                response.ContentType = "application/json";
-                response.OutputStream.Write(JsonSerializer.SerializeToUtf8Bytes(body));
-                response.Close();
-            }
-        }
+        protected override object Answer(HttpListenerRequest request, HttpListenerResponse response) =>
+            request.HttpMethod == "POST" && request.Url.AbsolutePath == "/diagnostics"
+                ? Take(request, response)
+                : Refuse(response, 404, "not_found");
 
         object Take(HttpListenerRequest request, HttpListenerResponse response)
         {

@@ -7,30 +7,23 @@ using System.Linq;
 using System.Net;
 using System.Net.Http.Headers;
 using System.Text;
-using System.Text.Json;
 using System.Text.RegularExpressions;
-using System.Threading.Tasks;
 
 namespace Servers.SlackRelay
 {
-    public sealed class SlackRelayServer : IDisposable
+    public sealed class SlackRelayServer : LoopbackServer
     {
         public record Message(IReadOnlyDictionary<string, string> Fields, string FileName, byte[] File);
 
-        readonly HttpListener listener = new();
         readonly List<Message> messages = new();
         readonly object gate = new();
 
         /// <summary>Serves the relay on http://127.0.0.1:port/review.</summary>
         public SlackRelayServer(int port)
+            : base(port)
         {
-            Url = $"http://127.0.0.1:{port}/";
-            listener.Prefixes.Add(Url);
-            listener.Start();
-            Task.Run(Serve);
+            Listen();
         }
-
-        public string Url { get; }
 
         /// <summary>The messages taken so far, in the order they came.</summary>
         public IReadOnlyList<Message> Messages
@@ -38,25 +31,10 @@ namespace Servers.SlackRelay
             get { lock (gate) return messages.ToList(); }
         }
 
-        public void Dispose() => listener.Close();
-
-        async Task Serve()
-        {
-            while (listener.IsListening)
-            {
-                HttpListenerContext context;
-                try { context = await listener.GetContextAsync(); }
-                catch (Exception) { return; }
-                HttpListenerRequest request = context.Request;
-                HttpListenerResponse response = context.Response;
-                object body = request.HttpMethod == "POST" && request.Url.AbsolutePath == "/review"
-                    ? Review(request, response)
-                    : Refuse(response, 404, "not_found");
-                response.ContentType = "application/json";
-                response.OutputStream.Write(JsonSerializer.SerializeToUtf8Bytes(body));
-                response.Close();
-            }
-        }
+        protected override object Answer(HttpListenerRequest request, HttpListenerResponse response) =>
+            request.HttpMethod == "POST" && request.Url.AbsolutePath == "/review"
+                ? Review(request, response)
+                : Refuse(response, 404, "not_found");
 
         object Review(HttpListenerRequest request, HttpListenerResponse response)
         {

@@ -14,12 +14,11 @@ using System.Security.Cryptography;
 using System.Text;
 using System.Text.Json;
 using System.Text.Json.Nodes;
-using System.Threading.Tasks;
 using System.Web;
 
 namespace Servers.TellaRel
 {
-    public sealed class TellaRelServer : IDisposable
+    public sealed class TellaRelServer : LoopbackServer
     {
         public class SeedUser
         {
@@ -80,7 +79,6 @@ namespace Servers.TellaRel
         static readonly JsonSerializerOptions Json = new() { PropertyNamingPolicy = JsonNamingPolicy.CamelCase, PropertyNameCaseInsensitive = true };
         const int ExpiresIn = 3600;
 
-        readonly HttpListener listener = new();
         readonly HashSet<string> clientIds;
         readonly JsonObject plans;
         readonly List<User> users = new();
@@ -101,19 +99,15 @@ namespace Servers.TellaRel
         /// <summary>Serves the OAuth clients <paramref name="clientIds"/> (the app's browser sign-in and its shared login may
         /// be two) on http://127.0.0.1:port/; the state is empty, or read from the seed file <paramref name="seedPath"/>.</summary>
         public TellaRelServer(int port, IEnumerable<string> clientIds, string seedPath = null)
+            : base(port, Json)
         {
             this.clientIds = new HashSet<string>(clientIds);
             Seed seed = seedPath == null ? new Seed() : JsonSerializer.Deserialize<Seed>(File.ReadAllText(seedPath), Json);
             plans = seed.Plans ?? new JsonObject();
             users.AddRange(seed.Users.Select(u => new User { Uuid = u.Uuid, Username = u.Username, Name = u.Name, Email = u.Email }));
             videos = seed.Videos;
-            Url = $"http://127.0.0.1:{port}/";
-            listener.Prefixes.Add(Url);
-            listener.Start();
-            Task.Run(Serve);
+            Listen();
         }
-
-        public string Url { get; }
 
         /// <summary>An access token (token, user id) was issued: the profiles' cloud storage takes the same bearer tokens.</summary>
         public event Action<string, string> TokenIssued;
@@ -121,8 +115,6 @@ namespace Servers.TellaRel
         /// <summary>The user (uuid or username) who signs in at the authorize endpoint, as if they typed their password in the
         /// browser; at the sign-up page (authorize?mode=signup) a new user of that username is made. Null refuses the sign-in.</summary>
         public string SignInUser { get; set; }
-
-        public void Dispose() => listener.Close();
 
         /// <summary>The uuid of the user with this username, or null.</summary>
         public string UserId(string username)
@@ -183,45 +175,25 @@ namespace Servers.TellaRel
         public string HlsLink(string videoId) => $"{Url}videos/{Uri.EscapeDataString(videoId)}/hls";
 
         // One request at a time under the gate, with the test's calls.
-        async Task Serve()
+        protected override object Answer(HttpListenerRequest request, HttpListenerResponse response)
         {
-            while (listener.IsListening)
+            try
             {
-                HttpListenerContext context;
-                try { context = await listener.GetContextAsync(); }
-                catch (Exception) { return; }
-                HttpListenerRequest request = context.Request;
-                HttpListenerResponse response = context.Response;
-                object body;
-                try
-                {
-                    lock (gate) body = Answer(request, response);
-                }
-                catch (HttpError e)
-                {
-                    response.StatusCode = e.Status;
-                    body = new { error = e.Message, errorCode = e.ErrorCode, errorId = Guid.NewGuid().ToString(), timestamp = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() };
-                }
-                catch (JsonException e)
-                {
-                    response.StatusCode = 400;
-                    body = new { error = e.Message };
-                }
-                if (body is string text)
-                {
-                    response.ContentType = "text/plain; charset=utf-8";
-                    response.OutputStream.Write(Encoding.UTF8.GetBytes(text));
-                }
-                else
-                {
-                    response.ContentType = "application/json";
-                    response.OutputStream.Write(JsonSerializer.SerializeToUtf8Bytes(body, Json));
-                }
-                response.Close();
+                lock (gate) return Route(request, response);
+            }
+            catch (HttpError e)
+            {
+                response.StatusCode = e.Status;
+                return new { error = e.Message, errorCode = e.ErrorCode, errorId = Guid.NewGuid().ToString(), timestamp = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() };
+            }
+            catch (JsonException e)
+            {
+                response.StatusCode = 400;
+                return new { error = e.Message };
             }
         }
 
-        object Answer(HttpListenerRequest request, HttpListenerResponse response)
+        object Route(HttpListenerRequest request, HttpListenerResponse response)
         {
             string[] path = request.Url.AbsolutePath.Trim('/').Split('/').Select(Uri.UnescapeDataString).ToArray();
             string[] id = null;
@@ -276,25 +248,6 @@ namespace Servers.TellaRel
             if (Is("POST featurecoupons/*/student_pass/redeem/token/*"))
                 return Redeem(caller, id[0], id[1]);
             throw new HttpError(404, $"No route {request.HttpMethod} {request.Url.AbsolutePath}");
-        }
-
-        // "METHOD a/*/b": the segments in place of the stars are the ids.
-        static bool Matches(string request, string route, out string[] ids)
-        {
-            string[] actual = request.Split('/'), expected = route.Split('/');
-            var found = new List<string>();
-            ids = null;
-            if (actual.Length != expected.Length)
-                return false;
-            for (int i = 0; i < actual.Length; i++)
-            {
-                if (expected[i] == "*")
-                    found.Add(actual[i]);
-                else if (expected[i] != actual[i])
-                    return false;
-            }
-            ids = found.ToArray();
-            return true;
         }
 
         class ProfileRequest
