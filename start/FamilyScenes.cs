@@ -143,7 +143,7 @@ namespace Start
             }
             if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(UserDialog<>))
             {
-                Type dialog = typeof(UserChoiceDialog).Assembly.GetTypes().Single(t => !t.IsAbstract && type.IsAssignableFrom(t) && t.BaseType == type);
+                Type dialog = typeof(UserChoiceDialog).Assembly.GetTypes().Single(t => !t.IsAbstract && type.IsAssignableFrom(t));
                 return at.gameObject.AddComponent(dialog);
             }
             return null;
