@@ -68,7 +68,7 @@ namespace Start
         }
 
         // The profile menu: its profile screen drives the view controller on its own object (RequireComponent), whose
-        // creator, hidden until asked for, takes nicknames of up to 12 characters and listens to its buttons once they are wired;
+        // creator, hidden until asked for, takes nicknames of up to 12 characters;
         // the list has six slots for the profile buttons and the create button; the account buttons' labels carry the email;
         // its controllers find the manager's dialogs.
         static void GameMenuScene()
@@ -78,8 +78,6 @@ namespace Start
             Set(screen, "controller", Wire(screen.GetComponent<GameProfileManagementViewController>(), 3, Family));
             var creator = Set(screen.GetComponentInChildren<GameProfileCreatorView>(true), "nicknameMaxLength", 12);
             creator.InvisibleOnStart = true;
-            creator.gameObject.SetActive(false);
-            creator.gameObject.SetActive(true);
             var list = screen.GetComponentInChildren<GameProfileListView>(true);
             Set(list, "slots", Enumerable.Range(0, 6).Select(i => Object($"Slot{i}", list.transform).transform).ToList());
             Set(list, "gameProfileLaunchButtonPrefab", Prefab<GameProfileButton>().GetComponent<GameProfileButton>());
