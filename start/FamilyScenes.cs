@@ -67,15 +67,12 @@ namespace Start
             Add<TellaRelLaunchController>("LaunchController", null);
         }
 
-        // The profile menu: its profile screen drives the view controller on its own object (RequireComponent), whose
-        // creator, hidden until asked for, takes nicknames of up to 12 characters;
+        // The profile menu: the profile screen's creator, hidden until asked for, takes nicknames of up to 12 characters;
         // the list has six slots for the profile buttons and the create button; the account buttons' labels carry the email;
         // its controllers find the manager's dialogs.
         static void GameMenuScene()
         {
             var screen = Root<TellaRelProfileMenuController>("GameMenu").GetComponentInChildren<GameProfileScreenController>(true);
-            UnityEngine.Object.DestroyImmediate(screen.transform.Find("Controller").gameObject);
-            Set(screen, "controller", Wire(screen.GetComponent<GameProfileManagementViewController>(), 3, Family));
             var creator = Set(screen.GetComponentInChildren<GameProfileCreatorView>(true), "nicknameMaxLength", 12);
             creator.InvisibleOnStart = true;
             var list = screen.GetComponentInChildren<GameProfileListView>(true);
