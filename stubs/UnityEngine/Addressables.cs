@@ -13,6 +13,14 @@ namespace UnityEngine.ResourceManagement.ResourceLocations
     }
 }
 
+namespace UnityEngine.AddressableAssets.ResourceLocators
+{
+    public interface IResourceLocator
+    {
+        string LocatorId { get; }
+    }
+}
+
 namespace UnityEngine.AddressableAssets
 {
     public static class Addressables
@@ -34,6 +42,19 @@ namespace UnityEngine.AddressableAssets
         {
             Object asset = Resources.Load(location.PrimaryKey, typeof(TObject));
             return Completed<TObject>(asset, asset == null ? new Exception($"Unable to load {typeof(TObject).Name} at {location.PrimaryKey}") : null);
+        }
+
+        sealed class ContentCatalog : ResourceLocators.IResourceLocator
+        {
+            public string LocatorId { get; init; }
+        }
+
+        /// <summary>A catalog file that exists loads; its addresses are the Resources/ files' paths as for every address.</summary>
+        public static AsyncOperationHandle<ResourceLocators.IResourceLocator> LoadContentCatalogAsync(string catalogPath)
+        {
+            bool found = System.IO.File.Exists(catalogPath);
+            return Completed<ResourceLocators.IResourceLocator>(found ? new ContentCatalog { LocatorId = catalogPath } : null,
+                found ? null : new Exception($"Unable to load content catalog at {catalogPath}"));
         }
 
         /// <summary>Assets stay in Resources' cache, as after Resources.UnloadAsset: there is nothing to free.</summary>

@@ -24,6 +24,11 @@ namespace UnityEngine
 
         public static bool isPlaying => true;
         public static bool isEditor => false;
+
+        /// <summary>A scene is in the build when the start or the tests registered what it holds.</summary>
+        public static bool CanStreamedLevelBeLoaded(string levelName) => SceneManagement.SceneState.Builders.ContainsKey(levelName);
+
+        public static void LoadLevel(string name) => SceneManagement.SceneManager.LoadScene(name);
         public static RuntimePlatform platform { get; internal set; } = RuntimePlatform.LinuxPlayer;
         // The player settings' bundle version and identifier.
         public static string version => "1.0.0";

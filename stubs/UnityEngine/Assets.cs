@@ -10,11 +10,18 @@ namespace UnityEngine
         public Texture2D texture { get; private set; }
         public Rect rect { get; private set; }
         public Vector2 pivot { get; private set; }
+        public float pixelsPerUnit => 100f;
+
+        /// <summary>The sprite's box in its local space, in world units.</summary>
+        public Bounds bounds => new((rect.size * 0.5f - pivot) / pixelsPerUnit, rect.size / pixelsPerUnit);
 
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) => new() { texture = texture, rect = rect, pivot = pivot };
     }
 
-    public class Font : Object { }
+    public class Font : Object
+    {
+        public Material material { get; set; }
+    }
 
     public enum AudioType { MPEG = 13 }
 
@@ -41,7 +48,15 @@ namespace UnityEngine
 
         public AudioClip clip { get; set; }
         public float volume { get; set; } = 1f;
-        public bool isPlaying => clip != null && Time.time < startTime + clip.length;
+        public bool loop { get; set; }
+        public bool isPlaying => clip != null && (loop ? startTime > float.NegativeInfinity : Time.time < startTime + clip.length);
+
+        /// <summary>The playing position in the clip, in seconds.</summary>
+        public float time
+        {
+            get => clip == null || startTime == float.NegativeInfinity ? 0f : loop && clip.length > 0f ? (Time.time - startTime) % clip.length : Mathf.Min(Time.time - startTime, clip.length);
+            set => startTime = Time.time - value;
+        }
 
         public void Play() => startTime = Time.time;
 
@@ -61,6 +76,45 @@ namespace UnityEngine
         }
     }
 
+    /// <summary>Emits nothing: it keeps its settings and plays for its duration and its particles' lifetime, or until
+    /// stopped when it loops.</summary>
+    public class ParticleSystem : Component
+    {
+        float startTime = float.NegativeInfinity;
+
+        public bool playOnAwake { get; set; } = true;
+        public bool loop { get; set; } = true;
+        public float duration { get; set; } = 5f;
+        public float startLifetime { get; set; } = 5f;
+        public Color startColor { get; set; } = Color.white;
+        public bool isPlaying => loop ? startTime > float.NegativeInfinity : Time.time < startTime + duration + startLifetime;
+        public bool isStopped => !isPlaying;
+
+        internal override void Attach(GameObject gameObject)
+        {
+            base.Attach(gameObject);
+            if (playOnAwake && !gameObject.isAsset) Play();
+        }
+
+        public void Play() => startTime = Time.time;
+
+        public void Play(bool withChildren)
+        {
+            Play();
+            if (withChildren) foreach (ParticleSystem child in GetComponentsInChildren<ParticleSystem>()) child.Play();
+        }
+
+        public void Stop() => startTime = float.NegativeInfinity;
+
+        public void Stop(bool withChildren)
+        {
+            Stop();
+            if (withChildren) foreach (ParticleSystem child in GetComponentsInChildren<ParticleSystem>()) child.Stop();
+        }
+
+        public void Clear() { }
+    }
+
     public class Camera : Behaviour
     {
         [SerializeField] float m_OrthographicSize = 5f;
@@ -70,6 +124,47 @@ namespace UnityEngine
 
         public float orthographicSize { get => m_OrthographicSize; set => m_OrthographicSize = value; }
         public float aspect => (float)Screen.width / Screen.height;
+        public bool orthographic { get; set; }
+        public float fieldOfView { get; set; } = 60f;
+        public float nearClipPlane { get; set; } = 0.3f;
+        public float farClipPlane { get; set; } = 1000f;
+        public Color backgroundColor { get; set; } = new Color(0.19f, 0.3f, 0.47f, 0f);
+        public int pixelWidth => Screen.width;
+        public int pixelHeight => Screen.height;
+
+        // Half the view's height at a distance along the view: fixed for an orthographic camera, growing for a perspective one.
+        float HalfHeight(float depth) => orthographic ? m_OrthographicSize : depth * Mathf.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad);
+
+        /// <summary>A screen point (pixels; z = distance along the view) to the world, through the camera's transform.</summary>
+        public Vector3 ScreenToWorldPoint(Vector3 position)
+        {
+            float halfHeight = HalfHeight(position.z);
+            var local = new Vector3((position.x / Screen.width * 2f - 1f) * halfHeight * aspect, (position.y / Screen.height * 2f - 1f) * halfHeight, position.z);
+            return transform.position + transform.rotation * local;
+        }
+
+        public Vector3 WorldToScreenPoint(Vector3 position)
+        {
+            Vector3 local = Quaternion.Inverse(transform.rotation) * (position - transform.position);
+            float halfHeight = HalfHeight(local.z);
+            if (halfHeight == 0f) return new Vector3(Screen.width * 0.5f, Screen.height * 0.5f, local.z);
+            return new Vector3((local.x / (halfHeight * aspect) + 1f) * 0.5f * Screen.width, (local.y / halfHeight + 1f) * 0.5f * Screen.height, local.z);
+        }
+
+        public Vector3 ScreenToViewportPoint(Vector3 position) => new(position.x / Screen.width, position.y / Screen.height, position.z);
+
+        public Vector3 ViewportToScreenPoint(Vector3 position) => new(position.x * Screen.width, position.y * Screen.height, position.z);
+
+        public Vector3 WorldToViewportPoint(Vector3 position) => ScreenToViewportPoint(WorldToScreenPoint(position));
+
+        public Vector3 ViewportToWorldPoint(Vector3 position) => ScreenToWorldPoint(ViewportToScreenPoint(position));
+
+        /// <summary>From the near plane through the screen point: along the view for an orthographic camera, from the eye otherwise.</summary>
+        public Ray ScreenPointToRay(Vector3 position)
+        {
+            Vector3 origin = ScreenToWorldPoint(new Vector3(position.x, position.y, nearClipPlane));
+            return new Ray(origin, orthographic ? transform.forward : origin - transform.position);
+        }
     }
 }
 

@@ -81,6 +81,19 @@ namespace UnityEngine
     }
 
     [AttributeUsage(AttributeTargets.Field, Inherited = true, AllowMultiple = false)]
+    public sealed class RangeAttribute : PropertyAttribute
+    {
+        public readonly float min;
+        public readonly float max;
+
+        public RangeAttribute(float min, float max)
+        {
+            this.min = min;
+            this.max = max;
+        }
+    }
+
+    [AttributeUsage(AttributeTargets.Field, Inherited = true, AllowMultiple = false)]
     public sealed class HideInInspector : Attribute { }
 
     [AttributeUsage(AttributeTargets.Class, Inherited = false)]
@@ -109,4 +122,14 @@ namespace UnityEngine.Assertions
     {
         public AssertionException(string message, string userMessage) : base(userMessage ?? message) { }
     }
+
+    /// <summary>Unity's assertions; the code names the class and calls none of them.</summary>
+    public static class Assert { }
+}
+
+namespace UnityEngine.Scripting
+{
+    /// <summary>Keeps code from being stripped by the linker: nothing is stripped here.</summary>
+    [AttributeUsage(AttributeTargets.Assembly | AttributeTargets.Class | AttributeTargets.Struct | AttributeTargets.Enum | AttributeTargets.Constructor | AttributeTargets.Method | AttributeTargets.Property | AttributeTargets.Field | AttributeTargets.Event | AttributeTargets.Interface | AttributeTargets.Delegate, Inherited = false)]
+    public class PreserveAttribute : Attribute { }
 }

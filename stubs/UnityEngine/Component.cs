@@ -237,6 +237,8 @@ namespace UnityEngine
 
         public void Translate(Vector3 translation) => localPosition += translation;
 
+        public void Translate(float x, float y, float z) => Translate(new Vector3(x, y, z));
+
         public void Rotate(Vector3 eulers) => localRotation = localRotation * Quaternion.Euler(eulers);
     }
 
@@ -291,5 +293,12 @@ namespace UnityEngine
             delta[i] = size - parentSize[i] * (anchorMax[i] - anchorMin[i]);
             sizeDelta = delta;
         }
+    }
+
+    public static class RectTransformUtility
+    {
+        /// <summary>Under an overlay canvas, where world space is screen pixels.</summary>
+        public static bool RectangleContainsScreenPoint(RectTransform rect, Vector2 screenPoint) =>
+            rect.rect.Contains((Vector2)rect.InverseTransformPoint(screenPoint));
     }
 }

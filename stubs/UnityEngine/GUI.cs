@@ -36,6 +36,7 @@ namespace UnityEngine
         static readonly List<(Rect, string)> drawn = new();
 
         public static GUISkin skin => defaultSkin ??= ScriptableObject.CreateInstance<GUISkin>();
+        public static Color color { get; set; } = Color.white;
 
         /// <summary>The boxes of the last OnGUI pass: where, and their text.</summary>
         public static IReadOnlyList<(Rect rect, string text)> Drawn => drawn;
@@ -43,6 +44,8 @@ namespace UnityEngine
         public static void Box(Rect position, string text) => Box(position, text, skin.box);
 
         public static void Box(Rect position, string text, GUIStyle style) => drawn.Add((position, text));
+
+        public static void DrawTexture(Rect position, Texture image) { }
 
         internal static void BeginPass() => drawn.Clear();
     }

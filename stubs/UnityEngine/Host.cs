@@ -196,6 +196,7 @@ namespace UnityEngine
             {
                 Time.fixedTime += Time.fixedDeltaTime;
                 Engine.ForEachActive("FixedUpdate");
+                Physics.Simulate(Time.fixedDeltaTime);
                 Engine.Coroutines.Tick(CoroutinePhase.FixedUpdate);
             }
         }

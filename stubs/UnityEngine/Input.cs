@@ -1,5 +1,7 @@
-// Stand-in for Unity's Input (part of the Unity engine stand-in): the keys are what the host feeds in.
+// Stand-in for Unity's Input (part of the Unity engine stand-in): the keys and fingers are what the host feeds in;
+// the first finger also moves the mouse pointer and presses its left button, as Unity simulates the mouse with touches.
 using System.Collections.Generic;
+using System.Linq;
 
 namespace UnityEngine
 {
@@ -18,19 +20,62 @@ namespace UnityEngine
     {
         public int fingerId { get; set; }
         public Vector2 position { get; set; }
+        public Vector2 deltaPosition { get; set; }
         public TouchPhase phase { get; set; }
+        public int tapCount { get; set; }
     }
 
     public static class Input
     {
-        static readonly List<Touch> pendingTouches = new();
+        // A finger the host puts down: where it is in each frame, from the one it begins in to the one it ends in.
+        sealed class Stroke
+        {
+            public int fingerId;
+            public Vector2[] path;
+            public int frame = -1;
+        }
+
+        static readonly List<Stroke> pendingStrokes = new();
+        static readonly List<Stroke> strokes = new();
         static Touch[] currentTouches = new Touch[0];
+        static Vector3 mouse;
+        static bool mouseHeld, mouseDown, mouseUp;
 
         /// <summary>The fingers that touch the screen this frame: the host's touches begin in the next frame and end in the one after it.</summary>
         public static Touch[] touches => (Touch[])currentTouches.Clone();
         public static int touchCount => currentTouches.Length;
+        public static bool multiTouchEnabled { get; set; } = true;
+        public static bool simulateMouseWithTouches { get; set; } = true;
+        public static bool mousePresent => true;
+        public static bool touchSupported => true;
 
-        internal static void Touch(Vector2 position) => pendingTouches.Add(new Touch { fingerId = pendingTouches.Count, position = position, phase = TouchPhase.Began });
+        public static Touch GetTouch(int index) => currentTouches[index];
+
+        /// <summary>The pointer: as Unity does, the first finger moves it and presses its left button.</summary>
+        public static Vector3 mousePosition => mouse;
+        public static Vector2 mouseScrollDelta => Vector2.zero;
+
+        public static bool GetMouseButton(int button) => button == 0 && (mouseHeld || mouseDown);
+        public static bool GetMouseButtonDown(int button) => button == 0 && mouseDown;
+        public static bool GetMouseButtonUp(int button) => button == 0 && mouseUp;
+
+        // The input manager's default buttons that the code names.
+        public static bool GetButton(string buttonName) => buttonName == "Fire1" ? GetMouseButton(0) || GetKey(KeyCode.LeftControl) : false;
+        public static bool GetButtonDown(string buttonName) => buttonName == "Fire1" ? GetMouseButtonDown(0) || GetKeyDown(KeyCode.LeftControl) : false;
+        public static bool GetButtonUp(string buttonName) => buttonName == "Fire1" ? GetMouseButtonUp(0) || GetKeyUp(KeyCode.LeftControl) : false;
+
+        internal static void Touch(Vector2 position) => Touch(new[] { position });
+
+        /// <summary>A finger that goes down at the path's first point, is at the next points in the next frames, and lifts at the last.</summary>
+        internal static void Touch(Vector2[] path)
+        {
+            int id = 0;
+            while (strokes.Concat(pendingStrokes).Any(s => s.fingerId == id)) id++;
+            pendingStrokes.Add(new Stroke { fingerId = id, path = path });
+        }
+
+        /// <summary>True while a finger the host put down has not lifted yet.</summary>
+        internal static bool Touching => strokes.Count > 0 || pendingStrokes.Count > 0;
 
         static readonly HashSet<KeyCode> pending = new();
         static readonly HashSet<KeyCode> down = new();
@@ -48,11 +93,35 @@ namespace UnityEngine
 
         internal static void NextFrame()
         {
+            strokes.RemoveAll(s => s.frame >= s.path.Length);
+            strokes.AddRange(pendingStrokes);
+            pendingStrokes.Clear();
             var next = new List<Touch>();
-            foreach (Touch touch in currentTouches) if (touch.phase == TouchPhase.Began) next.Add(new Touch { fingerId = touch.fingerId, position = touch.position, phase = TouchPhase.Ended });
-            next.AddRange(pendingTouches);
+            foreach (Stroke stroke in strokes)
+            {
+                stroke.frame++;
+                int i = System.Math.Min(stroke.frame, stroke.path.Length - 1);
+                Vector2 delta = stroke.frame == 0 ? Vector2.zero : stroke.path[i] - stroke.path[System.Math.Min(stroke.frame - 1, stroke.path.Length - 1)];
+                TouchPhase phase = stroke.frame == 0 ? TouchPhase.Began
+                    : stroke.frame >= stroke.path.Length ? TouchPhase.Ended
+                    : delta == Vector2.zero ? TouchPhase.Stationary : TouchPhase.Moved;
+                next.Add(new Touch { fingerId = stroke.fingerId, position = stroke.path[i], deltaPosition = delta, phase = phase, tapCount = 1 });
+            }
             currentTouches = next.ToArray();
-            pendingTouches.Clear();
+            Touch? first = next.Count > 0 ? next[0] : null;
+            mouseDown = mouseUp = false;
+            if (first is Touch finger && simulateMouseWithTouches)
+            {
+                mouse = finger.position;
+                mouseDown = finger.phase == TouchPhase.Began;
+                mouseUp = finger.phase == TouchPhase.Ended;
+                mouseHeld = !mouseUp;
+            }
+            else if (mouseHeld)
+            {
+                mouseHeld = false;
+                mouseUp = true;
+            }
             up.Clear();
             up.UnionWith(down);
             down.Clear();
@@ -62,8 +131,12 @@ namespace UnityEngine
 
         internal static void Reset()
         {
-            pendingTouches.Clear();
+            pendingStrokes.Clear();
+            strokes.Clear();
             currentTouches = new Touch[0];
+            mouse = Vector3.zero;
+            mouseHeld = mouseDown = mouseUp = false;
+            multiTouchEnabled = simulateMouseWithTouches = true;
             pending.Clear();
             down.Clear();
             up.Clear();

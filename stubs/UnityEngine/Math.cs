@@ -52,6 +52,7 @@ namespace UnityEngine
         public static float Exp(float power) => (float)Math.Exp(power);
         public static float Log(float f) => (float)Math.Log(f);
         public static float Log(float f, float p) => (float)Math.Log(f, p);
+        public static float Log10(float f) => (float)Math.Log10(f);
         public static float Sign(float f) => f >= 0f ? 1f : -1f;
         public static float Round(float f) => (float)Math.Round(f);
         public static int RoundToInt(float f) => (int)Math.Round(f);
@@ -67,6 +68,12 @@ namespace UnityEngine
             Abs(target - current) <= maxDelta ? target : current + Sign(target - current) * maxDelta;
 
         public static float Repeat(float t, float length) => Clamp(t - Floor(t / length) * length, 0f, length);
+
+        public static float DeltaAngle(float current, float target)
+        {
+            float delta = Repeat(target - current, 360f);
+            return delta > 180f ? delta - 360f : delta;
+        }
 
         public static float PingPong(float t, float length)
         {
@@ -124,6 +131,7 @@ namespace UnityEngine
         public static float Distance(Vector2 a, Vector2 b) => (a - b).magnitude;
         public static float Dot(Vector2 a, Vector2 b) => a.x * b.x + a.y * b.y;
         public static float SqrMagnitude(Vector2 a) => a.x * a.x + a.y * a.y;
+        public float SqrMagnitude() => x * x + y * y;
         public static Vector2 Scale(Vector2 a, Vector2 b) => new Vector2(a.x * b.x, a.y * b.y);
 
         public static float Angle(Vector2 from, Vector2 to)
@@ -213,6 +221,7 @@ namespace UnityEngine
         public static Vector3 Cross(Vector3 a, Vector3 b) => new Vector3(a.y * b.z - a.z * b.y, a.z * b.x - a.x * b.z, a.x * b.y - a.y * b.x);
         public static float SqrMagnitude(Vector3 a) => a.x * a.x + a.y * a.y + a.z * a.z;
         public static Vector3 Scale(Vector3 a, Vector3 b) => new Vector3(a.x * b.x, a.y * b.y, a.z * b.z);
+        public void Scale(Vector3 scale) { x *= scale.x; y *= scale.y; z *= scale.z; }
         public static Vector3 Max(Vector3 a, Vector3 b) => new Vector3(Math.Max(a.x, b.x), Math.Max(a.y, b.y), Math.Max(a.z, b.z));
         public static Vector3 Min(Vector3 a, Vector3 b) => new Vector3(Math.Min(a.x, b.x), Math.Min(a.y, b.y), Math.Min(a.z, b.z));
 
@@ -690,6 +699,28 @@ namespace UnityEngine
         {
             Encapsulate(bounds.min);
             Encapsulate(bounds.max);
+        }
+
+        /// <summary>Slab test: the distance along the ray to where it enters the box (0 from inside).</summary>
+        public bool IntersectRay(Ray ray, out float distance)
+        {
+            float near = 0f, far = float.PositiveInfinity;
+            Vector3 lo = min, hi = max;
+            for (int i = 0; i < 3; i++)
+            {
+                float o = ray.origin[i], d = ray.direction[i];
+                if (Math.Abs(d) < 1e-8f)
+                {
+                    if (o < lo[i] || o > hi[i]) { distance = 0f; return false; }
+                    continue;
+                }
+                float t1 = (lo[i] - o) / d, t2 = (hi[i] - o) / d;
+                near = Math.Max(near, Math.Min(t1, t2));
+                far = Math.Min(far, Math.Max(t1, t2));
+                if (near > far) { distance = 0f; return false; }
+            }
+            distance = near;
+            return true;
         }
 
         public bool Intersects(Bounds other)

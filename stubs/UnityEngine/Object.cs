@@ -44,6 +44,8 @@ namespace UnityEngine
 
         public static void DestroyImmediate(Object obj) => Engine.DestroyNow(obj);
 
+        public static void DestroyObject(Object obj) => Destroy(obj);
+
         public static void DontDestroyOnLoad(Object target) => Engine.DontDestroyOnLoad(target);
 
         public static T Instantiate<T>(T original) where T : Object => (T)Engine.Instantiate(original, null);

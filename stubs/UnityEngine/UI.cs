@@ -79,6 +79,20 @@ namespace UnityEngine
         public void ResetTrigger(string name) => parameters.Remove(name);
         public void Play(string stateName) => state = stateName;
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) => new() { nameHash = state.GetHashCode() };
+        public bool isInitialized => isActiveAndEnabled;
+    }
+
+    /// <summary>The legacy animation component: it has no clips to play, so a clip it plays is over at once.</summary>
+    public class Animation : Behaviour
+    {
+        public bool playAutomatically { get; set; } = true;
+        public bool isPlaying => false;
+
+        public bool Play() => false;
+        public bool Play(string animation) => false;
+        public bool IsPlaying(string name) => false;
+        public void Stop() { }
+        public void Stop(string name) { }
     }
 
     /// <summary>The on-screen keyboard of a phone; a standalone player shows none.</summary>
@@ -97,6 +111,21 @@ namespace UnityEngine
         [SerializeField] bool m_Enabled = true;
 
         public bool enabled { get => m_Enabled; set => m_Enabled = value; }
+        public bool isTrigger { get; set; }
+
+        /// <summary>The world-space box around the collider: its local box's corners through the transform.</summary>
+        public virtual Bounds bounds => WorldBounds(Vector3.zero, Vector3.one);
+
+        protected Bounds WorldBounds(Vector3 center, Vector3 size)
+        {
+            var world = new Bounds(transform.TransformPoint(center), Vector3.zero);
+            for (int corner = 0; corner < 8; corner++)
+            {
+                var offset = new Vector3((corner & 1) == 0 ? -0.5f : 0.5f, (corner & 2) == 0 ? -0.5f : 0.5f, (corner & 4) == 0 ? -0.5f : 0.5f);
+                world.Encapsulate(transform.TransformPoint(center + Vector3.Scale(size, offset)));
+            }
+            return world;
+        }
     }
 
     public class Collider2D : Behaviour { }
@@ -130,6 +159,8 @@ namespace UnityEngine
     {
         public Vector3 center { get; set; }
         public Vector3 size { get; set; } = Vector3.one;
+
+        public override Bounds bounds => WorldBounds(center, size);
     }
 }
 
@@ -433,6 +464,7 @@ namespace UnityEngine.UI
 
         public virtual string text { get => m_Text; set => m_Text = value ?? ""; }
         public int fontSize { get => m_FontSize; set => m_FontSize = value; }
+        public Font font { get; set; }
         public int resizeTextMaxSize { get => m_ResizeTextMaxSize; set => m_ResizeTextMaxSize = value; }
 
         /// <summary>Nothing is laid out: the best fit is the font size, up to the maximum.</summary>
@@ -586,6 +618,15 @@ namespace UnityEngine.UI
         public void SetValueWithoutNotify(int input) => Set(input, false);
 
         public void AddOptions(List<string> options) => m_Options.AddRange(options.Select(o => new OptionData(o)));
+
+        public void ClearOptions()
+        {
+            m_Options.Clear();
+            m_Value = 0;
+        }
+
+        /// <summary>Nothing is drawn: the caption shows the selected option by itself.</summary>
+        public void RefreshShownValue() { }
 
         void Set(int input, bool sendCallback)
         {
