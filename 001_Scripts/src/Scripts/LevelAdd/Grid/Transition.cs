@@ -3,6 +3,7 @@ using TalreLin.BigNumbers.Sound;
 using TalreLin.BigNumbers.Utilities;
 using UnityEngine;
 using System.Collections.Generic;
+using TellaRel;
 
 namespace TalreLin.BigNumbers.Core.Animation
 {

@@ -1,0 +1,3 @@
+namespace TalreLin.BigNumbers.Core.UI.Common.Diamond
+{
+}

@@ -1,0 +1,3 @@
+namespace TalreLin.Gameplay.Screens.MockShop
+{
+}
