@@ -22,7 +22,7 @@ namespace TalreLin.BigNumbers.Core.Progression
         {
             for (int i = 0; i < m_LGenerator.Count; i++)
             {
-                if (m_LGenerator[i].m_Logic.m_State == AppleLogic.EState.eClosed)
+                if (m_LGenerator[i].m_Logic.m_State == GeneratorBase.State.Closed)
                 {
                     return i;
                 }
