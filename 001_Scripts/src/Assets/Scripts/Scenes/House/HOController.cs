@@ -339,7 +339,7 @@ namespace TalreLin.BigNumbers.Core.House
 
         private CandyItem GenerateCandy(int index)
         {
-            CandyItem item = ModelBank.GetModel(Model.Candy).CreateItem(house.OutsideGround.gameObject, new Vector3(0, 0, -2)) as CandyItem;
+            CandyItem item = ModelBank.GetModel(Model.Candy).CreateItem(house.OutsideGround.gameObject, new Vector3(0, 0, -2), 0, ItemBase.ModelType.Positiv) as CandyItem;
 
             var position = item.transform.position;
             position.z = 0;

@@ -228,13 +228,13 @@ namespace TalreLin.BigNumbers.Core.Models.Gold
                     miner.GetComponent<Touchable>().OnTouchUpEvent += OnMinerClicked_Descend;
 
                     // Audio
-                    SoundMgr.PlaySoundOnCam("Sound/Characters/NOOM 03_REAC 02", volumeScale: 0.4f);
+                    SoundMgr.PlaySoundOnCam("Sound/Characters/NOOM 03_REAC 02", _volume: 0.4f);
                     break;
                 case GoldSubStageState.Descending:
                     BkCounterMgr.Inst.HideAlmostAllCounters();
                     
                     // Audio
-                    SoundMgr.PlaySoundOnCam("Sound/Characters/NOOM 03_REAC 02", volumeScale: 0.4f);
+                    SoundMgr.PlaySoundOnCam("Sound/Characters/NOOM 03_REAC 02", _volume: 0.4f);
 
                     // Rocks
                     goldDigRocks.ForEach(r => r.StartDisappear());

@@ -44,12 +44,12 @@ namespace TalreLin.BigNumbers.Core.Models.Gold
             doubleBeam.gameObject.SetActive(doubleBeamEnabled);
         }
 
-        public void Configure(bool rock, bool torch, bool beam, bool doubleBeam)
+        public void Configure(bool rockEnabled, bool torchEnabled, bool beamEnabled, bool doubleBeamEnabled)
         {
-            rockEnabled = rock;
-            torchEnabled = torch;
-            beamEnabled = beam;
-            doubleBeamEnabled = doubleBeam;
+            this.rockEnabled = rockEnabled;
+            this.torchEnabled = torchEnabled;
+            this.beamEnabled = beamEnabled;
+            this.doubleBeamEnabled = doubleBeamEnabled;
         }
     }
 }

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
-using SceneFieldUtility;
+using TalreLin.SceneFieldUtility;
 using TalreLin.BigNumbers.Core.Basket;
 using TalreLin.BigNumbers.Core.Models.Stones;
 using TalreLin.BigNumbers.Core.Models.Diamonds;

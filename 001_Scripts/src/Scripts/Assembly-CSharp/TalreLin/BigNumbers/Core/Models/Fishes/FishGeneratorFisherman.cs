@@ -255,7 +255,7 @@ public class FishGeneratorFisherman : GeneratorBase
 			SetFisherState(FishGeneratorFisherman.FisherState.GotIt);
 			ModelBase fishModel = ModelBank.GetModel(Model.Fish);
 			Vector3 position = new Vector3(1.5f, -2f, -0.1f);
-			FishItem fish = (FishItem)fishModel.CreateItem(base.gameObject, position);
+			FishItem fish = (FishItem)fishModel.CreateItem(base.gameObject, position, 0, ItemBase.ModelType.Positiv);
 			fish.ActivatePhysic(false);
 			fish.gameObject.SetActive(false);
 			

@@ -26,7 +26,7 @@ namespace TalreLin.BigNumbers.Core.Models.Apples
                 }
             LastSourceUsed = aNum;
             Vector3 aPos = m_ASource[aNum].GetNewItemLocalPosition();
-            var appleItem = ((AppleModel)ModelBank.GetModel(Model.Apple)).CreateItem(
+            var appleItem = (AppleItem)((AppleModel)ModelBank.GetModel(Model.Apple)).CreateItem(
                     m_ASource[aNum].gameObject, 
                     aPos, 
                     0, 

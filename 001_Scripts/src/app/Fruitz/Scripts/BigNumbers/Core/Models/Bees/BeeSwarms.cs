@@ -152,7 +152,7 @@ namespace TalreLin.BigNumbers.Core.Models.Bees
 			float y = center.position.y;
             for ( var i = 0; i < beeCount; i ++ )
             {
-                var bee = beeModel.CreateItem(container.gameObject, new Vector3( x + Mathf.Cos(angle * i) * 1.5f , y + Mathf.Sin(angle * i) * 1.5f, 0)) as BeeItem;
+                var bee = beeModel.CreateItem(container.gameObject, new Vector3( x + Mathf.Cos(angle * i) * 1.5f , y + Mathf.Sin(angle * i) * 1.5f, 0), 0, ItemBase.ModelType.Positiv) as BeeItem;
                 bees.Add(bee);
                 bee.GetComponentInChildren<SpriteAnimation>().play = true;
 
