@@ -1,0 +1,6 @@
+namespace TalreLin.BigNumbers.Core.Map {
+    public enum StarState {
+        Closed,
+        Open
+    }
+}

@@ -1,0 +1,9 @@
+namespace TalreLin.BigNumbers.Core.Market
+{
+    public enum CasinoState
+    {
+        Closed,
+        Open,
+        Turning
+    }
+}
