@@ -125,7 +125,7 @@ namespace TalreLin.BigNumbers.Core
                 {
                     stageChoice = StageChoice.Gold;
                 }
-                if (type == typeof(TalreLin.BigNumbers.Core.Market.MarketStage))
+                if (type == typeof(TalreLin.BigNumbers.Core.MarketStage))
                 {
                     stageChoice = StageChoice.Market;
                 }

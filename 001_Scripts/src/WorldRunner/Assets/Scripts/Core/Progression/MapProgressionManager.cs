@@ -3,7 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using TalreLin.BigNumbers.Core.Basket;
 using TalreLin.BigNumbers.Core.Map;
-using TalreLin.BigNumbers.Core.Market.MarketDeal;
+using static TalreLin.BigNumbers.Core.Market.MarketDeal;
 using TalreLin.BigNumbers.Core.Models.Bees;
 using UnityEngine;
 

@@ -69,7 +69,7 @@ namespace TalreLin.BigNumbers.Core.Market
                 m_Gain = output,
                 m_ModelNameGain = outputModel,
 
-                m_Dealer = MarketDeal.Dealer.Food,
+                m_Dealer = dealer,
                 dealManager = this
             };
         }

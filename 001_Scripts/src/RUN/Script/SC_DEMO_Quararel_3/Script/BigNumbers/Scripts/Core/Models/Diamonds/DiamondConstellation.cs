@@ -1,4 +1,4 @@
-using TalreLin.BigNumbers.App.ProfileContextManager;
+using static TalreLin.BigNumbers.App.ProfileContextManager;
 using TalreLin.BigNumbers.Sound;
 using System;
 using System.Collections;
