@@ -35,7 +35,7 @@ namespace TalreLin.BigNumbers.Core.Basket
             
             if (Total2 >= 10)
             {
-                ProfileContextManager.Instance.NumberSentenceToSpeechPlayer.PlayNumber(Total2, VALROVIA.NumberSentenceToSpeech.Option.PLURAL);
+                ProfileContextManager.Instance.NumberSentenceToSpeechPlayer.PlayNumber(Total2, VALROVIA.NumberSentenceToSpeech.Option.BASE);
             }
 
             action.AddAction(new ActionWait(0.5f));

@@ -102,7 +102,7 @@ namespace TalreLin.BigNumbers.Core.Basket
 					if (Vector2.Distance(vector, b2) > m_Scale * 0.2f)
 					{
 						BkTrayBase bkTrayBase2 = FindTray_ReturnNull(vector);
-						if (bkTrayBase2 == null || bkTrayBase2.m_AnswerState == BkTrayBase.AnswerState.NotInUse || bkTrayBase2.m_AnswerState == BkTrayBase.AnswerState.WaitForReco)
+						if (bkTrayBase2 == null || bkTrayBase2.m_AnswerState == BkTrayBase.AnswerState.NoAnswerHere || bkTrayBase2.m_AnswerState == BkTrayBase.AnswerState.WaitForReco)
 						{
 							m_LLPnt[m_CurrentList].Add(vector);
 						}

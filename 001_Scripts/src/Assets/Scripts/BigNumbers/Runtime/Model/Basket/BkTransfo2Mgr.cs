@@ -108,7 +108,7 @@ namespace TalreLin.BigNumbers.Core.Basket
                     m_LTransformer[i2].SetOnOff(true);
                 }
                 // Same but we need to go to the card when guiding
-                else if (BkBasket.Inst.GetGuideMode() != BkBasket.GuideMode.FeaturesOn &&
+                else if (BkBasket.Inst.GetGuideMode() != BkBasket.GuideMode.NotGuided &&
                     !m_LTransformer[i2].ContainsSomething() &&
                     m_LTransformer[i2].IsClosedAndNotMoving())
                 {
@@ -117,7 +117,7 @@ namespace TalreLin.BigNumbers.Core.Basket
             }
 
 
-            if (!BkBasket.Inst.m_LastOperationWasAddition && BkBasket.Inst.GetGuideMode() == BkBasket.GuideMode.FeaturesOn)
+            if (!BkBasket.Inst.m_LastOperationWasAddition && BkBasket.Inst.GetGuideMode() == BkBasket.GuideMode.NotGuided)
             {
                 for (int i2 = 0; i2 < m_LTransformer.Count; i2++)
                 {
@@ -127,7 +127,7 @@ namespace TalreLin.BigNumbers.Core.Basket
             }
 
             // Closing logic
-            if (BkBasket.Inst.m_LastOperationWasAddition && BkBasket.Inst.GetGuideMode() == BkBasket.GuideMode.FeaturesOn)
+            if (BkBasket.Inst.m_LastOperationWasAddition && BkBasket.Inst.GetGuideMode() == BkBasket.GuideMode.NotGuided)
                 for (int i4 = 0; i4 < m_LTransformer.Count; i4++)
                 {
                     if (m_LTransformer[i4].m_LItem.Count == 0)

@@ -138,7 +138,7 @@ namespace TalreLin.BigNumbers.Core.Basket
         {
             visualizationMode = _ST;
 
-            if (visualizationMode == BkBasket.VisuMode.ShowAddition)
+            if (visualizationMode == BkBasket.VisuMode.ShowElt)
             {
                 itemManager.ShowLItem(true);
                 BkLevel.Inst.m_Hand.ShowLItem(true);

@@ -124,14 +124,14 @@ namespace TalreLin.BigNumbers.Core.Basket
                         {
                             if (m_BubbleInHand != null)
                                 GameObject.Destroy(m_BubbleInHand.gameObject);
-                            m_BubbleInHand = MarketBubbleManager.Inst.CreateBubbleIcon(BkBasket.Inst.GetCurrentModel().m_ModelName, m_CurrentColumn + 1);
+                            m_BubbleInHand = MarketBubbleManager.Inst.CreateBubbleIcon(BkBasket.Inst.GetCurrentModel().m_ModelName, m_CurrentColumn + 1, null);
                         }
                         else
                         {
                             // Create text
                             if (m_BubbleInHand != null)
                                 GameObject.Destroy(m_BubbleInHand.gameObject);
-                            m_BubbleInHand = MarketBubbleManager.Inst.CreateBubbleInt(intValue, BkBasket.Inst.GetCurrentModel().GetColor());
+                            m_BubbleInHand = MarketBubbleManager.Inst.CreateBubbleInt(intValue, BkBasket.Inst.GetCurrentModel().GetColor(), null);
                         }
                         m_BubbleInHand.transform.parent = m_GO.transform;
                         m_BubbleInHand.transform.localPosition = m_PosTxtInBubble;

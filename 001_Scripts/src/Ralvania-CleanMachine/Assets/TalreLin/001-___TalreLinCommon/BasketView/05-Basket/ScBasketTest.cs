@@ -20,7 +20,7 @@ public class ScBasketTest : MonoBehaviour
     public void OpenBasket(int number1, int number2, bool IsAddition, bool ShowNumber, BkBasket.GuideMode _GuideMode)
     {
         Model curModel              = Model.Apple;
-        BkBasket.VisuMode _visuMode = ShowNumber ? BkBasket.VisuMode.Number : BkBasket.VisuMode.BaseTen;
+        BkBasket.VisuMode _visuMode = ShowNumber ? BkBasket.VisuMode.ShowCard : BkBasket.VisuMode.ShowElt;
 
         BkBasket.Inst.AskToOpen();
         BkBasket.Inst.SetCurrentModel(curModel);

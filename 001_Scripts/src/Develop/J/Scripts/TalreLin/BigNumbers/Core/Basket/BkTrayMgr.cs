@@ -138,7 +138,7 @@ namespace TalreLin.BigNumbers.Core.Basket {
             }
 
 
-            if (_Mode == BkBasket.VisuMode.Explicit) {
+            if (_Mode == BkBasket.VisuMode.ShowElt) {
                 //Separation
                 for (int i = 0; i < m_NbColumn - 1; i++) {
                     BkTray lTrayBelow = GetTray(i + 1, 0);
@@ -185,7 +185,7 @@ namespace TalreLin.BigNumbers.Core.Basket {
         }
 
         void ControlChestLock() {
-            if (m_VisuMode == BkBasket.VisuMode.Explicit && BkBasket.Inst.GetGuideMode() != BkBasket.GuideMode.NoGuide) {
+            if (m_VisuMode == BkBasket.VisuMode.ShowElt && BkBasket.Inst.GetGuideMode() != BkBasket.GuideMode.NotGuided) {
                 if (m_FirstFrame) {
                     for (int i = 0; i < m_NbColumn; i++) {
                         GetChest(i).OpenChest(true);
@@ -225,7 +225,7 @@ namespace TalreLin.BigNumbers.Core.Basket {
 
 
                 if (lAccept_i) {
-                    if (GetChest(i).m_State == BkTrayChest.State.Closed) {
+                    if (GetChest(i).m_State == BkTrayChest.State.NotReady) {
                         if (!m_LChestMustBeOpen[i]) {
                             m_LTimeOfOpening[i] = Time.time;
                         }
@@ -246,7 +246,7 @@ namespace TalreLin.BigNumbers.Core.Basket {
                 BkTrayChest lChest = GetChest(i);
 
                 if (m_LChestMustBeOpen[i] &&
-                    lChest.m_State == BkTrayChest.State.Closed &&
+                    lChest.m_State == BkTrayChest.State.NotReady &&
                     Time.time > m_LTimeOfOpening[i] + m_DelayOpening) {
 
                     int iNb = CountNbInColumn(i);
@@ -255,7 +255,7 @@ namespace TalreLin.BigNumbers.Core.Basket {
                         iNb += BkLevel.Inst.m_Hand.CountItemInHand();
                     }
 
-                    if (m_VisuMode == BkBasket.VisuMode.Explicit) {
+                    if (m_VisuMode == BkBasket.VisuMode.ShowElt) {
                         if (iNb > 0) {
                             OpenChest(i, true);
                             SoundMgr.PlaySoundOnCam("Sound/ChestOpen", 0.1f, false, 0.0f);
