@@ -1,6 +1,7 @@
 using System.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
+using TalreLin.BigNumbers.App;
 
 namespace TalreLin.BigNumbers.Menus.ParentZone
 {

@@ -124,7 +124,7 @@ namespace TalreLin.BigNumbers.Localization
                     {
                         LoadDictionary(_Lng, languageToCultureInfo[_Lng].Name);
                     }
-                    else
+                    else if (_Lng != Language.None)
                     {
                         Debug.LogException(new Exception("Can't load dictionary for:" + _Lng.ToString()));
                     }
@@ -246,6 +246,7 @@ namespace TalreLin.BigNumbers.Localization
             Turkish,
             Polish,
             Japanese,
+            None,
         }
         public enum SubLanguage
         {

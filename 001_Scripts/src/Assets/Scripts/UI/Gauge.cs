@@ -38,7 +38,7 @@ namespace TalreLin.BigNumbers.Core.Gauge
                 if (text != null)
                 {
 
-                    lastNbID = App.ProfileContextManager.Instance.NumberSentenceToSpeechPlayer.PlayNumber(int.Parse(text.text), VALROVIA.NumberSentenceToSpeech.Option.Default);
+                    lastNbID = App.ProfileContextManager.Instance.NumberSentenceToSpeechPlayer.PlayNumber(int.Parse(text.text), VALROVIA.NumberSentenceToSpeech.Option.BASE);
 
                 }
             }

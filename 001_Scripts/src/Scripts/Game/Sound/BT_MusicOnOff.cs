@@ -53,7 +53,7 @@ namespace TalreLin.BigNumbers.Sound
 
             transform.localPosition = localPosition;
 
-            appPrefManager.SetMusicVolume(MusicVolFromX(localPosition.x));
+            appPrefManager.SetMusicVolume(MusicVolFromX(localPosition.x), false);
             SoundMgr.MusicVolumeHasChanged();
         }
 

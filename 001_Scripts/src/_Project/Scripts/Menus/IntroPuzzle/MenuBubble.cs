@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using TalreLin.BigNumbers.Actions;
-using TalreLin.BigNumbers.App.ProfileContextManager;
+using static TalreLin.BigNumbers.App.ProfileContextManager;
 using TalreLin.BigNumbers.Maths.InterpolateFct;
 using UnityEngine;
 using Zenject;

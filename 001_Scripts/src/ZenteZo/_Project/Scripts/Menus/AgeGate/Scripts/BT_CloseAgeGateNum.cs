@@ -1,4 +1,4 @@
-using TalreLin.BigNumbers.App.ProfileContextManager;
+using TalreLin.BigNumbers.App;
 using TalreLin.BigNumbers.Utilities;
 using UnityEngine;
 
