@@ -1,5 +1,7 @@
-// The typed commands of the start: frames N, show, tap <object path>, type <object path> <text>, key <name>, link <url>,
-// signin <user> (who signs in at the sign-in server's page, the browser's stand-in), quit.
+// The typed commands of the start: frames N, show, tap <object path>, drag <from path> <to path>, type <object path> <text>,
+// key <name>, link <url>, signin <user> (who signs in at the sign-in server's page, the browser's stand-in), quit.
+// A tap on an object with a collider and no UI handler (a touchable of the game) is a finger on the screen where the
+// main camera shows it; on a UI element, the pointer events a click raises.
 using System;
 using System.IO;
 using System.Linq;
@@ -35,6 +37,11 @@ namespace Start
                 case "tap":
                     Tap(argument);
                     break;
+                case "drag":
+                    string[] ends = argument.Split(' ', 2, StringSplitOptions.RemoveEmptyEntries);
+                    if (ends.Length < 2) output.WriteLine("drag needs two object paths: drag <from path> <to path>");
+                    else Drag(ends[0], ends[1].Trim());
+                    break;
                 case "type":
                     string[] parts = argument.Split(' ', 2);
                     Type(parts[0], parts.Length > 1 ? parts[1] : "");
@@ -65,7 +72,7 @@ namespace Start
                 case "quit":
                     return false;
                 default:
-                    output.WriteLine($"unknown command '{words[0]}': frames N, show, tap <path>, type <path> <text>, key <name>, link <url>, signin <user>, quit");
+                    output.WriteLine($"unknown command '{words[0]}': frames N, show, tap <path>, drag <from> <to>, type <path> <text>, key <name>, link <url>, signin <user>, quit");
                     break;
             }
             return true;
@@ -112,12 +119,56 @@ namespace Start
                 output.WriteLine($"no active object at '{path}'");
                 return;
             }
+            if (Touchable(target))
+            {
+                if (ScreenPoint(target, path) is Vector2 point)
+                {
+                    Host.Touch(point);
+                    RunWhileTouching();
+                    output.WriteLine($"tapped {path} at ({point.x:0}, {point.y:0})");
+                }
+                return;
+            }
             var pointer = new PointerEventData(EventSystem.current) { pointerPress = target };
             ExecuteEvents.Execute(target, pointer, ExecuteEvents.pointerDownHandler);
             ExecuteEvents.Execute(target, pointer, ExecuteEvents.pointerUpHandler);
             ExecuteEvents.Execute(target, pointer, ExecuteEvents.pointerClickHandler);
             Host.RunFrame();
             output.WriteLine($"tapped {path}");
+        }
+
+        void Drag(string fromPath, string toPath)
+        {
+            GameObject from = GameObject.Find(fromPath), to = GameObject.Find(toPath);
+            if (from == null || to == null)
+            {
+                output.WriteLine($"no active object at '{(from == null ? fromPath : toPath)}'");
+                return;
+            }
+            if (ScreenPoint(from, fromPath) is Vector2 start && ScreenPoint(to, toPath) is Vector2 end)
+            {
+                Host.Drag(start, end);
+                RunWhileTouching();
+                output.WriteLine($"dragged {fromPath} ({start.x:0}, {start.y:0}) to {toPath} ({end.x:0}, {end.y:0})");
+            }
+        }
+
+        // What the game's touch manager finds by a ray from the camera: an object with a collider, not a UI element.
+        static bool Touchable(GameObject target) =>
+            target.GetComponent<IEventSystemHandler>() == null && (target.GetComponent<Collider>() ?? target.GetComponentInChildren<Collider>()) != null;
+
+        Vector2? ScreenPoint(GameObject target, string path)
+        {
+            Vector2? point = Host.ScreenPoint(target);
+            if (point == null) output.WriteLine($"no main camera shows '{path}'");
+            return point;
+        }
+
+        // Down in the next frame, then each frame of the finger's path, until the frame it lifts in.
+        static void RunWhileTouching()
+        {
+            do Host.RunFrame();
+            while (Host.Touching);
         }
 
         void Type(string path, string text)

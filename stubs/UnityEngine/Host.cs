@@ -31,6 +31,7 @@ namespace UnityEngine
             Application.Reset();
             AndroidJavaObject.Reset();
             Input.Reset();
+            Physics.Reset();
             Screen.Reset();
             Purchasing.StandardPurchasingModule.Reset();
             Localization.Settings.LocalizationSettings.Reset();
@@ -165,6 +166,27 @@ namespace UnityEngine
         public static void Touch(params Vector2[] positions)
         {
             foreach (Vector2 position in positions) Input.Touch(position);
+        }
+
+        /// <summary>A finger down at the first screen point in the next frame, moved in a straight line to the second over the
+        /// frames that follow, lifted there in the frame after.</summary>
+        public static void Drag(Vector2 from, Vector2 to, int frames = 10)
+        {
+            var path = new Vector2[frames + 1];
+            for (int i = 0; i <= frames; i++) path[i] = Vector2.Lerp(from, to, (float)i / frames);
+            Input.Touch(path);
+        }
+
+        /// <summary>True while a finger the host put down has not lifted yet.</summary>
+        public static bool Touching => Input.Touching;
+
+        /// <summary>Where the main camera shows the object: the centre of its collider (its own or its children's), else its position.</summary>
+        public static Vector2? ScreenPoint(GameObject target)
+        {
+            Camera camera = Camera.main;
+            if (camera == null) return null;
+            Collider collider = target.GetComponent<Collider>() ?? target.GetComponentInChildren<Collider>();
+            return camera.WorldToScreenPoint(collider != null ? collider.bounds.center : target.transform.position);
         }
 
         /// <summary>The OS hands the application a deep link: before the code reads it, the launch URL; later, a link while running.</summary>

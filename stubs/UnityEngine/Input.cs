@@ -75,7 +75,7 @@ namespace UnityEngine
         }
 
         /// <summary>True while a finger the host put down has not lifted yet.</summary>
-        internal static bool Touching => strokes.Count > 0 || pendingStrokes.Count > 0;
+        internal static bool Touching => pendingStrokes.Count > 0 || strokes.Any(s => s.frame < s.path.Length);
 
         static readonly HashSet<KeyCode> pending = new();
         static readonly HashSet<KeyCode> down = new();

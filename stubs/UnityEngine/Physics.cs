@@ -63,6 +63,8 @@ namespace UnityEngine
 
         public static Vector3 gravity { get; set; } = new Vector3(0f, -9.81f, 0f);
 
+        internal static void Reset() => gravity = new Vector3(0f, -9.81f, 0f);
+
         public static bool Raycast(Ray ray) => Raycast(ray, out _, float.PositiveInfinity, DefaultRaycastLayers);
 
         public static bool Raycast(Ray ray, float maxDistance) => Raycast(ray, out _, maxDistance, DefaultRaycastLayers);

@@ -23,6 +23,10 @@ namespace UnityEngine
             this.height = height;
         }
 
+        static Texture2D white;
+
+        public static Texture2D whiteTexture => white ??= new Texture2D(4, 4) { name = "UnityWhite" };
+
         Color[] Pixels => pixels ??= Enumerable.Repeat(Color.white, width * height).ToArray();
 
         public Color GetPixel(int x, int y) => Pixels[Mathf.Clamp(y, 0, height - 1) * width + Mathf.Clamp(x, 0, width - 1)];
