@@ -15,12 +15,12 @@ namespace TalreLin.BigNumbers.App.Services.TalreLinAccount
     [CreateAssetMenu(menuName = "TalreLin/BigNumbers/Create ProfileQuitCommand", fileName = "ProfileQuitCommand", order = 0)]
     public class ProfileQuitCommand : CommandScriptableObject
     {
-        [Zenject.Inject] IUserTypeManager userTypeManager;
+        [global::Zenject.Inject] VALROVIA.LoginAccess.ILoginAccessController loginAccess;
         public override async UniTask Execute(CancellationToken cancellationToken = default, IProgress<float> progress = null)
         {
             Destroy(ProfileContextManager.Instance.gameObject);
 
-            await SceneManager.LoadSceneAsync(userTypeManager.UserType == UserType.LoggedIn ? "MainMenu" : "ScLoginAccess",
+            await SceneManager.LoadSceneAsync(loginAccess.LoggedIn ? "MainMenu" : "ScLoginAccess",
                 LoadSceneMode.Single);
         }
     }

@@ -40,6 +40,11 @@ namespace TalreLin.BigNumbers.App.Services.TalreLinAccount
 
         #endregion Parent Area
 
+        public IObservable<Unit> RequestRateApp()
+        {
+            throw new NotImplementedException();
+        }
+
         #region Capabilities
 
         public bool CanShowProfileSessionMenu()

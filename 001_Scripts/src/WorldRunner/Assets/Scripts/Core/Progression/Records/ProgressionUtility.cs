@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using TalreLin.BigNumbers.Core.House;
 using TalreLin.BigNumbers.Core.Models;
-using TalreLin.BigNumbers.Core.Models.GeneratorBase;
+using static TalreLin.BigNumbers.Core.Models.GeneratorBase;
 using TalreLin.BigNumbers.Core.Progression.Deal;
 using TalreLin.BigNumbers.Profiles;
 using UnityEngine;

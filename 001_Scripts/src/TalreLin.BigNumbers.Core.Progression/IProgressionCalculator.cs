@@ -1,0 +1,9 @@
+using VALROVIA.Persistence;
+
+namespace TalreLin.BigNumbers.Core.Progression
+{
+    public interface IProgressionCalculator
+    {
+        Progression Compute(DataPersistenceObjectModel dataPersistenceObjectModel);
+    }
+}

@@ -1,0 +1,8 @@
+namespace TellaRel.RateApp
+{
+    public enum RateAppDialogResult
+    {
+        Rate,
+        Later
+    }
+}

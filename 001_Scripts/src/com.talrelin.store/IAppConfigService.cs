@@ -1,0 +1,7 @@
+namespace com.talrelin.store
+{
+    public interface IAppConfigService
+    {
+        AppConfig GetCurrentAppConfig();
+    }
+}

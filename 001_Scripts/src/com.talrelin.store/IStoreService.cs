@@ -1,0 +1,7 @@
+namespace com.talrelin.store
+{
+    public interface IStoreService
+    {
+        string GetAppPageUrl(AppConfig app);
+    }
+}
