@@ -6,8 +6,9 @@ using UnityEngine;
 
 namespace VALROVIA.Persistence
 {
-    // The key-value model of a data storage. Json.NET writes the dictionary, each value with its type's name, so that
-    // it reads back the classes it was given; JsonUtility, which cannot write a dictionary, writes the entries list.
+    // The key-value model of a data storage. Json.NET writes the dictionary, each value (and each member of it held
+    // under a base type) with its type's name, so that it reads back the classes it was given; JsonUtility, which
+    // cannot write a dictionary, writes the entries list.
     [Serializable]
     public class DataPersistenceObjectModel : ISerializationCallbackReceiver
     {
@@ -19,7 +20,27 @@ namespace VALROVIA.Persistence
             public string value;
         }
 
-        [JsonProperty("data", ItemTypeNameHandling = TypeNameHandling.Auto)]
+        private class TypedValuesConverter : JsonConverter<Dictionary<string, object>>
+        {
+            private static readonly JsonSerializer typed = JsonSerializer.Create(new JsonSerializerSettings
+            {
+                TypeNameHandling = TypeNameHandling.Auto
+            });
+
+            public override void WriteJson(JsonWriter writer, Dictionary<string, object> value, JsonSerializer serializer)
+            {
+                typed.Serialize(writer, value, typeof(Dictionary<string, object>));
+            }
+
+            public override Dictionary<string, object> ReadJson(JsonReader reader, Type objectType, Dictionary<string, object> existingValue,
+                bool hasExistingValue, JsonSerializer serializer)
+            {
+                return typed.Deserialize<Dictionary<string, object>>(reader);
+            }
+        }
+
+        [JsonProperty("data")]
+        [JsonConverter(typeof(TypedValuesConverter))]
         private Dictionary<string, object> data = new Dictionary<string, object>();
 
         [SerializeField]
