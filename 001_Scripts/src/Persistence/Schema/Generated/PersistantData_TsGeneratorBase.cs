@@ -6,7 +6,6 @@ using TalreLin.BigNumbers.Core.Models.Gold;
 using TalreLin.BigNumbers.Core.Models.Fishes;
 using TalreLin.BigNumbers.Core.Models.Stones;
 using TalreLin.BigNumbers.Core.Models.Apples;
-using TalreLin.BigNumbers.Core.Debug;
 using TalreLin.BigNumbers.Core.Client.Runtime;
 using TalreLin.BigNumbers.Core.Progression;
 using TalreLin.Diagnostics.Logs;

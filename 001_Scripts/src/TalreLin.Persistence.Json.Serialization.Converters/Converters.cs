@@ -1,0 +1,3 @@
+namespace TalreLin.Persistence.Json.Serialization.Converters
+{
+}
