@@ -30,6 +30,7 @@ namespace TalreLin.BigNumbers.App
             this.textManager = textManager;
             this.numberSentenceToSpeechPlayer = numberSentenceToSpeechPlayer;
             this.container = container;
+            container.BindInstance(profile);
         }
 
         public void GoToParentArea()
