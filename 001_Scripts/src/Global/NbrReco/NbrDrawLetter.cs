@@ -5,7 +5,7 @@ using TalreLin.BigNumbers.Maths;
 
 // A letter to trace: its strokes, as spline points for the finger and as points for the tutor's animation.
 // The strokes are read from Resources/NbrLetter/<m_Name>: one stroke a line, its control points "x,y" in a box of
-// k_FileSize centred on 0 (y up); the letter's points are in a box of 1.
+// k_FileSize centred on 0 (y up), a point written twice being a corner; the letter's points are in a box of 1.
 public class NbrDrawLetter
 {
     public const float k_FileSize = 200f;
@@ -41,10 +41,34 @@ public class NbrDrawLetter
         foreach (List<Vector2> LCtrlPnt in ReadStrokes(m_Name))
         {
             Stroke S = new Stroke();
-            S.m_LSplinePnt = SplineUtil.CreateSpline(LCtrlPnt, m_LengthBetweenPoints);
-            S.m_LTutorPnt = SplineUtil.CreateSpline(LCtrlPnt, m_LengthBetweenPointsTutor);
+            S.m_LSplinePnt = CreateSpline(LCtrlPnt, m_LengthBetweenPoints);
+            S.m_LTutorPnt = CreateSpline(LCtrlPnt, m_LengthBetweenPointsTutor);
             m_LStroke.Add(S);
         }
+    }
+
+    // A spline through each part of the stroke between corners, the parts one after the other.
+    public static List<Vector2> CreateSpline(List<Vector2> _LCtrlPnt, float _LengthBetweenPoints)
+    {
+        List<Vector2> LSplinePnt = new List<Vector2>();
+        List<Vector2> LPart = new List<Vector2>();
+        for (int i = 0; i < _LCtrlPnt.Count; i++)
+        {
+            LPart.Add(_LCtrlPnt[i]);
+            bool IsCorner = i + 1 < _LCtrlPnt.Count && _LCtrlPnt[i + 1] == _LCtrlPnt[i];
+            if (IsCorner || i == _LCtrlPnt.Count - 1)
+            {
+                if (LSplinePnt.Count > 0)
+                {
+                    LSplinePnt.RemoveAt(LSplinePnt.Count - 1);
+                }
+                LSplinePnt.AddRange(SplineUtil.CreateSpline(LPart, _LengthBetweenPoints));
+                LPart = new List<Vector2>();
+                LPart.Add(_LCtrlPnt[i]);
+                i += IsCorner ? 1 : 0;
+            }
+        }
+        return LSplinePnt;
     }
 
     // The control points of the letter's strokes, in the box of 1.

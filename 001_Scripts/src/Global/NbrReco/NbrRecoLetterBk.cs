@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using TalreLin.BigNumbers.Maths;
 
 // The models the recogniser compares a drawing to: the letters that Resources/NbrReco/LetterBk lists (a name a line,
 // "Inv" after it to add the mirrored letter too), with the strokes of Resources/NbrLetter/<name>.
@@ -52,7 +51,7 @@ public class NbrRecoLetterBk
 
     static NbrRecoOneModel CreateModel(string _Name)
     {
-        List<List<Vector2>> LLPnt = NbrDrawLetter.ReadStrokes(_Name).ConvertAll(LCtrlPnt => SplineUtil.CreateSpline(LCtrlPnt, 0.01f));
+        List<List<Vector2>> LLPnt = NbrDrawLetter.ReadStrokes(_Name).ConvertAll(LCtrlPnt => NbrDrawLetter.CreateSpline(LCtrlPnt, 0.01f));
         LLPntUtil.ResizeAndCenterLLP(ref LLPnt, k_Size);
         NbrRecoOneModel Model = new NbrRecoOneModel() { m_Name = _Name };
         foreach (List<Vector2> LPnt in LLPnt)

@@ -2,10 +2,12 @@ using System.Collections.Generic;
 using UnityEngine;
 
 // Recognises a drawn digit: each stroke, resampled, is compared to the strokes of each model of NbrRecoLetterBk that has
-// as many strokes (in any order and direction); the nearest model wins if its mean point distance is small enough.
+// as many strokes (in any order and direction, from any point for a closed stroke); the nearest model wins if its mean
+// point distance is small enough.
 public class NbrRecoMgr
 {
     const float k_MaxDistance = 0.25f;
+    const float k_ClosedDistance = 0.25f;
 
     public bool m_LetterFound;
     public int m_NumLetterFound = -1;
@@ -77,14 +79,20 @@ public class NbrRecoMgr
             List<List<Vector2>> LMatched = new List<List<Vector2>>();
             for (int s = 0; s < Order.Count; s++)
             {
-                List<Vector2> LPnt = _LDrawn[Order[s]];
-                List<Vector2> LReversed = new List<Vector2>(LPnt);
-                LReversed.Reverse();
                 List<NbrRecoPnt> LModel = _Model.m_LStroke[s].m_LPnt;
-                float Forward = StrokeDistance(LPnt, LModel);
-                float Backward = StrokeDistance(LReversed, LModel);
-                Sum += Mathf.Min(Forward, Backward);
-                LMatched.Add(Forward <= Backward ? LPnt : LReversed);
+                float StrokeBest = float.MaxValue;
+                List<Vector2> StrokeMatched = null;
+                foreach (List<Vector2> LPnt in Placings(_LDrawn[Order[s]], IsClosed(LModel[0], LModel[LModel.Count - 1])))
+                {
+                    float Distance = StrokeDistance(LPnt, LModel);
+                    if (Distance < StrokeBest)
+                    {
+                        StrokeBest = Distance;
+                        StrokeMatched = LPnt;
+                    }
+                }
+                Sum += StrokeBest;
+                LMatched.Add(StrokeMatched);
             }
             if (Sum / Order.Count < Best)
             {
@@ -93,6 +101,36 @@ public class NbrRecoMgr
             }
         }
         return Best;
+    }
+
+    static bool IsClosed(Vector2 _Start, Vector2 _End)
+    {
+        return Vector2.Distance(_Start, _End) < k_ClosedDistance;
+    }
+
+    // The drawn stroke in both directions, and, when it and its model stroke are closed, from each of its points.
+    static List<List<Vector2>> Placings(List<Vector2> _LPnt, bool _ModelIsClosed)
+    {
+        List<List<Vector2>> LPlacing = new List<List<Vector2>>();
+        int NbStart = _ModelIsClosed && IsClosed(_LPnt[0], _LPnt[_LPnt.Count - 1]) ? _LPnt.Count - 1 : 1;
+        for (int Start = 0; Start < NbStart; Start++)
+        {
+            List<Vector2> LShifted = new List<Vector2>();
+            for (int i = 0; i < _LPnt.Count - 1; i++)
+            {
+                LShifted.Add(_LPnt[(Start + i) % (_LPnt.Count - 1)]);
+            }
+            LShifted.Add(LShifted[0]);
+            if (NbStart == 1)
+            {
+                LShifted = new List<Vector2>(_LPnt);
+            }
+            List<Vector2> LReversed = new List<Vector2>(LShifted);
+            LReversed.Reverse();
+            LPlacing.Add(LShifted);
+            LPlacing.Add(LReversed);
+        }
+        return LPlacing;
     }
 
     static float StrokeDistance(List<Vector2> _LPnt, List<NbrRecoPnt> _LModel)

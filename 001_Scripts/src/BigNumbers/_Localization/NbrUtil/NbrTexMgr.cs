@@ -1,6 +1,6 @@
 using TalreLin.BigNumbers.App;
 using System.Collections.Generic;
-using TextManager;
+using static TalreLin.BigNumbers.Localization.TextManager;
 using UnityEngine;
 
 namespace TalreLin.BigNumbers.Localization.NbrUtil
@@ -16,35 +16,35 @@ namespace TalreLin.BigNumbers.Localization.NbrUtil
 			m_LCountryNbr = new Dictionary<Language, List<string>>
 			{
 				{
-					Language.FR,
+					Language.French,
 					new List<string>
 					{
 						"0", "1bis", "2quad", "3", "4ter", "5", "6", "7", "8", "9"
 					}
 				},
 				{
-					Language.EN,
+					Language.English,
 					new List<string>
 					{
 						"0", "1bis", "2quad", "3", "4bis", "5", "6", "7bis", "8", "9"
 					}
 				},
 				{
-					Language.FC,
+					Language.Norwegian,
 					new List<string>
 					{
 						"0", "1", "2quad", "3", "4quad", "5", "6", "7bis", "8", "9bis"
 					}
 				},
 				{
-					Language.SP,
+					Language.Spanish,
 					new List<string>
 					{
 						"0", "1", "2quad", "3", "4bis", "5", "6", "7", "8", "9bis"
 					}
 				},
 				{
-					Language.IT,
+					Language.Italian,
 					new List<string>
 					{
 						"0", "1", "2quad", "3", "4ter", "5", "6", "7bis", "8", "9bis"
