@@ -1,6 +1,6 @@
 using UnityEngine;
 using TalreLin.BigNumbers.Actions;
-using TalreLin.BigNumbers.Maths.InterpolateFct;
+using TalreLin.BigNumbers.Maths;
 using TalreLin.BigNumbers.Sound;
 using TalreLin.BigNumbers.App;
 

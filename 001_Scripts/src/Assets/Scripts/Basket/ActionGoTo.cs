@@ -2,7 +2,8 @@ using UnityEngine;
 
 using TalreLin.BigNumbers;
 using TalreLin.BigNumbers.Actions;
-using TalreLin.BigNumbers.Maths.InterpolateFct;
+using TalreLin.BigNumbers.Maths;
+using static TalreLin.BigNumbers.Maths.InterpolateFct;
 
 namespace TalreLin.BigNumbers.Core.Basket
 {

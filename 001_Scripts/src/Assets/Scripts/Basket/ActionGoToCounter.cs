@@ -2,7 +2,7 @@ using UnityEngine;
 
 using TalreLin.BigNumbers.Core.Models;
 using TalreLin.BigNumbers.Actions;
-using TalreLin.BigNumbers.Maths.InterpolateFct;
+using static TalreLin.BigNumbers.Maths.InterpolateFct;
 using TalreLin.BigNumbers.Sound;
 
 namespace TalreLin.BigNumbers.Core.Basket

@@ -1,5 +1,6 @@
 using UnityEngine;
-using TalreLin.BigNumbers.Maths.InterpolateFct;
+using TalreLin.BigNumbers.Maths;
+using static TalreLin.BigNumbers.Maths.InterpolateFct;
 using TalreLin.BigNumbers.Actions;
 
 using TalreLin.BigNumbers.Core.Models;

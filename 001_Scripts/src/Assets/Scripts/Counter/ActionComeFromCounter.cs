@@ -1,6 +1,6 @@
 using UnityEngine;
 using TalreLin.BigNumbers.Core.Models;
-using TalreLin.BigNumbers.Maths.InterpolateFct;
+using static TalreLin.BigNumbers.Maths.InterpolateFct;
 using TalreLin.BigNumbers.Sound;
 using TalreLin.BigNumbers.Actions;
 

@@ -2,7 +2,7 @@ namespace TalreLin.BigNumbers.Core.Basket
 {
     using App;
     using Core.Models;
-    using Maths.InterpolateFct;
+    using Maths;
     using Sound;
     using UnityEngine;
 
