@@ -6,9 +6,9 @@ using TalreLin.BigNumbers.Core.Stages;
 using TalreLin.BigNumbers.Core.Translation;
 using TalreLin.BigNumbers.Story;
 using TalreLin.ScTracking;
-using TalreLin.Settings;
+//using TalreLin.Settings;
 using Newtonsoft.Json;
-using Settings;
+//using Settings;
 using UnityEngine;
 using UnityEngine.Serialization;
 

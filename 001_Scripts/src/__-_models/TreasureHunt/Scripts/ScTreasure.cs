@@ -15,7 +15,7 @@ using TalreLin.BigNumbers.Core.Models.Stones;
 using TalreLin.BigNumbers.Core.Progression;
 using TalreLin.BigNumbers.Core.Stages;
 using TalreLin.BigNumbers.Core.UI;
-using TalreLin.BigNumbers.Maths.InterpolateFct;
+using static TalreLin.BigNumbers.Maths.InterpolateFct;
 using TalreLin.BigNumbers.Menus.Loading;
 using TalreLin.BigNumbers.Utilities;
 using Zenject;

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using TalreLin.BigNumbers.Core.Models;
-using StateMachine = TalreLin.BigNumbers.Core.Utility.SM.StateMachine;
+//using StateMachine = TalreLin.BigNumbers.Core.Utility.SM.StateMachine;
 using UnityEngine;
 using TalreLin.BigNumbers.Core.Models.Apples;
 using TalreLin.BigNumbers.Core.Models.Diamonds;

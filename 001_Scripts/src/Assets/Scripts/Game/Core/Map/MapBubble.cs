@@ -1,5 +1,5 @@
 using TalreLin.BigNumbers.Core.Market;
-using Settings;
+//using Settings;
 using UnityEngine;
 
 namespace TalreLin.BigNumbers.Core.Map

@@ -4,7 +4,7 @@ using TalreLin.BigNumbers.Core.Basket;
 using TalreLin.BigNumbers.Core.Models;
 using TalreLin.BigNumbers.Core.Progression;
 using TalreLin.BigNumbers.Core.Progression.Deal;
-using TalreLin.BigNumbers.GUI;
+//using TalreLin.BigNumbers.GUI;
 using TalreLin.BigNumbers.Sound;
 using TalreLin.ScTracking;
 using UnityEngine;

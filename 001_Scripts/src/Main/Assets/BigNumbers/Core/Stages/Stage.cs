@@ -4,7 +4,7 @@ using TalreLin.BigNumbers.Core.Animation;
 using TalreLin.BigNumbers.Core.Basket;
 using TalreLin.BigNumbers.Core.Models.Bees;
 using TalreLin.BigNumbers.Core.Parallax;
-using TalreLin.BigNumbers.Maths.InterpolateFct;
+using static TalreLin.BigNumbers.Maths.InterpolateFct;
 using UnityEngine;
 
 namespace TalreLin.BigNumbers.Core.Stages
