@@ -48,7 +48,7 @@ namespace UnityEngine
 
         public AudioClip clip { get; set; }
         public float volume { get; set; } = 1f;
-        public bool loop { get; set; }
+        [field: SerializeField] public bool loop { get; set; }
         public bool isPlaying => clip != null && (loop ? startTime > float.NegativeInfinity : Time.time < startTime + clip.length);
 
         /// <summary>The playing position in the clip, in seconds.</summary>
@@ -76,24 +76,34 @@ namespace UnityEngine
         }
     }
 
-    /// <summary>Emits nothing: it keeps its settings and plays for its duration and its particles' lifetime, or until
-    /// stopped when it loops.</summary>
+    /// <summary>Emits nothing: it keeps its settings and plays (from its creation when it plays on awake) for its duration
+    /// and its particles' lifetime, or until stopped when it loops.</summary>
     public class ParticleSystem : Component
     {
-        float startTime = float.NegativeInfinity;
+        float createdTime;
+        float? startTime;
 
-        public bool playOnAwake { get; set; } = true;
-        public bool loop { get; set; } = true;
-        public float duration { get; set; } = 5f;
-        public float startLifetime { get; set; } = 5f;
-        public Color startColor { get; set; } = Color.white;
-        public bool isPlaying => loop ? startTime > float.NegativeInfinity : Time.time < startTime + duration + startLifetime;
+        [field: SerializeField] public bool playOnAwake { get; set; } = true;
+        [field: SerializeField] public bool loop { get; set; } = true;
+        [field: SerializeField] public float duration { get; set; } = 5f;
+        [field: SerializeField] public float startLifetime { get; set; } = 5f;
+        [field: SerializeField] public Color startColor { get; set; } = Color.white;
+
+        public bool isPlaying
+        {
+            get
+            {
+                float start = startTime ?? (playOnAwake ? createdTime : float.NegativeInfinity);
+                return start > float.NegativeInfinity && (loop || Time.time < start + duration + startLifetime);
+            }
+        }
+
         public bool isStopped => !isPlaying;
 
         internal override void Attach(GameObject gameObject)
         {
             base.Attach(gameObject);
-            if (playOnAwake && !gameObject.isAsset) Play();
+            createdTime = Time.time;
         }
 
         public void Play() => startTime = Time.time;
@@ -124,11 +134,11 @@ namespace UnityEngine
 
         public float orthographicSize { get => m_OrthographicSize; set => m_OrthographicSize = value; }
         public float aspect => (float)Screen.width / Screen.height;
-        public bool orthographic { get; set; }
-        public float fieldOfView { get; set; } = 60f;
-        public float nearClipPlane { get; set; } = 0.3f;
-        public float farClipPlane { get; set; } = 1000f;
-        public Color backgroundColor { get; set; } = new Color(0.19f, 0.3f, 0.47f, 0f);
+        [field: SerializeField] public bool orthographic { get; set; }
+        [field: SerializeField] public float fieldOfView { get; set; } = 60f;
+        [field: SerializeField] public float nearClipPlane { get; set; } = 0.3f;
+        [field: SerializeField] public float farClipPlane { get; set; } = 1000f;
+        [field: SerializeField] public Color backgroundColor { get; set; } = new Color(0.19f, 0.3f, 0.47f, 0f);
         public int pixelWidth => Screen.width;
         public int pixelHeight => Screen.height;
 

@@ -117,9 +117,9 @@ namespace UnityEngine
     {
         public Vector3 velocity { get; set; }
         public Vector3 angularVelocity { get; set; }
-        public bool isKinematic { get; set; }
-        public bool useGravity { get; set; } = true;
-        public float mass { get; set; } = 1f;
+        [field: SerializeField] public bool isKinematic { get; set; }
+        [field: SerializeField] public bool useGravity { get; set; } = true;
+        [field: SerializeField] public float mass { get; set; } = 1f;
 
         public void AddForce(Vector3 force) => velocity += force / mass * Time.fixedDeltaTime;
     }
@@ -127,10 +127,10 @@ namespace UnityEngine
     /// <summary>A capsule along the local axis of its direction (0 = x, 1 = y, 2 = z).</summary>
     public class CapsuleCollider : Collider
     {
-        public Vector3 center { get; set; }
-        public float radius { get; set; } = 0.5f;
-        public float height { get; set; } = 2f;
-        public int direction { get; set; } = 1;
+        [field: SerializeField] public Vector3 center { get; set; }
+        [field: SerializeField] public float radius { get; set; } = 0.5f;
+        [field: SerializeField] public float height { get; set; } = 2f;
+        [field: SerializeField] public int direction { get; set; } = 1;
 
         public override Bounds bounds
         {
@@ -145,8 +145,8 @@ namespace UnityEngine
 
     public class SphereCollider : Collider
     {
-        public Vector3 center { get; set; }
-        public float radius { get; set; } = 0.5f;
+        [field: SerializeField] public Vector3 center { get; set; }
+        [field: SerializeField] public float radius { get; set; } = 0.5f;
 
         public override Bounds bounds => WorldBounds(center, Vector3.one * (2f * radius));
     }
@@ -154,6 +154,6 @@ namespace UnityEngine
     /// <summary>Meshes are not kept: the collider is the unit cube of its mesh's local space.</summary>
     public class MeshCollider : Collider
     {
-        public bool convex { get; set; }
+        [field: SerializeField] public bool convex { get; set; }
     }
 }

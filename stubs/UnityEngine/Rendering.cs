@@ -94,12 +94,12 @@ namespace UnityEngine
         public Material material
         {
             get => instance ??= m_SharedMaterial != null ? new Material(m_SharedMaterial) : new Material();
-            set => instance = value;
+            set => instance = m_SharedMaterial = value;
         }
 
         public Material sharedMaterial { get => instance ?? m_SharedMaterial; set => m_SharedMaterial = value; }
-        public int sortingOrder { get; set; }
-        public string sortingLayerName { get; set; } = "Default";
+        [field: SerializeField] public int sortingOrder { get; set; }
+        [field: SerializeField] public string sortingLayerName { get; set; } = "Default";
         public bool isVisible => enabled && gameObject.activeInHierarchy;
 
         /// <summary>The world-space box of the object's unit quad: nothing has a mesh.</summary>
@@ -117,10 +117,10 @@ namespace UnityEngine
 
         public Sprite sprite { get => m_Sprite; set => m_Sprite = value; }
         public Color color { get => m_Color; set => m_Color = value; }
-        public bool flipX { get; set; }
-        public bool flipY { get; set; }
-        public SpriteDrawMode drawMode { get; set; }
-        public Vector2 size { get; set; } = Vector2.one;
+        [field: SerializeField] public bool flipX { get; set; }
+        [field: SerializeField] public bool flipY { get; set; }
+        [field: SerializeField] public SpriteDrawMode drawMode { get; set; }
+        [field: SerializeField] public Vector2 size { get; set; } = Vector2.one;
     }
 
     public enum TextAlignment { Left = 0, Center = 1, Right = 2 }
@@ -133,11 +133,11 @@ namespace UnityEngine
 
         public string text { get => m_Text; set => m_Text = value; }
         public Color color { get => m_Color; set => m_Color = value; }
-        public Font font { get; set; }
-        public int fontSize { get; set; }
-        public float characterSize { get; set; } = 1f;
-        public TextAnchor anchor { get; set; }
-        public TextAlignment alignment { get; set; }
+        [field: SerializeField] public Font font { get; set; }
+        [field: SerializeField] public int fontSize { get; set; }
+        [field: SerializeField] public float characterSize { get; set; } = 1f;
+        [field: SerializeField] public TextAnchor anchor { get; set; }
+        [field: SerializeField] public TextAlignment alignment { get; set; }
     }
 }
 
@@ -146,7 +146,7 @@ namespace UnityEngine.Rendering
     /// <summary>Sorts a group of renderers as one; nothing is drawn.</summary>
     public class SortingGroup : Behaviour
     {
-        public int sortingOrder { get; set; }
-        public string sortingLayerName { get; set; } = "Default";
+        [field: SerializeField] public int sortingOrder { get; set; }
+        [field: SerializeField] public string sortingLayerName { get; set; } = "Default";
     }
 }

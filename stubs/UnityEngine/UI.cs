@@ -85,7 +85,7 @@ namespace UnityEngine
     /// <summary>The legacy animation component: it has no clips to play, so a clip it plays is over at once.</summary>
     public class Animation : Behaviour
     {
-        public bool playAutomatically { get; set; } = true;
+        [field: SerializeField] public bool playAutomatically { get; set; } = true;
         public bool isPlaying => false;
 
         public bool Play() => false;
@@ -111,7 +111,7 @@ namespace UnityEngine
         [SerializeField] bool m_Enabled = true;
 
         public bool enabled { get => m_Enabled; set => m_Enabled = value; }
-        public bool isTrigger { get; set; }
+        [field: SerializeField] public bool isTrigger { get; set; }
 
         /// <summary>The world-space box around the collider: its local box's corners through the transform.</summary>
         public virtual Bounds bounds => WorldBounds(Vector3.zero, Vector3.one);
@@ -157,8 +157,8 @@ namespace UnityEngine
 
     public class BoxCollider : Collider
     {
-        public Vector3 center { get; set; }
-        public Vector3 size { get; set; } = Vector3.one;
+        [field: SerializeField] public Vector3 center { get; set; }
+        [field: SerializeField] public Vector3 size { get; set; } = Vector3.one;
 
         public override Bounds bounds => WorldBounds(center, size);
     }
@@ -464,7 +464,7 @@ namespace UnityEngine.UI
 
         public virtual string text { get => m_Text; set => m_Text = value ?? ""; }
         public int fontSize { get => m_FontSize; set => m_FontSize = value; }
-        public Font font { get; set; }
+        [field: SerializeField] public Font font { get; set; }
         public int resizeTextMaxSize { get => m_ResizeTextMaxSize; set => m_ResizeTextMaxSize = value; }
 
         /// <summary>Nothing is laid out: the best fit is the font size, up to the maximum.</summary>
