@@ -298,7 +298,7 @@ namespace UnityEngine.LowLevel
                         System<UnityEngine.PlayerLoop.EarlyUpdate.UpdatePreloading>(SceneState.ProcessLoads),
                         System<UnityEngine.PlayerLoop.EarlyUpdate.UpdateInputManager>(Input.NextFrame)),
                     Phase<UnityEngine.PlayerLoop.FixedUpdate>(System<UnityEngine.PlayerLoop.FixedUpdate.ScriptRunBehaviourFixedUpdate>(Host.FixedUpdate)),
-                    Phase<UnityEngine.PlayerLoop.PreUpdate>(),
+                    Phase<UnityEngine.PlayerLoop.PreUpdate>(System<UnityEngine.PlayerLoop.PreUpdate.SendMouseEvents>(Input.SendMouseEvents)),
                     Phase<UnityEngine.PlayerLoop.Update>(
                         System<UnityEngine.PlayerLoop.Update.ScriptRunBehaviourUpdate>(Engine.RunStartAndUpdate),
                         System<UnityEngine.PlayerLoop.Update.ScriptRunDelayedDynamicFrameRate>(() => Engine.Coroutines.Tick(CoroutinePhase.Update)),
@@ -324,7 +324,7 @@ namespace UnityEngine.PlayerLoop
     public struct Initialization { }
     public struct EarlyUpdate { public struct UpdatePreloading { } public struct UpdateInputManager { } }
     public struct FixedUpdate { public struct ScriptRunBehaviourFixedUpdate { } }
-    public struct PreUpdate { }
+    public struct PreUpdate { public struct SendMouseEvents { } }
     public struct Update
     {
         public struct ScriptRunBehaviourUpdate { }

@@ -91,6 +91,41 @@ namespace UnityEngine
         // A pressed key is down during the next frame and released in the frame after it.
         internal static void Press(KeyCode key) => pending.Add(key);
 
+        static GameObject mouseTarget;
+
+        // Unity's OnMouseDown/Drag/Up/UpAsButton: to the object whose collider the main camera shows under the pointer.
+        internal static void SendMouseEvents()
+        {
+            if (mouseDown)
+            {
+                mouseTarget = UnderMouse();
+                SendMouse(mouseTarget, "OnMouseDown");
+            }
+            else if (mouseHeld) SendMouse(mouseTarget, "OnMouseDrag");
+            if (mouseUp && mouseTarget)
+            {
+                GameObject target = mouseTarget;
+                mouseTarget = null;
+                SendMouse(target, "OnMouseUp");
+                if (UnderMouse() == target) SendMouse(target, "OnMouseUpAsButton");
+            }
+        }
+
+        static GameObject UnderMouse()
+        {
+            Camera camera = Camera.main;
+            return camera != null && Physics.Raycast(camera.ScreenPointToRay(mouse), out RaycastHit hit) ? hit.collider.gameObject : null;
+        }
+
+        static void SendMouse(GameObject target, string message)
+        {
+            if (!target) return;
+            foreach (MonoBehaviour behaviour in target.GetComponents<MonoBehaviour>())
+            {
+                if (behaviour && behaviour.isActiveAndEnabled) Engine.Message(behaviour, message);
+            }
+        }
+
         internal static void NextFrame()
         {
             strokes.RemoveAll(s => s.frame >= s.path.Length);
@@ -136,6 +171,7 @@ namespace UnityEngine
             currentTouches = new Touch[0];
             mouse = Vector3.zero;
             mouseHeld = mouseDown = mouseUp = false;
+            mouseTarget = null;
             multiTouchEnabled = simulateMouseWithTouches = true;
             pending.Clear();
             down.Clear();
