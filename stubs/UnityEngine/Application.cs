@@ -355,11 +355,21 @@ namespace UnityEngine
         }
 
         // A .json file holds a ScriptableObject (its "m_Script" names the class when the caller asks for a base type; a string
-        // names a referenced asset by its Resources path); a .wav an AudioClip; a .png a blank Sprite; any file is a TextAsset.
+        // names a referenced asset by its Resources path); a .wav an AudioClip; a .png a blank Sprite, or a blank texture of
+        // its size as its main asset; a .ttf or .otf a blank Font; any file is a TextAsset.
         static Object Read(string file, Type type)
         {
-            if (type == typeof(AudioClip)) return Path.GetExtension(file) == ".wav" ? AudioClip.FromWav(File.ReadAllBytes(file)) : null;
-            if (type == typeof(Sprite)) return Path.GetExtension(file) == ".png" ? new Sprite() : null;
+            string extension = Path.GetExtension(file);
+            if (type == typeof(AudioClip)) return extension == ".wav" ? AudioClip.FromWav(File.ReadAllBytes(file)) : null;
+            if (type == typeof(Sprite)) return extension == ".png" ? new Sprite() : null;
+            if (type == typeof(Font) || (type == typeof(Object) && (extension == ".ttf" || extension == ".otf"))) return extension == ".ttf" || extension == ".otf" ? new Font() : null;
+            if (type == typeof(Texture2D) || type == typeof(Texture) || (type == typeof(Object) && extension == ".png"))
+            {
+                if (extension != ".png") return null;
+                byte[] png = File.ReadAllBytes(file);
+                static int BigEndian(byte[] b, int at) => b[at] << 24 | b[at + 1] << 16 | b[at + 2] << 8 | b[at + 3];
+                return png.Length >= 24 ? new Texture2D(BigEndian(png, 16), BigEndian(png, 20)) : new Texture2D();
+            }
             if (type == typeof(TextAsset) || (type == typeof(Object) && Path.GetExtension(file) != ".json")) return new TextAsset(File.ReadAllBytes(file));
             if (Path.GetExtension(file) != ".json") return null;
             string json = File.ReadAllText(file);
