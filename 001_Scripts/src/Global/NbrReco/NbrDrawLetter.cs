@@ -8,7 +8,7 @@ using TalreLin.BigNumbers.Maths;
 // k_FileSize centred on 0 (y up), a point written twice being a corner; the letter's points are in a box of 1.
 public class NbrDrawLetter
 {
-    public const float k_FileSize = 200f;
+    const float k_FileSize = 200f;
 
     class Stroke
     {
