@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using TalreLin.BigNumbers.Actions;
 using static TalreLin.BigNumbers.App.ProfileContextManager;
-using TalreLin.BigNumbers.Maths.InterpolateFct;
+using static TalreLin.BigNumbers.Maths.InterpolateFct;
 using UnityEngine;
 using Zenject;
 

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using TalreLin.BigNumbers.Actions;
 using TalreLin.BigNumbers.App;
 using TalreLin.BigNumbers.Localization;
-using TalreLin.BigNumbers.Maths.InterpolateFct;
+using static TalreLin.BigNumbers.Maths.InterpolateFct;
 using TalreLin.BigNumbers.Sound;
 using TalreLin.BigNumbers.Utilities;
 using UnityEngine;
