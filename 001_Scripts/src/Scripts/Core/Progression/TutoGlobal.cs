@@ -1,6 +1,7 @@
 using TalreLin.BigNumbers.Actions;
 using TalreLin.BigNumbers.Core.Basket;
 using TalreLin.BigNumbers.Core.Map;
+using TalreLin.BigNumbers.Core.Market;
 using TalreLin.BigNumbers.Core.Models;
 using TalreLin.BigNumbers.Core.Models.Diamonds;
 using TalreLin.BigNumbers.Core.Parallax;
