@@ -8,7 +8,7 @@ namespace TalreLin.BigNumbers.Sound
         static GameObject m_PrefabSound = null;
         static AudioSource m_MusicAudio = null;
         static float m_MusicSpecificVolume = 0;
-        static float m_MusicVolume = 1;
+        static float m_MusicVolume => appPrefManager.musicVolume;
         private static App.AppPrefManager appPrefManager;
 
         public static void Initialize(App.AppPrefManager appPrefManager) {

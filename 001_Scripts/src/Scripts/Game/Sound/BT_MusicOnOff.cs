@@ -19,7 +19,7 @@ namespace TalreLin.BigNumbers.Sound
         float XFromMusicVol(float vol)
         {
             vol = Mathf.Max(0, Mathf.Min(AppPrefManager.MusicDefaultVolume, vol));
-            return XMin + (XMax - XMin) * vol;
+            return XMin + (XMax - XMin) * vol / AppPrefManager.MusicDefaultVolume;
         }
 
         float MusicVolFromX(float X)
