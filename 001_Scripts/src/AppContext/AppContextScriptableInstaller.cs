@@ -75,6 +75,9 @@ namespace TalreLin.BigNumbers.App
                     "app"
                 );
 
+            if (File.Exists(Synchronization.StorageUtility.GetAppSavePath()))
+                appFileStorage.Load();
+
             Container.BindInterfacesTo<FileBaseStorageWithId>().FromInstance(appFileStorage);
             Container.Bind<ISerializor<string>>().FromInstance(serializer);
 
@@ -100,6 +103,7 @@ namespace TalreLin.BigNumbers.App
                     Container.BindInstance(tellaRelManager);
                     Container.BindInterfacesTo<ProfileSessionManager>()
                         .FromInstance(tellaRelManager.ProfileSessionManager);
+                    Container.Bind<Ralvania.Profiles.IProfile>().FromMethod(_ => tellaRelManager.ProfileSessionManager.GetCurrent().Profile);
 
                     Container.BindInterfacesTo<TellaRelServiceLayer>().AsSingle();
                     break;
