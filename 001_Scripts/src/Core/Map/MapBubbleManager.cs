@@ -110,9 +110,9 @@ namespace TalreLin.BigNumbers.Core.Map
                 var marketBubble = bubble.Key;
                 if (shop)
                 {
-                    mapShop.UpdateState(shop.m_Logic.m_State == Models.GeneratorBase.State.Opened ? MapShop.ShopState.Opened : MapShop.ShopState.Closed);
+                    mapShop.UpdateState(shop.m_Logic.m_State == Models.GeneratorBase.State.Opened ? MapShop.ShopState.Open : MapShop.ShopState.Closed);
                     if (
-                        (mapShop.State == MapShop.ShopState.Opened && marketBubble.IconEnum2 == MarketBubbleManager.IconEnum.Excavator) ||
+                        (mapShop.State == MapShop.ShopState.Open && marketBubble.IconEnum2 == MarketBubbleManager.IconEnum.Excavator) ||
                         (mapShop.State == MapShop.ShopState.Closed && marketBubble.IconEnum2 != MarketBubbleManager.IconEnum.Excavator))
                     {
                         mapShopBubblesToRebuild.Add(mapShop);

@@ -283,7 +283,7 @@ namespace TalreLin.BigNumbers.Core.Market
                     int aResult = 0;
                     if (m_TextNum1 != null && int.TryParse(m_TextNum1.text, out aResult))
                         {
-                        App.ProfileContextManager.Instance.NumberSentenceToSpeechPlayer.PlayNumber(aResult, VALROVIA.NumberSentenceToSpeech.Option.None, null);
+                        App.ProfileContextManager.Instance.NumberSentenceToSpeechPlayer.PlayNumber(aResult, VALROVIA.NumberSentenceToSpeech.Option.BASE, null);
                         }
                     else
                         {

@@ -155,7 +155,7 @@ namespace TalreLin.BigNumbers.Core.Parallax
             if (PCam.x > m_ParallaxMgr.m_CamXMax + m_ParallaxMgr.XDepassementMax)
             {
                 PCam.x = m_ParallaxMgr.m_CamXMax + m_ParallaxMgr.XDepassementMax;
-                if (Time.time - SoundBounceDone >= 1 && ScTreasure.Inst.GetCurrentStage() != ScTreasure.Stage.Menu)
+                if (Time.time - SoundBounceDone >= 1 && ScTreasure.Inst.GetCurrentStage() != ScTreasure.StageChoice.Map)
                 {
                     SoundMgr.PlaySoundOnCam("Sound/DecorBounceBack", 0.4f);
                     SoundBounceDone = Time.time;
@@ -164,7 +164,7 @@ namespace TalreLin.BigNumbers.Core.Parallax
             if (PCam.x < m_ParallaxMgr.m_CamXMin - m_ParallaxMgr.XDepassementMax)
             {
                 PCam.x = m_ParallaxMgr.m_CamXMin - m_ParallaxMgr.XDepassementMax;
-                if (Time.time - SoundBounceDone >= 1 && ScTreasure.Inst.GetCurrentStage() != ScTreasure.Stage.Menu)
+                if (Time.time - SoundBounceDone >= 1 && ScTreasure.Inst.GetCurrentStage() != ScTreasure.StageChoice.Map)
                 {
                     SoundMgr.PlaySoundOnCam("Sound/DecorBounceBack", 0.4f);
                     SoundBounceDone = Time.time;
