@@ -11,7 +11,7 @@ using TalreLin.BigNumbers.Core.Basket;
 using TalreLin.BigNumbers.Core.Progression;
 using TalreLin.BigNumbers.Core.Market;
 using TalreLin.BigNumbers.Sound;
-using TalreLin.BigNumbers.Maths.InterpolateFct;
+using static TalreLin.BigNumbers.Maths.InterpolateFct;
 using UnityEngine;
 using UnityEngine.UI;
 

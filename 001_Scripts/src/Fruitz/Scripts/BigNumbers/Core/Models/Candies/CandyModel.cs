@@ -1,5 +1,5 @@
 using UnityEngine;
-using TalreLin.BigNumbers.Core.Utilities;
+using TalreLin.BigNumbers.Utilities;
 
 namespace TalreLin.BigNumbers.Core.Models.Candies
 {

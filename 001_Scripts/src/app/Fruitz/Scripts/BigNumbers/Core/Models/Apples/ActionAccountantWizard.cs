@@ -2,7 +2,7 @@ using UnityEngine;
 using TalreLin.BigNumbers.Actions;
 using System.Collections.Generic;
 using System;
-using TalreLin.BigNumbers.Core.Utilities;
+using TalreLin.BigNumbers.Utilities;
 using TalreLin.BigNumbers.Core.Basket;
 using TalreLin.BigNumbers.Core.Progression;
 

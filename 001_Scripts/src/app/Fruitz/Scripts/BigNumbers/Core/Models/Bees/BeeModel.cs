@@ -1,6 +1,6 @@
 using UnityEngine;
 using TalreLin.BigNumbers.Core.Animation;
-using TalreLin.BigNumbers.Core.Utilities;
+using TalreLin.BigNumbers.Utilities;
 
 namespace TalreLin.BigNumbers.Core.Models.Bees
 {

@@ -1,5 +1,5 @@
 using UnityEngine;
-using TalreLin.BigNumbers.Core.Utilities;
+using TalreLin.BigNumbers.Utilities;
 using TalreLin.BigNumbers.Core.Animation;
 
 namespace TalreLin.BigNumbers.Core.Models.Coins
