@@ -4,9 +4,12 @@ namespace TalreLin.BigNumbers.Utilities
 {
     public static class EnumUtility
     {
+        // default(T) when the name is not one of T's: House drops the elements whose names its enum lacks
         public static T Parse<T>(string _value) where T : struct
         {
-            return (T)Enum.Parse(typeof(T), _value);
+            T value;
+            Enum.TryParse(_value, out value);
+            return value;
         }
     }
 }
