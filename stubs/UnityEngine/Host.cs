@@ -31,6 +31,7 @@ namespace UnityEngine
             Application.Reset();
             AndroidJavaObject.Reset();
             Input.Reset();
+            Physics.Reset();
             Screen.Reset();
             Purchasing.StandardPurchasingModule.Reset();
             Localization.Settings.LocalizationSettings.Reset();
@@ -167,6 +168,27 @@ namespace UnityEngine
             foreach (Vector2 position in positions) Input.Touch(position);
         }
 
+        /// <summary>A finger down at the first screen point in the next frame, moved in a straight line to the second over the
+        /// frames that follow, lifted there in the frame after.</summary>
+        public static void Drag(Vector2 from, Vector2 to, int frames = 10)
+        {
+            var path = new Vector2[frames + 1];
+            for (int i = 0; i <= frames; i++) path[i] = Vector2.Lerp(from, to, (float)i / frames);
+            Input.Touch(path);
+        }
+
+        /// <summary>True while a finger the host put down has not lifted yet.</summary>
+        public static bool Touching => Input.Touching;
+
+        /// <summary>Where the main camera shows the object: the centre of its collider (its own or its children's), else its position.</summary>
+        public static Vector2? ScreenPoint(GameObject target)
+        {
+            Camera camera = Camera.main;
+            if (camera == null) return null;
+            Collider collider = target.GetComponent<Collider>() ?? target.GetComponentInChildren<Collider>();
+            return camera.WorldToScreenPoint(collider != null ? collider.bounds.center : target.transform.position);
+        }
+
         /// <summary>The OS hands the application a deep link: before the code reads it, the launch URL; later, a link while running.</summary>
         public static void OpenDeepLink(string url) => Application.ActivateDeepLink(url);
 
@@ -276,7 +298,7 @@ namespace UnityEngine.LowLevel
                         System<UnityEngine.PlayerLoop.EarlyUpdate.UpdatePreloading>(SceneState.ProcessLoads),
                         System<UnityEngine.PlayerLoop.EarlyUpdate.UpdateInputManager>(Input.NextFrame)),
                     Phase<UnityEngine.PlayerLoop.FixedUpdate>(System<UnityEngine.PlayerLoop.FixedUpdate.ScriptRunBehaviourFixedUpdate>(Host.FixedUpdate)),
-                    Phase<UnityEngine.PlayerLoop.PreUpdate>(),
+                    Phase<UnityEngine.PlayerLoop.PreUpdate>(System<UnityEngine.PlayerLoop.PreUpdate.SendMouseEvents>(Input.SendMouseEvents)),
                     Phase<UnityEngine.PlayerLoop.Update>(
                         System<UnityEngine.PlayerLoop.Update.ScriptRunBehaviourUpdate>(Engine.RunStartAndUpdate),
                         System<UnityEngine.PlayerLoop.Update.ScriptRunDelayedDynamicFrameRate>(() => Engine.Coroutines.Tick(CoroutinePhase.Update)),
@@ -302,7 +324,7 @@ namespace UnityEngine.PlayerLoop
     public struct Initialization { }
     public struct EarlyUpdate { public struct UpdatePreloading { } public struct UpdateInputManager { } }
     public struct FixedUpdate { public struct ScriptRunBehaviourFixedUpdate { } }
-    public struct PreUpdate { }
+    public struct PreUpdate { public struct SendMouseEvents { } }
     public struct Update
     {
         public struct ScriptRunBehaviourUpdate { }
