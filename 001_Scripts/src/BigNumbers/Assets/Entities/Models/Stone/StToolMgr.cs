@@ -31,7 +31,7 @@ namespace TalreLin.BigNumbers.Core.Models.Stones
                 GameObject _StStage = StStage.Inst.gameObject;
                 if (_StStage == null)
                 {
-                    BugFix.ReportOnce("StToolMgrException", "The game object StStage is not yet accessible...");
+                    Utilities.BugFix.ReportOnce("StToolMgrException", "The game object StStage is not yet accessible...");
                 }
 
                 else
