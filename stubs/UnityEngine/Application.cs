@@ -361,15 +361,14 @@ namespace UnityEngine
         {
             string extension = Path.GetExtension(file);
             if (type == typeof(AudioClip)) return extension == ".wav" ? AudioClip.FromWav(File.ReadAllBytes(file)) : null;
-            if (type == typeof(Sprite)) return extension == ".png" ? new Sprite() : null;
-            if (type == typeof(Font) || (type == typeof(Object) && (extension == ".ttf" || extension == ".otf"))) return extension == ".ttf" || extension == ".otf" ? new Font() : null;
-            if (type == typeof(Texture2D) || type == typeof(Texture) || (type == typeof(Object) && extension == ".png"))
+            if (type == typeof(Sprite))
             {
                 if (extension != ".png") return null;
-                byte[] png = File.ReadAllBytes(file);
-                static int BigEndian(byte[] b, int at) => b[at] << 24 | b[at + 1] << 16 | b[at + 2] << 8 | b[at + 3];
-                return png.Length >= 24 ? new Texture2D(BigEndian(png, 16), BigEndian(png, 20)) : new Texture2D();
+                Texture2D texture = ReadTexture(file);
+                return Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), new Vector2(0.5f, 0.5f));
             }
+            if (type == typeof(Font) || (type == typeof(Object) && (extension == ".ttf" || extension == ".otf"))) return extension == ".ttf" || extension == ".otf" ? new Font() : null;
+            if (type == typeof(Texture2D) || type == typeof(Texture) || (type == typeof(Object) && extension == ".png")) return extension == ".png" ? ReadTexture(file) : null;
             if (type == typeof(TextAsset) || (type == typeof(Object) && Path.GetExtension(file) != ".json")) return new TextAsset(File.ReadAllBytes(file));
             if (Path.GetExtension(file) != ".json") return null;
             string json = File.ReadAllText(file);
@@ -379,6 +378,14 @@ namespace UnityEngine
             ScriptableObject asset = ScriptableObject.CreateUnawoken(concrete);
             JsonConvert.PopulateObject(json, asset, FieldSerializer.AssetJsonSettings);
             return ScriptableObject.Wake(asset);
+        }
+
+        // A blank texture of the PNG's size (from its header).
+        static Texture2D ReadTexture(string file)
+        {
+            byte[] png = File.ReadAllBytes(file);
+            static int BigEndian(byte[] b, int at) => b[at] << 24 | b[at + 1] << 16 | b[at + 2] << 8 | b[at + 3];
+            return png.Length >= 24 ? new Texture2D(BigEndian(png, 16), BigEndian(png, 20)) : new Texture2D();
         }
     }
 }

@@ -15,7 +15,8 @@ namespace UnityEngine
         /// <summary>The sprite's box in its local space, in world units.</summary>
         public Bounds bounds => new((rect.size * 0.5f - pivot) / pixelsPerUnit, rect.size / pixelsPerUnit);
 
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) => new() { texture = texture, rect = rect, pivot = pivot };
+        /// <summary>The pivot is given relative to the rect (0..1) and kept in pixels, as Unity does.</summary>
+        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) => new() { texture = texture, rect = rect, pivot = Vector2.Scale(pivot, rect.size) };
     }
 
     public class Font : Object

@@ -121,6 +121,22 @@ namespace UnityEngine
         [field: SerializeField] public bool flipY { get; set; }
         [field: SerializeField] public SpriteDrawMode drawMode { get; set; }
         [field: SerializeField] public Vector2 size { get; set; } = Vector2.one;
+
+        /// <summary>The world-space box around the sprite (none without a sprite).</summary>
+        public override Bounds bounds
+        {
+            get
+            {
+                if (m_Sprite == null) return new Bounds(transform.position, Vector3.zero);
+                Bounds local = m_Sprite.bounds;
+                var world = new Bounds(transform.TransformPoint(local.center), Vector3.zero);
+                for (int corner = 0; corner < 4; corner++)
+                {
+                    world.Encapsulate(transform.TransformPoint(local.center + Vector3.Scale(local.extents, new Vector3((corner & 1) == 0 ? -1f : 1f, (corner & 2) == 0 ? -1f : 1f, 0f))));
+                }
+                return world;
+            }
+        }
     }
 
     public enum TextAlignment { Left = 0, Center = 1, Right = 2 }
