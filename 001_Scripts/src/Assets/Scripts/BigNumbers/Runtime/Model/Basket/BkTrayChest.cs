@@ -50,7 +50,7 @@ namespace TalreLin.BigNumbers.Core.Basket
             if (_TrayChestModel)
             {
                 quad = GameObject.Instantiate(_TrayChestModel) as GameObject;
-                quad.transform.parent = ModelBank.m_CreatedLevelDir.transform;
+                quad.transform.parent = Models.ModelBank.m_CreatedLevelDir.transform;
 
                 Vector3 pos = (_PMax + _PMin) * 0.5f;
                 pos.z = _PMax.z;
