@@ -104,6 +104,8 @@ namespace Start
             Toggle toggle => toggle.isOn ? " [toggle on]" : " [toggle off]",
             InputField input => $" [input \"{input.text}\"]",
             Text text => $" \"{text.text}\"",
+            TextMesh text => $" \"{text.text}\"",
+            Collider collider => collider.enabled ? " [touchable]" : "",
             _ => "",
         };
 
