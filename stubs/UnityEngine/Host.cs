@@ -177,6 +177,10 @@ namespace UnityEngine
             Input.Touch(path);
         }
 
+        /// <summary>A finger down at the path's first screen point in the next frame, at each next point a frame later (e.g. a
+        /// digit written with the finger), lifted at the last in the frame after.</summary>
+        public static void Stroke(params Vector2[] path) => Input.Touch(path);
+
         /// <summary>True while a finger the host put down has not lifted yet.</summary>
         public static bool Touching => Input.Touching;
 
