@@ -20,7 +20,7 @@ namespace TalreLin.BigNumbers.App.Services.TalreLinAccount
         fileName = "BigNumbersResetProgressionCommand")]
     public class BigNumbersResetProgressionCommand : ResetProgressionCommand
     {
-        [Inject]
+        [InjectOptional]
         IProfileSession profileSession;
 
         [Inject]
