@@ -235,7 +235,8 @@ namespace UnityEngine
             return new Vector3(scale.x == 0 ? 0 : local.x / scale.x, scale.y == 0 ? 0 : local.y / scale.y, scale.z == 0 ? 0 : local.z / scale.z);
         }
 
-        public void Translate(Vector3 translation) => localPosition += translation;
+        /// <summary>Moves along the object's own axes (Space.Self), in world units.</summary>
+        public void Translate(Vector3 translation) => position += rotation * translation;
 
         public void Translate(float x, float y, float z) => Translate(new Vector3(x, y, z));
 
