@@ -2,8 +2,9 @@ using System.Collections.Generic;
 using UnityEngine;
 
 // Recognises a drawn digit: each stroke, resampled, is compared to the strokes of each model of NbrRecoLetterBk that has
-// as many strokes (in any order and direction, from any point for a closed stroke); the nearest model wins if its mean
-// point distance is small enough.
+// as many strokes (in any order and direction, from any point for a closed stroke), or, with another count of strokes,
+// the drawn strokes joined to the model's strokes joined; the nearest model wins if its mean point distance is small
+// enough.
 public class NbrRecoMgr
 {
     const float k_MaxDistance = 0.25f;
@@ -39,12 +40,20 @@ public class NbrRecoMgr
         for (int l = 0; l < LLetter.Count; l++)
         {
             NbrRecoOneModel Model = LLetter[l];
-            if (Model.m_LStroke.Count != LDrawn.Count)
-            {
-                continue;
-            }
             List<List<Vector2>> LMatched;
-            float Distance = MatchModel(LDrawn, Model, out LMatched);
+            List<NbrRecoStrokeBase> LModelStroke = Model.m_LStroke;
+            float Distance;
+            if (Model.m_LStroke.Count == LDrawn.Count)
+            {
+                Distance = MatchModel(LDrawn, Model, out LMatched);
+            }
+            else
+            {
+                NbrRecoStrokeBase Joined = new NbrRecoStrokeBase();
+                Joined.m_LPnt = NbrRecoLetterBk.Resample(Join(Model.m_LStroke.ConvertAll(S => S.m_LPnt.ConvertAll(P => P.m_Pos))), 2 * NbrRecoLetterBk.k_NbPntByStroke).ConvertAll(P => new NbrRecoPnt(P));
+                LModelStroke = new List<NbrRecoStrokeBase>() { Joined };
+                Distance = MatchJoined(LDrawn, Joined.m_LPnt, out LMatched);
+            }
             if (_DebugLevel > 0)
             {
                 Debug.Log("NbrRecoMgr: " + Model.m_Name + " at " + Distance);
@@ -53,7 +62,7 @@ public class NbrRecoMgr
             {
                 BestDistance = Distance;
                 m_NumLetterFound = l;
-                m_MaxHypoKRM = new NbrRecoOneModel() { m_Name = Model.m_Name, m_LStroke = Model.m_LStroke };
+                m_MaxHypoKRM = new NbrRecoOneModel() { m_Name = Model.m_Name, m_LStroke = LModelStroke };
                 foreach (List<Vector2> LPnt in LMatched)
                 {
                     m_MaxHypoKRM.m_LStrokeDrawn.Add(new NbrRecoStrokeBase() { m_LPnt = LPnt.ConvertAll(P => new NbrRecoPnt(P)) });
@@ -101,6 +110,45 @@ public class NbrRecoMgr
             }
         }
         return Best;
+    }
+
+    // For a drawing with another count of strokes than the model: the drawn strokes one after the other in the order
+    // drawn, each in either direction, against the model's strokes one after the other.
+    static float MatchJoined(List<List<Vector2>> _LDrawn, List<NbrRecoPnt> _LModel, out List<List<Vector2>> _LMatched)
+    {
+        _LMatched = null;
+        float Best = float.MaxValue;
+        for (int Directions = 0; Directions < (1 << _LDrawn.Count); Directions++)
+        {
+            List<List<Vector2>> LTurned = new List<List<Vector2>>();
+            for (int s = 0; s < _LDrawn.Count; s++)
+            {
+                List<Vector2> LPnt = new List<Vector2>(_LDrawn[s]);
+                if ((Directions & (1 << s)) != 0)
+                {
+                    LPnt.Reverse();
+                }
+                LTurned.Add(LPnt);
+            }
+            List<Vector2> LJoined = NbrRecoLetterBk.Resample(Join(LTurned), _LModel.Count);
+            float Distance = StrokeDistance(LJoined, _LModel);
+            if (Distance < Best)
+            {
+                Best = Distance;
+                _LMatched = new List<List<Vector2>>() { LJoined };
+            }
+        }
+        return Best;
+    }
+
+    static List<Vector2> Join(List<List<Vector2>> _LLPnt)
+    {
+        List<Vector2> LJoined = new List<Vector2>();
+        foreach (List<Vector2> LPnt in _LLPnt)
+        {
+            LJoined.AddRange(LPnt);
+        }
+        return LJoined;
     }
 
     static bool IsClosed(Vector2 _Start, Vector2 _End)
