@@ -40,7 +40,8 @@ public class PersistantData_ApToolPacker : PersistantData_TsGeneratorBase
 		{
 			for (int i = 0; i < tres.m_NbItemInPacker; i++)
 			{
-				_bd.AddOneItem(ModelBank.GetModel(tres.m_ItemModel).CreateItem(_bd.gameObject, _bd.transform.position, 0, ItemBase.ModelType.Positiv));
+				ItemBase l_Item = ModelBank.GetModel(tres.m_ItemModel).CreateItem(_bd.gameObject, _bd.transform.position, 0, ItemBase.ModelType.Positiv);
+				_bd.CreateActionGoToPacker(l_Item);
 			}
 		}
 	}
