@@ -1,5 +1,6 @@
 namespace com.talrelin.store
 {
+    // An app's page on the store (Google Play's, which opens in a browser on every platform)
     public class StoreService : IStoreService
     {
         private const string appPageUrl = "https://play.google.com/store/apps/details?id=";
