@@ -26,7 +26,7 @@ namespace UnityEngine
 
         internal static void Reset()
         {
-            foreach (GameObject go in gameObjects.Where(go => !go.isAsset && go.transform.parent == null).ToList()) DestroyNow(go);
+            DestroyAll();
             gameObjects.RemoveAll(go => !go.isAsset);
             behaviours.RemoveAll(b => !b || !b.gameObject.isAsset);
             awoken.Clear();
@@ -34,6 +34,12 @@ namespace UnityEngine
             destroyQueue.Clear();
             deferredAwake = null;
             Coroutines.Clear();
+        }
+
+        // Every object of the scenes and of those kept across loads: what the player destroys as it quits.
+        internal static void DestroyAll()
+        {
+            foreach (GameObject go in gameObjects.Where(go => !go.isAsset && go.transform.parent == null).ToList()) DestroyNow(go);
         }
 
         internal static IEnumerable<GameObject> SceneObjects() => gameObjects.Where(go => !go.destroyed && !go.isAsset).ToList();

@@ -206,10 +206,12 @@ namespace UnityEngine
 
         public static void Focus(bool focused) => Engine.Broadcast("OnApplicationFocus", focused);
 
+        /// <summary>The player quits: OnApplicationQuit, then every object is destroyed (OnDisable, OnDestroy), as Unity does.</summary>
         public static void Quit()
         {
             Engine.Broadcast("OnApplicationQuit");
             Application.RaiseQuitting();
+            Engine.DestroyAll();
         }
 
         internal static void PumpMainThread() => context?.Pump();
