@@ -3,6 +3,7 @@
 // (the loading animation that it plays between two scenes), with the prefabs and sounds that the code loads by name.
 using System;
 using System.Linq;
+using System.Reflection;
 using TalreLin.BigNumbers.App;
 using TalreLin.BigNumbers.Localization;
 using TalreLin.BigNumbers.Menus.AgeGate.Scripts;
@@ -36,6 +37,16 @@ namespace Start
             foreach (string clip in new[] { "LOAD_appear", "LOAD_disappear", "INTRO_Clic_open", "INTRO_Clic_negative", "INTRO_Profil_Appear" })
             {
                 Host.RegisterResource("Sound/" + clip, AudioClip.Create(clip, 44100, 1, 44100, false));
+            }
+            // The nooms' reactions that the age gate's number buttons play: as many for each noom as the buttons draw from.
+            var reactions = (int[])typeof(BT_AgeGateNum).GetField("ANumberReac", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+            for (int noom = 1; noom <= 9; noom++)
+            {
+                for (int reaction = 1; reaction <= reactions[noom]; reaction++)
+                {
+                    string clip = BT_AgeGateNum.GetReacFileName(noom, reaction);
+                    Host.RegisterResource(clip, AudioClip.Create(clip.Substring(clip.LastIndexOf('/') + 1), 44100, 1, 44100, false));
+                }
             }
             Host.RegisterResource("Prefab/LoadAnimRod", Host.Asset(LoadAnimRodPrefab));
             Host.RegisterScene("ScIntroPuzzle", IntroPuzzleScene);
