@@ -151,34 +151,50 @@ namespace Start
             Transform buy = Tab("bouton2", "Onglet2", parentZone, -4.5f);
             Touchable<BT_CloseGameObject>("Close", zone.transform, 7f, 4f).m_ToClose = zone;
 
-            foreach (TextManager.Language language in Enum.GetValues(typeof(TextManager.Language)).Cast<TextManager.Language>().Where(l => l != TextManager.Language.None))
-            {
-                int i = (int)language;
-                var button = Touchable<BT_Language>(language.ToString(), settings, 1.5f * (i % 5) - 6f, 2f - 1.5f * (i / 5));
-                button.m_Language = language;
-                Set(button, "m_LngName", button.gameObject.AddComponent<TextMesh>());
-                if (language != TextManager.Language.French) continue;
-                string[] regions = { "France", "Belgium", "Switzerland" };
-                string[] labels = { "France", "Belgique", "Suisse" };
-                TextManager.SubLanguage[] subLanguages = { TextManager.SubLanguage.None, TextManager.SubLanguage.Belgium, TextManager.SubLanguage.Switzerland };
-                for (int r = 0; r < 3; r++)
-                {
-                    var region = Touchable<BT_LanguageRegion>(regions[r], settings, 3f, 2f - 1.5f * r);
-                    Set(region, "m_SubLang", subLanguages[r]);
-                    var label = region.gameObject.AddComponent<TextMesh>();
-                    label.text = labels[r];
-                    Set(button, "m_TxtRegion" + (r + 1), label);
-                }
-            }
+            Languages(settings);
+            // The music volume's knob slides along its track.
             GameObject music = Object("Music", settings);
             music.transform.localPosition = new Vector3(4f, -3f, 0f);
             Touchable<BT_MusicOnOff>("Knob", music.transform, 0f, 0f);
             Touchable<BT_RateApp>("RateApp", settings, 6f, 2f);
 
-            // The panels first: the one of this app hides itself before the carousel leaves out the hidden ones.
+            Carousel(buy, gate);
+            zone.SetActive(false);
+            return zone;
+        }
+
+        // A button for each language that the game is in, showing its name; French also has its regions' buttons.
+        static void Languages(Transform page)
+        {
+            foreach (TextManager.Language language in Enum.GetValues(typeof(TextManager.Language)).Cast<TextManager.Language>().Where(l => l != TextManager.Language.None))
+            {
+                int i = (int)language;
+                var button = Touchable<BT_Language>(language.ToString(), page, 1.5f * (i % 5) - 6f, 2f - 1.5f * (i / 5));
+                button.m_Language = language;
+                Set(button, "m_LngName", button.gameObject.AddComponent<TextMesh>());
+                if (language != TextManager.Language.French) continue;
+                (string name, string label, TextManager.SubLanguage subLanguage)[] regions =
+                {
+                    ("France", "France", TextManager.SubLanguage.None), ("Belgium", "Belgique", TextManager.SubLanguage.Belgium), ("Switzerland", "Suisse", TextManager.SubLanguage.Switzerland),
+                };
+                for (int r = 0; r < regions.Length; r++)
+                {
+                    var region = Touchable<BT_LanguageRegion>(regions[r].name, page, 3f, 2f - 1.5f * r);
+                    Set(region, "m_SubLang", regions[r].subLanguage);
+                    var label = region.gameObject.AddComponent<TextMesh>();
+                    label.text = regions[r].label;
+                    Set(button, "m_TxtRegion" + (r + 1), label);
+                }
+            }
+        }
+
+        // The buy page's carousel of the apps that the store sells, each behind the age gate, and its arrows.
+        static void Carousel(Transform page, AgeGatePopUpNum gate)
+        {
+            // The panels before the carousel: the one of this app hides itself before the carousel leaves out the hidden ones.
             var panels = new[] { "Read", "BigNumbers" }.Select(app =>
             {
-                var panel = Add<BT_AddPannel>(app, buy);
+                var panel = Add<BT_AddPannel>(app, page);
                 panel.m_Root = Object("Root", panel.transform);
                 panel.m_Root.AddComponent<SpriteRenderer>();
                 var button = Touchable<BT_BuyApp>("Buy", panel.transform, 0f, -1f);
@@ -186,17 +202,15 @@ namespace Start
                 button.m_AgaGate = gate;
                 return panel;
             }).ToList();
-            var carousel = buy.gameObject.AddComponent<AddPannel>();
-            Set(carousel, "m_Center", Object("Center", buy));
-            Set(carousel, "m_Left", Object("Left", buy));
-            Set(carousel, "m_Right", Object("Right", buy));
+            var carousel = page.gameObject.AddComponent<AddPannel>();
+            Set(carousel, "m_Center", Object("Center", page));
+            Set(carousel, "m_Left", Object("Left", page));
+            Set(carousel, "m_Right", Object("Right", page));
             carousel.m_LBtAdd = panels;
             carousel.m_LBtAddLeft = new();
             carousel.m_LBtAddRight = new();
             Set(carousel, "m_BTLeft", Arrow("Previous", carousel, -1));
             Set(carousel, "m_BTRight", Arrow("Next", carousel, 1));
-            zone.SetActive(false);
-            return zone;
         }
 
         // A tab of the parent zone and the page that it shows (the first tab's page is open).
