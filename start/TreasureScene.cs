@@ -1,0 +1,583 @@
+// The scene stand-ins of the treasure world: "ScTreasure" (the camera with the map and menu buttons, the models' item
+// templates, the basket with its tools and counters, the bubbles, cards, tutorials and cloud transition, and ScTreasure
+// with its managers and the stage-module manager) and the stage modules that the manager loads additively: each a root
+// object named like its scene, with its StageModule and its stage (the five markets share one module).
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using TalreLin.BigNumbers.Core;
+using TalreLin.BigNumbers.Core.Animation;
+using TalreLin.BigNumbers.Core.Basket;
+using TalreLin.BigNumbers.Core.Gauge;
+using TalreLin.BigNumbers.Core.Map;
+using TalreLin.BigNumbers.Core.Market;
+using TalreLin.BigNumbers.Core.Models;
+using TalreLin.BigNumbers.Core.Models.Apples;
+using TalreLin.BigNumbers.Core.Models.Bees;
+using TalreLin.BigNumbers.Core.Models.Candies;
+using TalreLin.BigNumbers.Core.Models.Coins;
+using TalreLin.BigNumbers.Core.Models.Diamonds;
+using TalreLin.BigNumbers.Core.Models.Fishes;
+using TalreLin.BigNumbers.Core.Models.Foods;
+using TalreLin.BigNumbers.Core.Models.Gold;
+using TalreLin.BigNumbers.Core.Models.Stones;
+using TalreLin.BigNumbers.Core.Parallax;
+using TalreLin.BigNumbers.Core.Progression;
+using TalreLin.BigNumbers.Core.Stages;
+using TalreLin.BigNumbers.Core.UI;
+using TalreLin.BigNumbers.Utilities;
+using UnityEngine;
+using Zenject;
+using static Start.Scenes;
+using Choice = TalreLin.BigNumbers.Core.ScTreasure.StageChoice;
+using Dealer = TalreLin.BigNumbers.Core.Market.MarketDeal.Dealer;
+using Icon = TalreLin.BigNumbers.Core.Market.MarketBubbleManager.IconEnum;
+using Object = UnityEngine.Object;
+
+namespace Start
+{
+    public static class TreasureScene
+    {
+        // The stage modules that ScTreasure's module manager loads at start, and what each holds.
+        static readonly (string scene, Action<GameObject> build)[] Modules =
+        {
+            ("MapStage", MapModule), ("DiamondStage", DiamondModule), ("Markets", MarketsModule),
+            ("AppleStage", AppleModule), ("FishStage", FishModule), ("StStage", StoneModule), ("GoldStage", GoldModule),
+        };
+
+        // The models' item templates (TypeModel/<model>) and the component of their items.
+        static readonly (Model model, Type item)[] ItemModels =
+        {
+            (Model.Coin, typeof(CoinItem)), (Model.Apple, typeof(AppleItem)), (Model.Fish, typeof(FishItem)), (Model.Stone, typeof(StItemStone)),
+            (Model.Gold, typeof(GoldItem)), (Model.Bees, typeof(BeeItem)), (Model.FoodA, typeof(FoodAItem)), (Model.FoodB, typeof(FoodBItem)),
+            (Model.FoodC, typeof(FoodCItem)), (Model.Candy, typeof(CandyItem)), (Model.Diamond, null),
+        };
+
+        public static void Register()
+        {
+            Host.RegisterScene("ScTreasure", Build);
+            foreach ((string scene, Action<GameObject> build) in Modules)
+            {
+                Host.RegisterScene(scene, () =>
+                {
+                    GameObject root = Object(scene);
+                    root.AddComponent<StageModule>();
+                    build(root);
+                });
+            }
+            Host.RegisterResource("JaugePref", Host.Asset(GaugePrefab));
+        }
+
+        static void Build()
+        {
+            Object("SceneContext").AddComponent<SceneContext>();
+            Transform camera = Camera();
+            TypeModels();
+            Tools();
+            BkBasket basket = Basket();
+            Set(ButtonParent<ButGoToMap>("MapButton", camera, new Vector3(-7.5f, 4f, 5f)), "bkBasket", basket);
+            ButtonParent<ButGoToMenu>("MenuButton", camera, new Vector3(-7.5f, 4f, 5f));
+            Cards();
+            Bubbles();
+            Icons();
+            Tutorials();
+            Clouds("Transition", null, false).AddComponent<Transition>();
+            Treasure();
+        }
+
+        // The orthographic main camera that the stages move over the world.
+        static Transform Camera()
+        {
+            var camera = Add<Camera>("Main Camera", null);
+            camera.gameObject.tag = "MainCamera";
+            camera.orthographic = true;
+            camera.orthographicSize = 5;
+            camera.transform.localPosition = new Vector3(0, 0, -20);
+            return camera.transform;
+        }
+
+        // A button that its class shows and hides through its parent.
+        static T ButtonParent<T>(string parent, Transform camera, Vector3 at) where T : Touchable
+        {
+            Transform holder = Object(parent, camera).transform;
+            holder.localPosition = at;
+            return Touchable<T>(typeof(T).Name, holder);
+        }
+
+        // An object that a finger can touch: a collider and its touchable component.
+        static T Touchable<T>(string name, Transform parent) where T : Component
+        {
+            GameObject go = Object(name, parent);
+            go.AddComponent<BoxCollider>();
+            return go.AddComponent<T>();
+        }
+
+        static SpriteRenderer Sprite(string name, Transform parent)
+        {
+            var renderer = Add<SpriteRenderer>(name, parent);
+            renderer.sprite = UnityEngine.Sprite.Create(new Texture2D(64, 64), new Rect(0, 0, 64, 64), new Vector2(32, 32));
+            return renderer;
+        }
+
+        static TextMesh Text(string name, Transform parent)
+        {
+            GameObject go = Object(name, parent);
+            go.AddComponent<MeshRenderer>();
+            return go.AddComponent<TextMesh>();
+        }
+
+        // Ten clouds, as the start's cover shows them and the transition between stages hides them until it plays.
+        static GameObject Clouds(string name, Transform parent, bool shown)
+        {
+            GameObject go = Object(name, parent);
+            for (int i = 0; i < 10; i++)
+            {
+                SpriteRenderer cloud = Sprite("Cloud" + i, go.transform);
+                cloud.transform.localPosition = new Vector3(i - 4.5f, i % 3 - 1, -5);
+                cloud.gameObject.SetActive(shown);
+            }
+            return go;
+        }
+
+        // TypeModel/<model>: the icons and the item templates that each model instantiates.
+        static void TypeModels()
+        {
+            Transform root = Object("TypeModel").transform;
+            foreach ((Model model, Type item) in ItemModels)
+            {
+                Transform type = Object(model.ToString(), root).transform;
+                Transform icon = Object("Icon", type).transform;
+                foreach (string size in new[] { "1", "10", "100" }) Sprite("Sprite", Object("Icon" + size, icon).transform);
+                Sprite("Plus", icon);
+                Transform items = Object("Items", type).transform;
+                foreach (string size in new[] { "1", "10", "100" }) ItemSet(items, "Item" + size, size, item);
+                if (model == Model.Stone) ItemSet(items, "Item1Bis", "1", item);
+                if (model == Model.Candy) for (int k = 2; k <= 7; k++) ItemSet(items, "Item" + k, "1", item);
+                if (model == Model.Diamond) for (int k = 1; k <= 6; k++) Diamond("Diamond" + k, icon.Find("Icon1"));
+            }
+            StoneTemplates(root.Find("Stone"));
+            GoldTemplates(root.Find("Gold"));
+        }
+
+        // Items/<dir>: the positive, negative and zero item and the trace of one size.
+        static void ItemSet(Transform items, string dir, string size, Type item)
+        {
+            Transform set = Object(dir, items).transform;
+            foreach (string name in new[] { "Item" + size, "ItemNeg" + size, "ItemZero" + size, "Trace" })
+            {
+                GameObject go = Object(name, set);
+                Sprite("Sprite", go.transform);
+                go.AddComponent<BoxCollider>().size = new Vector3(0.3f, 0.3f, 0.3f);
+                go.AddComponent<Rigidbody>();
+                if (item != null) go.AddComponent(item);
+            }
+        }
+
+        // Tool/: the basket's trays, transformers, separation and hand, and the counter that the counters copy.
+        static void Tools()
+        {
+            Transform tool = Object("Tool").transform;
+            Transform basket = Object("Basket", tool).transform;
+            Object("grill", Object("Tray", basket).transform);
+            SlotBox("TrayChest", basket);
+            Object("Separation", basket);
+            SlotBox("Transfo2", basket);
+            Object("Hand", basket);
+
+            var component = Touchable<BkCounter>("Counter", tool);
+            Set(component, "m_NumTextMesh", Text("Num", component.transform));
+            Set(component, "m_NumUnknowImg", Sprite("Img", Object("Unknown", component.transform).transform));
+            Set(component, "m_IconDir", Object("IconDir", component.transform));
+            Set(component, "m_BackgroundON", Sprite("On", component.transform));
+            Set(component, "m_BackgroundOFF", Sprite("Off", component.transform));
+        }
+
+        // A basket box that shows what is written in it: its frames and its writing particles.
+        static void SlotBox(string name, Transform parent)
+        {
+            GameObject go = Object(name, parent);
+            GameObject box = Object("Slot", go.transform);
+            box.SetActive(false);
+            var slot = box.AddComponent<BkSlotBox>();
+            slot.m_ASprite = Enumerable.Range(0, 3).Select(i => Sprite("Frame" + i, box.transform)).ToArray();
+            slot.m_ParticuleWriting = Object("Particles", box.transform);
+            box.SetActive(true);
+            go.AddComponent<AutoBounce>();
+        }
+
+        // The basket: its background, signs, subtraction boxes, the areas where digits are traced and the visual-mode button.
+        static BkBasket Basket()
+        {
+            GameObject go = Object("Basket");
+            go.SetActive(false);
+            go.AddComponent<BoxCollider>();
+            var basket = go.AddComponent<BkBasket>();
+            GameObject background = Object("Background", go.transform);
+            background.AddComponent<MeshRenderer>();
+            background.AddComponent<BoxCollider>();
+            Set(basket, "m_Background", background);
+            Object("Instance", go.transform);
+            Transform created = Object("Created", go.transform).transform;
+            Object("Level", created);
+            Object("Item", created);
+            Text("Text", Object("Bubble", go.transform).transform);
+            basket.m_SignNegSubstract = Object("SignNeg", go.transform);
+            Object("Minus", basket.m_SignNegSubstract.transform);
+            basket.m_SignPlus = Object("SignPlus", go.transform);
+            basket.m_ACaisseSubstract = Enumerable.Range(0, 5).Select(i => Sprite("Box" + i, go.transform).gameObject).ToArray();
+            basket.m_ArrowToCarrySubstract = Object("Arrow", go.transform);
+            basket.m_Curve = AnimationCurve.EaseInOut(0, 0, 1, 1);
+            basket.m_CurveSimple = AnimationCurve.EaseInOut(0, 0, 1, 1);
+
+            var mode = Touchable<BkButtonVisuMode>("VisuMode", go.transform);
+            mode.m_Fond = Object("Fond", mode.transform);
+            mode.m_IconResource = Object("IconResource", mode.transform);
+            mode.m_Letter = Object("Letter", mode.transform);
+
+            Transform areas = Object("DrawAreas", go.transform).transform;
+            Set(basket, "m_ANumberDrawMgr", Enumerable.Range(0, 11).Select(i => DrawArea("Draw" + i, areas)).ToArray());
+            go.SetActive(true);
+            return basket;
+        }
+
+        // Where a digit is traced: the tutor's and the finger's trails, the explosion, the hand that shows how.
+        static NbrDrawMgr DrawArea(string name, Transform parent)
+        {
+            GameObject go = Object(name, parent);
+            go.SetActive(false);
+            go.AddComponent<BoxCollider>();
+            var area = go.AddComponent<NbrDrawMgr>();
+            foreach (string field in new[] { "GOTutorTrail", "GOTutorHead", "GOSubTutorHead", "GOFingerTrail", "GOFingerHead", "GOExplosion", "GODirectory", "m_HandTuto", "m_BackGround" })
+            {
+                GameObject part = Object(field, go.transform);
+                part.AddComponent<ParticleSystem>();
+                if (field == "GOExplosion") part.AddComponent<TimedAutodestroy>();
+                if (field == "m_HandTuto") part.AddComponent<Animator>();
+                Set(area, field, part);
+            }
+            return area;
+        }
+
+        // The number cards that the basket lays in its trays.
+        static void Cards()
+        {
+            GameObject go = Object("CardManager");
+            go.SetActive(false);
+            var cards = go.AddComponent<CardManager>();
+            cards.m_GOCardWhite = Card("CardWhite", go.transform);
+            cards.m_GOCardBlack = Card("CardBlack", go.transform);
+            cards.m_InstanceDir = Object("Instance", go.transform);
+            cards.m_InstanceBasketDir = Object("InstanceBasket", go.transform);
+            go.SetActive(true);
+        }
+
+        static GameObject Card(string name, Transform parent)
+        {
+            GameObject card = Object(name, parent);
+            card.AddComponent<Card>();
+            card.AddComponent<AutoBounce>();
+            Object("fnd_card_pos", card.transform);
+            return card;
+        }
+
+        // The bubbles that deals, costs and the map's places show, copied from these.
+        static void Bubbles()
+        {
+            GameObject go = Object("MarketBubbleManager");
+            go.SetActive(false);
+            var bubbles = go.AddComponent<MarketBubbleManager>();
+            bubbles.m_GOBubbleInt = Bubble<MarketBubble>("BubbleInt", go.transform);
+            bubbles.m_GOBubbleIcon = Bubble<MarketBubble>("BubbleIcon", go.transform);
+            bubbles.m_GOBubbleIntIcon = Bubble<MarketBubble>("BubbleIntIcon", go.transform);
+            bubbles.m_GOBubbleIntIconIcon = Bubble<MarketBubble>("BubbleIntIconIcon", go.transform);
+            bubbles.m_GOBubbleIntIconIntIcon = Bubble<MarketBubble>("BubbleIntIconIntIcon", go.transform);
+            bubbles.m_GOIconIcon = Bubble<MarketBubble>("BubbleIconIcon", go.transform);
+            bubbles.m_GOBubbleMap = Bubble<MapBubble>("BubbleMap", go.transform);
+            bubbles.m_GOBubbleMapDiamond = Bubble<MapBubble>("BubbleMapDiamond", go.transform);
+            bubbles.m_InstanceDir = Object("Instance", go.transform);
+            go.SetActive(true);
+        }
+
+        static GameObject Bubble<T>(string name, Transform parent) where T : MarketBubble
+        {
+            var bubble = Touchable<T>(name, parent);
+            bubble.gameObject.SetActive(false);
+            Set(bubble, "m_TextNum1", Text("Num1", bubble.transform));
+            Set(bubble, "m_TextNum2", Text("Num2", bubble.transform));
+            Set(bubble, "m_Icon1", Object("Icon1", bubble.transform));
+            Set(bubble, "m_Icon2", Object("Icon2", bubble.transform));
+            Set(bubble, "m_TextBull", Object("Bull", bubble.transform));
+            Set(bubble, "m_TextNullWithoutLink", Object("NullWithoutLink", bubble.transform));
+            return bubble.gameObject;
+        }
+
+        // IconBk/<icon>: the icons that the bubbles copy.
+        static void Icons()
+        {
+            Transform icons = Object("IconBk").transform;
+            foreach (Icon icon in Enum.GetValues(typeof(Icon))) Sprite(icon.ToString(), icons);
+        }
+
+        // The tutorials' manager, its hand, and a tutorial for each thing that it shows how to do.
+        static void Tutorials()
+        {
+            var tutorials = Add<TutoManager>("TutoManager", null);
+            GameObject hand = Object("Hand", tutorials.transform);
+            hand.SetActive(false);
+            hand.AddComponent<GUIAnchor>();
+            hand.AddComponent<Animator>();
+            tutorials.m_Hand = hand;
+            tutorials.m_TutoClicPosition_Back = Add<TutoClicPosition_Back>("Back", tutorials.transform);
+            tutorials.m_TutoClicPosition_AppleOnTree = Add<TutoClicPosition_AppleOnTree>("AppleOnTree", tutorials.transform);
+            tutorials.m_TutoClicPosition_AppleOnFloor = Add<TutoClicPosition_AppleOnFloor>("AppleOnFloor", tutorials.transform);
+            tutorials.m_TutoClicPosition_OpenCountingPanel = Add<TutoClicPosition_OpenCountingPanel>("OpenCountingPanel", tutorials.transform);
+            tutorials.m_TutoClicListPosition_Counting = Add<TutoClicListPosition_Counting>("Counting", tutorials.transform);
+        }
+
+        // ScTreasure with the managers that it finds in its children, and the module manager that loads the stages.
+        static void Treasure()
+        {
+            GameObject root = Object("ScTreasure");
+            var treasure = root.AddComponent<ScTreasure>();
+            treasure.m_ImageHideStart = Clouds("ImageHideStart", root.transform, true);
+            treasure.m_LoadingTextStart = Text("LoadingText", root.transform);
+            treasure.nonIntegratedStages = new List<Choice> { Choice.Bee, Choice.Casino };
+            Add<DiamondProgressionManager>("DiamondProgressionManager", root.transform);
+            Add<MapProgressionManager>("MapProgressionManager", root.transform).gameObject.AddComponent<BeeSwarmManager>();
+            Add<MapBubbleManager>("MapBubbleManager", root.transform);
+            Add<MapMusicManager>("MapMusicManager", root.transform);
+            Add<HackManager>("HackManager", root.transform);
+            Add<HouseProgressionManager>("HouseProgressionManager", root.transform);
+            var modules = Add<StageModuleManager>("StageModuleManager", root.transform);
+            Set(modules, "bootstrapModules", Modules.Select(m => Set(new SceneField(), "sceneName", m.scene)).ToList());
+        }
+
+        // The map: a place per stage on it, with its bubble and its shops, the diamond cave's ceiling of stars.
+        static void MapModule(GameObject root)
+        {
+            Transform container = Object("Container", root.transform).transform;
+            var places = new List<MapSubStage>
+            {
+                Place<MapSubStage>(Choice.Apple, Model.Apple, Icon.Apple, container, new Vector3(-2.5f, 0.5f), (Dealer.Apple, Icon.Apple, Icon.Coin)),
+                Place<MapSubStage>(Choice.Stone, Model.Stone, Icon.Stone, container, new Vector3(-0.5f, 1f)),
+                Place<MapSubStage>(Choice.Fish, Model.Fish, Icon.Fish, container, new Vector3(1.5f, 0.5f), (Dealer.Fish, Icon.Fish, Icon.Coin)),
+                Place<MapSubStage>(Choice.Bee, Model.MaxModel, Icon.Bee, container, new Vector3(-2.5f, -1.5f), (Dealer.Food, Icon.Food, Icon.FoodA), (Dealer.Alea, Icon.Alea, Icon.Coin)),
+                Place<MapSubStage>(Choice.Gold, Model.Gold, Icon.Gold, container, new Vector3(3f, -1.5f), (Dealer.Gold, Icon.Gold, Icon.Coin)),
+                Place<MapSubStage>(Choice.Casino, Model.MaxModel, Icon.Coin, container, new Vector3(0.5f, -2f), (Dealer.Bees, Icon.Bee, Icon.Gold), (Dealer.Casino, Icon.Gold, Icon.Coin)),
+            };
+            var cave = Place<MapDiamondSubStage>(Choice.Diamond, Model.Diamond, Icon.Diamond6, container, new Vector3(3f, 1f));
+            Touchable<Touchable>("Ceiling", cave.transform.Find("Stage"));
+            Set(cave, "constellations", Enumerable.Range(1, 6).Reverse().Select(n => Stars("Stars" + n, n, cave.transform)).ToList());
+            places.Add(cave);
+            var map = root.AddComponent<MapStage>();
+            Set(map, "subStages", places);
+            Set(map, "shops", places.SelectMany(p => p.Shops).ToList());
+            Set(map, "container", container);
+        }
+
+        // A place on the map: its stage picture, its bubble's container (the bees have none: their swarm plays instead) and its shops.
+        static T Place<T>(Choice choice, Model model, Icon icon, Transform container, Vector3 at, params (Dealer dealer, Icon icon1, Icon icon2)[] shops) where T : MapSubStage
+        {
+            var place = Touchable<Touchable>(choice.ToString(), container).gameObject;
+            place.transform.localPosition = at;
+            GameObject stage = Object("Stage", place.transform);
+            Sprite("Background", stage.transform);
+            if (choice == Choice.Bee) Add<ParticleSystem>("Bees", stage.transform);
+            else Object("BubbleContainer", place.transform).transform.localPosition = new Vector3(0, 0.5f, -1);
+            var mapShops = shops.Select((s, i) => Shop(s.dealer, s.icon1, s.icon2, place.transform, new Vector3(0.6f * (i + 1), -0.4f))).ToList();
+            var sub = place.AddComponent<T>();
+            Set(sub, "stageChoice", choice);
+            Set(sub, "model", model);
+            Set(sub, "bubbleIcon", icon);
+            Set(sub, "stage", stage);
+            Set(sub, "shops", mapShops);
+            return sub;
+        }
+
+        // A dealer's shop on the map: built or in progress, with its bubble; the stage (the market) where it deals.
+        static MapShop Shop(Dealer dealer, Icon icon1, Icon icon2, Transform place, Vector3 at)
+        {
+            var shop = Touchable<Touchable>("Shop" + dealer, place).gameObject;
+            shop.transform.localPosition = at;
+            Object("BubbleContainer", shop.transform).transform.localPosition = new Vector3(0, 0.4f, -1);
+            Sprite("Built", shop.transform);
+            Sprite("InProgress", shop.transform);
+            var mapShop = shop.AddComponent<MapShop>();
+            Set(mapShop, "dealer", dealer);
+            Set(mapShop, "stage", Markets.Single(m => m.dealers.Contains(dealer)).choice);
+            Set(mapShop, "icon1", icon1);
+            Set(mapShop, "icon2", icon2);
+            return mapShop;
+        }
+
+        // The markets and the dealers that have a shop in each.
+        static readonly (Type stage, Choice choice, Dealer[] dealers)[] Markets =
+        {
+            (typeof(MarketStage), Choice.Market, new[] { Dealer.Apple }),
+            (typeof(Market2Stage), Choice.Market2, new[] { Dealer.Fish }),
+            (typeof(Market3Stage), Choice.Market3, new[] { Dealer.Food, Dealer.Alea }),
+            (typeof(Market4Stage), Choice.Market4, new[] { Dealer.Gold }),
+            (typeof(Market5Stage), Choice.Market5, new[] { Dealer.Bees, Dealer.Casino }),
+        };
+
+        // A constellation of stars (the map's cave ceiling, the diamond cave's sky).
+        static StarConstellation Stars(string name, int count, Transform parent)
+        {
+            GameObject go = Object(name, parent);
+            var stars = Enumerable.Range(1, count).Select(i =>
+            {
+                var star = Sprite("Star" + i, go.transform).gameObject;
+                star.AddComponent<ParticleSystem>();
+                return star.AddComponent<Star>();
+            }).ToList();
+            return Set(go.AddComponent<StarConstellation>(), "stars", stars);
+        }
+
+        // A diamond: its rock, achieved or not, its shine, glow, beam and explosion.
+        static Diamond Diamond(string name, Transform parent)
+        {
+            var diamond = Touchable<Touchable>(name, parent).gameObject;
+            Transform rock = Object("Rock", diamond.transform).transform;
+            Sprite("Achieved", rock);
+            Sprite("Unachieved", rock);
+            foreach (string particles in new[] { "Shining", "Glow", "Beam" }) Add<ParticleSystem>(particles, rock);
+            Add<ParticleSystem>("Explosion", diamond.transform);
+            Add<ParticleSystem>("ExplosionRing", diamond.transform);
+            Add<SpritePulsion>("Pulsion", diamond.transform);
+            return diamond.AddComponent<Diamond>();
+        }
+
+        // The diamond cave: its decor and ladder, its constellations of diamonds and stars, the aubergine that deals.
+        static void DiamondModule(GameObject root)
+        {
+            GameObject decor = Object("DiamondDecor", root.transform);
+            decor.AddComponent<Animator>();
+            Touchable<Touchable>("Ladder", decor.transform);
+            var constellations = new List<DiamondConstellation>();
+            foreach (int n in new[] { 6, 5, 4, 3, 2, 1 })
+            {
+                GameObject go = Object("Constellation" + n, root.transform);
+                var constellation = go.AddComponent<DiamondConstellation>();
+                Set(constellation, "diamonds", Enumerable.Range(1, n).Select(i => Diamond("Diamond" + i, go.transform)).ToList());
+                constellations.Add(constellation);
+                Stars("StarConstellation" + n, n, root.transform);
+            }
+            var aubergine = Touchable<Touchable>("Aubergine", root.transform).gameObject.AddComponent<DiamondAubergine>();
+            Object("DiamondContainer", aubergine.transform);
+            Object("BubbleContainer", aubergine.transform);
+            aubergine.gameObject.AddComponent<ParticleSystem>();
+            Transform character = Object("Character", aubergine.transform).transform;
+            foreach (DiamondAubergineState state in Enum.GetValues(typeof(DiamondAubergineState)))
+            {
+                if (state != DiamondAubergineState.None) Add<SpriteAnimation>(state.ToString(), character);
+            }
+            Set(aubergine, "animator", aubergine.gameObject.AddComponent<Animator>());
+            Touchable<ParallaxBackground>("ParallaxBackground", root.transform);
+            root.AddComponent<ParallaxMgr>();
+            var stage = root.AddComponent<DiamondStage>();
+            Set(stage, "constellations", constellations);
+            Set(stage, "aubergine", aubergine);
+            Set(stage, "m_GOTheEnd", Object("TheEnd", root.transform));
+        }
+
+        // The five markets, each with its generators' manager and its dealers' shops.
+        static void MarketsModule(GameObject root)
+        {
+            foreach ((Type type, Choice choice, Dealer[] dealers) in Markets)
+            {
+                GameObject go = Object(type.Name, root.transform);
+                var generators = Add<MarketGeneratorManager>("Generators", go.transform);
+                foreach (Dealer dealer in dealers) MarketShop(dealer, choice, generators.transform);
+                var market = (MarketStage)go.AddComponent(type);
+                market.m_InstanceDir = Object("Instance", go.transform);
+                market.generatorManager = generators;
+            }
+        }
+
+        // A dealer's shop in a market, a generator that is bought, built, unboxed and then deals (the casino spins its roulette).
+        static void MarketShop(Dealer dealer, Choice choice, Transform parent)
+        {
+            GameObject go = Generator("Shop" + dealer, parent);
+            Add<ParticleSystem>("InBoxExplosion", go.transform);
+            MarketShop shop;
+            if (dealer == Dealer.Casino)
+            {
+                var casino = go.AddComponent<MarketCasino>();
+                Set(casino, "animator", go.AddComponent<Animator>());
+                Set(casino, "noom", Add<SpriteAnimation>("Noom", go.transform));
+                Set(casino, "textMesh", Text("Times", go.transform));
+                Set(casino, "autoGauge", Add<AutoGauge>("Jauge", go.transform));
+                Transform roulette = Object("Roulette", go.transform).transform;
+                Set(casino, "roulette", roulette);
+                for (int i = 0; i < 6; i++) Set(Add<MarketCasinoRouletteItem>("Item" + i, roulette), "bigWin", i == 0);
+                shop = casino;
+            }
+            else shop = go.AddComponent<MarketShop>();
+            shop.m_Dealer = dealer;
+            shop.m_StageChoice = choice;
+            foreach (string position in new[] { "m_DealerCostPosition", "m_DealerGainPosition", "m_DealerPosition" }) Set(shop, position, Object(position.Substring(2), go.transform).transform);
+        }
+
+        // A generator: its states' children (each a touchable that hands its touch to the generator) and its gauge.
+        static GameObject Generator(string name, Transform parent)
+        {
+            GameObject go = Object(name, parent);
+            go.AddComponent<BoxCollider>();
+            foreach (string state in new[] { "Buyable", "Constructing", "InBox", "Opened" }) Touchable<ButClickOnMe>(state, go.transform);
+            return go;
+        }
+
+        // The apple forest.
+        static void AppleModule(GameObject root)
+        {
+            Add<AppleGeneratorManager>("Forest", root.transform);
+            root.AddComponent<AppleStage>();
+        }
+
+        // The fishermen's lake.
+        static void FishModule(GameObject root)
+        {
+            Add<FishGeneratorManager>("Lake", root.transform);
+            root.AddComponent<FishStage>();
+        }
+
+        // The stone quarry: the rocks and the tool blocker come from TypeModel/Stone/Generators.
+        static void StoneModule(GameObject root)
+        {
+            root.AddComponent<ParallaxMgr>();
+            var stage = root.AddComponent<StStage>();
+            stage.m_LeftWall = Object("LeftWall", root.transform);
+            stage.m_RightWall = Object("RightWall", root.transform);
+        }
+
+        static void StoneTemplates(Transform stone)
+        {
+            Transform generators = Object("Generators", stone).transform;
+            Generator("ToolBlocker", generators).AddComponent<StToolBlocker>();
+        }
+
+        // The gold mine: its door, and the sub-stage that it copies as the miners dig down.
+        static void GoldModule(GameObject root)
+        {
+            Touchable<Touchable>("Door", Object("GoldDoor", root.transform).transform);
+            root.AddComponent<GoldGenerationProgression>();
+            root.AddComponent<GoldStage>();
+        }
+
+        static void GoldTemplates(Transform gold)
+        {
+            Object("Rocks", gold);
+        }
+
+        // The gauge that AutoGauge shows: its four parts, its number, and the touchable gauge.
+        static GameObject GaugePrefab()
+        {
+            GameObject go = Object("JaugePref");
+            go.AddComponent<BoxCollider>();
+            go.AddComponent<Gauge>();
+            for (int i = 1; i <= 4; i++) Sprite("MiniJauge" + i, go.transform);
+            Text("Num", go.transform);
+            return go;
+        }
+    }
+}
