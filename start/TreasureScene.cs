@@ -166,10 +166,19 @@ namespace Start
             foreach (string name in new[] { "Item" + size, "ItemNeg" + size, "ItemZero" + size, "Trace" })
             {
                 GameObject go = Object(name, set);
-                Sprite("Sprite", go.transform);
                 go.AddComponent<BoxCollider>().size = new Vector3(0.3f, 0.3f, 0.3f);
                 go.AddComponent<Rigidbody>();
-                if (item != null) go.AddComponent(item);
+                Component component = item != null ? go.AddComponent(item) : null;
+                if (component is AppleItem apple)
+                {
+                    apple.m_Sprite = Object("Apple", go.transform);
+                    apple.m_SpriteApple = Sprite("Ripe", apple.m_Sprite.transform);
+                    apple.m_SpriteAppleShadow = Sprite("Shadow", apple.m_Sprite.transform);
+                    apple.m_SpriteAppleGrowing = Sprite("Growing", apple.m_Sprite.transform);
+                    apple.m_SpriteGroundShadow = Sprite("GroundShadow", go.transform);
+                }
+                else if (component is FishItem fish) fish.m_SpriteFish = Sprite("Sprite", go.transform);
+                else Sprite("Sprite", go.transform);
             }
         }
 
@@ -280,28 +289,28 @@ namespace Start
             return card;
         }
 
-        // The bubbles that deals, costs and the map's places show, copied from these.
+        // The bubbles that deals, costs and the map's places show, copied from its prefabs.
         static void Bubbles()
         {
             GameObject go = Object("MarketBubbleManager");
             go.SetActive(false);
             var bubbles = go.AddComponent<MarketBubbleManager>();
-            bubbles.m_GOBubbleInt = Bubble<MarketBubble>("BubbleInt", go.transform);
-            bubbles.m_GOBubbleIcon = Bubble<MarketBubble>("BubbleIcon", go.transform);
-            bubbles.m_GOBubbleIntIcon = Bubble<MarketBubble>("BubbleIntIcon", go.transform);
-            bubbles.m_GOBubbleIntIconIcon = Bubble<MarketBubble>("BubbleIntIconIcon", go.transform);
-            bubbles.m_GOBubbleIntIconIntIcon = Bubble<MarketBubble>("BubbleIntIconIntIcon", go.transform);
-            bubbles.m_GOIconIcon = Bubble<MarketBubble>("BubbleIconIcon", go.transform);
-            bubbles.m_GOBubbleMap = Bubble<MapBubble>("BubbleMap", go.transform);
-            bubbles.m_GOBubbleMapDiamond = Bubble<MapBubble>("BubbleMapDiamond", go.transform);
+            bubbles.m_GOBubbleInt = Bubble<MarketBubble>("BubbleInt");
+            bubbles.m_GOBubbleIcon = Bubble<MarketBubble>("BubbleIcon");
+            bubbles.m_GOBubbleIntIcon = Bubble<MarketBubble>("BubbleIntIcon");
+            bubbles.m_GOBubbleIntIconIcon = Bubble<MarketBubble>("BubbleIntIconIcon");
+            bubbles.m_GOBubbleIntIconIntIcon = Bubble<MarketBubble>("BubbleIntIconIntIcon");
+            bubbles.m_GOIconIcon = Bubble<MarketBubble>("BubbleIconIcon");
+            bubbles.m_GOBubbleMap = Bubble<MapBubble>("BubbleMap");
+            bubbles.m_GOBubbleMapDiamond = Bubble<MapBubble>("BubbleMapDiamond");
             bubbles.m_InstanceDir = Object("Instance", go.transform);
             go.SetActive(true);
         }
 
-        static GameObject Bubble<T>(string name, Transform parent) where T : MarketBubble
+        // A bubble prefab: its numbers, icons and signs.
+        static GameObject Bubble<T>(string name) where T : MarketBubble => Host.Asset(() =>
         {
-            var bubble = Touchable<T>(name, parent);
-            bubble.gameObject.SetActive(false);
+            var bubble = Touchable<T>(name, null);
             Set(bubble, "m_TextNum1", Text("Num1", bubble.transform));
             Set(bubble, "m_TextNum2", Text("Num2", bubble.transform));
             Set(bubble, "m_Icon1", Object("Icon1", bubble.transform));
@@ -309,7 +318,7 @@ namespace Start
             Set(bubble, "m_TextBull", Object("Bull", bubble.transform));
             Set(bubble, "m_TextNullWithoutLink", Object("NullWithoutLink", bubble.transform));
             return bubble.gameObject;
-        }
+        });
 
         // IconBk/<icon>: the icons that the bubbles copy.
         static void Icons()
@@ -527,46 +536,157 @@ namespace Start
             return go;
         }
 
-        // The apple forest.
+        // A generator with its states' children, each a touchable that hands its touch to the generator; LD names it by its key.
+        static T Generator<T>(string name, Transform parent, Vector3 at, string key = null) where T : GeneratorBase
+        {
+            GameObject go = Generator(name, parent);
+            go.transform.localPosition = at;
+            var generator = go.AddComponent<T>();
+            generator.m_KeyNameForLD = key ?? name;
+            return generator;
+        }
+
+        // Where a generator's items appear: its sources under its open state (a rock's are touched to crack it).
+        static void Sources(GeneratorBase generator, int count, bool touchable = false)
+        {
+            Transform opened = generator.transform.Find("Opened");
+            for (int i = 1; i <= count; i++)
+            {
+                GameObject source = touchable ? Touchable<ButClickOnMe>("Source" + i, opened).gameObject : Object("Source" + i, opened);
+                source.AddComponent<GeneratorSource>().transform.localPosition = new Vector3(i - (count + 1) / 2f, 0.5f, -0.1f);
+            }
+        }
+
+        // The packer that the apples and the stones go to, once it is bought.
+        static ApplePacker Packer(Transform parent, Vector3 at)
+        {
+            var packer = Generator<ApplePacker>("Packer", parent, at);
+            Object("PackerTube", packer.transform.Find("Opened")).transform.localPosition = new Vector3(0.8f, 0.5f, 0);
+            return packer;
+        }
+
+        // The apple forest: its trees (one per line of AppleGeneratorMgr.csv), the packer and the accountant, on the ground that the apples fall to.
         static void AppleModule(GameObject root)
         {
-            Add<AppleGeneratorManager>("Forest", root.transform);
+            root.AddComponent<ParallaxMgr>();
+            Transform forest = Object("Forest", root.transform).transform;
+            var trees = Add<AppleGeneratorManager>("Trees", forest);
+            for (int i = 1; i <= 12; i++)
+            {
+                var tree = Generator<AppleTree>($"AppleTree{i:00}", trees.transform, new Vector3(10 + 2.5f * i, 0.5f, 0));
+                Add<ParticleSystem>("Clouds", tree.transform);
+                Add<AutoGauge>("Jauge", tree.transform);
+                Sources(tree, 3);
+            }
+            Packer(forest, new Vector3(12, -2, 0));
+            Generator<AppleAccountant>("Accountant", forest, new Vector3(15, -2, 0));
             root.AddComponent<AppleStage>();
         }
 
-        // The fishermen's lake.
+        // The lake: its fishermen (one per line of FishGeneratorMgr.csv), each with his hats, his line, his gauge and the finger that shows when to pull.
         static void FishModule(GameObject root)
         {
-            Add<FishGeneratorManager>("Lake", root.transform);
+            var lake = Add<FishGeneratorManager>("Lake", root.transform);
+            for (int i = 1; i <= 4; i++)
+            {
+                var fisher = Generator<FishGeneratorFisherman>($"Fishrman{i:00}", lake.transform, new Vector3(3.5f * i - 9, -1, 0), $"Fisherman{i:00}");
+                Add<AutoGauge>("Jauge", fisher.transform);
+                Transform noom = Object("noom1", fisher.transform.Find("Opened")).transform;
+                noom.gameObject.AddComponent<Animator>();
+                Transform hats = Object("chapeaux", noom).transform;
+                foreach (string hat in new[] { "casquette", "chapeaupaille", "bob", "veston" }) Sprite(hat, hats);
+                fisher.m_FishFXFil = Sprite("Fil", noom).gameObject.AddComponent<FishFXFil>();
+                fisher.m_FingerUP = Sprite("FingerUp", fisher.transform).gameObject;
+                fisher.m_FingerDown = Sprite("FingerDown", fisher.transform).gameObject;
+            }
             root.AddComponent<FishStage>();
         }
 
-        // The stone quarry: the rocks and the tool blocker come from TypeModel/Stone/Generators.
+        // The quarry, that the stage fills with rocks scene after scene; its walls, the cracks it draws on the rocks, its packer and accountant.
         static void StoneModule(GameObject root)
         {
             root.AddComponent<ParallaxMgr>();
             var stage = root.AddComponent<StStage>();
             stage.m_LeftWall = Object("LeftWall", root.transform);
             stage.m_RightWall = Object("RightWall", root.transform);
+            stage.m_LFissurePrefabs = Enumerable.Range(1, 3).Select(i => Host.Asset(() =>
+            {
+                GameObject fissure = Object("Fissure" + i);
+                fissure.AddComponent<MeshRenderer>();
+                fissure.AddComponent<MeshCollider>();
+                return fissure;
+            })).ToList();
+            Packer(root.transform, new Vector3(-3, -2.5f, 0)).gameObject.AddComponent<ParallaxScript>();
+            Generator<StToolAccountant>("Accountant", root.transform, new Vector3(3, -2.5f, 0)).gameObject.AddComponent<ParallaxScript>();
         }
 
+        // TypeModel/Stone/Generators: the rocks that the quarry copies (kept hidden) and its tool blocker.
         static void StoneTemplates(Transform stone)
         {
             Transform generators = Object("Generators", stone).transform;
-            Generator("ToolBlocker", generators).AddComponent<StToolBlocker>();
+            for (int i = 1; i <= 3; i++)
+            {
+                var rock = Generator<StGeneratorRock>("Rock" + i, generators, Vector3.zero);
+                rock.gameObject.AddComponent<SpriteRenderer>().sprite = Sprite("Halo", rock.transform).sprite;
+                rock.gameObject.AddComponent<ParallaxScript>();
+                rock.m_ParticleSystem = Add<ParticleSystem>("Dust", rock.transform);
+                Sources(rock, 2, true);
+                rock.gameObject.SetActive(false);
+            }
+            var blocker = Generator<StToolBlocker>("ToolBlocker", generators, Vector3.zero);
+            blocker.m_Logic.m_State = GeneratorBase.State.Opened;
+            blocker.gameObject.AddComponent<ParallaxScript>();
         }
 
-        // The gold mine: its door, and the sub-stage that it copies as the miners dig down.
+        // The gold mine: its door, the first of its sub-stages, and the sub-stage it copies as the miners dig deeper.
         static void GoldModule(GameObject root)
         {
             Touchable<Touchable>("Door", Object("GoldDoor", root.transform).transform);
             root.AddComponent<GoldGenerationProgression>();
-            root.AddComponent<GoldStage>();
+            GoldSubStage(root.transform);
+            Set(root.AddComponent<GoldStage>(), "subStagePrefab", Host.Asset(() => GoldSubStage(null)));
         }
 
+        // A level of the mine: where its gold and rocks go, its door, its miner and the decor (rocks, torches, beams) it picks from.
+        static GoldSubStage GoldSubStage(Transform parent)
+        {
+            GameObject go = Object("GoldSubStage", parent);
+            Object("Elements", go.transform);
+            Object("Door", Object("Foreground", go.transform).transform);
+            var miner = Touchable<Touchable>("Miner", go.transform).gameObject;
+            foreach (string animation in new[] { "Idle", "Digging", "LookingDown" }) SpriteAnimation(animation, miner.transform);
+            Object("BubbleContainer", miner.transform);
+            Add<ParticleSystem>("Dust", miner.transform);
+            Add<AutoGauge>("Jauge", miner.transform);
+            miner.AddComponent<GoldMiner>();
+            for (int i = 1; i <= 7; i++)
+            {
+                SpriteRenderer decor = Sprite("Decor" + i, go.transform);
+                Sprite("Beam", decor.transform);
+                Sprite("DoubleBeam", decor.transform);
+                GameObject torch = Object("Torch", decor.transform);
+                Sprite("Flame1", Object("Flames", torch.transform).transform);
+                Sprite("Halo", torch.transform);
+                torch.AddComponent<GoldTorch>();
+                decor.gameObject.AddComponent<GoldDecorElement>();
+            }
+            return go.AddComponent<GoldSubStage>();
+        }
+
+        // TypeModel/Gold/Rocks: the rocks that hide the gold, copied into the mine.
         static void GoldTemplates(Transform gold)
         {
-            Object("Rocks", gold);
+            Transform rocks = Object("Rocks", gold).transform;
+            for (int i = 1; i <= 3; i++) Add<ParticleSystem>("Explosion", Sprite("Rock" + i, rocks).transform).transform.parent.gameObject.AddComponent<BoxCollider>().gameObject.AddComponent<GoldDigRock>();
+        }
+
+        // An animation of two frames that it shows one after the other.
+        static SpriteAnimation SpriteAnimation(string name, Transform parent)
+        {
+            GameObject go = Object(name, parent);
+            Sprite("Frame1", go.transform);
+            Sprite("Frame2", go.transform);
+            return go.AddComponent<SpriteAnimation>();
         }
 
         // The gauge that AutoGauge shows: its four parts, its number, and the touchable gauge.
@@ -574,9 +694,9 @@ namespace Start
         {
             GameObject go = Object("JaugePref");
             go.AddComponent<BoxCollider>();
-            go.AddComponent<Gauge>();
+            var gauge = go.AddComponent<Gauge>();
             for (int i = 1; i <= 4; i++) Sprite("MiniJauge" + i, go.transform);
-            Text("Num", go.transform);
+            Set(gauge, "text", Text("Num", go.transform));
             return go;
         }
     }
