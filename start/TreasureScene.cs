@@ -9,6 +9,7 @@ using TalreLin.BigNumbers.Core;
 using TalreLin.BigNumbers.Core.Animation;
 using TalreLin.BigNumbers.Core.Basket;
 using TalreLin.BigNumbers.Core.Gauge;
+using TalreLin.BigNumbers.Core.House;
 using TalreLin.BigNumbers.Core.Map;
 using TalreLin.BigNumbers.Core.Market;
 using TalreLin.BigNumbers.Core.Models;
@@ -178,6 +179,11 @@ namespace Start
                     apple.m_SpriteGroundShadow = Sprite("GroundShadow", go.transform);
                 }
                 else if (component is FishItem fish) fish.m_SpriteFish = Sprite("Sprite", go.transform);
+                else if (component is BeeItem)
+                {
+                    SpriteAnimation("Wings", go.transform);
+                    go.AddComponent<Steering>();
+                }
                 else Sprite("Sprite", go.transform);
             }
         }
@@ -497,6 +503,8 @@ namespace Start
                 GameObject go = Object(type.Name, root.transform);
                 var generators = Add<MarketGeneratorManager>("Generators", go.transform);
                 foreach (Dealer dealer in dealers) MarketShop(dealer, choice, generators.transform);
+                if (choice == Choice.Market3) House(HouseName.House5, go.transform, new Vector3(-5, -1, 1));
+                if (choice == Choice.Market4) House(HouseName.House3, go.transform, new Vector3(-5, -1, 1));
                 var market = (MarketStage)go.AddComponent(type);
                 market.m_InstanceDir = Object("Instance", go.transform);
                 market.generatorManager = generators;
@@ -580,6 +588,12 @@ namespace Start
             }
             Packer(forest, new Vector3(12, -2, 0));
             Generator<AppleAccountant>("Accountant", forest, new Vector3(15, -2, 0));
+            GameObject swarm = Object("BeeSwarm", forest);
+            swarm.transform.localPosition = new Vector3(20, 2, -1);
+            Object("Center", swarm.transform);
+            Object("Container", swarm.transform);
+            swarm.AddComponent<BeeSwarm>();
+            House(HouseName.House1, forest, new Vector3(26, -1, 1));
             root.AddComponent<AppleStage>();
         }
 
@@ -599,6 +613,7 @@ namespace Start
                 fisher.m_FingerUP = Sprite("FingerUp", fisher.transform).gameObject;
                 fisher.m_FingerDown = Sprite("FingerDown", fisher.transform).gameObject;
             }
+            House(HouseName.House2, root.transform, new Vector3(6, 1, 1));
             root.AddComponent<FishStage>();
         }
 
@@ -688,6 +703,72 @@ namespace Start
             Sprite("Frame2", go.transform);
             return go.AddComponent<SpriteAnimation>();
         }
+
+        // A noom's house: its wall, that is knocked on, its elements (named as HouseElementName without "<house>_"), the idle
+        // and happy nooms, the generator that sells and builds it, and the mole that sells its presents.
+        static void House(HouseName name, Transform parent, Vector3 at)
+        {
+            GameObject go = Object(name.ToString(), parent);
+            go.transform.localPosition = at;
+            Transform body = Object("House", go.transform).transform;
+            var wall = Touchable<Touchable>("Wall", body);
+            Sprite("Bricks", wall.transform);
+            Add<ParticleSystem>("Smoke", wall.transform);
+            Add<ParticleSystem>("InBoxExplosion", go.transform);
+            Transform ground = Object("OutsideGround", go.transform).transform;
+            ground.localPosition = new Vector3(0, -1.5f, 0);
+            Sprite("Outline", go.transform).gameObject.AddComponent<VisibilityDispatcher>();
+
+            Transform elements = Object("Elements", body).transform;
+            HouseElement Element(string element, bool noom)
+            {
+                GameObject e = Object(element, elements);
+                Sprite("Element", e.transform);
+                if (noom) Sprite("Noom", e.transform);
+                Sprite("Mole", e.transform);
+                return e.AddComponent<HouseElement>();
+            }
+            HouseElement idle = Element("Idle", true), happy = Element("Happy", true);
+            foreach (HouseElementName element in Enum.GetValues(typeof(HouseElementName)))
+            {
+                if (element.ToString().StartsWith(name + "_")) Element(element.ToString().Substring(name.ToString().Length + 1), false);
+            }
+
+            GameObject generator = Object("Generator", go.transform);
+            Transform states = Object("States", generator.transform).transform;
+            foreach (string state in new[] { "Teasing", "WaitingForBuilding", "Building", "WaitingForOpening" }) Touchable<Touchable>(state, states);
+            Transform waiting = states.Find("WaitingForBuilding");
+            foreach (string part in new[] { "Idle", "Happy", "DealCostPosition", "BubbleContainer" }) Object(part, waiting);
+            Add<AutoGauge>("Jauge", generator.transform);
+            generator.AddComponent<HouseGenerator>();
+
+            var mole = Touchable<Touchable>("Mole", go.transform).gameObject;
+            mole.AddComponent<Animator>();
+            Transform container = Object("Container", mole.transform).transform;
+            foreach (string part in new[] { "BubbleContainer", "DealCostPosition" }) Object(part, container);
+            Add<AutoGauge>("Gauge", container);
+            Add<ParticleSystem>("Clouds", Sprite("Present", Object("Hands", Object("Mole", container).transform).transform).transform);
+            mole.AddComponent<HouseMole>();
+
+            var house = go.AddComponent<House>();
+            Set(house, "outsideGround", ground);
+            Set(house, "idleElement", idle);
+            Set(house, "happyElement", happy);
+            var knocker = go.AddComponent<HouseKnocker>();
+            Set(knocker, "knockTextPrefab", KnockText());
+            Set(knocker, "knockTarget", 3);
+            Set(knocker, "knockingDuration", 2f);
+        }
+
+        // The number that pops up as the wall is knocked on.
+        static HouseKnockText KnockText() => Host.Asset(() =>
+        {
+            GameObject go = Object("KnockText");
+            go.AddComponent<MeshRenderer>();
+            go.AddComponent<TextMesh>();
+            go.AddComponent<Animator>();
+            return go.AddComponent<HouseKnockText>();
+        });
 
         // The gauge that AutoGauge shows: its four parts, its number, and the touchable gauge.
         static GameObject GaugePrefab()
