@@ -76,12 +76,13 @@ namespace Start
             TypeModels();
             Tools();
             BkBasket basket = Basket();
-            Set(ButtonParent<ButGoToMap>("MapButton", camera, new Vector3(-7.5f, 4f, 5f)), "bkBasket", basket);
+            var map = ButtonParent<ButGoToMap>("MapButton", camera, new Vector3(-7.5f, 4f, 5f));
+            Set(map, "bkBasket", basket);
             ButtonParent<ButGoToMenu>("MenuButton", camera, new Vector3(-7.5f, 4f, 5f));
             Cards();
             Bubbles();
             Icons();
-            Tutorials();
+            Tutorials(map.transform.parent);
             Clouds("Transition", null, false).AddComponent<Transition>();
             Treasure();
         }
@@ -333,8 +334,8 @@ namespace Start
             foreach (Icon icon in Enum.GetValues(typeof(Icon))) Sprite(icon.ToString(), icons);
         }
 
-        // The tutorials' manager, its hand, and a tutorial for each thing that it shows how to do.
-        static void Tutorials()
+        // The tutorials' manager, its hand, and a tutorial for each thing that it shows how to do (going back to the map: its button).
+        static void Tutorials(Transform mapButton)
         {
             var tutorials = Add<TutoManager>("TutoManager", null);
             GameObject hand = Object("Hand", tutorials.transform);
@@ -343,6 +344,7 @@ namespace Start
             hand.AddComponent<Animator>();
             tutorials.m_Hand = hand;
             tutorials.m_TutoClicPosition_Back = Add<TutoClicPosition_Back>("Back", tutorials.transform);
+            tutorials.m_TutoClicPosition_Back.m_TargetToClic = mapButton;
             tutorials.m_TutoClicPosition_AppleOnTree = Add<TutoClicPosition_AppleOnTree>("AppleOnTree", tutorials.transform);
             tutorials.m_TutoClicPosition_AppleOnFloor = Add<TutoClicPosition_AppleOnFloor>("AppleOnFloor", tutorials.transform);
             tutorials.m_TutoClicPosition_OpenCountingPanel = Add<TutoClicPosition_OpenCountingPanel>("OpenCountingPanel", tutorials.transform);
@@ -729,10 +731,8 @@ namespace Start
                 return e.AddComponent<HouseElement>();
             }
             HouseElement idle = Element("Idle", true), happy = Element("Happy", true);
-            foreach (HouseElementName element in Enum.GetValues(typeof(HouseElementName)))
-            {
-                if (element.ToString().StartsWith(name + "_")) Element(element.ToString().Substring(name.ToString().Length + 1), false);
-            }
+            List<HouseElement> named = Enum.GetValues(typeof(HouseElementName)).Cast<HouseElementName>().Where(e => e.ToString().StartsWith(name + "_"))
+                .Select(e => Element(e.ToString().Substring(name.ToString().Length + 1), false)).ToList();
 
             GameObject generator = Object("Generator", go.transform);
             Transform states = Object("States", generator.transform).transform;
@@ -751,6 +751,7 @@ namespace Start
             mole.AddComponent<HouseMole>();
 
             var house = go.AddComponent<House>();
+            Set(house, "elements", named);
             Set(house, "outsideGround", ground);
             Set(house, "idleElement", idle);
             Set(house, "happyElement", happy);
