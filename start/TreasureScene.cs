@@ -75,7 +75,7 @@ namespace Start
             Transform camera = Camera();
             TypeModels();
             Tools();
-            BkBasket basket = Basket();
+            BkBasket basket = Basket(camera);
             var map = ButtonParent<ButGoToMap>("MapButton", camera, new Vector3(-7.5f, 4f, 5f));
             Set(map, "bkBasket", basket);
             ButtonParent<ButGoToMenu>("MenuButton", camera, new Vector3(-7.5f, 4f, 5f));
@@ -221,10 +221,11 @@ namespace Start
             go.AddComponent<AutoBounce>();
         }
 
-        // The basket: its background, signs, subtraction boxes, the areas where digits are traced and the visual-mode button.
-        static BkBasket Basket()
+        // The basket, that goes with the camera: its background, signs, subtraction boxes, the areas where digits are traced,
+        // the visual-mode button, and the counters' parent.
+        static BkBasket Basket(Transform camera)
         {
-            GameObject go = Object("Basket");
+            GameObject go = Object("Basket", camera);
             go.SetActive(false);
             go.AddComponent<BoxCollider>();
             var basket = go.AddComponent<BkBasket>();

@@ -187,7 +187,18 @@ namespace UnityEngine
                 if (found != null && found.gameObject.activeInHierarchy) return found.gameObject;
             }
             if (path.Length == 1) return Engine.SceneObjects().FirstOrDefault(go => go.name == name && go.activeInHierarchy);
-            return null;
+            // As in Unity, a path with no leading '/' may begin below the roots.
+            if (name.StartsWith("/")) return null;
+            return Engine.SceneObjects().FirstOrDefault(go => go.activeInHierarchy && EndsWith(go.transform, path));
+        }
+
+        static bool EndsWith(Transform transform, string[] path)
+        {
+            for (int i = path.Length - 1; i >= 0; i--, transform = transform.parent)
+            {
+                if (transform == null || transform.name != path[i]) return false;
+            }
+            return true;
         }
     }
 
