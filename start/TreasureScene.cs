@@ -54,6 +54,31 @@ namespace Start
             (Model.FoodC, typeof(FoodCItem)), (Model.Candy, typeof(CandyItem)), (Model.Diamond, null),
         };
 
+        // The sounds and music that the world plays by name (the intro's are the intro's), and those it numbers.
+        static readonly string[] Sounds =
+        {
+            "FX/NOOM_REACTION_YEAH_04", "FX/NOOM_REACTION_YEAH_06", "FX/RND00_forest", "FX/RND00_map", "FX/RND00_mine", "FX/RND00_water",
+            "FX/RND01_desert", "FX/RND01_map", "FX/RND01_mine", "FX/RND01_tresor", "FX/RND01_water", "FX/RND02_forest", "FX/RND02_mine",
+            "FX/RND03_tresor", "FX/RND04_forest2", "FX/RND05_mine", "FX/RND06_mine", "FX/RND07_mine", "FX/caisseEnregistreuse", "FX/cut", "FX/door",
+            "FX/toc", "Musique/DB5 - MARCHE 07", "Musique/DB5 - MINE DOR 10", "Musique/DB5 - MYSTIQUE 11", "Musique/DB5 - PARTY",
+            "Musique/DB5 - PECHE 12", "Musique/DB5 - PIERRE 04", "Musique/DB5 - POMME 13", "Sound/AccountantAppear", "Sound/AccountantEffect",
+            "Sound/AppleBirth", "Sound/AppleBounce", "Sound/ApplePlantTree", "Sound/BasketClose", "Sound/BasketOpen", "Sound/BeesFizz",
+            "Sound/BubbleAcceptDeal", "Sound/BubbleDeclineDeal", "Sound/CaveBuyDiam", "Sound/CaveConstellation", "Sound/CaveMoveTrain",
+            "Sound/Characters/NOOM 03_REAC 02", "Sound/Characters/NOOM 03_REAC 04", "Sound/Characters/NOOM 05_REAC 03",
+            "Sound/Characters/NOOM 07_REAC 01", "Sound/Characters/NOOM 07_REAC 02", "Sound/Characters/NOOM 07_REAC 03",
+            "Sound/Characters/NOOM 07_REAC 04", "Sound/Characters/NOOM 07_REAC 06", "Sound/ChestClose", "Sound/ChestOpen", "Sound/CoinToCounter",
+            "Sound/DecorBounceBack", "Sound/DiamantGoToConstellation", "Sound/EnterInStage", "Sound/FishCaMord", "Sound/FishSleep",
+            "Sound/GiftOpening", "Sound/HandCollect", "Sound/HandRelease", "Sound/HandReleaseInChest", "Sound/HandReleaseInTransfo",
+            "Sound/INGAME_Bonus_Writing_appear 2", "Sound/INGAME_Loop_finger", "Sound/MineDig", "Sound/MineDigEnd", "Sound/MineGoDown",
+            "Sound/MoveDecor#01", "Sound/MoveDecor#03", "Sound/MoveToBubbleEnter", "Sound/MoveToCounter1", "Sound/MoveToCounter3",
+            "Sound/MoveToCounterEnter", "Sound/Packer", "Sound/PackerCreateTen", "Sound/PackerReceive", "Sound/RecoUnknown", "Sound/RockExplose",
+            "Sound/StoneBounce", "Sound/StoneCrack", "Sound/StoneExplose", "Sound/SubToZero", "Sound/SuperWinBegining#01", "Sound/SuperWinEnding#04",
+            "Sound/SuperwinEarthquake", "Sound/TransfoClose", "Sound/TransfoDoOnes", "Sound/TransfoDoTen", "Sound/TransfoOpen", "Sound/atmo_desert",
+            "Sound/atmo_forest", "Sound/atmo_map", "Sound/atmo_mine", "Sound/atmo_water"
+        };
+
+        static IEnumerable<string> NumberedSounds => Enumerable.Range(1, 5).Select(i => "Sound/AppleDetach#0" + i).Concat(Enumerable.Range(1, 8).Select(i => "Sound/TransfoEjectItem#0" + i));
+
         public static void Register()
         {
             Host.RegisterScene("ScTreasure", Build);
@@ -67,6 +92,7 @@ namespace Start
                 });
             }
             Host.RegisterResource("JaugePref", Host.Asset(GaugePrefab));
+            foreach (string sound in Sounds.Concat(NumberedSounds)) Host.RegisterResource(sound, AudioClip.Create(sound.Substring(sound.LastIndexOf('/') + 1), 44100, 1, 44100, false));
         }
 
         static void Build()
@@ -212,12 +238,9 @@ namespace Start
         static void SlotBox(string name, Transform parent)
         {
             GameObject go = Object(name, parent);
-            GameObject box = Object("Slot", go.transform);
-            box.SetActive(false);
-            var slot = box.AddComponent<BkSlotBox>();
-            slot.m_ASprite = Enumerable.Range(0, 3).Select(i => Sprite("Frame" + i, box.transform)).ToArray();
-            slot.m_ParticuleWriting = Object("Particles", box.transform);
-            box.SetActive(true);
+            var slot = Add<BkSlotBox>("Slot", go.transform);
+            slot.m_ASprite = Enumerable.Range(0, 3).Select(i => Sprite("Frame" + i, slot.transform)).ToArray();
+            slot.m_ParticuleWriting = Object("Particles", slot.transform);
             go.AddComponent<AutoBounce>();
         }
 
@@ -226,7 +249,6 @@ namespace Start
         static BkBasket Basket(Transform camera)
         {
             GameObject go = Object("Basket", camera);
-            go.SetActive(false);
             go.AddComponent<BoxCollider>();
             var basket = go.AddComponent<BkBasket>();
             GameObject background = Object("Background", go.transform);
@@ -253,7 +275,6 @@ namespace Start
 
             Transform areas = Object("DrawAreas", go.transform).transform;
             Set(basket, "m_ANumberDrawMgr", Enumerable.Range(0, 11).Select(i => DrawArea("Draw" + i, areas)).ToArray());
-            go.SetActive(true);
             return basket;
         }
 
@@ -264,44 +285,38 @@ namespace Start
             go.SetActive(false);
             go.AddComponent<BoxCollider>();
             var area = go.AddComponent<NbrDrawMgr>();
-            foreach (string field in new[] { "GOTutorTrail", "GOTutorHead", "GOSubTutorHead", "GOFingerTrail", "GOFingerHead", "GOExplosion", "GODirectory", "m_HandTuto", "m_BackGround" })
-            {
-                GameObject part = Object(field, go.transform);
-                part.AddComponent<ParticleSystem>();
-                if (field == "GOExplosion") part.AddComponent<TimedAutodestroy>();
-                if (field == "m_HandTuto") part.AddComponent<Animator>();
-                Set(area, field, part);
-            }
+            foreach (string field in new[] { "GOTutorTrail", "GOTutorHead", "GOSubTutorHead", "GOFingerTrail", "GOFingerHead", "GOExplosion" }) Set(area, field, Add<ParticleSystem>(field, go.transform).gameObject);
+            area.transform.Find("GOExplosion").gameObject.AddComponent<TimedAutodestroy>();
+            Set(area, "m_HandTuto", Add<Animator>("HandTuto", go.transform).gameObject);
+            Set(area, "GODirectory", Object("Directory", go.transform));
+            Set(area, "m_BackGround", Sprite("Background", go.transform).gameObject);
             return area;
         }
 
-        // The number cards that the basket lays in its trays.
+        // The number cards that the basket lays in its trays, copied from its prefabs.
         static void Cards()
         {
             GameObject go = Object("CardManager");
-            go.SetActive(false);
             var cards = go.AddComponent<CardManager>();
-            cards.m_GOCardWhite = Card("CardWhite", go.transform);
-            cards.m_GOCardBlack = Card("CardBlack", go.transform);
+            cards.m_GOCardWhite = Card("CardWhite");
+            cards.m_GOCardBlack = Card("CardBlack");
             cards.m_InstanceDir = Object("Instance", go.transform);
             cards.m_InstanceBasketDir = Object("InstanceBasket", go.transform);
-            go.SetActive(true);
         }
 
-        static GameObject Card(string name, Transform parent)
+        static GameObject Card(string name) => Host.Asset(() =>
         {
-            GameObject card = Object(name, parent);
+            GameObject card = Object(name);
             card.AddComponent<Card>();
             card.AddComponent<AutoBounce>();
             Object("fnd_card_pos", card.transform);
             return card;
-        }
+        });
 
         // The bubbles that deals, costs and the map's places show, copied from its prefabs.
         static void Bubbles()
         {
             GameObject go = Object("MarketBubbleManager");
-            go.SetActive(false);
             var bubbles = go.AddComponent<MarketBubbleManager>();
             bubbles.m_GOBubbleInt = Bubble<MarketBubble>("BubbleInt");
             bubbles.m_GOBubbleIcon = Bubble<MarketBubble>("BubbleIcon");
@@ -312,7 +327,6 @@ namespace Start
             bubbles.m_GOBubbleMap = Bubble<MapBubble>("BubbleMap");
             bubbles.m_GOBubbleMapDiamond = Bubble<MapBubble>("BubbleMapDiamond");
             bubbles.m_InstanceDir = Object("Instance", go.transform);
-            go.SetActive(true);
         }
 
         // A bubble prefab: its numbers, icons and signs.
