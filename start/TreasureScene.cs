@@ -113,10 +113,10 @@ namespace Start
             Treasure();
         }
 
-        // The orthographic main camera that the stages move over the world.
+        // The orthographic main camera that the stages move over the world (one word: the typed drag takes two paths).
         static Transform Camera()
         {
-            var camera = Add<Camera>("Main Camera", null);
+            var camera = Add<Camera>("MainCamera", null);
             camera.gameObject.tag = "MainCamera";
             camera.orthographic = true;
             camera.orthographicSize = 5;
@@ -132,11 +132,11 @@ namespace Start
             return Touchable<T>(typeof(T).Name, holder);
         }
 
-        // An object that a finger can touch: a collider and its touchable component.
+        // An object that a finger can touch: a flat collider, as a sprite's, and its touchable component.
         static T Touchable<T>(string name, Transform parent) where T : Component
         {
             GameObject go = Object(name, parent);
-            go.AddComponent<BoxCollider>();
+            go.AddComponent<BoxCollider>().size = new Vector3(1, 1, 0.1f);
             return go.AddComponent<T>();
         }
 
@@ -556,7 +556,7 @@ namespace Start
         static GameObject Generator(string name, Transform parent)
         {
             GameObject go = Object(name, parent);
-            go.AddComponent<BoxCollider>();
+            go.AddComponent<BoxCollider>().size = new Vector3(1, 1, 0.1f);
             foreach (string state in new[] { "Buyable", "Constructing", "InBox", "Opened" }) Touchable<ButClickOnMe>(state, go.transform);
             return go;
         }
@@ -709,7 +709,12 @@ namespace Start
         static void GoldTemplates(Transform gold)
         {
             Transform rocks = Object("Rocks", gold).transform;
-            for (int i = 1; i <= 3; i++) Add<ParticleSystem>("Explosion", Sprite("Rock" + i, rocks).transform).transform.parent.gameObject.AddComponent<BoxCollider>().gameObject.AddComponent<GoldDigRock>();
+            for (int i = 1; i <= 3; i++)
+            {
+                var rock = Touchable<GoldDigRock>("Rock" + i, rocks);
+                rock.gameObject.AddComponent<SpriteRenderer>();
+                Add<ParticleSystem>("Explosion", rock.transform);
+            }
         }
 
         // An animation of two frames that it shows one after the other.
@@ -789,9 +794,8 @@ namespace Start
         // The gauge that AutoGauge shows: its four parts, its number, and the touchable gauge.
         static GameObject GaugePrefab()
         {
-            GameObject go = Object("JaugePref");
-            go.AddComponent<BoxCollider>();
-            var gauge = go.AddComponent<Gauge>();
+            var gauge = Touchable<Gauge>("JaugePref", null);
+            GameObject go = gauge.gameObject;
             for (int i = 1; i <= 4; i++) Sprite("MiniJauge" + i, go.transform);
             Set(gauge, "text", Text("Num", go.transform));
             return go;
