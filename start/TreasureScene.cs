@@ -501,7 +501,7 @@ namespace Start
             Transform character = Object("Character", aubergine.transform).transform;
             foreach (DiamondAubergineState state in Enum.GetValues(typeof(DiamondAubergineState)))
             {
-                if (state != DiamondAubergineState.None) Add<SpriteAnimation>(state.ToString(), character);
+                if (state != DiamondAubergineState.None) SpriteAnimation(state.ToString(), character);
             }
             Set(aubergine, "animator", aubergine.gameObject.AddComponent<Animator>());
             Touchable<ParallaxBackground>("ParallaxBackground", root.transform);
@@ -538,12 +538,17 @@ namespace Start
             {
                 var casino = go.AddComponent<MarketCasino>();
                 Set(casino, "animator", go.AddComponent<Animator>());
-                Set(casino, "noom", Add<SpriteAnimation>("Noom", go.transform));
+                Set(casino, "noom", SpriteAnimation("Noom", go.transform));
                 Set(casino, "textMesh", Text("Times", go.transform));
                 Set(casino, "autoGauge", Add<AutoGauge>("Jauge", go.transform));
                 Transform roulette = Object("Roulette", go.transform).transform;
                 Set(casino, "roulette", roulette);
-                for (int i = 0; i < 6; i++) Set(Add<MarketCasinoRouletteItem>("Item" + i, roulette), "bigWin", i == 0);
+                foreach ((bool bigWin, Model model, int min, int max) in new[] { (true, Model.Coin, 5, 10), (false, Model.Apple, 5, 15), (false, Model.Coin, 1, 3), (false, Model.FoodA, 1, 3), (false, Model.Stone, 5, 15), (false, Model.FoodB, 1, 2) })
+                {
+                    var item = Add<MarketCasinoRouletteItem>("Item" + model + max, roulette);
+                    Set(item, "gains", new List<MarketCasinoRouletteItem.Gain> { Set(Set(Set(new MarketCasinoRouletteItem.Gain(), "modelName", model), "amountMin", min), "amountMax", max) });
+                    Set(item, "bigWin", bigWin);
+                }
                 shop = casino;
             }
             else shop = go.AddComponent<MarketShop>();
@@ -626,7 +631,7 @@ namespace Start
                 noom.gameObject.AddComponent<Animator>();
                 Transform hats = Object("chapeaux", noom).transform;
                 foreach (string hat in new[] { "casquette", "chapeaupaille", "bob", "veston" }) Sprite(hat, hats);
-                fisher.m_FishFXFil = Sprite("Fil", noom).gameObject.AddComponent<FishFXFil>();
+                fisher.m_FishFXFil = Add<FishFXFil>("Fil", noom);
                 fisher.m_FingerUP = Sprite("FingerUp", fisher.transform).gameObject;
                 fisher.m_FingerDown = Sprite("FingerDown", fisher.transform).gameObject;
             }
