@@ -557,7 +557,7 @@ namespace Start
             foreach (string position in new[] { "m_DealerCostPosition", "m_DealerGainPosition", "m_DealerPosition" }) Set(shop, position, Object(position.Substring(2), go.transform).transform);
         }
 
-        // A generator: its states' children (each a touchable that hands its touch to the generator) and its gauge.
+        // A generator's object: its states' children, each a touchable that hands its touch to the generator.
         static GameObject Generator(string name, Transform parent)
         {
             GameObject go = Object(name, parent);
@@ -566,7 +566,7 @@ namespace Start
             return go;
         }
 
-        // A generator with its states' children, each a touchable that hands its touch to the generator; LD names it by its key.
+        // A generator, that the level data (the .csv, the save) names by its key.
         static T Generator<T>(string name, Transform parent, Vector3 at, string key = null) where T : GeneratorBase
         {
             GameObject go = Generator(name, parent);
