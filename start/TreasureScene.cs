@@ -92,7 +92,8 @@ namespace Start
                 });
             }
             Host.RegisterResource("JaugePref", Host.Asset(GaugePrefab));
-            foreach (string sound in Sounds.Concat(NumberedSounds)) Host.RegisterResource(sound, AudioClip.Create(sound.Substring(sound.LastIndexOf('/') + 1), 44100, 1, 44100, false));
+            // Three seconds: the cave's train sound is played from 2.4 s on.
+            foreach (string sound in Sounds.Concat(NumberedSounds)) Host.RegisterResource(sound, AudioClip.Create(sound.Substring(sound.LastIndexOf('/') + 1), 3 * 44100, 1, 44100, false));
         }
 
         static void Build()
