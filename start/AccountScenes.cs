@@ -1,6 +1,7 @@
 // The scene stand-ins of the account services (012): the ProjectContext prefab, "ScLoginAccess" and "MainMenu", with the
-// objects that the code names in them; the game's first scene stays empty until the game comes in.
+// objects that the code names in them; the game's scenes, with what their scene context holds for the account services.
 using System.Collections.Generic;
+using System.Linq;
 using TalreLin.AccountServices.Accessibility;
 using TalreLin.AccountServices.Installers;
 using TalreLin.AccountServices.Legal;
@@ -17,6 +18,10 @@ using TalreLin.AccountServices.StatusMenu.Controllers;
 using TalreLin.AccountServices.StatusMenu.Views;
 using TalreLin.AccountServices.UserDialog;
 using TalreLin.AccountServices.UserDialog.Choice;
+using TalreLin.BigNumbers.App;
+using TalreLin.BigNumbers.Menus.IntroPuzzle;
+using TalreLin.BigNumbers.ModeComponents;
+using TalreLin.BigNumbers.Utilities;
 using TalreLin.Views.Spinners;
 using UnityEngine;
 using UnityEngine.UI;
@@ -29,20 +34,43 @@ namespace Start
     {
         public static void RegisterAccount()
         {
-            GameHost.Register();
+            RegisterGame();
             Host.RegisterResource("ProjectContext", Host.Asset(AccountProjectContext));
             Host.RegisterScene("ScLoginAccess", LoginAccessScene);
             Host.RegisterScene("MainMenu", MainMenuScene);
             Host.RegisterResource("Navigation/Title_UI", Host.Asset(() => new GameObject("Title_UI", typeof(RectTransform))));
-            Host.RegisterScene("ScIntroPuzzle", () => { });
         }
 
-        // The ProjectContext prefab: the account services' installer asset, the spinner, the accessibility plug-in and the dialogs.
+        /// <summary>What the game's first scene holds for the account services (its builder calls this on the scene's
+        /// context): the profile session's menu, shown in their layer only, whose button goes to the parent area (there:
+        /// quits the profile's session); and in the account product, their profile session's installer in the context,
+        /// which hands the scene's objects the profile and its session, and injects the reset command.</summary>
+        public static SceneContext AccountLayer(SceneContext context)
+        {
+            var menu = Add<ProfileSessionMenuVisibilityComponent>("ProfileSessionMenu", null);
+            var parentArea = Add<BubbleChildLoadParentsArea>("ParentArea", menu.transform);
+            parentArea.transform.position = new Vector3(-7f, 4f, 0f);
+            parentArea.gameObject.AddComponent<BoxCollider>();
+            Set(parentArea, "touchable", parentArea.gameObject.AddComponent<Touchable>());
+            if (Products.Current != "account") return context;
+            var session = Set(context.gameObject.AddComponent<ProfileSessionMonoInstaller>(), "profileAvatarBundle",
+                Resources.Load<ProfileAvatarBundle>("TalreLin/AccountServices/ProfileAvatarBundle"));
+            context.Installers = context.Installers.Append(session).ToList();
+            return context;
+        }
+
+        // The ProjectContext prefab: the game's app context and the account services' installer assets (the app context
+        // first: the storage that it binds is the one that the account services keep their data in), the spinner, the
+        // accessibility plug-in and the dialogs.
         static GameObject AccountProjectContext()
         {
             var root = new GameObject("ProjectContext", typeof(ProjectContext));
             var context = root.GetComponent<ProjectContext>();
-            context.ScriptableObjectInstallers = new ScriptableObjectInstaller[] { Resources.Load<AccountServicesScriptableInstaller>("TalreLin/AccountServices/AccountServicesScriptableInstaller") };
+            context.ScriptableObjectInstallers = new ScriptableObjectInstaller[]
+            {
+                Resources.Load<AppContextScriptableInstaller>("BigNumbers/AppContextScriptableInstaller"),
+                Resources.Load<AccountServicesScriptableInstaller>("TalreLin/AccountServices/AccountServicesScriptableInstaller"),
+            };
             var spinner = Add<SpinnerView>("Spinner", root.transform);
             var accessibility = Add<UAP_AccessibilityManager>("Accessibility", root.transform);
             root.AddComponent<ZenjectBinding>().Components = new Component[] { spinner, accessibility };

@@ -1,6 +1,7 @@
 // The scene stand-ins of the family app (017): "TellaRelIntro" with the manager that the other scenes find (its spinner,
 // dialogs and composition root) and the launch controller, and the scenes that the manager loads, each with the root
-// component that the code names for it and the screens under it; the game's first scene stays empty until the game comes in.
+// component that the code names for it and the screens under it; the game's scenes and ProjectContext (created once the
+// manager is there, by the first code that asks for it: the game then runs on the family app's layer).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -13,6 +14,7 @@ using TellaRel.Launchpad;
 using TellaRel.Login;
 using TellaRel.Profiles.View;
 using TellaRel.PurchaseMenu;
+using TellaRel.RateApp;
 using TellaRel.StudentPass;
 using TellaRel.Testing;
 using TellaRel.UserDialogSystem;
@@ -26,7 +28,7 @@ namespace Start
     {
         public static void RegisterFamily()
         {
-            GameHost.Register();
+            RegisterGame();
             LocalizationSettings.StartupLocaleSelectors.Insert(0, new TellaRelSystemLocaleSelector());
             Host.RegisterResource("SceneTransitioner", Host.Asset(() => Wire(new GameObject("SceneTransitioner").AddComponent<SceneTransitioner>())));
             Host.RegisterScene("TellaRelIntro", IntroScene);
@@ -44,7 +46,6 @@ namespace Start
             });
             Host.RegisterScene("RalvaniaStudentPassMenu", () => Set(Root<RalvaniaStudentPassViewController>("StudentPassMenu"), "apps", Apps<AppStudentPassItem>()));
             Host.RegisterScene("TellaRelTestConfiguration", () => Set(Root<TestConfigurationView>("TestConfiguration"), "testSettings", ScriptableObject.CreateInstance<TestSettings>()));
-            Host.RegisterScene("ScIntroPuzzle", () => { });
         }
 
         // The manager (kept across scenes once the composition root has run) and the launch controller that drives it.
@@ -56,7 +57,7 @@ namespace Start
             Set(manager, "spinnerView", Add<SpinnerView>("Spinner", managerObject.transform));
             Set(manager, "userDialogManager", Wire(Add<UserDialogManager>("Dialogs", managerObject.transform), 4, Family));
             foreach (Type provider in new[] { typeof(UserChoiceDialogProvider), typeof(ParentsGateDialogProvider), typeof(BrowserDialogProvider), typeof(AuthenticationBenefitsDialogProvider),
-                         typeof(AuthenticationChoicesSubscriberDialogProvider), typeof(AuthenticationChoicesNonSubscriberDialogProvider) })
+                         typeof(AuthenticationChoicesSubscriberDialogProvider), typeof(AuthenticationChoicesNonSubscriberDialogProvider), typeof(RateAppDialogProvider) })
             {
                 Wire((Component)Object(provider.Name, managerObject.transform.Find("Dialogs")).AddComponent(provider), 3, Family);
             }

@@ -2,7 +2,6 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using Zenject;
 
 namespace Start
 {
@@ -17,21 +16,24 @@ namespace Start
 
         public static IEnumerable<string> Names => products.Keys;
 
+        /// <summary>The product booted last.</summary>
+        public static string Current { get; private set; }
+
         public static bool Exists(string product) => products.ContainsKey(product);
 
         /// <summary>Starts the servers' stand-ins that the product calls (the backend from the seed file, if one is named),
-        /// boots the engine, creates the ProjectContext and loads the product's first scene.</summary>
+        /// boots the engine and loads the product's first scene. As in Unity, the ProjectContext is created on first use
+        /// (the first scene context that wakes, or the first code that asks for it), in the scene that is then active.</summary>
         public static void Boot(string product, string seedPath = null)
         {
             (string firstScene, Action registerScenes, Action<string> servers) = products[product];
+            Current = product;
             servers?.Invoke(seedPath);
-            Host.RegisterResource("ProjectContext", Host.Asset(() => new GameObject("ProjectContext", typeof(ProjectContext))));
             // After the engine's reset, so that the prefabs and the scenes load the same assets (Resources' cache is reset at boot).
             Host.Boot(firstScene, () =>
             {
                 FrameClockScheduler.Install();
                 registerScenes();
-                ProjectContext.EnsureIsInitialized();
             });
             Host.RunFrame();
         }

@@ -3,8 +3,11 @@ using System.Collections.Generic;
 using System.IO;
 using System.Threading.Tasks;
 using Newtonsoft.Json.Linq;
+using TalreLin.AccountServices.Installers;
 using UnityEngine;
+using VALROVIA.Persistence;
 using Xunit;
+using Zenject;
 
 namespace Tests
 {
@@ -22,6 +25,25 @@ namespace Tests
             Assert.Contains("teacher-lin", File.ReadAllText(Account.DataFile));
         }
 
+        // The account services' own local file storage, which an app without a storage of its own installs with them
+        // (the account product keeps their data in the game's app storage instead).
+        static FileBaseDataStorage InstallStorage()
+        {
+            var installer = ScriptableObject.CreateInstance<StorageScriptableInstaller>();
+            installer.filePath = "data/accountservices.json";
+            var container = new DiContainer();
+            installer.Install(container);
+            return container.Resolve<FileBaseDataStorage>();
+        }
+
+        static string StorageFile => Path.Combine(Application.persistentDataPath, "data/accountservices.json");
+
+        static void SaveTeacher(FileBaseDataStorage storage)
+        {
+            storage.SetString("LoginAccess.Save", "{\"userInfo\": {\"id\": \"teacher-lin\"}}");
+            storage.Save();
+        }
+
         [Fact]
         public void A1_LocalStorage_NoFileWarns_ABadFileIsReportedAndReset()
         {
@@ -30,16 +52,16 @@ namespace Tests
             Application.logMessageReceived += listen;
             try
             {
-                Account.Boot();
-                Assert.Contains(logs, l => l.type == LogType.Warning && l.text.Contains(Account.DataFile));
+                Play.Scene(() => { });
+                FileBaseDataStorage storage = InstallStorage();
+                Assert.Contains(logs, l => l.type == LogType.Warning && l.text.Contains(StorageFile));
                 Assert.DoesNotContain(logs, l => l.type == LogType.Error);
 
-                File.WriteAllText(Account.DataFile, "{\"entries\": [");
-                Account.Relaunch();
+                File.WriteAllText(StorageFile, "{\"entries\": [");
+                storage = InstallStorage();
                 Assert.Contains(logs, l => l.type == LogType.Error && l.text.Contains("Reset model"));
-                Account.LogIn("Teacher", "teacher-lin");
-                Assert.Equal("MainMenu", Account.ActiveScene);
-                Assert.Contains("teacher-lin", JObject.Parse(File.ReadAllText(Account.DataFile)).ToString());
+                SaveTeacher(storage);
+                Assert.Contains("teacher-lin", JObject.Parse(File.ReadAllText(StorageFile)).ToString());
             }
             finally
             {
@@ -50,16 +72,15 @@ namespace Tests
         [Fact]
         public void A1_LocalStorage_AFileInUseIsReadAgainOnce()
         {
-            Account.Boot();
-            Account.LogIn("Teacher", "teacher-lin");
+            Play.Scene(() => { });
+            SaveTeacher(InstallStorage());
 
-            using (File.Open(Account.DataFile, FileMode.Open, FileAccess.ReadWrite, FileShare.None))
-                Assert.ThrowsAny<IOException>(() => Account.Relaunch());
+            using (File.Open(StorageFile, FileMode.Open, FileAccess.ReadWrite, FileShare.None))
+                Assert.ThrowsAny<IOException>(() => InstallStorage());
 
-            var inUse = File.Open(Account.DataFile, FileMode.Open, FileAccess.ReadWrite, FileShare.None);
+            var inUse = File.Open(StorageFile, FileMode.Open, FileAccess.ReadWrite, FileShare.None);
             Task.Delay(1000).ContinueWith(_ => inUse.Dispose());
-            Account.Relaunch();
-            Assert.Equal("MainMenu", Account.ActiveScene);
+            Assert.Contains("teacher-lin", InstallStorage().GetString("LoginAccess.Save"));
         }
     }
 }

@@ -6,14 +6,16 @@ using System.Text.Json;
 using Ralvania.Profiles;
 using Ralvania.Profiles.Session;
 using Ralvania.Profiles.Synchronization;
-using Ralvania.Profiles.Synchronization.State;
-using Ralvania.Synchronization;
 using Start;
 using TalreLin.AccountServices.Profiles;
 using TalreLin.AccountServices.Profiles.Views;
+using TalreLin.AccountServices.Storage;
+using TalreLin.BigNumbers.App;
+using TalreLin.BigNumbers.Profiles;
 using TalreLin.Views.Spinners;
 using UnityEngine;
 using UnityEngine.SceneManagement;
+using VALROVIA.Persistence;
 using Xunit;
 using Zenject;
 
@@ -30,8 +32,7 @@ namespace Tests
             Account.Boot();
             Account.PlayAsAda();
 
-            Game().UpdateState(Save("apples=3", 1));
-            Host.RunFrames(10);
+            GameSaves(apples: 3, generation: 1);
 
             IProfile ada = ProjectContext.Instance.Container.Resolve<ISyncProfileManager>().Current;
             JsonElement metadata = Cloud.Metadata(MetadataPath);
@@ -39,19 +40,19 @@ namespace Tests
             Assert.NotNull(Resources.Load<ProfileAvatarBundle>("TalreLin/AccountServices/ProfileAvatarBundle").GetAvatar(ada.GetAvatar()));
             Assert.Equal(ada.GetAvatar(), metadata.GetProperty("avatar").GetString());
             Assert.Contains("class-4b", metadata.GetProperty("groups").GetString());
-            Assert.Equal("apples=3", Cloud.Read(StatePath));
+            Assert.Equal(3, Apples(Cloud.Read(StatePath)));
         }
 
         [Fact]
         public void A6_CloudSync_ANewDeviceRestoresTheStudentsSavedGame()
         {
             Account.Boot();
-            Cloud.Create(StatePath, "apples=9", 2);
+            Cloud.Create(StatePath, State(apples: 9, generation: 2), 2);
 
             Account.PlayAsAda();
 
-            Assert.Equal("apples=9", Encoding.UTF8.GetString(GameHost.States["student-ada"].Data));
-            Assert.Equal("apples=9", Cloud.Read(StatePath));
+            Assert.Equal(9, GameApples());
+            Assert.Equal(9, Apples(Cloud.Read(StatePath)));
         }
 
         [Fact]
@@ -59,8 +60,7 @@ namespace Tests
         {
             Account.Boot();
             Account.PlayAsAda();
-            Game().UpdateState(Save("apples=3", 1));
-            Host.RunFrames(10);
+            GameSaves(apples: 3, generation: 1);
             int loads = 0;
             SceneManager.sceneLoaded += (scene, mode) => loads++;
 
@@ -68,25 +68,43 @@ namespace Tests
             Assert.Equal(0, loads);
             Assert.False(ProjectContext.Instance.Container.Resolve<SpinnerView>().Visible);
 
-            Cloud.Update(StatePath, "apples=9", 2);
+            Cloud.Update(StatePath, State(apples: 9, generation: 2), 2);
             Resume(after: 6);
 
             Assert.Equal(1, loads);
-            Assert.Equal("apples=9", Encoding.UTF8.GetString(GameHost.States["student-ada"].Data));
-            Assert.Equal("apples=9", Cloud.Read(StatePath));
+            Assert.Equal(9, GameApples());
+            Assert.Equal(9, Apples(Cloud.Read(StatePath)));
             Assert.True(ProjectContext.Instance.Container.Resolve<IProfileSessionManager>().GetCurrent().IsPlaying());
         }
 
-        static ICommit Save(string data, int generation) =>
-            new Commit(Encoding.UTF8.GetBytes(data), new Dictionary<string, string> { ["data_generation"] = generation.ToString() });
-
-        // The state manager of the current profile, as the game has it.
-        static IProfileStateManager Game()
+        // The game saves the student's status (her apples and its generation) as it does while she plays: into her
+        // profile's storage, then the app's storages are written.
+        static void GameSaves(int apples, int generation)
         {
-            DiContainer container = ProjectContext.Instance.Container;
-            IProfile profile = container.Resolve<ISyncProfileManager>().Current;
-            var synchronizer = (CompositeSynchronizer<IProfile>)container.Resolve<ISynchronizerManager<IProfile>>().Get(profile);
-            return synchronizer.Synchronizers.OfType<ProfileStateCloudSynchronizer>().Single().StateManager;
+            ProfileStatusManager status = ProfileContextManager.Instance.ProfileStatusManager;
+            status.Status.version = generation;
+            status.Status.m_DataBkCounterMgr.m_LItemData["Apple"] = new PersistantData_BkCounter { m_Nb = apples };
+            status.Save();
+            ProjectContext.Instance.Container.Resolve<DataStorageManager>().PersistChanges();
+            Host.RunFrames(10);
+        }
+
+        static int GameApples() => ProfileContextManager.Instance.ProfileStatusManager.Status.m_DataBkCounterMgr.GetData("Apple").m_Nb;
+
+        // A saved game as the game writes it (its profile's storage: the status under its key).
+        static string State(int apples, int generation)
+        {
+            var status = new ProfileStatusManager.StatusInfo { version = generation };
+            status.m_DataBkCounterMgr.m_LItemData["Apple"] = new PersistantData_BkCounter { m_Nb = apples };
+            var model = new DataPersistenceObjectModel();
+            model.GetData()[ProfileStatusManager.StorageKey] = status;
+            return new JsonSerializor().Serialize(model);
+        }
+
+        static int Apples(string state)
+        {
+            var status = (ProfileStatusManager.StatusInfo)new JsonSerializor().Deserialize<DataPersistenceObjectModel>(state).GetData()[ProfileStatusManager.StorageKey];
+            return status.m_DataBkCounterMgr.GetData("Apple").m_Nb;
         }
 
         // The app goes to the background for some seconds, then comes back.

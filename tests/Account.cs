@@ -62,16 +62,23 @@ namespace Tests
             Tap("Canvas/AvatarSelection/Editor/Validate", 120);
         }
 
+        /// <summary>Quits the app: its objects go, and the app's storage writes what it holds on the way; the servers keep running.</summary>
+        public static void Quit()
+        {
+            Host.Quit();
+            Host.Boot();
+        }
+
         /// <summary>Quits the app and launches it again (on its first scene, or the one named) on the data it saved; the servers keep running.</summary>
         public static void Relaunch(string firstScene = "ScLoginAccess")
         {
             Host.Quit();
-            Host.Boot(firstScene, Zenject.ProjectContext.EnsureIsInitialized);
+            Host.Boot(firstScene);
             Host.RunFrames(30);
         }
 
-        /// <summary>The account services' local file storage (their installer asset's file path).</summary>
-        public static string DataFile => Path.Combine(Application.persistentDataPath, "data/accountservices.json");
+        /// <summary>The app's local file storage, where the account services keep their data (the app context's storage).</summary>
+        public static string DataFile => Path.Combine(Application.persistentDataPath, "data/app.json");
 
         /// <summary>The token of the session saved in the local file (null if no one is logged in).</summary>
         public static JToken SavedToken()

@@ -49,12 +49,15 @@ namespace UnityEngine.AddressableAssets
             public string LocatorId { get; init; }
         }
 
-        /// <summary>A catalog file that exists loads; its addresses are the Resources/ files' paths as for every address.</summary>
+        /// <summary>A catalog file that exists loads; its addresses are the Resources/ files' paths as for every address.
+        /// As in Unity, it is read in the player loop: the handle is done later in the frame, never at once.</summary>
         public static AsyncOperationHandle<ResourceLocators.IResourceLocator> LoadContentCatalogAsync(string catalogPath)
         {
             bool found = System.IO.File.Exists(catalogPath);
-            return Completed<ResourceLocators.IResourceLocator>(found ? new ContentCatalog { LocatorId = catalogPath } : null,
-                found ? null : new Exception($"Unable to load content catalog at {catalogPath}"));
+            var operation = new ResourceOperation();
+            System.Threading.SynchronizationContext.Current.Post(_ => operation.Finish(found ? new ContentCatalog { LocatorId = catalogPath } : null,
+                found ? null : new Exception($"Unable to load content catalog at {catalogPath}")), null);
+            return new AsyncOperationHandle<ResourceLocators.IResourceLocator>(operation);
         }
 
         /// <summary>Assets stay in Resources' cache, as after Resources.UnloadAsset: there is nothing to free.</summary>
