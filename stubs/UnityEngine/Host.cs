@@ -181,6 +181,10 @@ namespace UnityEngine
         /// digit written with the finger), lifted at the last in the frame after.</summary>
         public static void Stroke(params Vector2[] path) => Input.Touch(path);
 
+        /// <summary>The mouse pressed at the path's first screen point in the next frame, at each next point a frame later,
+        /// released at the last in the frame after; no touches.</summary>
+        public static void Mouse(params Vector2[] path) => Input.Mouse(path);
+
         /// <summary>True while a finger the host put down has not lifted yet.</summary>
         public static bool Touching => Input.Touching;
 

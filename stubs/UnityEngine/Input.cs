@@ -33,6 +33,7 @@ namespace UnityEngine
             public int fingerId;
             public Vector2[] path;
             public int frame = -1;
+            public bool mouse;
         }
 
         static readonly List<Stroke> pendingStrokes = new();
@@ -73,6 +74,10 @@ namespace UnityEngine
             while (strokes.Concat(pendingStrokes).Any(s => s.fingerId == id)) id++;
             pendingStrokes.Add(new Stroke { fingerId = id, path = path });
         }
+
+        /// <summary>The mouse's left button pressed at the path's first point, the pointer at the next points in the next
+        /// frames, released at the last: no finger touches the screen (a desktop player, the editor).</summary>
+        internal static void Mouse(Vector2[] path) => pendingStrokes.Add(new Stroke { fingerId = -1, path = path, mouse = true });
 
         /// <summary>True while a finger the host put down has not lifted yet.</summary>
         internal static bool Touching => pendingStrokes.Count > 0 || strokes.Any(s => s.frame < s.path.Length);
@@ -132,6 +137,7 @@ namespace UnityEngine
             strokes.AddRange(pendingStrokes);
             pendingStrokes.Clear();
             var next = new List<Touch>();
+            Touch? pointer = null;
             foreach (Stroke stroke in strokes)
             {
                 stroke.frame++;
@@ -140,12 +146,13 @@ namespace UnityEngine
                 TouchPhase phase = stroke.frame == 0 ? TouchPhase.Began
                     : stroke.frame >= stroke.path.Length ? TouchPhase.Ended
                     : delta == Vector2.zero ? TouchPhase.Stationary : TouchPhase.Moved;
-                next.Add(new Touch { fingerId = stroke.fingerId, position = stroke.path[i], deltaPosition = delta, phase = phase, tapCount = 1 });
+                var touch = new Touch { fingerId = stroke.fingerId, position = stroke.path[i], deltaPosition = delta, phase = phase, tapCount = 1 };
+                if (!stroke.mouse) next.Add(touch);
+                if (pointer == null && (stroke.mouse || simulateMouseWithTouches)) pointer = touch;
             }
             currentTouches = next.ToArray();
-            Touch? first = next.Count > 0 ? next[0] : null;
             mouseDown = mouseUp = false;
-            if (first is Touch finger && simulateMouseWithTouches)
+            if (pointer is Touch finger)
             {
                 mouse = finger.position;
                 mouseDown = finger.phase == TouchPhase.Began;
