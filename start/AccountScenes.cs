@@ -1,5 +1,5 @@
 // The scene stand-ins of the account services (012): the ProjectContext prefab, "ScLoginAccess" and "MainMenu", with the
-// objects that the code names in them; the game's scenes, with what their scene context holds for the account services.
+// objects that the code names in them; the game's scenes, its first one with what the account services add to it.
 using System.Collections.Generic;
 using System.Linq;
 using TalreLin.AccountServices.Accessibility;
@@ -39,24 +39,24 @@ namespace Start
             Host.RegisterScene("ScLoginAccess", LoginAccessScene);
             Host.RegisterScene("MainMenu", MainMenuScene);
             Host.RegisterResource("Navigation/Title_UI", Host.Asset(() => new GameObject("Title_UI", typeof(RectTransform))));
+            Host.RegisterScene("ScIntroPuzzle", AccountIntroPuzzleScene);
         }
 
-        /// <summary>What the game's first scene holds for the account services (its builder calls this on the scene's
-        /// context): the profile session's menu, shown in their layer only, whose button goes to the parent area (there:
-        /// quits the profile's session); and in the account product, their profile session's installer in the context,
-        /// which hands the scene's objects the profile and its session, and injects the reset command.</summary>
-        public static SceneContext AccountLayer(SceneContext context)
+        // The game's first scene as the account services need it: its scene context also installs their profile session
+        // (it hands the scene's objects the profile and its session, and injects the reset command), and the scene holds
+        // the profile session's menu, shown in their layer, whose button goes to the parent area (there: quits the session).
+        static void AccountIntroPuzzleScene()
         {
+            IntroPuzzleScene();
+            var context = GameObject.Find("SceneContext").GetComponent<SceneContext>();
+            var session = Set(context.gameObject.AddComponent<ProfileSessionMonoInstaller>(), "profileAvatarBundle",
+                Resources.Load<ProfileAvatarBundle>("TalreLin/AccountServices/ProfileAvatarBundle"));
+            context.Installers = context.Installers.Append(session).ToList();
             var menu = Add<ProfileSessionMenuVisibilityComponent>("ProfileSessionMenu", null);
             var parentArea = Add<BubbleChildLoadParentsArea>("ParentArea", menu.transform);
             parentArea.transform.position = new Vector3(-7f, 4f, 0f);
             parentArea.gameObject.AddComponent<BoxCollider>();
             Set(parentArea, "touchable", parentArea.gameObject.AddComponent<Touchable>());
-            if (Products.Current != "account") return context;
-            var session = Set(context.gameObject.AddComponent<ProfileSessionMonoInstaller>(), "profileAvatarBundle",
-                Resources.Load<ProfileAvatarBundle>("TalreLin/AccountServices/ProfileAvatarBundle"));
-            context.Installers = context.Installers.Append(session).ToList();
-            return context;
         }
 
         // The ProjectContext prefab: the game's app context and the account services' installer assets (the app context

@@ -16,9 +16,6 @@ namespace Start
 
         public static IEnumerable<string> Names => products.Keys;
 
-        /// <summary>The product booted last.</summary>
-        public static string Current { get; private set; }
-
         public static bool Exists(string product) => products.ContainsKey(product);
 
         /// <summary>Starts the servers' stand-ins that the product calls (the backend from the seed file, if one is named),
@@ -27,7 +24,6 @@ namespace Start
         public static void Boot(string product, string seedPath = null)
         {
             (string firstScene, Action registerScenes, Action<string> servers) = products[product];
-            Current = product;
             servers?.Invoke(seedPath);
             // After the engine's reset, so that the prefabs and the scenes load the same assets (Resources' cache is reset at boot).
             Host.Boot(firstScene, () =>

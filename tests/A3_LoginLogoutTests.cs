@@ -101,7 +101,7 @@ namespace Tests
         {
             Account.Boot();
             Account.LogIn("Teacher", "teacher-lin");
-            Account.Quit();
+            Host.Quit();
             JObject data = JObject.Parse(File.ReadAllText(Account.DataFile));
             data["entries"].First(e => (string)e["key"] == "LoginAccess.Save")["value"] = "{\"userInfo\": {\"id\": ";
             File.WriteAllText(Account.DataFile, data.ToString());

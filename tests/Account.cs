@@ -62,13 +62,6 @@ namespace Tests
             Tap("Canvas/AvatarSelection/Editor/Validate", 120);
         }
 
-        /// <summary>Quits the app: its objects go, and the app's storage writes what it holds on the way; the servers keep running.</summary>
-        public static void Quit()
-        {
-            Host.Quit();
-            Host.Boot();
-        }
-
         /// <summary>Quits the app and launches it again (on its first scene, or the one named) on the data it saved; the servers keep running.</summary>
         public static void Relaunch(string firstScene = "ScLoginAccess")
         {
