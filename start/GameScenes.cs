@@ -60,7 +60,7 @@ namespace Start
         // The intro menu: the play bubble loads the treasure world, the parents' bubble opens the parent zone behind the age gate.
         static void IntroPuzzleScene()
         {
-            AccountLayer(Object("SceneContext").AddComponent<SceneContext>());
+            Object("SceneContext").AddComponent<SceneContext>();
             var loader = Add<BootLoader>("ProfileContextManagerLoader", null);
             loader.prefabToInstantiate = Host.Asset(() => new GameObject("ProfileContextManager", typeof(ProfileContextManager)));
             loader.keepAlive = true;
