@@ -27,7 +27,7 @@ namespace Tests
             Assert.False(File.Exists(Treasure.ProfileFile()));
 
             Treasure.GoTo(Choice.Map);
-            Assert.True(File.Exists(Treasure.ProfileFile()));
+            Assert.Equal(2, Treasure.SavedStatus().m_DataBkCounterMgr.GetData("Apple").m_TotalUnknown);
 
             Treasure.Relaunch();
             ScTreasure world = Treasure.Enter();
