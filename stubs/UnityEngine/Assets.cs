@@ -1,6 +1,7 @@
 // Stand-in for Unity's art and audio (part of the Unity engine stand-in): blank placeholders. Nothing is drawn and no
 // sound is heard; a clip keeps its length and a source plays it for that long in the simulated time.
 using System;
+using System.Collections.Generic;
 using System.Linq;
 
 namespace UnityEngine
@@ -130,8 +131,20 @@ namespace UnityEngine
     {
         [SerializeField] float m_OrthographicSize = 5f;
 
+        // Every camera made, so that main (asked for many times a frame) looks at the cameras only, not at every object.
+        static readonly List<Camera> cameras = new();
+
+        Camera() => cameras.Add(this);
+
         /// <summary>The first enabled camera tagged "MainCamera".</summary>
-        public static Camera main => FindObjectsOfType<Camera>().FirstOrDefault(c => c.isActiveAndEnabled && c.CompareTag("MainCamera"));
+        public static Camera main
+        {
+            get
+            {
+                cameras.RemoveAll(c => !c);
+                return cameras.FirstOrDefault(c => c.isActiveAndEnabled && c.CompareTag("MainCamera"));
+            }
+        }
 
         public float orthographicSize { get => m_OrthographicSize; set => m_OrthographicSize = value; }
         public float aspect => (float)Screen.width / Screen.height;
