@@ -1,8 +1,11 @@
-// The typed commands of the start: frames N, show, tap <object path>, drag <from path> <to path>, type <object path> <text>,
-// key <name>, link <url>, signin <user> (who signs in at the sign-in server's page, the browser's stand-in), quit.
+// The typed commands of the start: frames N, show, tap <object path>, drag <from path> <to path>, draw <object path> <x,y> ...,
+// type <object path> <text>, key <name>, link <url>, signin <user> (who signs in at the sign-in server's page, the browser's
+// stand-in), quit. A name that several siblings share takes the "#n" that show prints after it (Item1(Clone)#2).
 // A tap on an object with a collider and no UI handler (a touchable of the game) is a finger on the screen where the
-// main camera shows it; on a UI element, the pointer events a click raises.
+// main camera shows it; on a UI element, the pointer events a click raises. A draw is a finger's stroke through the points,
+// each in screen pixels from where the camera shows the object (x to the right, y up), as a digit is written with a finger.
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using UnityEngine;
@@ -42,6 +45,11 @@ namespace Start
                     if (ends.Length < 2) output.WriteLine("drag needs two object paths: drag <from path> <to path>");
                     else Drag(ends[0], ends[1].Trim());
                     break;
+                case "draw":
+                    string[] stroke = argument.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+                    if (stroke.Length < 2) output.WriteLine("draw needs an object path and points: draw <path> <x,y> <x,y> ...");
+                    else Draw(stroke[0], stroke.Skip(1).ToArray());
+                    break;
                 case "type":
                     string[] parts = argument.Split(' ', 2);
                     Type(parts[0], parts.Length > 1 ? parts[1] : "");
@@ -72,7 +80,7 @@ namespace Start
                 case "quit":
                     return false;
                 default:
-                    output.WriteLine($"unknown command '{words[0]}': frames N, show, tap <path>, drag <from> <to>, type <path> <text>, key <name>, link <url>, signin <user>, quit");
+                    output.WriteLine($"unknown command '{words[0]}': frames N, show, tap <path>, drag <from> <to>, draw <path> <x,y> ..., type <path> <text>, key <name>, link <url>, signin <user>, quit");
                     break;
             }
             return true;
@@ -87,15 +95,38 @@ namespace Start
         void ShowScene(Scene scene)
         {
             output.WriteLine($"scene {scene.name}{(scene == SceneManager.GetActiveScene() ? " (active)" : "")}");
-            foreach (GameObject root in scene.GetRootGameObjects()) ShowObject(root.transform, 1);
+            ShowObjects(scene.GetRootGameObjects().Select(root => root.transform), 1);
         }
 
-        void ShowObject(Transform transform, int depth)
+        void ShowObjects(IEnumerable<Transform> transforms, int depth)
         {
-            if (!transform.gameObject.activeSelf || transform.GetComponent<Canvas>()?.enabled == false) return;
-            string details = string.Concat(transform.gameObject.GetComponents<Component>().Select(Describe));
-            output.WriteLine($"{new string(' ', depth * 2)}{transform.name}{details}");
-            foreach (Transform child in transform) ShowObject(child, depth + 1);
+            List<Transform> shown = transforms.Where(t => t.gameObject.activeSelf && t.GetComponent<Canvas>()?.enabled != false).ToList();
+            foreach (Transform transform in shown)
+            {
+                string details = string.Concat(transform.gameObject.GetComponents<Component>().Select(Describe));
+                List<Transform> named = shown.FindAll(t => t.name == transform.name);
+                string number = named.Count > 1 ? $"#{named.IndexOf(transform) + 1}" : "";
+                output.WriteLine($"{new string(' ', depth * 2)}{transform.name}{number}{details}");
+                ShowObjects(transform.Cast<Transform>(), depth + 1);
+            }
+        }
+
+        // GameObject.Find, or with "#n" names the n-th active of the siblings so named, as show numbers them.
+        static GameObject Find(string path)
+        {
+            if (!path.Contains('#')) return GameObject.Find(path);
+            IEnumerable<Transform> level = Enumerable.Range(0, SceneManager.sceneCount).Select(SceneManager.GetSceneAt)
+                .Append(Host.DontDestroyOnLoadScene).SelectMany(scene => scene.GetRootGameObjects()).Select(root => root.transform);
+            Transform found = null;
+            foreach (string part in path.Trim('/').Split('/'))
+            {
+                string[] name = part.Split('#');
+                int number = name.Length > 1 && int.TryParse(name[1], out int n) ? n : 1;
+                found = level.Where(t => t.gameObject.activeSelf && t.name == name[0]).Skip(number - 1).FirstOrDefault();
+                if (found == null) return null;
+                level = found.Cast<Transform>();
+            }
+            return found.gameObject;
         }
 
         static string Describe(Component component) => component switch
@@ -115,7 +146,7 @@ namespace Start
 
         void Tap(string path)
         {
-            GameObject target = GameObject.Find(path);
+            GameObject target = Find(path);
             if (target == null || Hidden(target.transform))
             {
                 output.WriteLine($"no active object at '{path}'");
@@ -141,7 +172,7 @@ namespace Start
 
         void Drag(string fromPath, string toPath)
         {
-            GameObject from = GameObject.Find(fromPath), to = GameObject.Find(toPath);
+            GameObject from = Find(fromPath), to = Find(toPath);
             if (from == null || to == null)
             {
                 output.WriteLine($"no active object at '{(from == null ? fromPath : toPath)}'");
@@ -152,6 +183,33 @@ namespace Start
                 Host.Drag(start, end);
                 RunWhileTouching();
                 output.WriteLine($"dragged {fromPath} ({start.x:0}, {start.y:0}) to {toPath} ({end.x:0}, {end.y:0})");
+            }
+        }
+
+        void Draw(string path, string[] points)
+        {
+            GameObject target = Find(path);
+            if (target == null || Hidden(target.transform))
+            {
+                output.WriteLine($"no active object at '{path}'");
+                return;
+            }
+            var offsets = new List<Vector2>();
+            foreach (string point in points)
+            {
+                string[] xy = point.Split(',');
+                if (xy.Length != 2 || !float.TryParse(xy[0], out float x) || !float.TryParse(xy[1], out float y))
+                {
+                    output.WriteLine($"'{point}' is not a point x,y");
+                    return;
+                }
+                offsets.Add(new Vector2(x, y));
+            }
+            if (ScreenPoint(target, path) is Vector2 centre)
+            {
+                Host.Stroke(offsets.Select(offset => centre + offset).ToArray());
+                RunWhileTouching();
+                output.WriteLine($"drew {offsets.Count} points over {path} at ({centre.x:0}, {centre.y:0})");
             }
         }
 
@@ -175,7 +233,7 @@ namespace Start
 
         void Type(string path, string text)
         {
-            InputField input = GameObject.Find(path)?.GetComponent<InputField>();
+            InputField input = Find(path)?.GetComponent<InputField>();
             if (input == null)
             {
                 output.WriteLine($"no active input field at '{path}'");
