@@ -168,10 +168,11 @@ namespace Start
             return go;
         }
 
-        // TypeModel/<model>: the icons and the item templates that each model instantiates.
+        // TypeModel/<model>: the icons and the item templates that each model instantiates, out of the cameras' sight.
         static void TypeModels()
         {
             Transform root = Object("TypeModel").transform;
+            root.localPosition = new Vector3(0, 1000, 0);
             foreach ((Model model, Type item) in ItemModels)
             {
                 Transform type = Object(model.ToString(), root).transform;
@@ -210,9 +211,11 @@ namespace Start
                 else if (component is BeeItem)
                 {
                     SpriteAnimation("Wings", go.transform);
-                    go.AddComponent<Steering>();
+                    go.AddComponent<Steering>().wanderEnabled = false;
+                    go.GetComponent<Rigidbody>().isKinematic = true;
                 }
                 else Sprite("Sprite", go.transform);
+                if (component is GoldItem) go.GetComponent<Collider>().isTrigger = true;
             }
         }
 
@@ -562,7 +565,6 @@ namespace Start
         static GameObject Generator(string name, Transform parent)
         {
             GameObject go = Object(name, parent);
-            go.AddComponent<BoxCollider>().size = new Vector3(1, 1, 0.1f);
             foreach (string state in new[] { "Buyable", "Constructing", "InBox", "Opened" }) Touchable<ButClickOnMe>(state, go.transform);
             return go;
         }
@@ -676,24 +678,28 @@ namespace Start
             blocker.gameObject.AddComponent<ParallaxScript>();
         }
 
-        // The gold mine: its door, the first of its sub-stages, and the sub-stage it copies as the miners dig deeper.
+        // The gold mine: its door (a sub-stage's height above the first, where the stage shows it before the descent), the first
+        // of its sub-stages, and the sub-stage it copies as the miners dig deeper.
         static void GoldModule(GameObject root)
         {
-            Touchable<Touchable>("Door", Object("GoldDoor", root.transform).transform);
+            GameObject door = Object("GoldDoor", root.transform);
+            door.transform.localPosition = new Vector3(0, 20, 0);
+            Touchable<Touchable>("Door", door.transform);
             root.AddComponent<GoldGenerationProgression>();
             GoldSubStage(root.transform);
             Set(root.AddComponent<GoldStage>(), "subStagePrefab", Host.Asset(() => GoldSubStage(null)));
         }
 
-        // A level of the mine: where its gold and rocks go, its door, its miner and the decor (rocks, torches, beams) it picks from.
+        // A level of the mine: where its gold and rocks go, its door, its miner (in front of the rocks, aside) and the decor (rocks, torches, beams) it picks from.
         static GoldSubStage GoldSubStage(Transform parent)
         {
             GameObject go = Object("GoldSubStage", parent);
             Object("Elements", go.transform);
             Object("Door", Object("Foreground", go.transform).transform);
             var miner = Touchable<Touchable>("Miner", go.transform).gameObject;
+            miner.transform.localPosition = new Vector3(5.5f, -2.5f, -5);
             foreach (string animation in new[] { "Idle", "Digging", "LookingDown" }) SpriteAnimation(animation, miner.transform);
-            Object("BubbleContainer", miner.transform);
+            Object("BubbleContainer", miner.transform).transform.localPosition = new Vector3(0, 1.5f, 0);
             Add<ParticleSystem>("Dust", miner.transform);
             Add<AutoGauge>("Jauge", miner.transform);
             miner.AddComponent<GoldMiner>();

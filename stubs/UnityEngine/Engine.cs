@@ -295,6 +295,7 @@ namespace UnityEngine
                 Message(copy, "OnEnable");
                 return copy;
             }
+            if (original is Material material) return new Material(material) { name = material.name + "(Clone)" };
             GameObject source = (original as GameObject) ?? ((Component)original).gameObject;
             var map = new Dictionary<Object, Object>();
             List<Component> outer = deferredAwake;
