@@ -622,13 +622,14 @@ namespace Start
             root.AddComponent<AppleStage>();
         }
 
-        // The lake: its fishermen (one per line of FishGeneratorMgr.csv), each with his hats, his line, his gauge and the finger that shows when to pull.
+        // The lake: its fishermen (one per line of FishGeneratorMgr.csv; one bought fishes at once: he is not built), each with his hats, his line, his gauge and the finger that shows when to pull.
         static void FishModule(GameObject root)
         {
             var lake = Add<FishGeneratorManager>("Lake", root.transform);
             for (int i = 1; i <= 4; i++)
             {
                 var fisher = Generator<FishGeneratorFisherman>($"Fishrman{i:00}", lake.transform, new Vector3(3.5f * i - 9, -1, 0), $"Fisherman{i:00}");
+                foreach (string state in new[] { "Constructing", "InBox" }) UnityEngine.Object.DestroyImmediate(fisher.transform.Find(state).gameObject);
                 Add<AutoGauge>("Jauge", fisher.transform);
                 Transform noom = Object("noom1", fisher.transform.Find("Opened")).transform;
                 noom.gameObject.AddComponent<Animator>();

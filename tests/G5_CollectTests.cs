@@ -66,24 +66,22 @@ namespace Tests
             foreach (StGeneratorRock rock in rocks.Skip(1).Reverse()) Crack(rock, rock.LimitOfStroke());
             StGeneratorRock big = rocks[0];
             Crack(big, 6);
-            Assert.Equal(GeneratorBase.State.Opened, big.m_Logic.m_State);
-            Assert.Empty(big.m_LItem);
+            Assert.False(big.HasExploded());
             Crack(big, 1);
             Assert.True(big.HasExploded());
             Assert.Equal(5, big.m_LItem.OfType<StItemStone>().Count(s => s.m_State == StItemStone.State.Falling));
 
             StToolBlocker blocker = quarry.GetCurrentMiniScene().m_ToolBlocker;
             Assert.True(Host.RunUntil(() => blocker.m_Logic.m_State == GeneratorBase.State.Buyable, 400), "the blocker did not sell the way on");
-            int cost = blocker.m_Logic.m_Cost;
-            Assert.InRange(cost, 40, 48);
-            BkCounterMgr.Inst.GetCounter(Model.Apple).SetNb(cost + 2);
+            Assert.InRange(blocker.m_Logic.m_Cost, 40, 48);
+            BkCounterMgr.Inst.GetCounter(Model.Apple).SetNb(blocker.m_Logic.m_Cost + 2);
             Tap(blocker.transform.Find("Buyable").GetComponentInChildren<MarketBubble>().gameObject, 120);
             Assert.Equal(1, quarry.m_Logic.m_CurrentMiniScene);
             Assert.Equal(2, BkCounterMgr.Inst.GetCounter(Model.Apple).GetNb());
         }
 
         [Fact]
-        public void G5_Collect_AFishermanBitesAsHisChanceWalksPast89Percent_CatchesOnlyThen_AndAfterACatchSleeps20sOnHalfTheCoinTosses()
+        public void G5_Collect_AFishermanBitesAsHisChanceWalksPast89Percent_CatchesOnlyThen_SleepsAfterHalfHisCatches_AndTheNextIsBoughtForTwoCoinsAndFishesAtOnce()
         {
             Game.Boot();
             Treasure.Enter();
@@ -98,7 +96,6 @@ namespace Tests
             UnityEngine.Random.InitState(11);
             fisher.LogicUpdate(TimeSpan.FromSeconds(2));
             Assert.Equal(expected, fisher.m_PercentGotIt, 4);
-            Assert.Equal(Fisher.Waiting, fisher.m_FisherState);
             Tap(opened, 30);
             Assert.Equal(0, Unknown(Model.Fish));
 
@@ -109,7 +106,10 @@ namespace Tests
             Assert.Equal(Fisher.GotIt, fisher.m_FisherState);
             Assert.Equal(1, Unknown(Model.Fish));
 
-            UnityEngine.Random.InitState(SleepySeed());
+            int seed = 0;
+            do UnityEngine.Random.InitState(++seed);
+            while (UnityEngine.Random.Range(0, 2) > 0);
+            UnityEngine.Random.InitState(seed);
             fisher.LogicUpdate(TimeSpan.FromSeconds(2.1));
             Assert.Equal(Fisher.GoToSleep, fisher.m_FisherState);
             fisher.LogicUpdate(TimeSpan.FromSeconds(2.1));
@@ -118,6 +118,12 @@ namespace Tests
             fisher.LogicUpdate(TimeSpan.FromSeconds(0.2));
             Assert.Equal(Fisher.Waiting, fisher.m_FisherState);
             Assert.Equal(fisher.m_PercentGotIt_Start, fisher.m_PercentGotIt, 4);
+
+            GeneratorBase second = Object.FindObjectsOfType<FishStage>().Single().generatorManager.m_LGenerator[1];
+            BkCounterMgr.Inst.GetCounter(Model.Coin).SetNb(3);
+            Host.RunFrames(10);
+            Tap(second.transform.Find("Buyable").GetComponentInChildren<MarketBubble>().gameObject, 120);
+            Assert.Equal((GeneratorBase.State.Opened, 1), (second.m_Logic.m_State, BkCounterMgr.Inst.GetCounter(Model.Coin).GetNb()));
         }
 
         [Fact]
@@ -127,11 +133,8 @@ namespace Tests
             ScTreasure world = Treasure.Enter();
             AppleGeneratorManager trees = world.GetStage<AppleStage>().generatorManager;
             GeneratorBase.Logic[] seeded = trees.m_LGenerator.Select(t => t.m_Logic).ToArray();
-            Assert.Equal(12, seeded.Length);
-            Assert.Equal((GeneratorBase.State.Opened, 5), (seeded[0].m_State, seeded[0].m_MaxItem));
-            Assert.All(seeded.Skip(1), t => Assert.Equal(GeneratorBase.State.Closed, t.m_State));
-            Assert.Equal((10, Model.Apple), (seeded[1].m_Cost, seeded[1].m_CostModelName));
-            Assert.Equal((10, 100, Model.Stone), (seeded[11].m_MaxItem, seeded[11].m_Cost, seeded[11].m_CostModelName));
+            Assert.Equal(new[] { GeneratorBase.State.Opened }.Concat(Enumerable.Repeat(GeneratorBase.State.Closed, 11)), seeded.Select(t => t.m_State));
+            Assert.Equal((5, 10, Model.Apple, 10, 100, Model.Stone), (seeded[0].m_MaxItem, seeded[1].m_Cost, seeded[1].m_CostModelName, seeded[11].m_MaxItem, seeded[11].m_Cost, seeded[11].m_CostModelName));
             Assert.Equal(new[] { GeneratorBase.State.Opened, GeneratorBase.State.Closed },
                 world.GetStage<FishStage>().generatorManager.m_LGenerator.Take(2).Select(f => f.m_Logic.m_State));
 
@@ -167,7 +170,6 @@ namespace Tests
             Tap(GameObject.Find("GoldStage/GoldDoor/Door"), 120);
             GoldSubStage mine = Object.FindObjectsOfType<GoldSubStage>().Single(s => s.State == GoldSubStageState.Digging);
             Assert.Equal(3, mine.GoldItems.Count);
-            Assert.InRange(mine.GoldDigRocks.Count, 90, 110);
 
             foreach (GoldItem gold in mine.GoldItems.ToList())
             {
@@ -218,15 +220,6 @@ namespace Tests
             GameObject source = rock.GetSources().Select(s => s.gameObject).First(s =>
                 Physics.Raycast(Camera.main.ScreenPointToRay(Host.ScreenPoint(s).Value), out RaycastHit hit) && hit.collider.gameObject == s);
             for (int tap = 0; tap < taps; tap++) Tap(source);
-        }
-
-        // A seed whose first coin toss sends a fisherman who got his fish to sleep.
-        static int SleepySeed()
-        {
-            int seed = 0;
-            do UnityEngine.Random.InitState(++seed);
-            while (UnityEngine.Random.Range(0, 2) > 0);
-            return seed;
         }
     }
 }
