@@ -230,7 +230,7 @@ namespace TalreLin.BigNumbers.Core.Basket
     			}
     			DoVisualForTray(m_DoVisualForSayColumnOperation_CurrentCollumn, 2);
     		}
-    		if(Num == m_DoVisualForSayColumnOperation_NbWords)
+    		if(Num == m_DoVisualForSayColumnOperation_NbWords - 1)
     		{
     			m_DoVisualForSayColumnOperation_HasSaidEnd = true;
     		}
