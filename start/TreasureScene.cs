@@ -103,9 +103,9 @@ namespace Start
             TypeModels();
             Tools();
             BkBasket basket = Basket(camera);
-            var map = ButtonParent<ButGoToMap>("MapButton", camera, new Vector3(-7.5f, 4f, 5f));
+            var map = ButtonParent<ButGoToMap>("MapButton", camera, new Vector3(7.5f, 4f, 5f));
             Set(map, "bkBasket", basket);
-            ButtonParent<ButGoToMenu>("MenuButton", camera, new Vector3(-7.5f, 4f, 5f));
+            ButtonParent<ButGoToMenu>("MenuButton", camera, new Vector3(7.5f, 4f, 5f));
             Cards();
             Bubbles();
             Icons();
