@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Start;
@@ -63,9 +64,9 @@ namespace Tests
             for (int wrong = 1; wrong <= 3; wrong++)
             {
                 Draw("MainCamera/Basket/Created/Level/TrayChest(Clone)", "-30,40 30,40 -10,-40", 0);
-                Assert.True(Host.RunUntil(() => Spoken().Contains("PLUS"), 300), "no column spoken");
+                List<string> heard = Hear(() => Chest(0).m_NbFalseAnswer == wrong && BkBasketFunc.m_DoVisualForSayColumnOperation_HasSaidEnd, 400);
                 Assert.Equal(wrong, Chest(0).m_NbFalseAnswer);
-                Host.RunUntil(() => BkBasketFunc.m_DoVisualForSayColumnOperation_HasSaidEnd, 200);
+                Assert.Equal(wrong == 1 ? new[] { "0", "PLUS", "2" } : new[] { "0", "PLUS", "2", "2" }, heard);
             }
             Host.RunFrames(30);
             Assert.Equal(BkTrayBase.AnswerState.WaitForRecoHelp, Chest(0).m_AnswerState);
@@ -140,6 +141,30 @@ namespace Tests
             Host.RunFrames(30);
             new Commands(TextWriter.Null).Run($"draw {path} {points}");
             Host.RunFrames(frames);
+        }
+
+        // The number words spoken until the condition holds and a moment after, in order.
+        static List<string> Hear(System.Func<bool> until, int frames)
+        {
+            var before = Camera.main.transform.Cast<Transform>().ToList();
+            var sounds = new List<Transform>();
+            var words = new List<string>();
+            bool Heard()
+            {
+                foreach (Transform sound in Camera.main.transform.Cast<Transform>().Where(sound => !before.Contains(sound) && !sounds.Contains(sound)))
+                {
+                    sounds.Add(sound);
+                    words.Add(sound.name.Replace("Sound : ", ""));
+                }
+                return until();
+            }
+            Host.RunUntil(Heard, frames);
+            for (int i = 0; i < 30; i++)
+            {
+                Host.RunFrame();
+                Heard();
+            }
+            return words.Where(word => word == "PLUS" || int.TryParse(word, out _)).ToList();
         }
 
         static string[] Spoken() => Camera.main.transform.Cast<Transform>().Select(sound => sound.name.Replace("Sound : ", "")).ToArray();
