@@ -90,9 +90,9 @@ namespace Tests
 
             DragAll(1, Chest(1));
             Assert.Equal(1, Chest(1).itemManager.CountNbItem());
-            Assert.False(Shown(0), "a full chest asked for its digit while the units were not counted");
+            Assert.Equal(0, Shown());
             DragAll(0, Chest(0));
-            Assert.True(Shown(0) && Shown(1));
+            Assert.Equal(2, Shown());
         }
 
         static BkCounter Open(Model model, int unknown = 0)
@@ -131,7 +131,8 @@ namespace Tests
             }
         }
 
-        static bool Shown(int area) => GameObject.Find(Area + area) != null;
+        // The draw areas where a digit is asked.
+        static int Shown() => GameObject.Find("MainCamera/Basket/DrawAreas").transform.Cast<Transform>().Count(area => area.gameObject.activeSelf);
 
         static void Draw(int area, string points) => Draw(Area + area, points, 60);
 
