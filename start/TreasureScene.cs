@@ -212,7 +212,13 @@ namespace Start
                     SpriteAnimation("Wings", go.transform);
                     go.AddComponent<Steering>();
                 }
-                else Sprite("Sprite", go.transform);
+                else
+                {
+                    // The sprite's trigger, that a finger still touches while the item's physics is off (a deal's gain).
+                    var touch = Sprite("Sprite", go.transform).gameObject.AddComponent<BoxCollider>();
+                    touch.size = new Vector3(0.3f, 0.3f, 0.3f);
+                    touch.isTrigger = true;
+                }
             }
         }
 
@@ -555,7 +561,13 @@ namespace Start
             else shop = go.AddComponent<MarketShop>();
             shop.m_Dealer = dealer;
             shop.m_StageChoice = choice;
-            foreach (string position in new[] { "m_DealerCostPosition", "m_DealerGainPosition", "m_DealerPosition" }) Set(shop, position, Object(position.Substring(2), go.transform).transform);
+            shop.m_Logic.m_CostModelName = Model.Stone;
+            foreach ((string position, Vector3 at) in new[] { ("m_DealerCostPosition", new Vector3(3, 1.5f, 0)), ("m_DealerGainPosition", new Vector3(1, -2.5f, -1)), ("m_DealerPosition", new Vector3(3, 1, 0)) })
+            {
+                Transform place = Object(position.Substring(2), go.transform).transform;
+                place.localPosition = at;
+                Set(shop, position, place);
+            }
         }
 
         // A generator's object: its states' children, each a touchable that hands its touch to the generator.
