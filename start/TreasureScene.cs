@@ -575,7 +575,7 @@ namespace Start
         {
             GameObject go = Object(name, parent);
             go.AddComponent<BoxCollider>().size = new Vector3(1, 1, 0.1f);
-            foreach (string state in new[] { "Buyable", "Constructing", "InBox", "Opened" }) Touchable<ButClickOnMe>(state, go.transform);
+            foreach (string state in new[] { "Buyable", "Constructing", "InBox", "Opened" }) Touchable<ButClickOnMe>(state, go.transform).transform.localPosition = new Vector3(0, 0, -0.1f);
             return go;
         }
 

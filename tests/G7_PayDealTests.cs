@@ -82,6 +82,7 @@ namespace Tests
         {
             MarketShop shop = MarketShopManager.Instance.GetShop(dealer);
             shop.StartStateOpened();
+            shop.ShowStateVisual();
             return shop;
         }
 

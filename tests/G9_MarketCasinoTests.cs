@@ -96,7 +96,7 @@ namespace Tests
             Host.RunFrames(600);
             int firstGains = casino.GetComponentsInChildren<ItemBase>().Length;
             Assert.True(firstGains > 0, "the first turn gave nothing");
-            Assert.Null(casino.transform.Find("Bubble0")?.gameObject.activeInHierarchy == true ? casino.transform.Find("Bubble0") : null);
+            Assert.False(casino.transform.Find("Bubble0")?.gameObject.activeInHierarchy ?? false, "the roulette turns again before it is charged");
 
             Host.RunFrames(600);
             Assert.Equal("10", casino.transform.Find("Times").GetComponent<TextMesh>().text);
