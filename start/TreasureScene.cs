@@ -484,20 +484,26 @@ namespace Start
         static void DiamondModule(GameObject root)
         {
             GameObject decor = Object("DiamondDecor", root.transform);
-            decor.AddComponent<Animator>();
-            Touchable<Touchable>("Ladder", decor.transform);
+            decor.AddComponent<Animator>().clipEvents["GoToChest"] = new[] { "BeginAubergineGoToChest", "EndAubergineGoToChest" };
+            decor.AddComponent<DiamondDecor>();
+            Touchable<Touchable>("Ladder", decor.transform).transform.localPosition = new Vector3(2, -2, 0);
             var constellations = new List<DiamondConstellation>();
             foreach (int n in new[] { 6, 5, 4, 3, 2, 1 })
             {
                 GameObject go = Object("Constellation" + n, root.transform);
+                go.transform.localPosition = new Vector3(-4, 2.5f, 0);
                 var constellation = go.AddComponent<DiamondConstellation>();
                 Set(constellation, "diamonds", Enumerable.Range(1, n).Select(i => Diamond("Diamond" + i, go.transform)).ToList());
+                constellation.Diamonds.ForEach(d => d.transform.localPosition = new Vector3(1.2f * constellation.Diamonds.IndexOf(d) - 0.6f * (n - 1), 0, 0));
                 constellations.Add(constellation);
-                Stars("StarConstellation" + n, n, root.transform);
+                Stars("StarConstellation" + n, n, root.transform).transform.localPosition = new Vector3(-4, 4, 1);
             }
             var aubergine = Touchable<Touchable>("Aubergine", root.transform).gameObject.AddComponent<DiamondAubergine>();
-            Object("DiamondContainer", aubergine.transform);
-            Object("BubbleContainer", aubergine.transform);
+            aubergine.transform.localPosition = new Vector3(-4, -1.5f, 0);
+            Set(aubergine, "diamondContainer", Object("DiamondContainer", aubergine.transform).transform);
+            aubergine.DiamondContainer.localPosition = new Vector3(0, 0.6f, -0.5f);
+            Set(aubergine, "bubbleContainer", Object("BubbleContainer", aubergine.transform).transform);
+            aubergine.BubbleContainer.localPosition = new Vector3(0, 1.8f, -1);
             aubergine.gameObject.AddComponent<ParticleSystem>();
             Transform character = Object("Character", aubergine.transform).transform;
             foreach (DiamondAubergineState state in Enum.GetValues(typeof(DiamondAubergineState)))
@@ -506,7 +512,9 @@ namespace Start
             }
             Set(aubergine, "animator", aubergine.gameObject.AddComponent<Animator>());
             Touchable<ParallaxBackground>("ParallaxBackground", root.transform);
-            root.AddComponent<ParallaxMgr>();
+            var parallax = root.AddComponent<ParallaxMgr>();
+            parallax.m_CamXMin = -4;
+            parallax.m_CamXMax = -2;
             var stage = root.AddComponent<DiamondStage>();
             Set(stage, "constellations", constellations);
             Set(stage, "aubergine", aubergine);

@@ -75,11 +75,19 @@ namespace UnityEngine
 
         public bool GetBool(string name) => parameters.TryGetValue(name, out object v) && v is bool b && b;
         public void SetBool(string name, bool value) => parameters[name] = value;
-        public void SetTrigger(string name) => parameters[name] = true;
+        public void SetTrigger(string name)
+        {
+            parameters[name] = true;
+            if (clipEvents.TryGetValue(name, out string[] events)) foreach (string function in events) foreach (MonoBehaviour behaviour in GetComponents<MonoBehaviour>()) Engine.Message(behaviour, function);
+        }
         public void ResetTrigger(string name) => parameters.Remove(name);
         public void Play(string stateName) => state = stateName;
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) => new() { nameHash = state.GetHashCode() };
         public bool isInitialized => isActiveAndEnabled;
+
+        /// <summary>The functions that the clip a trigger starts calls on the object's components (its AnimationEvents); the
+        /// clip is blank, so they are called in order as the trigger is set.</summary>
+        public Dictionary<string, string[]> clipEvents = new();
     }
 
     /// <summary>The legacy animation component: it has no clips to play, so a clip it plays is over at once.</summary>
