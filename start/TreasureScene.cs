@@ -418,6 +418,7 @@ namespace Start
             if (choice == Choice.Bee) Add<ParticleSystem>("Bees", stage.transform);
             else Object("BubbleContainer", place.transform).transform.localPosition = new Vector3(0, 0.5f, -1);
             var mapShops = shops.Select((s, i) => Shop(s.dealer, s.icon1, s.icon2, place.transform, new Vector3(0.6f * (i + 1), -0.4f))).ToList();
+            Gate(place.transform);
             var sub = place.AddComponent<T>();
             Set(sub, "stageChoice", choice);
             Set(sub, "model", model);
@@ -425,6 +426,19 @@ namespace Start
             Set(sub, "stage", stage);
             Set(sub, "shops", mapShops);
             return sub;
+        }
+
+        // The gate over a place that the level has not opened yet: its picture, its shape, its door (a finger on it), the clouds it leaves in.
+        static void Gate(Transform place)
+        {
+            SpriteRenderer gate = Sprite("Gate", place);
+            gate.transform.localPosition = new Vector3(0, 0, -0.5f);
+            Sprite("Shape", Object("Polygon", gate.transform).transform);
+            var door = Add<Touchable>("Door", gate.transform);
+            door.gameObject.AddComponent<CapsuleCollider>();
+            door.gameObject.AddComponent<Levitator>();
+            Add<ParticleSystem>("Clouds", gate.transform);
+            gate.gameObject.AddComponent<MapGate>();
         }
 
         // A dealer's shop on the map: built or in progress, with its bubble; the stage (the market) where it deals.
@@ -501,7 +515,7 @@ namespace Start
             var aubergine = Touchable<Touchable>("Aubergine", root.transform).gameObject.AddComponent<DiamondAubergine>();
             aubergine.transform.localPosition = new Vector3(-4, -1.5f, 0);
             Set(aubergine, "diamondContainer", Object("DiamondContainer", aubergine.transform).transform);
-            aubergine.DiamondContainer.localPosition = new Vector3(0, 0.6f, -0.5f);
+            aubergine.DiamondContainer.localPosition = new Vector3(0, 1.6f, -0.5f);
             Set(aubergine, "bubbleContainer", Object("BubbleContainer", aubergine.transform).transform);
             aubergine.BubbleContainer.localPosition = new Vector3(0, 1.8f, -1);
             aubergine.gameObject.AddComponent<ParticleSystem>();
