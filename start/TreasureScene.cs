@@ -437,7 +437,7 @@ namespace Start
             var door = Add<Touchable>("Door", gate.transform);
             door.gameObject.AddComponent<CapsuleCollider>();
             door.gameObject.AddComponent<Levitator>();
-            Add<ParticleSystem>("Clouds", gate.transform);
+            Add<ParticleSystem>("Clouds", gate.transform).loop = false;
             gate.gameObject.AddComponent<MapGate>();
         }
 
@@ -473,9 +473,10 @@ namespace Start
             GameObject go = Object(name, parent);
             var stars = Enumerable.Range(1, count).Select(i =>
             {
-                var star = Sprite("Star" + i, go.transform).gameObject;
-                star.AddComponent<ParticleSystem>();
-                return star.AddComponent<Star>();
+                SpriteRenderer sprite = Sprite("Star" + i, go.transform);
+                var star = sprite.gameObject.AddComponent<Star>();
+                Set(star, "sprite", sprite);
+                return Set(star, "particles", sprite.gameObject.AddComponent<ParticleSystem>());
             }).ToList();
             return Set(go.AddComponent<StarConstellation>(), "stars", stars);
         }
