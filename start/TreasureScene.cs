@@ -427,6 +427,7 @@ namespace Start
             if (choice == Choice.Bee) Add<ParticleSystem>("Bees", stage.transform);
             else Object("BubbleContainer", place.transform).transform.localPosition = new Vector3(0, 0.5f, -1);
             var mapShops = shops.Select((s, i) => Shop(s.dealer, s.icon1, s.icon2, place.transform, new Vector3(0.6f * (i + 1), -0.4f))).ToList();
+            Gate(place.transform);
             var sub = place.AddComponent<T>();
             Set(sub, "stageChoice", choice);
             Set(sub, "model", model);
@@ -434,6 +435,19 @@ namespace Start
             Set(sub, "stage", stage);
             Set(sub, "shops", mapShops);
             return sub;
+        }
+
+        // The gate over a place that the level has not opened yet: its picture, its shape, its door (a finger on it), the clouds it leaves in.
+        static void Gate(Transform place)
+        {
+            SpriteRenderer gate = Sprite("Gate", place);
+            gate.transform.localPosition = new Vector3(0, 0, -0.5f);
+            Sprite("Shape", Object("Polygon", gate.transform).transform);
+            var door = Add<Touchable>("Door", gate.transform);
+            door.gameObject.AddComponent<CapsuleCollider>();
+            door.gameObject.AddComponent<Levitator>();
+            Add<ParticleSystem>("Clouds", gate.transform).loop = false;
+            gate.gameObject.AddComponent<MapGate>();
         }
 
         // A dealer's shop on the map: built or in progress, with its bubble; the stage (the market) where it deals.
@@ -468,9 +482,10 @@ namespace Start
             GameObject go = Object(name, parent);
             var stars = Enumerable.Range(1, count).Select(i =>
             {
-                var star = Sprite("Star" + i, go.transform).gameObject;
-                star.AddComponent<ParticleSystem>();
-                return star.AddComponent<Star>();
+                SpriteRenderer sprite = Sprite("Star" + i, go.transform);
+                var star = sprite.gameObject.AddComponent<Star>();
+                Set(star, "sprite", sprite);
+                return Set(star, "particles", sprite.gameObject.AddComponent<ParticleSystem>());
             }).ToList();
             return Set(go.AddComponent<StarConstellation>(), "stars", stars);
         }
@@ -493,20 +508,26 @@ namespace Start
         static void DiamondModule(GameObject root)
         {
             GameObject decor = Object("DiamondDecor", root.transform);
-            decor.AddComponent<Animator>();
-            Touchable<Touchable>("Ladder", decor.transform);
+            decor.AddComponent<Animator>().clipEvents["GoToChest"] = new[] { "BeginAubergineGoToChest", "EndAubergineGoToChest" };
+            decor.AddComponent<DiamondDecor>();
+            Touchable<Touchable>("Ladder", decor.transform).transform.localPosition = new Vector3(2, -2, 0);
             var constellations = new List<DiamondConstellation>();
             foreach (int n in new[] { 6, 5, 4, 3, 2, 1 })
             {
                 GameObject go = Object("Constellation" + n, root.transform);
+                go.transform.localPosition = new Vector3(-4, 2.5f, 0);
                 var constellation = go.AddComponent<DiamondConstellation>();
                 Set(constellation, "diamonds", Enumerable.Range(1, n).Select(i => Diamond("Diamond" + i, go.transform)).ToList());
+                constellation.Diamonds.ForEach(d => d.transform.localPosition = new Vector3(1.2f * constellation.Diamonds.IndexOf(d) - 0.6f * (n - 1), 0, 0));
                 constellations.Add(constellation);
-                Stars("StarConstellation" + n, n, root.transform);
+                Stars("StarConstellation" + n, n, root.transform).transform.localPosition = new Vector3(-4, 4, 1);
             }
             var aubergine = Touchable<Touchable>("Aubergine", root.transform).gameObject.AddComponent<DiamondAubergine>();
-            Object("DiamondContainer", aubergine.transform);
-            Object("BubbleContainer", aubergine.transform);
+            aubergine.transform.localPosition = new Vector3(-4, -1.5f, 0);
+            Set(aubergine, "diamondContainer", Object("DiamondContainer", aubergine.transform).transform);
+            aubergine.DiamondContainer.localPosition = new Vector3(0, 1.6f, -0.5f);
+            Set(aubergine, "bubbleContainer", Object("BubbleContainer", aubergine.transform).transform);
+            aubergine.BubbleContainer.localPosition = new Vector3(0, 1.8f, -1);
             aubergine.gameObject.AddComponent<ParticleSystem>();
             Transform character = Object("Character", aubergine.transform).transform;
             foreach (DiamondAubergineState state in Enum.GetValues(typeof(DiamondAubergineState)))
@@ -515,7 +536,9 @@ namespace Start
             }
             Set(aubergine, "animator", aubergine.gameObject.AddComponent<Animator>());
             Touchable<ParallaxBackground>("ParallaxBackground", root.transform);
-            root.AddComponent<ParallaxMgr>();
+            var parallax = root.AddComponent<ParallaxMgr>();
+            parallax.m_CamXMin = -4;
+            parallax.m_CamXMax = -2;
             var stage = root.AddComponent<DiamondStage>();
             Set(stage, "constellations", constellations);
             Set(stage, "aubergine", aubergine);
