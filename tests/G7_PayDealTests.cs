@@ -72,6 +72,28 @@ namespace Tests
             Treasure.GoTo(Choice.Apple);
             Assert.True(BkBasket.Inst.IsManualOpeningClosingPossible());
         }
+
+        [Fact]
+        public void G7_PayDeal_TheCavesDealSendsThePaidApplesToTheAubergine_AndGivesNothingToPickUp()
+        {
+            Game.Boot();
+            ScTreasure world = Treasure.Enter();
+            BkCounter apples = BkCounterMgr.Inst.GetCounter(Model.Apple);
+            apples.SetNb(5);
+            Treasure.GoTo(Choice.Diamond);
+            DiamondStage cave = world.GetStage<DiamondStage>();
+            Assert.True(Host.RunUntil(() => cave.BubbleDeal != null && cave.BubbleDeal.gameObject.activeInHierarchy, 600), "the aubergine shows no deal");
+
+            Host.Touch(Host.ScreenPoint(cave.BubbleDeal.gameObject).Value);
+            Assert.True(Host.RunUntil(() => BkBasket.Inst.m_IsOpen, 300), "the deal did not open the basket");
+            Host.RunFrames(150);
+            Pay.Subtract();
+            Assert.True(Host.RunUntil(() => cave.Aubergine.transform.parent.GetComponentsInChildren<ItemBase>().Any(i => i.GetModelName() == Model.Apple), 600), "the paid apples do not go to the aubergine");
+            Assert.True(Host.RunUntil(() => !BkBasket.Inst.m_IsOpen && world.DiamondProgressionManager.GetState() != DiamondProgressionManager.State.WaitForDeal, 900), "the deal was not agreed");
+
+            Assert.Equal(0, apples.GetNb());
+            Assert.All(cave.GetComponentsInChildren<ItemBase>(true), item => Assert.Equal(Model.Apple, item.GetModelName()));
+        }
     }
 
     /// <summary>A player at a dealer: the shop open, its bubbles tapped, the basket's subtraction done by hand.</summary>
