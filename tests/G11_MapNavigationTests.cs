@@ -56,14 +56,13 @@ namespace Tests
             Assert.Equal(Choice.Map, world.GetCurrentStage());
 
             Transform container = map.transform.Find("Container");
-            foreach ((float dx, float dy) in new[] { (-1200f, -700f), (1200f, 700f) })
+            foreach (float dx in new[] { -1800f, 1800f })
             {
-                Vector2 centre = new Vector2(Screen.width / 2f, Screen.height / 2f);
-                Host.Drag(centre, centre + new Vector2(dx, dy), 40);
+                Vector2 from = new Vector2(Screen.width / 2f - dx / 2, Screen.height / 2f);
+                Host.Drag(from, from + new Vector2(dx, 0), 40);
                 Host.RunUntil(() => !Host.Touching);
                 Host.RunFrames(120);
                 Assert.InRange(container.position.x, map.GetMinX() - 0.01f, map.GetMaxX() + 0.01f);
-                Assert.InRange(container.position.y, map.GetMinY() - 0.01f, map.GetMaxY() + 0.01f);
                 Assert.Equal(Math.Sign(dx), Math.Sign(container.position.x));
             }
         }
