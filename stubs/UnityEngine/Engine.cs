@@ -199,7 +199,10 @@ namespace UnityEngine
             foreach ((Object target, float _) in due) DestroyNow(target);
         }
 
-        internal static void DestroyNow(Object target)
+        internal static void DestroyNow(Object target) => DestroyNow(target, true);
+
+        // Unity disables a destroyed hierarchy whole, the parent first, before it destroys any of it.
+        static void DestroyNow(Object target, bool disable)
         {
             if (!target) return;
             switch (target)
@@ -210,9 +213,15 @@ namespace UnityEngine
                         t.gameObject.destroying = true;
                         foreach (Component c in t.gameObject.components) c.destroying = true;
                     }
-                    foreach (Transform child in go.transform.children.ToList()) DestroyNow(child.gameObject);
-                    bool active = go.activeInHierarchy;
-                    foreach (Component component in go.components.ToList()) DestroyComponent(component, active);
+                    if (disable)
+                    {
+                        foreach (Behaviour behaviour in go.transform.SelfAndDescendants().SelectMany(t => t.gameObject.components.OfType<Behaviour>()).ToList())
+                        {
+                            if (behaviour.gameObject.activeInHierarchy && behaviour.enabled && awoken.Contains(behaviour)) Message(behaviour, "OnDisable");
+                        }
+                    }
+                    foreach (Transform child in go.transform.children.ToList()) DestroyNow(child.gameObject, false);
+                    foreach (Component component in go.components.ToList()) DestroyComponent(component, false);
                     go.transform.parent?.children.Remove(go.transform);
                     go.destroyed = true;
                     gameObjects.Remove(go);

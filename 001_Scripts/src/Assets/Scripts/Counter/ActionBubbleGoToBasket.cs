@@ -45,7 +45,7 @@ namespace TalreLin.BigNumbers.Core.Basket
                 Transform trBubble = parent.Find("Bubble");
                 m_GOBubble = trBubble.gameObject;
             }
-            TextMesh text = m_GOBubble.transform.GetComponentInChildren<TextMesh>();
+            TextMesh text = m_GOBubble.transform.GetComponentInChildren<TextMesh>(true);
             text.text = (-m_NbAsked).ToString();
             int nbDigit = Mathf.FloorToInt( Mathf.Log10(m_NbAsked) ) + 1;
 
