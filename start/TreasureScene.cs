@@ -813,15 +813,13 @@ namespace Start
 
             var mole = Touchable<Touchable>("Mole", go.transform).gameObject;
             mole.transform.localPosition = new Vector3(2.5f, -0.5f, -0.5f);
-            mole.AddComponent<Animator>();
+            mole.AddComponent<Animator>().clipEvents["Closed+Present"] = new[] { "PushPresent" };
             Transform container = Object("Container", mole.transform).transform;
             foreach (string part in new[] { "BubbleContainer", "DealCostPosition" }) Object(part, container);
             container.Find("BubbleContainer").localPosition = new Vector3(0, 1.5f, -0.5f);
             Add<AutoGauge>("Gauge", container);
             Add<ParticleSystem>("Clouds", Sprite("Present", Object("Hands", Object("Mole", container).transform).transform).transform);
             mole.AddComponent<HouseMole>();
-            var present = mole.AddComponent<ClipEvent>();
-            (present.bools, present.time, present.function) = (new[] { "Closed", "Present" }, 0.5f, "PushPresent");
 
             var house = go.AddComponent<House>();
             Set(house, "elements", named);

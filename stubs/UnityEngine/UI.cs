@@ -74,20 +74,35 @@ namespace UnityEngine
         string state = "";
 
         public bool GetBool(string name) => parameters.TryGetValue(name, out object v) && v is bool b && b;
-        public void SetBool(string name, bool value) => parameters[name] = value;
+        public void SetBool(string name, bool value)
+        {
+            parameters[name] = value;
+            PlayClipEvents();
+        }
         public void SetTrigger(string name)
         {
             parameters[name] = true;
-            if (clipEvents.TryGetValue(name, out string[] events)) foreach (string function in events) foreach (MonoBehaviour behaviour in GetComponents<MonoBehaviour>()) Engine.Message(behaviour, function);
+            playing.RemoveWhere(clip => clip.Split('+').Contains(name));
+            PlayClipEvents();
         }
         public void ResetTrigger(string name) => parameters.Remove(name);
         public void Play(string stateName) => state = stateName;
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) => new() { nameHash = state.GetHashCode() };
         public bool isInitialized => isActiveAndEnabled;
 
-        /// <summary>The functions that the clip a trigger starts calls on the object's components (its AnimationEvents); the
-        /// clip is blank, so they are called in order as the trigger is set.</summary>
+        /// <summary>The functions that a clip calls on the object's components (its AnimationEvents), by the parameters that
+        /// start it, joined by '+' (bools on, or a trigger set); the clip is blank, so they are called in order as it starts.</summary>
         public Dictionary<string, string[]> clipEvents = new();
+        readonly HashSet<string> playing = new();
+
+        void PlayClipEvents()
+        {
+            foreach (KeyValuePair<string, string[]> clip in clipEvents)
+            {
+                if (!clip.Key.Split('+').All(GetBool)) playing.Remove(clip.Key);
+                else if (playing.Add(clip.Key)) foreach (string function in clip.Value) foreach (MonoBehaviour behaviour in GetComponents<MonoBehaviour>()) Engine.Message(behaviour, function);
+            }
+        }
     }
 
     /// <summary>The legacy animation component: it has no clips to play, so a clip it plays is over at once.</summary>
