@@ -1,7 +1,6 @@
 // G10: the nooms' houses: a house teases until the diamond level it asks for, is bought with stones through the basket,
 // built in its delay and opened; its mole sells gifts that it builds and opens into candies; a knock on the closed door
 // fast enough brings the noom out.
-using System;
 using System.Linq;
 using TalreLin.BigNumbers.Core;
 using TalreLin.BigNumbers.Core.Basket;
@@ -33,21 +32,21 @@ namespace Tests
             Assert.Equal(State.WaitForBuyingHouse, house.State);
 
             UnityEngine.Random.InitState(1);
-            Tap(Bubble(house.House.Generator.transform));
+            Game.Touch(Bubble(house.House.Generator.transform), 150);
             Assert.Equal(BkBasket.VisuMode.ShowElt, BkBasket.Inst.GetVisuMode());
             Pay.Subtract();
             Assert.True(Host.RunUntil(() => house.State == State.BuildingHouse, 900), $"the house was not bought: {house.State}");
             Assert.Equal(0, stones.GetNb());
             Host.RunFrames(5);
-            Elapse(world, 119);
+            Treasure.Elapse(world, 119);
             Assert.Equal(State.BuildingHouse, house.State);
-            Elapse(world, 2);
+            Treasure.Elapse(world, 2);
             Assert.Equal(State.WaitForOpeningHouse, house.State);
 
-            Tap(house.House.Generator.Gift.gameObject);
+            Game.Touch(house.House.Generator.Gift.gameObject, 150);
             Assert.Equal(State.Chill, house.State);
             Assert.Equal(HouseState.Closed, house.House.HouseState);
-            for (int knock = 0; knock < 3; knock++) Tap(house.House.Wall.gameObject, 5);
+            for (int knock = 0; knock < 3; knock++) Game.Touch(house.House.Wall.gameObject, 5);
             Assert.Equal(HouseState.Open, house.House.HouseState);
             Host.RunFrames(120);
             Assert.Equal(HouseNoomState.Happy, house.House.NoomState);
@@ -67,7 +66,7 @@ namespace Tests
             BkCounterMgr.Inst.GetCounter(Model.Stone).SetNb(49);
             Host.RunFrames(30);
             Assert.Equal((State.WaitForBuyingHouse, State.Teasing), (forest.State, lake.State));
-            Tap(Bubble(forest.House.Generator.transform));
+            Game.Touch(Bubble(forest.House.Generator.transform), 150);
             Assert.False(BkBasket.Inst.IsOpenOrAskedToOpen(), "49 stones opened the basket for a house of 50");
 
             DiamondProgressionManager.Inst.UpdateLevel(2, false);
@@ -84,26 +83,26 @@ namespace Tests
             house.State = State.Chill;
             BkCounterMgr.Inst.GetCounter(Model.Stone).SetNb(20);
             Treasure.GoTo(Choice.Fish);
-            Elapse(world, 20);
+            Treasure.Elapse(world, 20);
             Assert.Equal(State.WaitForBuyingGift, house.State);
 
-            Tap(Bubble(house.House.Mole.transform));
+            Game.Touch(Bubble(house.House.Mole.transform), 150);
             Pay.Subtract();
             Assert.True(Host.RunUntil(() => house.State == State.BuildingGift, 900), $"the gift was not bought: {house.State}");
             Host.RunFrames(5);
-            Elapse(world, 19);
+            Treasure.Elapse(world, 19);
             Assert.Equal(State.BuildingGift, house.State);
-            Elapse(world, 2);
+            Treasure.Elapse(world, 2);
             Assert.Equal(State.WaitForOpeningGift, house.State);
 
-            Elapse(world, 1);
-            Tap(house.House.Mole.gameObject);
+            Treasure.Elapse(world, 1);
+            Game.Touch(house.House.Mole.gameObject, 150);
             Assert.True(Host.RunUntil(() => house.State == State.OpeningGift, 600), "the mole's gift did not open");
             Assert.Equal(HouseElementState.Open, house.House.GetElement(HouseElementName.House2_Ladder).State);
             Assert.Equal(1, house.ElementDealIndex);
             Host.RunFrames(5);
             UnityEngine.Random.InitState(7);
-            Elapse(world, 3);
+            Treasure.Elapse(world, 3);
             Assert.InRange(house.candies.Count, 3, 4);
             Assert.Equal(house.candies.Count, UnityEngine.Object.FindObjectsOfType<CandyItem>().Length);
         }
@@ -118,18 +117,18 @@ namespace Tests
             Host.RunFrames(10);
             Assert.Equal(HouseState.Closed, house.HouseState);
 
-            Tap(house.Wall.gameObject, 5);
-            Tap(house.Wall.gameObject, 5);
+            Game.Touch(house.Wall.gameObject, 5);
+            Game.Touch(house.Wall.gameObject, 5);
             HouseKnockText[] texts = house.Wall.GetComponentsInChildren<HouseKnockText>();
             Assert.Equal(new[] { "1", "2" }, texts.Select(t => t.GetComponent<TextMesh>().text));
             Assert.Equal(new[] { NoomMgr.GetNoomColor(1), NoomMgr.GetNoomColor(2) }, texts.Select(t => t.GetComponent<TextMesh>().color));
             Host.RunFrames(120);
             Assert.Empty(house.Wall.GetComponentsInChildren<HouseKnockText>());
-            Tap(house.Wall.gameObject, 5);
+            Game.Touch(house.Wall.gameObject, 5);
             Assert.Equal(HouseState.Closed, house.HouseState);
 
-            Tap(house.Wall.gameObject, 5);
-            Tap(house.Wall.gameObject, 5);
+            Game.Touch(house.Wall.gameObject, 5);
+            Game.Touch(house.Wall.gameObject, 5);
             Assert.Equal(HouseState.Open, house.HouseState);
         }
 
@@ -138,20 +137,6 @@ namespace Tests
             MarketBubble bubble = null;
             Assert.True(Host.RunUntil(() => (bubble = seller.GetComponentInChildren<MarketBubble>()) != null, 300), "no bubble at " + seller.name);
             return bubble.gameObject;
-        }
-
-        // The world's clock moved on, as when the player comes back after that many seconds.
-        static void Elapse(ScTreasure world, int seconds)
-        {
-            world.m_Logic.m_LastDate -= TimeSpan.FromSeconds(seconds);
-            Host.RunFrames(5);
-        }
-
-        static void Tap(GameObject target, int frames = 150)
-        {
-            Host.Touch(Host.ScreenPoint(target).Value);
-            Host.RunUntil(() => !Host.Touching);
-            Host.RunFrames(frames);
         }
     }
 }

@@ -40,14 +40,14 @@ namespace Tests
             Treasure.Enter();
             BkCounter apples = BkCounterMgr.Inst.GetCounter(Model.Apple);
             apples.SetNb(7);
-            Tap(apples);
-            Assert.True(Host.RunUntil(() => Spoken().Contains("7"), 60), "the counter did not say 7");
+            Game.Touch(apples.gameObject, 1);
+            Assert.True(Host.RunUntil(() => Treasure.Spoken().Contains("7"), 60), "the counter did not say 7");
 
             BkCounter fish = BkCounterMgr.Inst.GetCounter(Model.Fish);
             fish.AddNbUnknown(3, 0);
             BkCounterMgr.Inst.SetCounterVisible(Model.Fish, true);
             Host.RunFrames(5);
-            Tap(fish);
+            Game.Touch(fish.gameObject, 1);
             Host.RunFrames(200);
             new Commands(TextWriter.Null).Run("draw MainCamera/Basket/Created/Level/TrayChest(Clone) -25,30 20,30 0,0 25,-20 -25,-40");
             Assert.True(Host.RunUntil(() => fish.GetNb() == 3, 400), "the written 3 was not counted");
@@ -60,14 +60,14 @@ namespace Tests
             Treasure.Enter();
             BkCounter apples = BkCounterMgr.Inst.GetCounter(Model.Apple);
             apples.SetNb(12);
-            Tap(apples);
-            Assert.True(Host.RunUntil(() => Spoken().Contains("12"), 60), "the counter did not say 12");
-            Tap(apples);
+            Game.Touch(apples.gameObject, 1);
+            Assert.True(Host.RunUntil(() => Treasure.Spoken().Contains("12"), 60), "the counter did not say 12");
+            Game.Touch(apples.gameObject, 1);
             Host.RunFrames(10);
-            Assert.Single(Spoken(), "12");
-            Host.RunUntil(() => !Spoken().Contains("12"), 200);
-            Tap(apples);
-            Assert.True(Host.RunUntil(() => Spoken().Contains("12"), 60), "the counter did not say 12 again");
+            Assert.Single(Treasure.Spoken(), "12");
+            Host.RunUntil(() => !Treasure.Spoken().Contains("12"), 200);
+            Game.Touch(apples.gameObject, 1);
+            Assert.True(Host.RunUntil(() => Treasure.Spoken().Contains("12"), 60), "the counter did not say 12 again");
         }
 
         [Fact]
@@ -116,14 +116,5 @@ namespace Tests
             NbrDrawLetter letter = NbDrawLetterBk.GetLetter(digit);
             return (letter.m_Name, letter.GetNbStroke());
         }
-
-        static void Tap(BkCounter counter)
-        {
-            Host.Touch(Host.ScreenPoint(counter.gameObject).Value);
-            Host.RunUntil(() => !Host.Touching);
-            Host.RunFrames(1);
-        }
-
-        static string[] Spoken() => Camera.main.transform.Cast<Transform>().Select(sound => sound.name.Replace("Sound : ", "")).ToArray();
     }
 }

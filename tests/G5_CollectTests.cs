@@ -31,7 +31,7 @@ namespace Tests
 
             world.BeeSwarmManager.logicEnabled = true;
             Assert.True(Host.RunUntil(() => OnScreen<BeeItem>().Any(), 900), "no bee flew by");
-            Tap(OnScreen<BeeItem>().First().gameObject);
+            Game.Touch(OnScreen<BeeItem>().First().gameObject, 10);
             Assert.Equal(1, Unknown(Model.Bees));
 
             Treasure.GoTo(Choice.Stone);
@@ -40,7 +40,7 @@ namespace Tests
             Host.RunFrames(60);
             foreach (StItemStone stone in rock.m_LItem.ToList())
             {
-                for (int tap = 0; tap < 5 && stone.m_State == StItemStone.State.Falling; tap++) Tap(stone.gameObject);
+                for (int tap = 0; tap < 5 && stone.m_State == StItemStone.State.Falling; tap++) Game.Touch(stone.gameObject, 10);
             }
             Assert.Equal(rock.m_Logic.m_MaxItem, Unknown(Model.Stone));
 
@@ -48,7 +48,7 @@ namespace Tests
             FishGeneratorFisherman fisher = Object.FindObjectsOfType<FishGeneratorFisherman>().Single(f => f.m_Logic.m_State == GeneratorBase.State.Opened);
             fisher.m_PercentGotIt = 1;
             Assert.True(Host.RunUntil(() => fisher.m_FisherState == Fisher.ICanGetIt, 120));
-            Tap(fisher.transform.Find("Opened").gameObject, 30);
+            Game.Touch(fisher.transform.Find("Opened").gameObject, 30);
             Assert.Equal(1, Unknown(Model.Fish));
         }
 
@@ -75,7 +75,7 @@ namespace Tests
             Assert.True(Host.RunUntil(() => blocker.m_Logic.m_State == GeneratorBase.State.Buyable, 400), "the blocker did not sell the way on");
             Assert.InRange(blocker.m_Logic.m_Cost, 40, 48);
             BkCounterMgr.Inst.GetCounter(Model.Apple).SetNb(blocker.m_Logic.m_Cost + 2);
-            Tap(blocker.transform.Find("Buyable").GetComponentInChildren<MarketBubble>().gameObject, 120);
+            Game.Touch(blocker.transform.Find("Buyable").GetComponentInChildren<MarketBubble>().gameObject, 120);
             Assert.Equal(1, quarry.m_Logic.m_CurrentMiniScene);
             Assert.Equal(2, BkCounterMgr.Inst.GetCounter(Model.Apple).GetNb());
         }
@@ -96,13 +96,13 @@ namespace Tests
             UnityEngine.Random.InitState(11);
             fisher.LogicUpdate(TimeSpan.FromSeconds(2));
             Assert.Equal(expected, fisher.m_PercentGotIt, 4);
-            Tap(opened, 30);
+            Game.Touch(opened, 30);
             Assert.Equal(0, Unknown(Model.Fish));
 
             fisher.m_PercentGotIt = 1;
             fisher.LogicUpdate(TimeSpan.FromSeconds(0.41));
             Assert.Equal(Fisher.ICanGetIt, fisher.m_FisherState);
-            Tap(opened, 30);
+            Game.Touch(opened, 30);
             Assert.Equal(Fisher.GotIt, fisher.m_FisherState);
             Assert.Equal(1, Unknown(Model.Fish));
 
@@ -122,7 +122,7 @@ namespace Tests
             GeneratorBase second = Object.FindObjectsOfType<FishStage>().Single().generatorManager.m_LGenerator[1];
             BkCounterMgr.Inst.GetCounter(Model.Coin).SetNb(3);
             Host.RunFrames(10);
-            Tap(second.transform.Find("Buyable").GetComponentInChildren<MarketBubble>().gameObject, 120);
+            Game.Touch(second.transform.Find("Buyable").GetComponentInChildren<MarketBubble>().gameObject, 120);
             Assert.Equal((GeneratorBase.State.Opened, 1), (second.m_Logic.m_State, BkCounterMgr.Inst.GetCounter(Model.Coin).GetNb()));
         }
 
@@ -144,10 +144,10 @@ namespace Tests
             GameObject bubble = tree.transform.Find("Buyable").GetComponentInChildren<MarketBubble>().gameObject;
             BkCounter apples = BkCounterMgr.Inst.GetCounter(Model.Apple);
             apples.SetNb(9);
-            Tap(bubble, 30);
+            Game.Touch(bubble, 30);
             Assert.Equal(GeneratorBase.State.Buyable, tree.m_Logic.m_State);
             apples.SetNb(12);
-            Tap(bubble, 120);
+            Game.Touch(bubble, 120);
             Assert.Equal(GeneratorBase.State.Constructing, tree.m_Logic.m_State);
             Assert.Equal(2, apples.GetNb());
 
@@ -156,7 +156,7 @@ namespace Tests
             tree.LogicUpdate(TimeSpan.FromSeconds(1));
             Assert.Equal(GeneratorBase.State.InBox, tree.m_Logic.m_State);
             Host.RunFrames(5);
-            Tap(tree.transform.Find("InBox").gameObject, 60);
+            Game.Touch(tree.transform.Find("InBox").gameObject, 60);
             Assert.Equal(GeneratorBase.State.Opened, tree.m_Logic.m_State);
             Assert.True(Host.RunUntil(() => tree.m_LItem.Count == 5, 300), "the new tree grew no apples");
         }
@@ -167,13 +167,13 @@ namespace Tests
             Game.Boot();
             ScTreasure world = Treasure.Enter();
             Treasure.GoTo(Choice.Gold);
-            Tap(GameObject.Find("GoldStage/GoldDoor/Door"), 120);
+            Game.Touch(GameObject.Find("GoldStage/GoldDoor/Door"), 120);
             GoldSubStage mine = Object.FindObjectsOfType<GoldSubStage>().Single(s => s.State == GoldSubStageState.Digging);
             Assert.Equal(3, mine.GoldItems.Count);
 
             foreach (GoldItem gold in mine.GoldItems.ToList())
             {
-                for (int tap = 0; tap < 20 && gold.m_State == GoldItem.State.OnWall; tap++) Tap(gold.gameObject, 20);
+                for (int tap = 0; tap < 20 && gold.m_State == GoldItem.State.OnWall; tap++) Game.Touch(gold.gameObject, 20);
             }
             Host.RunFrames(60);
             Assert.Equal(3, Unknown(Model.Gold));
@@ -182,17 +182,17 @@ namespace Tests
             GameObject bubble = mine.Miner.BubbleContainer.GetComponentInChildren<MarketBubble>().gameObject;
             BkCounter stones = BkCounterMgr.Inst.GetCounter(Model.Stone);
             stones.SetNb(29);
-            Tap(bubble, 30);
+            Game.Touch(bubble, 30);
             Assert.Equal(GoldSubStageState.WaitingForDiggingDoor, mine.State);
             stones.SetNb(35);
-            Tap(bubble, 120);
+            Game.Touch(bubble, 120);
             Assert.Equal(GoldSubStageState.DiggingDoor, mine.State);
             Assert.Equal(5, stones.GetNb());
 
             mine.LogicUpdate(TimeSpan.FromSeconds(4.1));
             Host.RunFrames(5);
             Assert.Equal(GoldSubStageState.WaitingForDescend, mine.State);
-            Tap(mine.Miner.gameObject, 120);
+            Game.Touch(mine.Miner.gameObject, 120);
             Assert.Equal(GoldSubStageState.Descending, mine.State);
             GoldSubStage next = Object.FindObjectsOfType<GoldSubStage>().Single(s => s.State == GoldSubStageState.Digging);
             Assert.Equal(4, next.GoldItems.Count);
@@ -207,19 +207,12 @@ namespace Tests
             return point.x > 0 && point.x < Screen.width && point.y > 0 && point.y < Screen.height;
         }).ToArray();
 
-        static void Tap(GameObject target, int frames = 10)
-        {
-            Host.Touch(Host.ScreenPoint(target).Value);
-            Host.RunUntil(() => !Host.Touching);
-            Host.RunFrames(frames);
-        }
-
         // Taps a rock where no other rock hides it.
         static void Crack(StGeneratorRock rock, int taps)
         {
             GameObject source = rock.GetSources().Select(s => s.gameObject).First(s =>
                 Physics.Raycast(Camera.main.ScreenPointToRay(Host.ScreenPoint(s).Value), out RaycastHit hit) && hit.collider.gameObject == s);
-            for (int tap = 0; tap < taps; tap++) Tap(source);
+            for (int tap = 0; tap < taps; tap++) Game.Touch(source, 10);
         }
     }
 }

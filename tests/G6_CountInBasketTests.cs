@@ -51,7 +51,7 @@ namespace Tests
             Draw(1, Trace2);
             Draw(Area + 2, Trace1, 0);
 
-            Assert.True(Host.RunUntil(() => Spoken().Contains("12"), 300), "the total was not spoken");
+            Assert.True(Host.RunUntil(() => Treasure.Spoken().Contains("12"), 300), "the total was not spoken");
             Assert.True(Host.RunUntil(() => apples.GetNb() == 12, 300), "the counter does not hold 12");
             Assert.Equal(0, apples.GetTotalUnknown());
         }
@@ -167,7 +167,5 @@ namespace Tests
             }
             return words.Where(word => word == "PLUS" || int.TryParse(word, out _)).ToList();
         }
-
-        static string[] Spoken() => Camera.main.transform.Cast<Transform>().Select(sound => sound.name.Replace("Sound : ", "")).ToArray();
     }
 }

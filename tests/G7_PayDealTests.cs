@@ -169,7 +169,7 @@ namespace Tests
 
         static T Field<T>(object target, string name) => (T)target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).GetValue(target);
 
-        static void Drag(Vector3 from, Vector3 to)
+        public static void Drag(Vector3 from, Vector3 to)
         {
             Host.Drag(Screen(from), Screen(to), 30);
             Host.RunUntil(() => !Host.Touching, 200);

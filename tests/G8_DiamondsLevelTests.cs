@@ -125,12 +125,12 @@ namespace Tests
                 .SelectMany(t => Enumerable.Range(0, t.itemManager.CountNbItem()).Select(t.itemManager.GetItem)).Where(which).ToArray();
             for (int drag = 0; drag < 5 && trays.CountNbNegativ() > 0; drag++)
             {
-                DragOver(Items(i => i.m_Value > 0)[0].GetPos(), Items(i => i.m_Value < 0).Last().GetPos());
+                Pay.Drag(Items(i => i.m_Value > 0)[0].GetPos(), Items(i => i.m_Value < 0).Last().GetPos());
             }
             Assert.Equal(0, trays.CountNbNegativ());
             Host.RunFrames(120);
             BkTrayChest chest = trays.GetChest(0);
-            DragOver(Items(i => i.m_Value > 0).Single().GetPos(), (chest.GetGlobalInternMin() + chest.GetGlobalInternMax()) * 0.5f);
+            Pay.Drag(Items(i => i.m_Value > 0).Single().GetPos(), (chest.GetGlobalInternMin() + chest.GetGlobalInternMax()) * 0.5f);
             Assert.Equal(BkTrayChest.State.Full, chest.m_State);
 
             GameObject area = GameObject.Find("MainCamera/Basket/DrawAreas/Draw0");
@@ -139,13 +139,6 @@ namespace Tests
             Host.Stroke(One.Select(p => centre + p).ToArray());
             Host.RunUntil(() => !Host.Touching, 600);
             Host.RunFrames(200);
-        }
-
-        static void DragOver(Vector3 from, Vector3 to)
-        {
-            Host.Drag(Camera.main.WorldToScreenPoint(from), Camera.main.WorldToScreenPoint(to), 30);
-            Host.RunUntil(() => !Host.Touching, 200);
-            Host.RunFrames(60);
         }
     }
 }

@@ -1,6 +1,5 @@
 // G9: trading at the markets: a dealer's shop bought with stones, built, unboxed, then dealing as its table says; the
 // deal managers' tables; the casino's roulette, whose first turn after a full charge always lands on the big win.
-using System;
 using System.Linq;
 using TalreLin.BigNumbers.Core;
 using TalreLin.BigNumbers.Core.Basket;
@@ -29,14 +28,14 @@ namespace Tests
             Assert.Equal(State.Buyable, shop.m_Logic.m_State);
             Assert.True(BkCounterMgr.Inst.IsCounterVisible(Model.Stone));
 
-            Tap(shop.transform.Find("Buyable").GetComponentInChildren<MarketBubble>().gameObject);
+            Game.Touch(shop.transform.Find("Buyable").GetComponentInChildren<MarketBubble>().gameObject);
             Assert.True(Host.RunUntil(() => shop.m_Logic.m_State == State.Constructing, 300), "the shop was not bought");
             Assert.Equal(50, stones.GetNb());
-            Elapse(world, 59);
+            Treasure.Elapse(world, 59);
             Assert.Equal(State.Constructing, shop.m_Logic.m_State);
-            Elapse(world, 1);
+            Treasure.Elapse(world, 1);
             Assert.Equal(State.InBox, shop.m_Logic.m_State);
-            Tap(shop.transform.Find("InBox").gameObject);
+            Game.Touch(shop.transform.Find("InBox").gameObject);
             Assert.Equal(State.Opened, shop.m_Logic.m_State);
 
             Assert.Equal(new[] { (50, Model.Apple, 1, Model.Coin), (100, Model.Apple, 2, Model.Coin), (50, Model.Stone, 1, Model.Coin) },
@@ -45,7 +44,7 @@ namespace Tests
             Assert.True(BkBasket.Inst.m_IsOpen, "the stones' deal did not open the basket");
             Pay.Subtract();
             Assert.True(Host.RunUntil(() => stones.GetNb() == 0 && !BkBasket.Inst.m_IsOpen, 600), $"the basket left {stones.GetNb()} stones");
-            Tap(Pay.Gain(shop, Model.Coin).gameObject);
+            Game.Touch(Pay.Gain(shop, Model.Coin).gameObject);
             Assert.Equal(1, BkCounterMgr.Inst.GetCounter(Model.Coin).GetTotalUnknown());
         }
 
@@ -90,7 +89,7 @@ namespace Tests
             Treasure.GoTo(Choice.Market5);
             UnityEngine.Random.InitState(3);
 
-            Elapse(world, 2);
+            Treasure.Elapse(world, 2);
             Pay.TapBubble(casino, 0);
             Assert.Equal(1, gold.GetNb());
             Host.RunFrames(600);
@@ -100,7 +99,7 @@ namespace Tests
 
             Host.RunFrames(600);
             Assert.Equal("10", casino.transform.Find("Times").GetComponent<TextMesh>().text);
-            Elapse(world, 2);
+            Treasure.Elapse(world, 2);
             Pay.TapBubble(casino, 0);
             Assert.Equal(0, gold.GetNb());
             Host.RunFrames(600);
@@ -115,20 +114,6 @@ namespace Tests
             deals.CreateDeals();
             for (int i = 0; i < draws; i++) deals.NextDeal();
             return Enumerable.Range(0, deals.GetNbDealSimultaneous()).Select(i => deals.GetCurrentDeal(i)).Select(d => (d.m_Cost, d.m_ModelNameCost, d.m_Gain, d.m_ModelNameGain)).ToArray();
-        }
-
-        // The world's clock moved on, as when the player comes back after that many seconds.
-        static void Elapse(ScTreasure world, int seconds)
-        {
-            world.m_Logic.m_LastDate -= TimeSpan.FromSeconds(seconds);
-            Host.RunFrames(5);
-        }
-
-        static void Tap(GameObject target)
-        {
-            Host.Touch(Host.ScreenPoint(target).Value);
-            Host.RunUntil(() => !Host.Touching);
-            Host.RunFrames(60);
         }
     }
 }

@@ -20,9 +20,13 @@ namespace Tests
         }
 
         /// <summary>A finger down then up where the main camera shows the touchable at the path, then frames.</summary>
-        public static void Touch(string path, int frames = 60)
+        public static void Touch(string path, int frames = 60) => Touch(ScreenPoint(path), frames);
+
+        public static void Touch(GameObject target, int frames = 60) => Touch(Host.ScreenPoint(target).Value, frames);
+
+        static void Touch(Vector2 point, int frames)
         {
-            Host.Touch(ScreenPoint(path));
+            Host.Touch(point);
             RunWhileTouching();
             Host.RunFrames(frames);
         }

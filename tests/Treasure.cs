@@ -36,12 +36,7 @@ namespace Tests
         public static void PickApple()
         {
             AppleItem apple = Object.FindObjectsOfType<AppleItem>().First(a => a.m_State == AppleItem.State.OnTree);
-            for (int tap = 0; tap < 2; tap++)
-            {
-                Host.Touch(Host.ScreenPoint(apple.gameObject).Value);
-                Host.RunUntil(() => !Host.Touching);
-                Host.RunFrames(20);
-            }
+            for (int tap = 0; tap < 2; tap++) Game.Touch(apple.gameObject, 20);
             Assert.Equal(AppleItem.State.GoToBasket, apple.m_State);
             Host.RunFrames(40);
         }
@@ -53,6 +48,16 @@ namespace Tests
             Products.Boot("game");
             Host.RunFrames(200);
         }
+
+        /// <summary>The world's clock moved on, as when the player comes back after that many seconds.</summary>
+        public static void Elapse(ScTreasure world, int seconds)
+        {
+            world.m_Logic.m_LastDate -= System.TimeSpan.FromSeconds(seconds);
+            Host.RunFrames(5);
+        }
+
+        /// <summary>What is being said: the sounds playing under the camera, numbers by their digits.</summary>
+        public static string[] Spoken() => Camera.main.transform.Cast<Transform>().Select(sound => sound.name.Replace("Sound : ", "")).ToArray();
 
         public static string ProfileFile(string profile = "auto") => Path.Combine(Application.persistentDataPath, "data", $"profile_{profile}.json");
 
