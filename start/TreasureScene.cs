@@ -597,17 +597,17 @@ namespace Start
         }
 
         // A generator's object: its states' children, each a touchable that hands its touch to the generator.
-        static GameObject Generator(string name, Transform parent)
+        static GameObject Generator(string name, Transform parent, string[] states = null)
         {
             GameObject go = Object(name, parent);
-            foreach (string state in new[] { "Buyable", "Constructing", "InBox", "Opened" }) Touchable<ButClickOnMe>(state, go.transform);
+            foreach (string state in states ?? new[] { "Buyable", "Constructing", "InBox", "Opened" }) Touchable<ButClickOnMe>(state, go.transform);
             return go;
         }
 
         // A generator, that the level data (the .csv, the save) names by its key.
-        static T Generator<T>(string name, Transform parent, Vector3 at, string key = null) where T : GeneratorBase
+        static T Generator<T>(string name, Transform parent, Vector3 at, string key = null, string[] states = null) where T : GeneratorBase
         {
-            GameObject go = Generator(name, parent);
+            GameObject go = Generator(name, parent, states);
             go.transform.localPosition = at;
             var generator = go.AddComponent<T>();
             generator.m_KeyNameForLD = key ?? name;
@@ -663,8 +663,7 @@ namespace Start
             var lake = Add<FishGeneratorManager>("Lake", root.transform);
             for (int i = 1; i <= 4; i++)
             {
-                var fisher = Generator<FishGeneratorFisherman>($"Fishrman{i:00}", lake.transform, new Vector3(3.5f * i - 9, -1, 0), $"Fisherman{i:00}");
-                foreach (string state in new[] { "Constructing", "InBox" }) UnityEngine.Object.DestroyImmediate(fisher.transform.Find(state).gameObject);
+                var fisher = Generator<FishGeneratorFisherman>($"Fishrman{i:00}", lake.transform, new Vector3(3.5f * i - 9, -1, 0), $"Fisherman{i:00}", new[] { "Buyable", "Opened" });
                 Add<AutoGauge>("Jauge", fisher.transform);
                 Transform noom = Object("noom1", fisher.transform.Find("Opened")).transform;
                 noom.gameObject.AddComponent<Animator>();
