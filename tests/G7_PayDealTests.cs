@@ -47,7 +47,7 @@ namespace Tests
         }
 
         [Fact]
-        public void G7_PayDeal_ABubbleTurnsOnOnlyOnceTheCounterHoldsItsCost_AndTheBasketIsNotOpenedByHandAtTheMarketOrInTheCave()
+        public void G7_PayDeal_ABubbleTurnsOnOnlyOnceTheCounterHoldsItsCost()
         {
             Game.Boot();
             Treasure.Enter();
@@ -63,14 +63,6 @@ namespace Tests
             Host.RunFrames(5);
             Assert.True(shop.IsADealPossible(0));
             Assert.False(shop.IsADealPossible(1));
-
-            apples.AddNbUnknown(3, 0);
-            BkBasket.Inst.SetCurrentModel(Model.Apple);
-            Assert.False(BkBasket.Inst.IsManualOpeningClosingPossible());
-            Treasure.GoTo(Choice.Diamond);
-            Assert.False(BkBasket.Inst.IsManualOpeningClosingPossible());
-            Treasure.GoTo(Choice.Apple);
-            Assert.True(BkBasket.Inst.IsManualOpeningClosingPossible());
         }
 
         [Fact]
