@@ -106,8 +106,7 @@ namespace Tests
                 Host.RunFrames(5);
             }
             BkCounter counter = BkCounterMgr.Inst.GetCounter(model);
-            Host.Touch(Host.ScreenPoint(counter.gameObject).Value);
-            Host.RunFrames(200);
+            Game.Touch(counter.gameObject, 200);
             Assert.True(BkBasket.Inst.m_IsOpen && BkBasket.Inst.CurrentIsAddition(), "the basket is not open for the addition");
             return counter;
         }

@@ -41,8 +41,7 @@ namespace Tests
             Assert.True(Host.RunUntil(() => apples.GetNb() == 70 && !basket.m_IsOpen, 600), $"the basket left {apples.GetNb()} apples");
 
             ItemBase coin = Pay.Gain(shop, Model.Coin);
-            Host.Touch(Host.ScreenPoint(coin.gameObject).Value);
-            Host.RunFrames(100);
+            Game.Touch(coin.gameObject, 100);
             Assert.Equal(1, BkCounterMgr.Inst.GetCounter(Model.Coin).GetTotalUnknown());
         }
 
@@ -103,9 +102,7 @@ namespace Tests
         public static void TapBubble(MarketShop shop, int which)
         {
             Assert.True(Host.RunUntil(() => shop.transform.Find("Bubble" + which) != null, 300), "no bubble " + which);
-            Host.Touch(Host.ScreenPoint(shop.transform.Find("Bubble" + which).gameObject).Value);
-            Host.RunUntil(() => !Host.Touching);
-            Host.RunFrames(150);
+            Game.Touch(shop.transform.Find("Bubble" + which).gameObject, 150);
         }
 
         /// <summary>The gain that the dealer threw on the ground once it has landed.</summary>
