@@ -1,6 +1,7 @@
 // The typed commands of the start: frames N, show, tap <object path>, drag <from path> <to path>, draw <object path> <x,y> ...,
 // type <object path> <text>, key <name>, link <url>, signin <user> (who signs in at the sign-in server's page, the browser's
-// stand-in), quit. A name that several siblings share takes the "#n" that show prints after it (Item1(Clone)#2).
+// stand-in), load <scene> (opens a scene by name, as the editor plays a scene that no other scene loads), quit.
+// A name that several siblings share takes the "#n" that show prints after it (Item1(Clone)#2).
 // A tap on an object with a collider and no UI handler (a touchable of the game) is a finger on the screen where the
 // main camera shows it; on a UI element, the pointer events a click raises. A draw is a finger's stroke through the points,
 // each in screen pixels from where the camera shows the object (x to the right, y up), as a digit is written with a finger.
@@ -77,10 +78,15 @@ namespace Start
                         output.WriteLine($"the sign-in page signs in {argument}");
                     }
                     break;
+                case "load":
+                    SceneManager.LoadScene(argument);
+                    Host.RunFrame();
+                    output.WriteLine($"loaded {SceneManager.GetActiveScene().name}");
+                    break;
                 case "quit":
                     return false;
                 default:
-                    output.WriteLine($"unknown command '{words[0]}': frames N, show, tap <path>, drag <from> <to>, draw <path> <x,y> ..., type <path> <text>, key <name>, link <url>, signin <user>, quit");
+                    output.WriteLine($"unknown command '{words[0]}': frames N, show, tap <path>, drag <from> <to>, draw <path> <x,y> ..., type <path> <text>, key <name>, link <url>, signin <user>, load <scene>, quit");
                     break;
             }
             return true;
