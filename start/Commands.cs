@@ -96,6 +96,11 @@ namespace Start
         {
             for (int i = 0; i < SceneManager.sceneCount; i++) ShowScene(SceneManager.GetSceneAt(i));
             ShowScene(Host.DontDestroyOnLoadScene);
+            foreach ((Rect rect, Texture image) in GUI.DrawnTextures)
+            {
+                string pixels = image is Texture2D texture ? $", {texture.GetPixels().Distinct().Count()} colours" : "";
+                output.WriteLine($"gui texture at ({rect.x:0}, {rect.y:0}) {rect.width:0}x{rect.height:0}: {(image ? $"{image.width}x{image.height}{pixels}" : "none")}");
+            }
         }
 
         void ShowScene(Scene scene)

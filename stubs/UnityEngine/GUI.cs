@@ -1,5 +1,5 @@
-// Stand-in for Unity's immediate-mode GUI (part of the Unity engine stand-in). Nothing is drawn: the boxes drawn in
-// the last OnGUI pass are kept, so that the host can show them.
+// Stand-in for Unity's immediate-mode GUI (part of the Unity engine stand-in). Nothing is drawn: the boxes and textures drawn
+// in the last OnGUI pass are kept, so that the host can show them.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -34,6 +34,7 @@ namespace UnityEngine
     {
         static GUISkin defaultSkin;
         static readonly List<(Rect, string)> drawn = new();
+        static readonly List<(Rect, Texture)> drawnTextures = new();
 
         public static GUISkin skin => defaultSkin ??= ScriptableObject.CreateInstance<GUISkin>();
         public static Color color { get; set; } = Color.white;
@@ -45,8 +46,15 @@ namespace UnityEngine
 
         public static void Box(Rect position, string text, GUIStyle style) => drawn.Add((position, text));
 
-        public static void DrawTexture(Rect position, Texture image) { }
+        /// <summary>The textures drawn in the last OnGUI pass: where, and which.</summary>
+        public static IReadOnlyList<(Rect rect, Texture image)> DrawnTextures => drawnTextures;
 
-        internal static void BeginPass() => drawn.Clear();
+        public static void DrawTexture(Rect position, Texture image) => drawnTextures.Add((position, image));
+
+        internal static void BeginPass()
+        {
+            drawn.Clear();
+            drawnTextures.Clear();
+        }
     }
 }
