@@ -98,7 +98,7 @@ namespace Start
             ShowScene(Host.DontDestroyOnLoadScene);
             foreach ((Rect rect, Texture image) in GUI.DrawnTextures)
             {
-                string pixels = image is Texture2D texture ? $", {texture.GetPixels().Distinct().Count()} colours" : "";
+                string pixels = image is Texture2D texture ? $", colours: {texture.GetPixels().Distinct().Count()}" : "";
                 output.WriteLine($"gui texture at ({rect.x:0}, {rect.y:0}) {rect.width:0}x{rect.height:0}: {(image ? $"{image.width}x{image.height}{pixels}" : "none")}");
             }
         }
