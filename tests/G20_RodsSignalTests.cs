@@ -35,8 +35,8 @@ namespace Tests
             return (log, GUI.DrawnTextures.Select(d => (Texture2D)d.image).ToArray());
         }
 
-        static HashSet<(int, int)> Lit(Texture2D pane, Color off) =>
-            Enumerable.Range(0, pane.width * pane.height).Where(i => pane.GetPixels()[i] != off).Select(i => (i % pane.width, i / pane.width)).ToHashSet();
+        static HashSet<(int, int)> Lit(Texture2D pane) =>
+            pane.GetPixels().Select((color, i) => (color, i)).Where(p => p.color != Color.black).Select(p => (p.i % pane.width, p.i / pane.width)).ToHashSet();
 
         [Fact]
         public void G20_SignalSample_CountsTheRedBlobsAndTracesTheirBorders()
@@ -48,14 +48,14 @@ namespace Tests
             Assert.Equal("Number of regions in image : 3", log);
             Assert.Equal(6, panes.Length);
             Assert.Same(picture, panes[0]);
-            HashSet<(int x, int y)> thresh = Lit(panes[3], Color.black);
+            HashSet<(int x, int y)> thresh = Lit(panes[3]);
             Assert.Equal(3, panes[4].GetPixels().Distinct().Count() - 1);
             Assert.Contains((20, 34), thresh);
             Assert.DoesNotContain((20, 41), thresh);
             Assert.DoesNotContain((50, 46), thresh);
             // The border: the thresholded pixels beside a pixel that is not, each in its region's colour.
             var border = thresh.Where(p => new[] { (p.x - 1, p.y), (p.x + 1, p.y), (p.x, p.y - 1), (p.x, p.y + 1) }.Any(n => !thresh.Contains(n))).ToHashSet();
-            Assert.Equal(border, Lit(panes[5], Color.black));
+            Assert.Equal(border, Lit(panes[5]));
             Assert.All(border, p => Assert.Equal(panes[4].GetPixel(p.x, p.y), panes[5].GetPixel(p.x, p.y)));
         }
 
