@@ -143,6 +143,7 @@ namespace Start
             Text text => $" \"{text.text}\"",
             TextMesh text => $" \"{text.text}\"",
             Collider collider => collider.enabled ? " [touchable]" : "",
+            TalreLin.BigNumbers.Utilities.GUIAnchor anchor when Host.ScreenPoint(anchor.gameObject) is Vector2 at => $" [at ({at.x:0}, {at.y:0})]",
             _ => "",
         };
 

@@ -366,7 +366,7 @@ namespace Start
             GameObject hand = Object("Hand", tutorials.transform);
             hand.SetActive(false);
             hand.AddComponent<GUIAnchor>();
-            hand.AddComponent<Animator>();
+            hand.AddComponent<Animator>().transitions = new() { ["Apparition"] = "Apparition", ["Drag"] = "Down", ["!Drag"] = "Up", ["Disparition"] = "Disparition" };
             tutorials.m_Hand = hand;
             tutorials.m_TutoClicPosition_Back = Add<TutoClicPosition_Back>("Back", tutorials.transform);
             tutorials.m_TutoClicPosition_Back.m_TargetToClic = mapButton;

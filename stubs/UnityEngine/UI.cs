@@ -77,12 +77,14 @@ namespace UnityEngine
         public void SetBool(string name, bool value)
         {
             parameters[name] = value;
+            Transit(value ? name : "!" + name);
             PlayClipEvents();
         }
         public void SetTrigger(string name)
         {
             parameters[name] = true;
             playing.RemoveWhere(clip => clip.Split('+').Contains(name));
+            Transit(name);
             PlayClipEvents();
         }
         public void ResetTrigger(string name) => parameters.Remove(name);
@@ -102,6 +104,15 @@ namespace UnityEngine
                 if (!clip.Key.Split('+').All(GetBool)) playing.Remove(clip.Key);
                 else if (playing.Add(clip.Key)) foreach (string function in clip.Value) foreach (MonoBehaviour behaviour in GetComponents<MonoBehaviour>()) Engine.Message(behaviour, function);
             }
+        }
+
+        /// <summary>The controller's transitions: the state that a parameter goes to, a trigger set or a bool on by its name,
+        /// a bool off by '!' and its name; the state's clip is blank, so it is the current state at once.</summary>
+        public Dictionary<string, string> transitions = new();
+
+        void Transit(string condition)
+        {
+            if (transitions.TryGetValue(condition, out string next)) state = next;
         }
     }
 
