@@ -1,0 +1,60 @@
+using TalreLin.BigNumbers.Core;
+using UnityEngine;
+using Xunit;
+using Choice = TalreLin.BigNumbers.Core.ScTreasure.StageChoice;
+
+namespace Tests
+{
+    public class G12_TutorialsTests
+    {
+        const int Second = 60;
+
+        static GameObject Hand => TutoManager.Instance.m_Hand;
+
+        static TutoClicPosition AppleOnTree => TutoManager.Instance.m_TutoClicPosition_AppleOnTree;
+
+        static bool HandIs(string state) => Hand.activeSelf && Hand.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName(state);
+
+        [Fact]
+        public void G12_Tutorials_AnIdlePlayerIsShownTheRipeApple_TappedTheHintIsUnderstood_SavedAndNotShownAfterARelaunch()
+        {
+            Game.Boot();
+            Treasure.Enter();
+            Assert.True(Host.RunUntil(() => HandIs("Down"), 10 * Second), "no hand after the player stood idle");
+            GameObject apple = AppleOnTree.m_TargetToClic.gameObject;
+            Assert.Equal(Host.ScreenPoint(apple), Host.ScreenPoint(Hand));
+
+            Game.Touch(apple, 20);
+            Assert.True(AppleOnTree.GetUnderstood());
+            Assert.False(Hand.activeSelf);
+            Treasure.GoTo(Choice.Map);
+            Assert.True(Treasure.SavedStatus().m_DataTutoMgr.GetItemData(typeof(TutoClicPosition_AppleOnTree)).m_IsUnderstood);
+
+            Treasure.Relaunch();
+            Treasure.Enter();
+            Treasure.GoTo(Choice.Apple);
+            Host.RunFrames(12 * Second);
+            Assert.True(AppleOnTree.GetUnderstood());
+            Assert.False(Hand.activeSelf);
+        }
+
+        [Fact]
+        public void G12_Tutorials_TheHandWaitsWhileItsAppleIsOutOfSight_ComesEightSecondsAfterItIsInSight_AndAgainAfterEachShowing()
+        {
+            Game.Boot();
+            Treasure.Enter();
+            Treasure.GoTo(Choice.Map);
+            Host.RunFrames(9 * Second);
+            Assert.False(Hand.activeSelf);
+
+            Treasure.GoTo(Choice.Apple);
+            Host.RunFrames(7 * Second);
+            Assert.False(Hand.activeSelf);
+            Assert.True(Host.RunUntil(() => HandIs("Apparition"), 2 * Second), "no hand eight seconds after the apple came in sight");
+
+            Assert.True(Host.RunUntil(() => HandIs("Disparition"), 3 * Second), "the hand's showing did not end");
+            Assert.True(Host.RunUntil(() => HandIs("Apparition"), 9 * Second), "the hand did not come again");
+            Assert.False(AppleOnTree.GetUnderstood());
+        }
+    }
+}
