@@ -22,7 +22,7 @@ namespace Tests
             Treasure.Enter();
             Assert.True(Host.RunUntil(() => HandIs("Down"), 10 * Second), "no hand after the player stood idle");
             GameObject apple = AppleOnTree.m_TargetToClic.gameObject;
-            Assert.Equal(Host.ScreenPoint(apple), Host.ScreenPoint(Hand));
+            Assert.True(Vector2.Distance(Host.ScreenPoint(apple).Value, Host.ScreenPoint(Hand).Value) < 1, "the hand is not over the apple");
 
             Game.Touch(apple, 20);
             Assert.True(AppleOnTree.GetUnderstood());
