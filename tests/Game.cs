@@ -52,5 +52,22 @@ namespace Tests
             do Host.RunFrame();
             while (Host.Touching);
         }
+
+        static readonly string[] NumberNames = { "One", "Two", "Three", "Four", "Five", "Six", "Seven", "Eight", "Nine" };
+
+        /// <summary>The number (1..9) that the age gate's word at the path names, read in the current language.</summary>
+        public static int AgeGateNumber(string path)
+        {
+            string word = GameObject.Find(path).GetComponent<TextMesh>().text;
+            return Array.FindIndex(NumberNames, name => TalreLin.BigNumbers.App.ProfileContextManager.Instance.TextManager.Get("Number." + name) == word) + 1;
+        }
+
+        /// <summary>Taps the two numbers that the open age gate asks for, in order, each after the last one's bounce.</summary>
+        public static void PassAgeGate()
+        {
+            int x = AgeGateNumber("AgeGate/Root/X"), y = AgeGateNumber("AgeGate/Root/Y");
+            Touch("AgeGate/Root/" + x, 40);
+            Touch("AgeGate/Root/" + y, 40);
+        }
     }
 }
