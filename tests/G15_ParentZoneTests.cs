@@ -3,7 +3,6 @@ using System.Linq;
 using TalreLin.BigNumbers.App;
 using TalreLin.BigNumbers.Localization;
 using UnityEngine;
-using VALROVIA.NumberSentenceToSpeech;
 using Xunit;
 
 namespace Tests
@@ -21,6 +20,10 @@ namespace Tests
             Game.PassAgeGate();
             Assert.True(Account.Shows(Settings));
         }
+
+        // The clip that the number voices say a number with.
+        static string Voice(int number) =>
+            ProfileContextManager.Instance.NumberSentenceToSpeechPlayer.Decomposer.DecomposeSentenceIntoNumberInfos(new List<string> { number.ToString() }).Single().Path;
 
         [Fact]
         public void G15_ParentZone_ItsTabsSwitchPages_AndALanguageChangesTheMenusTexts()
@@ -51,6 +54,7 @@ namespace Tests
             OpenParentZone();
             Game.Touch(Settings + "/French", 10);
             Game.Touch(Settings + "/Belgium", 10);
+            Assert.Equal("Sound/Numbers/fr/BASE/75 B", Voice(75));
             Game.Drag(Settings + "/Music/Knob", Settings + "/English", 10);
             Assert.Equal(0f, ProfileContextManager.Instance.AppPrefManager.musicVolume);
 
@@ -62,9 +66,8 @@ namespace Tests
             Assert.Empty(errors);
             AppPrefManager prefs = ProfileContextManager.Instance.AppPrefManager;
             Assert.Equal((TextManager.Language.French, TextManager.SubLanguage.Belgium, 0f), (prefs.CurrentLanguage, prefs.CurrentSubLanguage, prefs.musicVolume));
-            NumberSentenceToSpeechPlayer voices = ProfileContextManager.Instance.NumberSentenceToSpeechPlayer;
-            Assert.Equal("Sound/Numbers/fr/BASE/75 B", voices.Decomposer.DecomposeSentenceIntoNumberInfos(new List<string> { "75" }).Single().Path);
-            voices.PlayNumber(75);
+            Assert.Equal("Sound/Numbers/fr/BASE/75 B", Voice(75));
+            ProfileContextManager.Instance.NumberSentenceToSpeechPlayer.PlayNumber(75);
             Host.RunFrames(5);
             Assert.Contains("75 B", Treasure.Spoken());
         }
