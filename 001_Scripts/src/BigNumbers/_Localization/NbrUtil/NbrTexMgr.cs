@@ -65,7 +65,7 @@ namespace TalreLin.BigNumbers.Localization.NbrUtil
 		{
 			Num %= 10;
 			Language fontCorrespondingToLanguage = NbrAutoFont.GetFontCorrespondingToLanguage(PrefManager.CurrentLanguage);
-			List<string> list = m_LCountryNbr[fontCorrespondingToLanguage];
+			List<string> list = m_LCountryNbr.GetValueOrDefault(fontCorrespondingToLanguage, m_LCountryNbr[Language.English]);
 			return Resources.Load<Sprite>("NumberTex/" + list[Num]);
 		}
 
