@@ -1,6 +1,8 @@
 using System.Collections.Generic;
 using System.Linq;
 using TalreLin.BigNumbers.App;
+using TalreLin.BigNumbers.Core.Basket;
+using TalreLin.BigNumbers.Core.Models;
 using TalreLin.BigNumbers.Localization;
 using UnityEngine;
 using Xunit;
@@ -90,6 +92,27 @@ namespace Tests
             Game.PassAgeGate();
             Assert.Equal("https://play.google.com/store/apps/details?id=com.ralvania.read", Application.OpenedUrls[^1]);
             Assert.Equal(2, Application.OpenedUrls.Count);
+        }
+        [Fact]
+        public void G15_ParentZone_ALanguageWithoutDigitsOfItsOwn_ShowsTheBasketsCardsWithTheDefaultDigits()
+        {
+            Game.Boot();
+            OpenParentZone();
+            Game.Touch(Settings + "/Finnish", 10);
+            Game.Touch(Zone + "/Close");
+            Treasure.Enter();
+            BkCounterMgr.Inst.GetCounter(Model.Fish).AddNbUnknown(2, 0);
+            BkCounterMgr.Inst.SetCounterVisible(Model.Fish, true);
+            Host.RunFrames(5);
+
+            var errors = new List<string>();
+            Application.LogCallback keep = (message, stackTrace, type) => { if (type == LogType.Exception) errors.Add(message); };
+            Application.logMessageReceived += keep;
+            Game.Touch(BkCounterMgr.Inst.GetCounter(Model.Fish).gameObject, 100);
+            Application.logMessageReceived -= keep;
+            Assert.Empty(errors);
+            Assert.Equal(BkBasket.VisuMode.ShowCard, BkBasket.Inst.GetVisuMode());
+            Assert.NotNull(GameObject.Find("Sprite_2"));
         }
     }
 }
