@@ -55,6 +55,7 @@ namespace Tests
             Game.Boot();
             OpenParentZone();
             Game.Touch(Settings + "/French", 10);
+            Assert.Equal("Sound/Numbers/fr/BASE/75", Voice(75));
             Game.Touch(Settings + "/Belgium", 10);
             Assert.Equal("Sound/Numbers/fr/BASE/75 B", Voice(75));
             Game.Drag(Settings + "/Music/Knob", Settings + "/English", 10);
