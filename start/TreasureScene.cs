@@ -96,7 +96,7 @@ namespace Start
             foreach (string sound in Sounds.Concat(NumberedSounds)) Host.RegisterResource(sound, AudioClip.Create(sound.Substring(sound.LastIndexOf('/') + 1), 3 * 44100, 1, 44100, false));
         }
 
-        static void Build()
+        internal static void Build()
         {
             Object("SceneContext").AddComponent<SceneContext>();
             Transform camera = Camera();
