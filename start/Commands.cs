@@ -140,6 +140,7 @@ namespace Start
             Button button => button.interactable ? " [button]" : " [button, disabled]",
             Toggle toggle => toggle.isOn ? " [toggle on]" : " [toggle off]",
             InputField input => $" [input \"{input.text}\"]",
+            Dropdown dropdown => dropdown.options.Count > 0 ? $" [dropdown \"{dropdown.options[dropdown.value].text}\"]" : " [dropdown]",
             Text text => $" \"{text.text}\"",
             TextMesh text => $" \"{text.text}\"",
             Collider collider => collider.enabled ? " [touchable]" : "",

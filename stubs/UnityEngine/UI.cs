@@ -609,7 +609,7 @@ namespace UnityEngine.UI
         }
     }
 
-    public class Dropdown : Selectable
+    public class Dropdown : Selectable, IPointerClickHandler
     {
         [Serializable]
         public class OptionData
@@ -657,6 +657,41 @@ namespace UnityEngine.UI
             if (input == m_Value) return;
             m_Value = input;
             if (sendCallback) m_OnValueChanged.Invoke(input);
+        }
+
+        GameObject m_Dropdown;
+
+        /// <summary>A click opens the list of the options, named as Unity names them ("Dropdown List", a toggle
+        /// "Item i: text" each); a click on one selects it and closes the list.</summary>
+        public virtual void OnPointerClick(PointerEventData eventData)
+        {
+            if (IsActive() && IsInteractable()) Show();
+        }
+
+        public void Show()
+        {
+            if (m_Dropdown != null) return;
+            m_Dropdown = new GameObject("Dropdown List");
+            m_Dropdown.transform.SetParent(transform, false);
+            for (int i = 0; i < m_Options.Count; i++)
+            {
+                int index = i;
+                var item = new GameObject($"Item {i}: {m_Options[i].text}");
+                item.transform.SetParent(m_Dropdown.transform, false);
+                var toggle = item.AddComponent<Toggle>();
+                toggle.isOn = i == m_Value;
+                toggle.onValueChanged.AddListener(_ =>
+                {
+                    value = index;
+                    Hide();
+                });
+            }
+        }
+
+        public void Hide()
+        {
+            if (m_Dropdown != null) Destroy(m_Dropdown);
+            m_Dropdown = null;
         }
     }
 }
