@@ -408,7 +408,7 @@ namespace Start
                 Place<MapSubStage>(Choice.Casino, Model.MaxModel, Icon.Coin, container, new Vector3(0.5f, -2f), (Dealer.Bees, Icon.Bee, Icon.Gold), (Dealer.Casino, Icon.Gold, Icon.Coin)),
             };
             var cave = Place<MapDiamondSubStage>(Choice.Diamond, Model.Diamond, Icon.Diamond6, container, new Vector3(3f, 1f));
-            Touchable<Touchable>("Ceiling", cave.transform.Find("Stage"));
+            Touchable<Touchable>("Ceiling", cave.transform.Find("Stage")).transform.localPosition = new Vector3(0, 0.75f, -0.1f);
             Set(cave, "constellations", Enumerable.Range(1, 6).Reverse().Select(n => Stars("Stars" + n, n, cave.transform)).ToList());
             places.Add(cave);
             var map = root.AddComponent<MapStage>();
