@@ -63,11 +63,13 @@ namespace Tests
             Hold(Aubergine, 3.3f);
             Assert.True(world.GetStage<DiamondStage>().GetConstellation().IsAchieved(), "the held aubergine does not achieve the constellation");
             Treasure.GoTo(Choice.Map);
+            BkCounterMgr.Inst.GetCounter(Model.Apple).SetNb(7);
             Hold(Ceiling, 2f);
-            Assert.All(Models, model => Assert.Equal(0, BkCounterMgr.Inst.GetCounter(model).GetNb()));
+            Host.RunFrames(90);
+            Assert.All(Models, model => Assert.Equal(model == Model.Apple ? 7 : 0, BkCounterMgr.Inst.GetCounter(model).GetNb()));
             Hold(Ceiling, 3.3f);
-            Assert.All(Models, model => Assert.Equal(2000, BkCounterMgr.Inst.GetCounter(model).GetNb()));
-            Assert.Equal(2000, Treasure.StoredStatus.m_DataBkCounterMgr.GetData("Coin").m_Nb);
+            Assert.All(Models, model => Assert.Equal(model == Model.Apple ? 2007 : 2000, BkCounterMgr.Inst.GetCounter(model).GetNb()));
+            Assert.Equal(2007, Treasure.StoredStatus.m_DataBkCounterMgr.GetData("Apple").m_Nb);
 
             Game.Boot();
             world = Treasure.Enter();
