@@ -96,7 +96,7 @@ namespace Start
             foreach (string sound in Sounds.Concat(NumberedSounds)) Host.RegisterResource(sound, AudioClip.Create(sound.Substring(sound.LastIndexOf('/') + 1), 3 * 44100, 1, 44100, false));
         }
 
-        static void Build()
+        internal static void Build()
         {
             Object("SceneContext").AddComponent<SceneContext>();
             Transform camera = Camera();
@@ -408,7 +408,7 @@ namespace Start
                 Place<MapSubStage>(Choice.Casino, Model.MaxModel, Icon.Coin, container, new Vector3(0.5f, -2f), (Dealer.Bees, Icon.Bee, Icon.Gold), (Dealer.Casino, Icon.Gold, Icon.Coin)),
             };
             var cave = Place<MapDiamondSubStage>(Choice.Diamond, Model.Diamond, Icon.Diamond6, container, new Vector3(3f, 1f));
-            Touchable<Touchable>("Ceiling", cave.transform.Find("Stage"));
+            Touchable<Touchable>("Ceiling", cave.transform.Find("Stage")).transform.localPosition = new Vector3(0, 0.75f, -0.1f);
             Set(cave, "constellations", Enumerable.Range(1, 6).Reverse().Select(n => Stars("Stars" + n, n, cave.transform)).ToList());
             places.Add(cave);
             var map = root.AddComponent<MapStage>();
