@@ -6,6 +6,8 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using com.ralvania.familyapp.productdiscovery;
+using TalreLin.BigNumbers.Menus.IntroPuzzle;
+using TalreLin.BigNumbers.Utilities;
 using TalreLin.Views.Spinners;
 using TellaRel;
 using TellaRel.BrowserDialog;
@@ -46,6 +48,18 @@ namespace Start
             });
             Host.RegisterScene("RalvaniaStudentPassMenu", () => Set(Root<RalvaniaStudentPassViewController>("StudentPassMenu"), "apps", Apps<AppStudentPassItem>()));
             Host.RegisterScene("TellaRelTestConfiguration", () => Set(Root<TestConfigurationView>("TestConfiguration"), "testSettings", ScriptableObject.CreateInstance<TestSettings>()));
+            Host.RegisterScene("ScIntroPuzzle", FamilyIntroPuzzleScene);
+        }
+
+        // The game's first scene in the family app: the parents' bubble goes to the parent area (there: the family's profile
+        // menu, behind its own parent gate) instead of the game's age gate and parent zone.
+        static void FamilyIntroPuzzleScene()
+        {
+            IntroPuzzleScene();
+            var parents = GameObject.Find("MenuBubble/BubbleParents").GetComponent<BubbleChild>();
+            parents.UseAgeGate = false;
+            Set(parents, "m_WinToOpen1", null);
+            Set(parents.gameObject.AddComponent<BubbleChildLoadParentsArea>(), "touchable", parents.GetComponent<Touchable>());
         }
 
         // The manager (kept across scenes once the composition root has run) and the launch controller that drives it.
