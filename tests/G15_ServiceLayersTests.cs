@@ -32,7 +32,7 @@ namespace Tests
             Game.Touch("MenuBubble/BubbleParents", 200);
 
             Assert.Equal("TellaRelGameMenu", Account.ActiveScene);
-            Assert.False(Account.Shows("ParentsZone"));
+            Assert.NotNull(FamilyDialog.Shown("ParentsGateDialogProvider"));
         }
 
         // The family's layer asks for a rating after the first diamond of a constellation: later (Escape) goes on, rate opens
