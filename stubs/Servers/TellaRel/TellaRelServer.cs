@@ -1,9 +1,9 @@
 // Stand-in for the family app's (TellaRel's) backend on 127.0.0.1: OAuth (browser sign-in, refresh, shared-login token
 // exchange, revoke), stub users, user data with subscriptions (one-time purchases among them) and student passes, family
 // profiles, plans, receipts, student-pass redemption, app reports and video subtitles (HLS playlists and VTT). It keeps its
-// state in memory and starts empty or from a seed file, which holds plans, users (with the plans each has bought) and videos
-// only: no purchase or pass comes from a seed or a start, only from what a test adds with the public methods (a subscription,
-// a purchase that the store knows, so that its receipt is valid, a teacher's student pass).
+// state in memory and starts empty or from a seed file, which holds plans, users and videos only: no subscription, purchase
+// or pass comes from a seed or a start, only from what a test adds with the public methods (a subscription, a purchase that
+// the store knows, so that its receipt is valid, a teacher's student pass).
 using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
@@ -26,8 +26,6 @@ namespace Servers.TellaRel
             public string Username { get; set; }
             public string Name { get; set; }
             public string Email { get; set; }
-            /// <summary>The plans (plan codes) the user has bought, each a valid subscription for the plan's interval.</summary>
-            public List<string> Subscriptions { get; set; } = new();
         }
 
         public class Video
@@ -106,12 +104,7 @@ namespace Servers.TellaRel
             this.clientIds = new HashSet<string>(clientIds);
             Seed seed = seedPath == null ? new Seed() : JsonSerializer.Deserialize<Seed>(File.ReadAllText(seedPath), Json);
             plans = seed.Plans ?? new JsonObject();
-            foreach (SeedUser u in seed.Users)
-            {
-                var user = new User { Uuid = u.Uuid, Username = u.Username, Name = u.Name, Email = u.Email };
-                user.Subscriptions.AddRange(u.Subscriptions.Select(code => SubscriptionOf(Plan(code), code, Days(Plan(code)))));
-                users.Add(user);
-            }
+            users.AddRange(seed.Users.Select(u => new User { Uuid = u.Uuid, Username = u.Username, Name = u.Name, Email = u.Email }));
             videos = seed.Videos;
             Listen();
         }
