@@ -54,7 +54,7 @@ namespace Tests
         {
             (NumberSentenceToSpeechPlayer player, Transform camera) = Speaker();
             Assert.Equal(-1, player.PlayNumber(5));
-            await Assert.ThrowsAsync<LanguageSupportException>(() => player.InitializeLanguage(new CultureInfo("de")).AsTask());
+            await Assert.ThrowsAsync<LanguageSupportException>(() => player.InitializeLanguage(new CultureInfo("ru")).AsTask());
             Assert.Equal(-1, player.PlayNumber(5));
             Host.RunFrames(10);
             Assert.Empty(Played(camera));
