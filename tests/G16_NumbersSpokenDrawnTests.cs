@@ -33,15 +33,22 @@ namespace Tests
             (9, "25,30 -20,30 -20,0 25,0 25,30 25,-40"),
         };
 
-        [Fact]
-        public void G16_NumbersSpokenDrawn_ACounterSaysItsNumber_AndAHandWritten3IsReadInTheBasket()
+        // In the world, the apple counter holding the number given, tapped: it says the number.
+        static BkCounter ApplesSaid(int number)
         {
             Game.Boot();
             Treasure.Enter();
             BkCounter apples = BkCounterMgr.Inst.GetCounter(Model.Apple);
-            apples.SetNb(7);
+            apples.SetNb(number);
             Game.Touch(apples.gameObject, 1);
-            Assert.True(Host.RunUntil(() => Treasure.Spoken().Contains("7"), 60), "the counter did not say 7");
+            Assert.True(Host.RunUntil(() => Treasure.Spoken().Contains(number.ToString()), 60), $"the counter did not say {number}");
+            return apples;
+        }
+
+        [Fact]
+        public void G16_NumbersSpokenDrawn_ACounterSaysItsNumber_AndAHandWritten3IsReadInTheBasket()
+        {
+            ApplesSaid(7);
 
             BkCounter fish = BkCounterMgr.Inst.GetCounter(Model.Fish);
             fish.AddNbUnknown(3, 0);
@@ -56,12 +63,7 @@ namespace Tests
         [Fact]
         public void G16_NumbersSpokenDrawn_ATapWhileTheNumberIsSpokenSaysNothingOverIt()
         {
-            Game.Boot();
-            Treasure.Enter();
-            BkCounter apples = BkCounterMgr.Inst.GetCounter(Model.Apple);
-            apples.SetNb(12);
-            Game.Touch(apples.gameObject, 1);
-            Assert.True(Host.RunUntil(() => Treasure.Spoken().Contains("12"), 60), "the counter did not say 12");
+            BkCounter apples = ApplesSaid(12);
             Game.Touch(apples.gameObject, 1);
             Host.RunFrames(10);
             Assert.Single(Treasure.Spoken(), "12");

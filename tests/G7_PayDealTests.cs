@@ -19,16 +19,23 @@ namespace Tests
 {
     public class G7_PayDealTests
     {
-        [Fact]
-        public void G7_PayDeal_ATappedDealIsPaidInTheBasketWithABorrow_TheCounterKeepsTheRest_AndTheGainIsPickedUp()
+        // In the market, before the apples' shop (opened), with the apple counter holding the number given.
+        static (MarketShop shop, BkCounter apples) AtTheApplesShop(int apples)
         {
             Game.Boot();
             Treasure.Enter();
             Treasure.GoTo(Choice.Market);
             MarketShop shop = Pay.OpenedShop(Dealer.Apple);
-            BkCounter apples = BkCounterMgr.Inst.GetCounter(Model.Apple);
-            apples.SetNb(120);
+            BkCounter counter = BkCounterMgr.Inst.GetCounter(Model.Apple);
+            counter.SetNb(apples);
             Host.RunFrames(30);
+            return (shop, counter);
+        }
+
+        [Fact]
+        public void G7_PayDeal_ATappedDealIsPaidInTheBasketWithABorrow_TheCounterKeepsTheRest_AndTheGainIsPickedUp()
+        {
+            (MarketShop shop, BkCounter apples) = AtTheApplesShop(120);
 
             Pay.TapBubble(shop, 0);
             BkBasket basket = BkBasket.Inst;
@@ -48,13 +55,7 @@ namespace Tests
         [Fact]
         public void G7_PayDeal_ABubbleTurnsOnOnlyOnceTheCounterHoldsItsCost()
         {
-            Game.Boot();
-            Treasure.Enter();
-            Treasure.GoTo(Choice.Market);
-            MarketShop shop = Pay.OpenedShop(Dealer.Apple);
-            BkCounter apples = BkCounterMgr.Inst.GetCounter(Model.Apple);
-            apples.SetNb(49);
-            Host.RunFrames(30);
+            (MarketShop shop, BkCounter apples) = AtTheApplesShop(49);
 
             Pay.TapBubble(shop, 0);
             Assert.False(BkBasket.Inst.IsOpenOrAskedToOpen());
