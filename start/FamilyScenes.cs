@@ -102,11 +102,15 @@ namespace Start
             }
         }
 
-        // The paywall, with the selling points that it shows for this app.
+        // The paywall, with the selling points that it shows for this app and the feature list wide enough for a feature's text
+        // on one line.
         static void PurchaseMenuScene()
         {
             var menu = Root<TellaRelPurchaseController>("PurchaseMenu");
-            Set(menu.GetComponentInChildren<ChoosePlanView>(true), "PurchaseOptionPrefab", Prefab<PurchaseOption>());
+            var choosePlan = Set(menu.GetComponentInChildren<ChoosePlanView>(true), "PurchaseOptionPrefab", Prefab<PurchaseOption>());
+            Boxed(choosePlan.transform.Find("CancelAnytimeText"), "CancelAnytime");
+            var comparison = Set(menu.GetComponentInChildren<FeatureComparisonView>(true), "featurePrefab", FeatureRow());
+            ((RectTransform)comparison.transform.Find("FeatureList")).sizeDelta = new Vector2(1000, 1000);
             Set(menu.GetComponentInChildren<PurchaseFlowController>(true), "Icons", new List<AppIcon> { new() { bundleId = Application.identifier } });
             var sellingPoints = menu.GetComponentInChildren<SellingPointsView>(true);
             Set(sellingPoints, "Apps", new List<SellingPointsView.AppInfo>
@@ -119,6 +123,20 @@ namespace Start
             });
             Set(sellingPoints, "USPPrefab", Prefab<USPElement>());
         }
+
+        // The feature comparison's row: its text on one line or two, the app icons' prefab, and each number in a box of its own.
+        static FeatureElement FeatureRow() => Host.Asset(() =>
+        {
+            var row = Prefab<FeatureElement>().GetComponent<FeatureElement>();
+            Set(row, "AppIconPrefab", Prefab<UnityEngine.UI.Image>());
+            Set(row, "labels", new[] { Add<UnityEngine.UI.Text>("Line1", row.transform), Add<UnityEngine.UI.Text>("Line2", row.transform) });
+            Boxed(row.transform.Find("LeftLabel"), "LeftNumber");
+            Boxed(row.transform.Find("RightLabel"), "RightNumber");
+            return row;
+        });
+
+        // A text that the code shows or hides by its parent: the scene file holds it in a box of its own.
+        static void Boxed(Transform text, string box) => text.SetParent(Object(box, text.parent).transform, false);
 
         // A prefab that the scene names by its object: the component that the code takes from its copies.
         static GameObject Prefab<T>() where T : Component => Host.Asset(() => Wire(new GameObject(typeof(T).Name, typeof(RectTransform)).AddComponent<T>())).gameObject;

@@ -14,7 +14,7 @@ namespace TellaRel.PurchaseMenu
 
         [SerializeField] private Image appIcon = default;
         [SerializeField] private Transform featureList = default;
-        [SerializeField] private Text featurePrefab = default;
+        [SerializeField] private FeatureElement featurePrefab = default;
         [SerializeField] private Text continueButtonText = default;
         [SerializeField] private Button crossButton = default;
         [SerializeField] private Button backButton = default;
@@ -46,7 +46,7 @@ namespace TellaRel.PurchaseMenu
 
             foreach (var feature in features ?? new List<Feature>())
             {
-                Instantiate(featurePrefab, featureList).text = Localize(feature.text);
+                Instantiate(featurePrefab, featureList).SetFeature(new Feature(feature) { text = Localize(feature.text) });
             }
         }
 

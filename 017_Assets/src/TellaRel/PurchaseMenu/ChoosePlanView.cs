@@ -170,7 +170,7 @@ namespace TellaRel.PurchaseMenu
         public void SetSelectedPurchaseOption(PurchaseOption purchaseOption)
         {
             //select current
-            foreach (var option in featuredPurchaseOptions)
+            foreach (var option in featuredPurchaseOptions.Concat(allPurchaseOptions))
             {
                 option.SetSelected(option == purchaseOption);
             }
