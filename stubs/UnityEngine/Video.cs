@@ -1,8 +1,11 @@
 // Stand-in for Unity's VideoPlayer (part of the Unity engine stand-in). Video is a blank placeholder: nothing is decoded
-// or drawn. A playing video's time runs with the simulated time; it ends after the clip's length (a URL's video, whose
-// length nobody knows without decoding it, lasts no time), and a missing local file raises an error, as Unity's would.
+// or drawn. A playing video's time runs with the simulated time; it ends after the clip's length, or a local MP4 file's
+// (from its movie header; a remote URL's video, whose length nobody knows without decoding it, lasts no time), and a missing
+// local file raises an error, as Unity's would.
 using System;
+using System.Buffers.Binary;
 using System.IO;
+using System.Text;
 using System.Threading;
 
 namespace UnityEngine.Video
@@ -25,6 +28,7 @@ namespace UnityEngine.Video
 
         VideoClip m_Clip;
         string m_Url = "";
+        double m_UrlLength;
         double startTime;
         bool playing;
         int playId;
@@ -37,7 +41,7 @@ namespace UnityEngine.Video
         public VideoRenderMode renderMode { get; set; }
         public RenderTexture targetTexture { get; set; }
         public bool isPlaying => playing;
-        public double length => source == VideoSource.VideoClip ? m_Clip?.length ?? 0 : 0;
+        public double length => source == VideoSource.VideoClip ? m_Clip?.length ?? 0 : m_UrlLength;
 
         public double time
         {
@@ -68,14 +72,14 @@ namespace UnityEngine.Video
         public void Play()
         {
             if (playing) return;
-            bool missing = source == VideoSource.VideoClip
-                ? m_Clip == null
-                : !Uri.TryCreate(m_Url, UriKind.Absolute, out Uri uri) || (uri.IsFile && !File.Exists(uri.LocalPath));
+            Uri.TryCreate(m_Url, UriKind.Absolute, out Uri uri);
+            bool missing = source == VideoSource.VideoClip ? m_Clip == null : uri == null || (uri.IsFile && !File.Exists(uri.LocalPath));
             if (missing)
             {
                 errorReceived?.Invoke(this, source == VideoSource.Url ? $"Cannot read file {m_Url}" : "No clip to play");
                 return;
             }
+            m_UrlLength = source == VideoSource.Url && uri.IsFile ? Mp4Length(File.ReadAllBytes(uri.LocalPath)) : 0;
             playing = true;
             startTime = Time.time;
             int id = ++playId;
@@ -95,6 +99,13 @@ namespace UnityEngine.Video
         public void StepForward()
         {
             if (playing) startTime = Time.time - length;
+        }
+
+        // The duration over the time scale in the movie header ("mvhd", version 0); no header, no length.
+        static double Mp4Length(byte[] mp4)
+        {
+            int at = Encoding.ASCII.GetString(mp4).IndexOf("mvhd", StringComparison.Ordinal);
+            return at < 0 ? 0 : (double)BinaryPrimitives.ReadUInt32BigEndian(mp4.AsSpan(at + 20)) / BinaryPrimitives.ReadUInt32BigEndian(mp4.AsSpan(at + 16));
         }
 
         // Looks once a frame, on the main thread, for the end of the video.
