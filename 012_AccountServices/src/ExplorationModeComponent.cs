@@ -18,7 +18,7 @@ namespace TalreLin.AccountServices.ExplorationMode
  
         protected override bool ShouldBeActive()
         {
-            return !explorationMode.Enabled || !shouldDisableWithExplorationMode;
+            return !explorationMode.Enabled == shouldDisableWithExplorationMode;
         }
 
     }
