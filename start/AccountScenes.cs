@@ -1,10 +1,16 @@
 // The scene stand-ins of the account services (012): the ProjectContext prefab, "ScLoginAccess" and "MainMenu", with the
 // objects that the code names in them; the game's scenes, its first one with what the account services add to it.
+using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using TalreLin.AccountServices.Accessibility;
+using TalreLin.AccountServices.Analytics;
+using TalreLin.AccountServices.ExplorationMode;
 using TalreLin.AccountServices.Installers;
 using TalreLin.AccountServices.Legal;
+using TalreLin.AccountServices.Localization;
 using TalreLin.AccountServices.Login.Controllers;
 using TalreLin.AccountServices.Login.Views;
 using TalreLin.AccountServices.MainMenu;
@@ -26,6 +32,7 @@ using TalreLin.Views.Spinners;
 using UnityEngine;
 using UnityEngine.UI;
 using valrovia.ViewSystem;
+using VALROVIA.Glocalization;
 using Zenject;
 
 namespace Start
@@ -100,7 +107,8 @@ namespace Start
             return button;
         }
 
-        // The login scene: its context runs the installers that the account services name for it, over its screens.
+        // The login scene: its context runs the installers that the account services name for it, over its screens, with
+        // the language menu above them.
         static void LoginAccessScene()
         {
             var installer = Resources.Load<AccountServicesScriptableInstaller>("TalreLin/AccountServices/AccountServicesScriptableInstaller");
@@ -120,6 +128,9 @@ namespace Start
             Set(userType.view, "overlay", Add<View>("Overlay", userType.view.transform));
             var outdated = userType.controller.gameObject.AddComponent<OutdatedAppDialogController>();
             Set(userType.controller, "outdatedAppDialogController", Set(outdated, "dialog", SimpleDialog("OutdatedApp", canvas)));
+            var terms = userType.view.gameObject.AddComponent<TermsAndPrivacyController>();
+            Set(terms, "privacyPolicyButton", Add<Button>("PrivacyPolicy", userType.view.transform));
+            Set(terms, "termsAndConditionsButton", Add<Button>("TermsAndConditions", userType.view.transform));
 
             var welcome = Screen<WelcomeBackMenuController, WelcomeBackMenuView>("WelcomeBack", canvas);
             Set(welcome.view, "profileAvatarView", AvatarView("Avatar", welcome.view.transform));
@@ -145,6 +156,35 @@ namespace Start
             Set(onboarding.view, "goToTalreLinAccountButton", Add<Button>("GoToAccount", onboarding.view.transform));
             Set(onboarding.view, "spinner", Add<View>("Spinner", onboarding.view.transform));
             Set(onboarding.view, "noomAnimator", Add<Animator>("Noom", onboarding.view.transform));
+
+            LocaleMenu(canvas);
+        }
+
+        // The language menu: its launcher, shown where the app has more than one locale, names the language and opens the
+        // menu, whose buttons (one a locale) set the language of the screens; each choice is logged to analytics.
+        static void LocaleMenu(Transform canvas)
+        {
+            var launcher = LocaleButton(Object("Language", canvas));
+            var menu = Hidden(Add<LocaleSelectionMenu>("LanguageMenu", canvas));
+            Set(menu, "localeSelectionButtonPrefab", Host.Asset(() => LocaleButton(new GameObject("Locale", typeof(RectTransform)))));
+            Set(menu, "titleText", Add<Text>("Title", menu.transform));
+            Set(menu, "container", Rect("Locales", menu.transform));
+            Set(menu, "closeButton", Add<Button>("Close", menu.transform));
+            var controller = Add<LocaleSelectionMenuController>("LanguageMenuController", canvas);
+            Set(controller, "myLocaleChoiceMenu", menu);
+            Set(controller, "myLocaleChoiceMenuLauncher", launcher);
+            Set(controller.gameObject.AddComponent<LocaleSelectionMenuActivator>(), "menuLauncher", launcher);
+            Set(controller.gameObject.AddComponent<LocaleSelectionAnalyticsListener>(), "localeSelectionMenu", menu);
+        }
+
+        // A locale's button: its flag and its name.
+        static LocaleSelectionMenuButton LocaleButton(GameObject go)
+        {
+            var button = go.AddComponent<LocaleSelectionMenuButton>();
+            Set(button, "button", go.AddComponent<Button>());
+            Set(button, "image", go.AddComponent<Image>());
+            Set(button, "text", Add<Text>("Label", go.transform));
+            return button;
         }
 
         static void MainCamera() => Add<Camera>("Main Camera", null).gameObject.tag = "MainCamera";
@@ -205,7 +245,8 @@ namespace Start
         }
 
         // The profiles' menu: the profile selector and its launch, the logged-in user with their status menu (profiles'
-        // management, accessibility settings, legal information, logout), and quit on Escape.
+        // management, accessibility settings, legal information, logout, each logged as navigation), exploration mode, and
+        // quit on Escape.
         static void MainMenuScene()
         {
             var installer = Resources.Load<AccountServicesScriptableInstaller>("TalreLin/AccountServices/AccountServicesScriptableInstaller");
@@ -257,6 +298,16 @@ namespace Start
             legalButton.onClick.AddListener(() => legal.panel.SetVisible(true));
             legalButton.onClick.AddListener(() => legal.viewer.Header = "This application uses the following third-party components:");
             Add<Button>("Logout", statusMenu.transform).onClick.AddListener(() => logout.SetVisible(true));
+            var navigation = Add<NavigationAnalyticsController>("NavigationAnalytics", canvas);
+            Set(navigation, "sceneName", "MainMenu");
+            Type element = typeof(NavigationAnalyticsController).GetNestedType("NavigationElement`1", BindingFlags.NonPublic).MakeGenericType(typeof(Button));
+            var buttons = (IList)typeof(NavigationAnalyticsController).GetField("buttons", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(navigation);
+            foreach (Button button in statusMenu.GetComponentsInChildren<Button>())
+            {
+                buttons.Add(Set(Set(Set(Activator.CreateInstance(element), "name", "StatusMenu"), "groupName", "StatusMenu"), "component", button));
+            }
+
+            Exploration(canvas);
 
             var user = Add<LoginAccessUserView>("User", canvas);
             var status = Add<LoginAccessStatusView>("Status", user.transform);
@@ -270,6 +321,24 @@ namespace Start
             Set(user.gameObject.AddComponent<LoginAccessModeComponent>(), "enableMask", new List<LoginAccessMode> { fullLogin });
 
             context.gameObject.AddComponent<ZenjectBinding>().Components = new Component[] { user, logout, statusMenu };
+        }
+
+        // Exploration mode: a teacher with the exploration claim sees its notice, which opens its dialog: the contact form and,
+        // where the teacher guide is enabled, the exploration teacher guide. The claim is refreshed when the app comes back.
+        static void Exploration(Transform canvas)
+        {
+            var dialog = Hidden(Add<View>("Exploration", canvas));
+            var controller = dialog.gameObject.AddComponent<ExplorationModeDialogController>();
+            Set(controller, "view", dialog);
+            Set(controller, "contactButton", Add<Button>("Contact", dialog.transform));
+            var guide = Add<Button>("TeacherGuide", dialog.transform);
+            guide.gameObject.AddComponent<TeacherGuideModeComponent>();
+            Set(controller, "teacherGuideButton", guide);
+            Set(dialog.gameObject.AddComponent<ViewOverlay>(), "overlay", Add<Button>("Close", dialog.transform));
+            var notice = Add<Button>("ExplorationMode", canvas);
+            notice.gameObject.AddComponent<ExplorationModeComponent>();
+            notice.onClick.AddListener(controller.OnExplorationModeVisibleComponentSelection);
+            Add<ExplorationClaimRefreshController>("ExplorationClaimRefresh", canvas);
         }
 
         // A button of the profile selector: the profile's avatar, its name and a mark while it is selected.

@@ -1,6 +1,7 @@
 using System.IO;
 using System.Linq;
 using Newtonsoft.Json.Linq;
+using UnityEngine;
 using Xunit;
 using Zenject;
 
@@ -31,11 +32,26 @@ namespace Tests
         }
 
         [Fact]
+        public void A10_ExplorationMode_TheTeacherSeesItsNotice_WhichOpensTheContactFormAndTheExplorationTeacherGuide()
+        {
+            Account.Boot(SeedWithTeacherClaim("exploration-trial"));
+            Account.LogIn("Teacher", "teacher-lin", 120);
+            Assert.False(Account.Shows("Canvas/Exploration/Contact"));
+
+            Account.Tap("Canvas/ExplorationMode", 30);
+            Account.Tap("Canvas/Exploration/Contact", 1);
+            Assert.Equal("https://company.example/contact", Application.OpenedUrls[^1]);
+            Account.Tap("Canvas/Exploration/TeacherGuide", 1);
+            Assert.Equal("https://company.example/exploration-teacher-guide", Application.OpenedUrls[^1]);
+        }
+
+        [Fact]
         public void A10_ExplorationMode_AnotherClaimLeavesItOff_AndOfflineTheTeacherGoesOnWithoutIt()
         {
             Account.Boot(SeedWithTeacherClaim("premium"));
-            Account.LogIn("Teacher", "teacher-lin");
+            Account.LogIn("Teacher", "teacher-lin", 120);
             Assert.False(ExplorationMode);
+            Assert.False(Account.Shows("Canvas/ExplorationMode"));
 
             Start.Servers.Backend.Dispose();
             Account.Relaunch();

@@ -49,6 +49,23 @@ namespace Tests
             Assert.Equal(sent, Start.Servers.Analytics.Events.Count);
         }
 
+        [Fact]
+        public void A12_Analytics_TheMainMenusButtonsAreLoggedAsMenuNavigation()
+        {
+            Account.Boot();
+            Account.LogIn("Teacher", "teacher-lin", 120);
+            Account.Tap("Canvas/User/Menu", 1);
+
+            Account.Tap("Canvas/StatusMenu/Legal");
+            Account.Tap("Canvas/Legal/Close", 5);
+            Account.Tap("Canvas/StatusMenu/Profiles");
+
+            var navigation = Start.Servers.Analytics.Events.Where(e => e.EventType == "Navigate Menu")
+                .Select(e => e.Json.GetProperty("event_properties"))
+                .Select(p => (p.GetProperty("element_name").GetString(), p.GetProperty("element_group_name").GetString(), p.GetProperty("element_scene_name").GetString()));
+            Assert.Equal(new[] { ("Legal", "StatusMenu", "MainMenu"), ("Profiles", "StatusMenu", "MainMenu") }, navigation);
+        }
+
         // A serialized field of the asset, as the inspector shows it.
         static T Field<T>(object asset, string name) =>
             (T)asset.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(asset);

@@ -5,7 +5,6 @@ using Ralvania.CloudStorage.Models;
 using Start;
 using TalreLin.Accessibility;
 using TalreLin.AccountServices.ModeComponents;
-using TalreLin.AccountServices.Profiles;
 using UnityEngine;
 using UnityEngine.UI;
 using VALROVIA.Backend;
@@ -83,15 +82,13 @@ namespace Tests
         [Fact]
         public void A14_MainMenu_UnobservedTaskErrorsAreLoggedButNetworkOnes()
         {
-            Play.Scene(() => { });
+            Account.Boot();
             var errors = new List<string>();
             Application.LogCallback log = (message, _, type) =>
             {
                 if (type == LogType.Exception) errors.Add(message);
             };
-            var handler = new UnobservedTaskExceptionHandler();
             Application.logMessageReceived += log;
-            handler.Initialize();
             try
             {
                 UniTask.FromException(new BackendNetworkException("offline")).Forget();
@@ -101,11 +98,21 @@ namespace Tests
             }
             finally
             {
-                handler.Dispose();
                 Application.logMessageReceived -= log;
             }
             Assert.Single(errors);
             Assert.Contains("Unobserved exception: broken", errors[0]);
+        }
+
+        [Fact]
+        public void A14_Login_ThePrivacyPolicyAndTheTermsButtonsOpenTheirPages()
+        {
+            Account.Boot();
+
+            Account.Tap("Canvas/UserType/PrivacyPolicy", 1);
+            Assert.Equal("https://company.example/privacy-policy", Application.OpenedUrls[^1]);
+            Account.Tap("Canvas/UserType/TermsAndConditions", 1);
+            Assert.Equal("https://company.example/terms-and-conditions", Application.OpenedUrls[^1]);
         }
 
         [Fact]

@@ -1,11 +1,12 @@
 using System;
 using System.Globalization;
+using System.IO;
 using Ralvania.Profiles.Synchronization;
 using Start;
-using TalreLin.AccountServices.Localization;
 using TalreLin.AccountServices.Profiles;
 using UnityEngine;
 using UnityEngine.SceneManagement;
+using UnityEngine.UI;
 using VALROVIA.Glocalization;
 using Xunit;
 using Zenject;
@@ -66,27 +67,40 @@ namespace Tests
         }
 
         [Fact]
-        public void A8_LocaleMenu_ItsButtonShowsOnlyWhenTheAppHasMoreThanOneLocale()
+        public void A8_LocaleMenu_AStudentWelcomedBackChoosesFrench_TheScreenSpeaksFrench_AndSoDoesTheNextStart()
         {
             Account.Boot();
-            // No scene of the program holds the menu's activator: a scene of the test's own, with the menu's button.
-            Host.RegisterScene("LocaleMenu", () =>
-            {
-                new GameObject("SceneContext").AddComponent<SceneContext>();
-                var button = Scenes.Add<LocaleSelectionMenuButton>("LocaleButton", null);
-                Scenes.Set(button.gameObject.AddComponent<LocaleSelectionMenuActivator>(), "menuLauncher", button);
-            });
+            Account.PlayAsAda();
+            Account.Relaunch();
+            Host.RunFrames(30);
+            Assert.Equal("Welcome back, Ada!", Text("Canvas/WelcomeBack/Message"));
 
-            SceneManager.LoadScene("LocaleMenu");
-            Host.RunFrames(2);
-            Assert.True(GameObject.Find("LocaleButton") != null);
+            Account.Tap("Canvas/Language", 30);
+            new Commands(TextWriter.Null).Run("tap Canvas/LanguageMenu/Locales/Locale(Clone)#2");
+            Host.RunFrames(60);
+
+            Assert.Equal(("Bon retour, Ada !", "Ce n'est pas vous ?"), (Text("Canvas/WelcomeBack/Message"), Text("Canvas/WelcomeBack/WrongUser/Label")));
+            var selected = Assert.Single(Start.Servers.Analytics.Events, e => e.EventType == "Select Locale");
+            Assert.Equal("fr", selected.Json.GetProperty("event_properties").GetProperty("culture_name").GetString());
+            Account.Relaunch();
+            Host.RunFrames(30);
+            Assert.Equal("Bon retour, Ada !", Text("Canvas/WelcomeBack/Message"));
+        }
+
+        [Fact]
+        public void A8_LocaleMenu_ItsLauncherShowsOnlyWhenTheAppHasMoreThanOneLocale()
+        {
+            Account.Boot();
+            Assert.True(Account.Shows("Canvas/Language"));
 
             var locales = ProjectContext.Instance.Container.Resolve<LocaleManager>();
             locales.UnregisterLocale(locales.GetLocale("fr"));
-            SceneManager.LoadScene("LocaleMenu");
+            SceneManager.LoadScene("ScLoginAccess");
             Host.RunFrames(2);
-            Assert.True(GameObject.Find("LocaleButton") == null);
+            Assert.False(Account.Shows("Canvas/Language"));
         }
+
+        static string Text(string path) => GameObject.Find(path).GetComponent<Text>().text;
 
         // The device's language is the user interface culture of the machine.
         static void OnDevice(string language, Action act)

@@ -187,6 +187,7 @@ namespace TalreLin.AccountServices.Installers
             teacherAccessInstaller.Install(Container);
             appCatalogInstaller.Install(Container);
             explorationModeInstaller.Install(Container);
+            Container.BindInterfacesTo<UnobservedTaskExceptionHandler>().AsSingle();
             Container.BindInstance(new AccessibilityManager(Container.Resolve<UAP_AccessibilityManager>(), accessibilityInstallerSettings.useStub, 
                 accessibilityInstallerSettings.isEnabled, accessibilityInstallerSettings.isReaderEnabled, 
                 accessibilityInstallerSettings.isTouchBlockerEnabled, accessibilityInstallerSettings.saveEnabledState));
