@@ -127,6 +127,11 @@ namespace Start
                 return Set(button, "m_AgeGate", gate);
             }).ToList());
             Set(Touchable<BT_CloseAgeGateNum>("Close", root.transform, 7f, 4f), "m_AgeGate", gate);
+            // The locker over the screen, behind the gate's buttons and before the menu and the parent zone: a tap beside them shuts the gate.
+            var locker = Add<AgeGateLocker>("Locker", gate.transform);
+            locker.transform.localPosition = new Vector3(0f, 0f, 0.5f);
+            locker.gameObject.AddComponent<BoxCollider>().size = new Vector3(20f, 12f, 0.1f);
+            locker.m_AgeGate = gate;
             root.SetActive(false);
             quad.SetActive(false);
             return gate;

@@ -95,5 +95,17 @@ namespace Tests
             Game.PassAgeGate();
             Assert.True(Account.Shows("ParentsZone"));
         }
+
+        [Fact]
+        public void G13_AgeGate_WhileItIsOpen_ATapOnABubbleBehindItStartsNothingAndShutsIt_ShutTheBubblesWork()
+        {
+            Boot();
+            Game.Touch(Parents);
+            Game.Touch("MenuBubble/BubblePuzzle", 300);
+            Assert.False(Account.Shows(Gate));
+            Assert.Equal("ScIntroPuzzle", Account.ActiveScene);
+
+            Treasure.Enter();
+        }
     }
 }
