@@ -359,7 +359,8 @@ namespace Start
             foreach (Icon icon in Enum.GetValues(typeof(Icon))) Sprite(icon.ToString(), icons);
         }
 
-        // The tutorials' manager, its hand, and a tutorial for each thing that it shows how to do (going back to the map: its button).
+        // The tutorials' manager, its hand, and a tutorial for each thing that it shows how to do (going back to the map: its button;
+        // toward the diamond cave: in the forest the same button, on the map the cave, that the map's scene gives it).
         static void Tutorials(Transform mapButton)
         {
             var tutorials = Add<TutoManager>("TutoManager", null);
@@ -374,6 +375,8 @@ namespace Start
             tutorials.m_TutoClicPosition_AppleOnFloor = Add<TutoClicPosition_AppleOnFloor>("AppleOnFloor", tutorials.transform);
             tutorials.m_TutoClicPosition_OpenCountingPanel = Add<TutoClicPosition_OpenCountingPanel>("OpenCountingPanel", tutorials.transform);
             tutorials.m_TutoClicListPosition_Counting = Add<TutoClicListPosition_Counting>("Counting", tutorials.transform);
+            Add<TutoClickCavern>("Cavern", tutorials.transform);
+            Add<TutoClick_InForestAndEnoughForDiamond>("InForestAndEnoughForDiamond", tutorials.transform).m_TargetToClic = mapButton;
         }
 
         // ScTreasure with the managers that it finds in its children, and the module manager that loads the stages.
@@ -411,6 +414,8 @@ namespace Start
             Touchable<Touchable>("Ceiling", cave.transform.Find("Stage")).transform.localPosition = new Vector3(0, 0.75f, -0.1f);
             Set(cave, "constellations", Enumerable.Range(1, 6).Reverse().Select(n => Stars("Stars" + n, n, cave.transform)).ToList());
             places.Add(cave);
+            // The hint toward the cave, beside the others in ScTreasure (that stay active while the map is hidden), shows the cave.
+            GameObject.Find("TutoManager/Cavern").GetComponent<TutoClickCavern>().m_TargetToClic = cave.transform;
             var map = root.AddComponent<MapStage>();
             Set(map, "subStages", places);
             Set(map, "shops", places.SelectMany(p => p.Shops).ToList());

@@ -1,4 +1,7 @@
 using TalreLin.BigNumbers.Core;
+using TalreLin.BigNumbers.Core.Basket;
+using TalreLin.BigNumbers.Core.Models;
+using TalreLin.BigNumbers.Core.Models.Diamonds;
 using UnityEngine;
 using Xunit;
 using Choice = TalreLin.BigNumbers.Core.ScTreasure.StageChoice;
@@ -55,6 +58,26 @@ namespace Tests
             Assert.True(Host.RunUntil(() => HandIs("Disparition"), 3 * Second), "the hand's showing did not end");
             Assert.True(Host.RunUntil(() => HandIs("Apparition"), 9 * Second), "the hand did not come again");
             Assert.False(AppleOnTree.GetUnderstood());
+        }
+
+        static bool HandOver(string path) => HandIs("Down") && Vector2.Distance(Host.ScreenPoint(GameObject.Find(path)).Value, Host.ScreenPoint(Hand).Value) < 1;
+
+        [Fact]
+        public void G12_Tutorials_AtDiamondLevel0_APlayerWithTwiceADealsCostInTheForestIsShownTheWayToTheMap_WithItOnTheMapTheCave()
+        {
+            Game.Boot();
+            ScTreasure world = Treasure.Enter();
+            foreach (TutoBase understood in new TutoBase[] { AppleOnTree, TutoManager.Instance.m_TutoClicPosition_Back }) understood.SetUnderstood(true);
+            BkCounter apples = BkCounterMgr.Inst.GetCounter(Model.Apple);
+            int cost = world.GetStage<DiamondStage>().GetDeal().m_Cost;
+            apples.SetNb(cost);
+            Assert.False(Host.RunUntil(() => HandIs("Down"), 12 * Second), "the hand shows the way with the cost once in the forest");
+
+            apples.SetNb(2 * cost);
+            Assert.True(Host.RunUntil(() => HandOver("MainCamera/MapButton"), 12 * Second), "the hand does not show the way to the map");
+            Assert.True(Host.RunUntil(() => HandIs("Disparition"), 3 * Second), "the hand's showing did not end");
+            Treasure.GoTo(Choice.Map);
+            Assert.True(Host.RunUntil(() => HandOver("MapStage/Container/Diamond"), 12 * Second), "the hand does not show the cave");
         }
     }
 }
