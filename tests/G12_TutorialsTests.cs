@@ -67,11 +67,12 @@ namespace Tests
         {
             Game.Boot();
             ScTreasure world = Treasure.Enter();
+            // A new player (diamond level 0) who has understood the apple's and the map button's hints: only the cave's hints are left.
             foreach (TutoBase understood in new TutoBase[] { AppleOnTree, TutoManager.Instance.m_TutoClicPosition_Back }) understood.SetUnderstood(true);
             BkCounter apples = BkCounterMgr.Inst.GetCounter(Model.Apple);
             int cost = world.GetStage<DiamondStage>().GetDeal().m_Cost;
             apples.SetNb(cost);
-            Assert.False(Host.RunUntil(() => HandIs("Down"), 12 * Second), "the hand shows the way with the cost once in the forest");
+            Assert.False(Host.RunUntil(() => HandOver("MainCamera/MapButton"), 12 * Second), "the hand shows the way with the cost once in the forest");
 
             apples.SetNb(2 * cost);
             Assert.True(Host.RunUntil(() => HandOver("MainCamera/MapButton"), 12 * Second), "the hand does not show the way to the map");

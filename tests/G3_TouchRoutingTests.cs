@@ -8,7 +8,7 @@ namespace Tests
 {
     public class G3_TouchRoutingTests
     {
-        const string Bubble = "MenuBubble/BubbleParents", Other = "MenuBubble/BubblePuzzle";
+        const string Bubble = "MenuBubble/BubbleParents", Other = "MenuBubble/BubblePuzzle", GateLocker = "AgeGate/Locker";
 
         // What the touch manager tells the touchable at the path, in order (a drag is told once per frame it moves).
         static List<string> Listen(string path)
@@ -28,11 +28,12 @@ namespace Tests
             Game.Boot();
             List<string> heard = Listen(Bubble), heardByOther = Listen(Other);
 
-            Game.Drag(Bubble, Other, 1);
+            Game.Drag(Bubble, Other);
             Assert.Equal(new[] { "down", "drag start", "up" }, heard);
             Assert.Empty(heardByOther);
 
             heard.Clear();
+            Game.Touch(GateLocker, 1); // the bubble opened the age gate (once it is up, a tap beside it shuts it)
             Game.Touch(Bubble, 1);
             Assert.Equal(new[] { "down", "click", "up" }, heard);
         }
@@ -46,10 +47,11 @@ namespace Tests
             Vector2 at = Game.ScreenPoint(Bubble);
 
             Host.Mouse(at, at + new Vector2(2f, 0f), at + new Vector2(2f, 0f));
-            Host.RunFrames(5);
+            Host.RunFrames(60);
             Assert.Equal(new[] { "down", "click", "up" }, heard);
 
             heard.Clear();
+            Game.Touch(GateLocker, 1);
             Host.Mouse(at, at + new Vector2(3f, 0f), at + new Vector2(3f, 0f));
             Host.RunFrames(5);
             Assert.Equal(new[] { "down", "drag start", "up" }, heard);
