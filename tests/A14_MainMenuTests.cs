@@ -15,8 +15,6 @@ namespace Tests
 {
     public class A14_MainMenuTests
     {
-        static string Text(string path) => GameObject.Find(path).GetComponent<Text>().text;
-
         static Toggle Toggle(string path) => GameObject.Find(path).GetComponent<Toggle>();
 
         [Fact]
@@ -27,15 +25,15 @@ namespace Tests
             Account.Tap("Canvas/User/Menu", 1);
 
             Account.Tap("Canvas/StatusMenu/Legal", 5);
-            Assert.StartsWith("This application uses the following third-party components:\n* UniTask\n* UniRx\n* Newtonsoft.Json", Text("Canvas/Legal/Text"));
-            Assert.Equal(1500, Text("Canvas/Legal/Text").Length);
-            Assert.Equal("1 / 3", Text("Canvas/Legal/Pages/Pager/Index"));
+            Assert.StartsWith("This application uses the following third-party components:\n* UniTask\n* UniRx\n* Newtonsoft.Json", Account.Text("Canvas/Legal/Text"));
+            Assert.Equal(1500, Account.Text("Canvas/Legal/Text").Length);
+            Assert.Equal("1 / 3", Account.Text("Canvas/Legal/Pages/Pager/Index"));
             Account.Tap("Canvas/Legal/Pages/Pager/Previous", 1);
-            Assert.Equal("1 / 3", Text("Canvas/Legal/Pages/Pager/Index"));
+            Assert.Equal("1 / 3", Account.Text("Canvas/Legal/Pages/Pager/Index"));
             Account.Tap("Canvas/Legal/Pages/Pager/Next", 1);
             Account.Tap("Canvas/Legal/Pages/Pager/Next", 1);
-            Assert.Equal("3 / 3", Text("Canvas/Legal/Pages/Pager/Index"));
-            Assert.EndsWith("OTHER DEALINGS IN THE SOFTWARE.\n", Text("Canvas/Legal/Text"));
+            Assert.Equal("3 / 3", Account.Text("Canvas/Legal/Pages/Pager/Index"));
+            Assert.EndsWith("OTHER DEALINGS IN THE SOFTWARE.\n", Account.Text("Canvas/Legal/Text"));
             Account.Tap("Canvas/Legal/Close", 5);
 
             Account.Tap("Canvas/StatusMenu/Accessibility", 30);

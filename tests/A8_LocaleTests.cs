@@ -6,7 +6,6 @@ using Start;
 using TalreLin.AccountServices.Profiles;
 using UnityEngine;
 using UnityEngine.SceneManagement;
-using UnityEngine.UI;
 using VALROVIA.Glocalization;
 using Xunit;
 using Zenject;
@@ -73,18 +72,18 @@ namespace Tests
             Account.PlayAsAda();
             Account.Relaunch();
             Host.RunFrames(30);
-            Assert.Equal("Welcome back, Ada!", Text("Canvas/WelcomeBack/Message"));
+            Assert.Equal("Welcome back, Ada!", Account.Text("Canvas/WelcomeBack/Message"));
 
             Account.Tap("Canvas/Language", 30);
             new Commands(TextWriter.Null).Run("tap Canvas/LanguageMenu/Locales/Locale(Clone)#2");
             Host.RunFrames(60);
 
-            Assert.Equal(("Bon retour, Ada !", "Ce n'est pas vous ?"), (Text("Canvas/WelcomeBack/Message"), Text("Canvas/WelcomeBack/WrongUser/Label")));
+            Assert.Equal(("Bon retour, Ada !", "Ce n'est pas vous ?"), (Account.Text("Canvas/WelcomeBack/Message"), Account.Text("Canvas/WelcomeBack/WrongUser/Label")));
             var selected = Assert.Single(Start.Servers.Analytics.Events, e => e.EventType == "Select Locale");
             Assert.Equal("fr", selected.Json.GetProperty("event_properties").GetProperty("culture_name").GetString());
             Account.Relaunch();
             Host.RunFrames(30);
-            Assert.Equal("Bon retour, Ada !", Text("Canvas/WelcomeBack/Message"));
+            Assert.Equal("Bon retour, Ada !", Account.Text("Canvas/WelcomeBack/Message"));
         }
 
         [Fact]
@@ -99,8 +98,6 @@ namespace Tests
             Host.RunFrames(2);
             Assert.False(Account.Shows("Canvas/Language"));
         }
-
-        static string Text(string path) => GameObject.Find(path).GetComponent<Text>().text;
 
         // The device's language is the user interface culture of the machine.
         static void OnDevice(string language, Action act)

@@ -87,6 +87,9 @@ namespace Tests
             return target != null && !Commands.Hidden(target.transform);
         }
 
+        /// <summary>The text of the Text component at the path.</summary>
+        public static string Text(string path) => GameObject.Find(path).GetComponent<Text>().text;
+
         public static string ActiveScene => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name;
 
         /// <summary>The dialog on screen (title, message), if one is.</summary>
