@@ -38,7 +38,7 @@ namespace Tests
             Assert.True(Host.RunUntil(() => house.State == State.BuildingHouse, 900), $"the house was not bought: {house.State}");
             Assert.Equal(0, stones.GetNb());
             Host.RunFrames(5);
-            Treasure.Elapse(world, 119);
+            Treasure.Elapse(world, 119 - house.StateTimeSpan.TotalSeconds);
             Assert.Equal(State.BuildingHouse, house.State);
             Treasure.Elapse(world, 2);
             Assert.Equal(State.WaitForOpeningHouse, house.State);
@@ -90,7 +90,7 @@ namespace Tests
             Pay.Subtract();
             Assert.True(Host.RunUntil(() => house.State == State.BuildingGift, 900), $"the gift was not bought: {house.State}");
             Host.RunFrames(5);
-            Treasure.Elapse(world, 19);
+            Treasure.Elapse(world, 19 - house.StateTimeSpan.TotalSeconds);
             Assert.Equal(State.BuildingGift, house.State);
             Treasure.Elapse(world, 2);
             Assert.Equal(State.WaitForOpeningGift, house.State);

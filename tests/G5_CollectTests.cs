@@ -151,7 +151,7 @@ namespace Tests
             Assert.Equal(GeneratorBase.State.Constructing, tree.m_Logic.m_State);
             Assert.Equal(2, apples.GetNb());
 
-            tree.LogicUpdate(TimeSpan.FromSeconds(tree.m_Logic.m_DelayConstructing - 1));
+            tree.LogicUpdate(TimeSpan.FromSeconds(tree.m_Logic.m_DelayConstructing - 1) - tree.m_Logic.m_StateLength);
             Assert.Equal(GeneratorBase.State.Constructing, tree.m_Logic.m_State);
             tree.LogicUpdate(TimeSpan.FromSeconds(1));
             Assert.Equal(GeneratorBase.State.InBox, tree.m_Logic.m_State);

@@ -31,7 +31,7 @@ namespace Tests
             Game.Touch(shop.transform.Find("Buyable").GetComponentInChildren<MarketBubble>().gameObject);
             Assert.True(Host.RunUntil(() => shop.m_Logic.m_State == State.Constructing, 300), "the shop was not bought");
             Assert.Equal(50, stones.GetNb());
-            Treasure.Elapse(world, 59);
+            Treasure.Elapse(world, shop.m_Logic.m_DelayConstructing - 1 - shop.m_Logic.m_StateLength.TotalSeconds);
             Assert.Equal(State.Constructing, shop.m_Logic.m_State);
             Treasure.Elapse(world, 1);
             Assert.Equal(State.InBox, shop.m_Logic.m_State);

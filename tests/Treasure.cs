@@ -50,7 +50,7 @@ namespace Tests
         }
 
         /// <summary>The world's clock moved on, as when the player comes back after that many seconds.</summary>
-        public static void Elapse(ScTreasure world, int seconds)
+        public static void Elapse(ScTreasure world, double seconds)
         {
             world.m_Logic.m_LastDate -= System.TimeSpan.FromSeconds(seconds);
             Host.RunFrames(5);
