@@ -14,7 +14,7 @@ namespace TalreLin.BigNumbers.App
         public static int MillisecondsDifference(DateTime dt1, DateTime dt2)
         {
             var span = new TimeSpan(dt1.Ticks - dt2.Ticks);
-            return Math.Abs(span.Milliseconds);
+            return (int)Math.Abs(span.TotalMilliseconds);
         }
     }
 }
