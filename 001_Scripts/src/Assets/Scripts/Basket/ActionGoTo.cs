@@ -57,6 +57,7 @@ namespace TalreLin.BigNumbers.Core.Basket
 				m_ActionGoToTransform.localPosition = newPos;
 				return true;
 			}
+			m_ActionGoToTransform.localPosition = new Vector3(m_To.x, m_To.y, m_ActionGoToTransform.localPosition.z);
 			return false;
 		}
 	}
