@@ -101,6 +101,11 @@ namespace TalreLin.BigNumbers.Core.Basket
 
         public override void Abort()
         {
+            if (m_Item != null)
+            {
+                GameObject.Destroy(m_Item.gameObject);
+                m_Item = null;
+            }
             EndAction();
 
             base.Abort();
