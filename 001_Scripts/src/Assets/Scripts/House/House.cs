@@ -246,7 +246,7 @@ namespace TalreLin.BigNumbers.Core.House {
 			visible = true;
 
 			if (initialized && houseState == HouseState.Open && gameObject.activeInHierarchy) {
-				UpdateHouseStateStart(HouseState.Closed, false);
+				UpdateHouseStateStart(HouseState.Open, false);
 			}
 		}
 
