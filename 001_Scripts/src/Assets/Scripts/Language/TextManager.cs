@@ -69,7 +69,7 @@ namespace TalreLin.BigNumbers.Localization
             }
             if (_lang == Language.French && _subL == SubLanguage.Switzerland)
             {
-                return new CultureInfo("fr-BE", false);
+                return new CultureInfo("fr-CH", false);
             }
             if (_lang == Language.Norwegian && _subL == SubLanguage.Riksmal)
             {
