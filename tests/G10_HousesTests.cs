@@ -108,6 +108,23 @@ namespace Tests
         }
 
         [Fact]
+        public void G10_Houses_TheLakeHousesBedGiftThrowsItsOwnThreeOrFourCandies_NotTheBanjosTen()
+        {
+            Game.Boot();
+            ScTreasure world = Treasure.Enter();
+            HouseController house = HouseProgressionManager.Inst.GetHouseController(HouseName.House2);
+            house.ElementDealIndex = 4;
+            house.State = State.WaitForOpeningGift;
+            Treasure.GoTo(Choice.Fish);
+            Treasure.Elapse(world, 1);
+            Game.Touch(house.House.Mole.gameObject, 150);
+            Assert.True(Host.RunUntil(() => house.State == State.OpeningGift, 600), "the mole's gift did not open");
+            Host.RunFrames(5);
+            Treasure.Elapse(world, 3);
+            Assert.InRange(house.candies.Count, 3, 4);
+        }
+
+        [Fact]
         public void G10_Houses_TheDoorOpensOnlyToThreeKnocksWithinTwoSeconds_NumberedInTheNoomsColours()
         {
             Game.Boot();

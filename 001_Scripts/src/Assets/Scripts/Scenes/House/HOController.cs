@@ -271,8 +271,9 @@ namespace TalreLin.BigNumbers.Core.House
                     // 3 sec for noom reaction
                     if (stateTimeSpan.TotalSeconds > 2 && generateCandies)
                     {
-                        int min = HEDeal.m_MinCandies;
-                        int max = HEDeal.m_MaxCandies;
+                        var openedDeal = progression.GetElementDeal(elementDealIndex - 1);
+                        int min = openedDeal.m_MinCandies;
+                        int max = openedDeal.m_MaxCandies;
                         GenerateCandies(UnityEngine.Random.Range(min, max));
                         generateCandies = false;
                     }
