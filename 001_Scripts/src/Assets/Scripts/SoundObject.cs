@@ -31,6 +31,7 @@ namespace TalreLin.BigNumbers.Sound
 
             m_Sound.GetComponent<AudioSource>().clip = TheClip;
             m_Sound.GetComponent<Utilities.TimedAutodestroy>().m_Duration = TheClip.length * 1.2f;
+            m_Sound.GetComponent<Utilities.TimedAutodestroy>().enabled = false;
             m_Sound.name = "Sound : " + TheClip.name;
             m_Sound.GetComponent<AudioSource>().Play();
             m_Sound.GetComponent<AudioSource>().volume = m_MusicVolume;
