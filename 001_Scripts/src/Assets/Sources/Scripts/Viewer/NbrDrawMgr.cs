@@ -599,7 +599,8 @@ public class NbrDrawMgr : Touchable
                 if ( FindDistanceToSegment2D( to2dPoint, new Vector2( lastMousePos.x, lastMousePos.y ), new Vector2( curMousePos.x, curMousePos.y ), out closestPnt ) < threshHoldPix )
                 {
                     Vector2 vecTestBackward = (closestPnt - to2dPoint) ;
-                    Vector2 previousPointOfThisTargetPoint = ((to2dPoint - m_CurrentLetter.GetSplinePnt(m_Finger_CurrentPoint-1,ref col))).normalized;
+                    Vector3 previousPntToScreen = Camera.main.WorldToScreenPoint( base.transform.TransformPoint( SetZ( m_CurrentLetter.GetSplinePnt( m_Finger_CurrentPoint-1, ref col ) ) ) );
+                    Vector2 previousPointOfThisTargetPoint = ((to2dPoint - new Vector2( previousPntToScreen.x, previousPntToScreen.y ))).normalized;
                     float dotMagnitudeOfTargetToClosestandTargetToPreviousTarget = Vector2.Dot(vecTestBackward, previousPointOfThisTargetPoint);
                     testPnt = (-percentageOfBackwardInAnisoDist * threshHoldPix) <= dotMagnitudeOfTargetToClosestandTargetToPreviousTarget && dotMagnitudeOfTargetToClosestandTargetToPreviousTarget < threshHoldPix;
                     lastMousePos = closestPnt;
