@@ -38,6 +38,24 @@ namespace Tests
         }
 
         [Fact]
+        public void G6_CountInBasket_AnIdlePlayerIsShownTheDigitByTheHand_WhichGoesOnceItIsTraced()
+        {
+            Game.Boot();
+            Treasure.Enter();
+            Treasure.PickApple();
+            Treasure.PickApple();
+            Open(Model.Apple);
+            DragAll(0, Chest(0));
+            NbrDrawMgr area = null;
+            Assert.True(Host.RunUntil(() => (area = GameObject.Find(Area + 0)?.GetComponent<NbrDrawMgr>()) != null && area.GetState() == NbrDrawMgr.State.Finger, 600), "no digit to trace");
+            Animator hand = area.transform.Find("HandTuto").GetComponent<Animator>();
+            Host.RunFrames(300);
+            Assert.True(hand.GetBool("Drag") && !hand.GetBool("Disparition"), "the hand did not show the digit");
+            Draw(0, Trace2);
+            Assert.True(Host.RunUntil(() => !area || !area.GetComponent<NbrDrawTutoHand>(), 300), "the tutorial hand stayed");
+        }
+
+        [Fact]
         public void G6_CountInBasket_TwelveApplesMakeATenInTheTransformerThatIsCarriedToTheTens()
         {
             BkCounter apples = Open(Model.Apple, unknown: 12);

@@ -11,6 +11,7 @@ public class NbrDrawTutoHand : MonoBehaviour
     public GameObject m_Hand;
     public NbrDrawMgr m_KLAD;
     float m_TimeStamp;
+    private bool m_ExplosionStarted;
     ActionManager mActManager = new ActionManager();
 
     private void Start()
@@ -38,7 +39,7 @@ public class NbrDrawTutoHand : MonoBehaviour
 
             if ( mActManager.GetNbAction() > 0 )
             {
-                if ( TouchableManager.Instance.CurrentState == TouchableManager.TouchState.None )
+                if ( TouchableManager.Instance.CurrentState != TouchableManager.TouchState.None )
                 {
                     mActManager.Clear();
 
@@ -67,8 +68,9 @@ public class NbrDrawTutoHand : MonoBehaviour
                 }
             }
         }
-        else if ( m_KLAD.GetState() == NbrDrawMgr.State.Explosion )
+        else if ( m_KLAD.GetState() == NbrDrawMgr.State.Explosion && !m_ExplosionStarted )
         {
+            m_ExplosionStarted = true;
             mActManager.Clear();
 
             var serieClic = new ActionSerie();
@@ -105,7 +107,7 @@ public class NbrDrawTutoHand : MonoBehaviour
         serie.AddAction( new ActionTutoClicDownUp( m_Hand, true ) );
         serie.AddAction( new ActionWait( 0.3f ) );
 
-        for ( int i = 0; i < LPnt.Count - 2; i += 2 )
+        for ( int i = 0; i < LPnt.Count - 1; i += 2 )
         {
 
             Vector3 PntA = LPnt[i];
