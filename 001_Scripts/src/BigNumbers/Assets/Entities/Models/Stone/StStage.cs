@@ -234,7 +234,7 @@ namespace TalreLin.BigNumbers.Core.Models.Stones
                 var miniScene = CreateNextMiniScene_LL(rockDatas);
                 LD_ChoosePriceOfNextMiniScene(ref miniScene, m_LMiniScene.Count + 1);
                 
-                if (m_LMiniScene.Count >= 3)
+                if (m_LMiniScene.Count >= 3 && m_LMiniScene[m_LMiniScene.Count - 3] != null)
                     Destroy(m_LMiniScene[m_LMiniScene.Count - 3].m_GO);
 
                 m_LMiniScene.Add(miniScene);
@@ -260,7 +260,7 @@ namespace TalreLin.BigNumbers.Core.Models.Stones
             var miniScene = CreateNextMiniScene_LL();
             LD_ChoosePriceOfNextMiniScene(ref miniScene, m_LMiniScene.Count + 1);
             
-            if (m_LMiniScene.Count >= 3)
+            if (m_LMiniScene.Count >= 3 && m_LMiniScene[m_LMiniScene.Count - 3] != null)
                 Destroy(m_LMiniScene[m_LMiniScene.Count - 3].m_GO);
 
             m_LMiniScene.Add(miniScene);
