@@ -60,7 +60,7 @@ namespace TalreLin.BigNumbers.Core.Map
             {
                 this.bubbles.ForEach((b) => b.gameObject.SetActive(false));
             }
-            if (this.bubbleEnabledException != this.bubbleEnabledExceptionOld && !this.bubblesEnabled)
+            if ((this.bubbleEnabledException != this.bubbleEnabledExceptionOld || this.bubblesEnabledOld) && !this.bubblesEnabled)
             {
                 foreach (var bubble in subStageBubbleMap)
                 {
