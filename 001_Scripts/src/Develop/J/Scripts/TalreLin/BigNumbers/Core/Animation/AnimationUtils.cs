@@ -167,9 +167,9 @@ namespace TalreLin.BigNumbers.Core.Animation {
             while (elapsed < duration) {
                 elapsed += Time.deltaTime;
 
-                scale.x = InterpolateFct.Interpol(InterpolateFct.Equations.BackEaseOut, elapsed, originalScale.x, targetScale.x - originalScale.x, duration);
-                scale.y = InterpolateFct.Interpol(InterpolateFct.Equations.BackEaseOut, elapsed, originalScale.y, targetScale.y - originalScale.y, duration);
-                scale.z = InterpolateFct.Interpol(InterpolateFct.Equations.BackEaseOut, elapsed, originalScale.z, targetScale.z - originalScale.z, duration);
+                scale.x = InterpolateFct.Interpol(sx, elapsed, originalScale.x, targetScale.x - originalScale.x, duration);
+                scale.y = InterpolateFct.Interpol(sy, elapsed, originalScale.y, targetScale.y - originalScale.y, duration);
+                scale.z = InterpolateFct.Interpol(sz, elapsed, originalScale.z, targetScale.z - originalScale.z, duration);
 
                 transform.localScale = scale;
 
@@ -203,9 +203,9 @@ namespace TalreLin.BigNumbers.Core.Animation {
             while (elapsed < duration) {
                 elapsed += Time.deltaTime;
 
-                scale.x = InterpolateFct.Interpol(InterpolateFct.Equations.BackEaseOut, elapsed, originalScale.x, targetScale.x - originalScale.x, duration);
-                scale.y = InterpolateFct.Interpol(InterpolateFct.Equations.BackEaseOut, elapsed, originalScale.y, targetScale.y - originalScale.y, duration);
-                scale.z = InterpolateFct.Interpol(InterpolateFct.Equations.BackEaseOut, elapsed, originalScale.z, targetScale.z - originalScale.z, duration);
+                scale.x = InterpolateFct.Interpol(sx, elapsed, originalScale.x, targetScale.x - originalScale.x, duration);
+                scale.y = InterpolateFct.Interpol(sy, elapsed, originalScale.y, targetScale.y - originalScale.y, duration);
+                scale.z = InterpolateFct.Interpol(sz, elapsed, originalScale.z, targetScale.z - originalScale.z, duration);
 
                 transform.localScale = scale;
 
