@@ -51,7 +51,7 @@ namespace TalreLin.BigNumbers.Core.Parallax
 
         public void RelocateEltOutOfFOV_Conditional(ParallaxScript _elt)	// (Applicable uniquement pour les éléments à droite de l'écran)
         {
-            if (m_ScreenRatio == 0) m_ScreenRatio = Screen.width / Screen.height;
+            if (m_ScreenRatio == 0) m_ScreenRatio = (float)Screen.width / Screen.height;
 
             float DiffX = _elt.GetSpritePosRight() - m_CamXMin;
 
