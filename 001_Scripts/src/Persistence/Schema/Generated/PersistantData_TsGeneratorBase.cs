@@ -71,6 +71,7 @@ public class PersistantData_TsGeneratorBase : GeneratorBase.Logic
 		    if (m_Generator is StGeneratorRock)
 		      {
 		        m_StonesLeft = (m_Generator as StGeneratorRock).m_Logic.m_StonesLeft;
+		        m_StoneStrokesSustained = (m_Generator as StGeneratorRock).m_NbStrokeSustained;
 		      }
 		}
 		
@@ -120,6 +121,7 @@ public class PersistantData_TsGeneratorBase : GeneratorBase.Logic
 		        StGeneratorRock rock = _bd as StGeneratorRock;
 				rock.m_Logic.m_StonesLeft = data.m_StonesLeft;
 				rock.m_Logic.m_StoneStrokesSustained = data.m_StoneStrokesSustained;
+				rock.m_NbStrokeSustained = data.m_StoneStrokesSustained;
 				
 				// A rock that has taken enough strokes is broken and explodes
 				if(rock.m_Logic.m_StoneStrokesSustained >= rock.LimitOfStroke())
