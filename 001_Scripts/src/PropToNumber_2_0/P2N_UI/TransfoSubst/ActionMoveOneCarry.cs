@@ -100,7 +100,7 @@ namespace TalreLin.BigNumbers.Core.Basket
 			{
 				if (!Update_StepMoveOne(0)) m_StepMoveOne++;
 			}
-			else
+			else if (m_StepMoveOne==1)
 			{
 				if (!Update_StepMoveOne(1))
 				{
@@ -110,7 +110,7 @@ namespace TalreLin.BigNumbers.Core.Basket
 					// add 10 to second card
 					AddTenToLowCard();
 
-					return false;
+					m_StepMoveOne++;
 				}
 			}
 
@@ -121,7 +121,7 @@ namespace TalreLin.BigNumbers.Core.Basket
 				if (!Update_StepChangeFirstCard()) m_Step++;
 			}
 
-			return true;
+			return m_StepMoveOne<2 || m_Step==0;
 		}
 
 
@@ -220,7 +220,7 @@ namespace TalreLin.BigNumbers.Core.Basket
 				col.a = Value;
 				ASprite_OldCard[i].color = col;
 				col.a = 1-Value;
-				if (i<ASprite_TheOne.Length)
+				if (i<ASprite_TheOne.Length && ASprite_TheOne[i]!=null)
 					ASprite_TheOne[i].color = col;
 			}
 
