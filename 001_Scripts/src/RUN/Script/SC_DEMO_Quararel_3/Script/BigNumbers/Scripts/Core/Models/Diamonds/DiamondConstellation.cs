@@ -87,7 +87,13 @@ namespace TalreLin.BigNumbers.Core.Models.Diamonds
             animate = animate && achievedCount == 1;
 
             if (achievedCount < 0)  // reseting achieved
+            {
                 StopAllCoroutines();
+                animatingAchieve = false;
+                animatingAchievable = false;
+                animatingAchieveCount = 0;
+                animatingAchievableCount = 0;
+            }
 
             foreach (Diamond diamond in diamonds)
             {
