@@ -88,7 +88,7 @@ namespace TalreLin.BigNumbers.Sound
         {
             ActionSerie m = new ActionSerie();
 
-            ActionInterpolate ActInt = new ActionInterpolate(InterpolateFct.Equations.Linear, m_Source.volume, 0.0F, 2);
+            ActionInterpolate ActInt = new ActionInterpolate(InterpolateFct.Equations.Linear, m_VolumeTmp, 0.0F, 2);
             ActInt.m_UpdateValue += () =>
             {
                 m_VolumeTmp = ActInt.GetValue();
