@@ -119,7 +119,8 @@ namespace TalreLin.BigNumbers.Core.Animation
                     first = false;
 
 
-                Color color = new Color(0, 0, 0, alphaOrigin);
+                Color color = sprite.color;
+                color.a = alphaOrigin;
 
                 while (elapsed < duration)
                 {
