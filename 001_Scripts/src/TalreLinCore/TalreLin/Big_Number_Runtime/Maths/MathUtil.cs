@@ -84,12 +84,15 @@ namespace TalreLin.BigNumbers.Maths
             Vector2 V1 = Vector2.zero;
             Vector2 V0 = new Vector2(_Lv[_indexS].x * 2.0f - 0.0f - (float)_Lv[_indexS].x, _Lv[_indexS].y * 2.0f - 0.0f - (float)_Lv[_indexS].y);
             float angle0 = -1.0f;
-            for (int i = 1; i < _indexE - 1; ++i)
+            for (int i = _indexS + 1; i < _indexE - 1; ++i)
             {
                 V1 = new Vector2((float)_Lv[i].x - (float)_Lv[_indexS].x, (float)_Lv[i].y - (float)_Lv[_indexS].y);
 
                 if (angle0 == -1)
+                {
+                    V0 = V1;
                     angle0 = Vector2.Angle(V1, V0);
+                }
 
                 var angle1 = Vector2.Angle(V1, V0);
 
@@ -462,7 +465,7 @@ namespace TalreLin.BigNumbers.Maths
         public static float GetTriSurface(Vector2 _P1, Vector2 _P2, Vector2 _P3)
         {
             float fRes = 0.0f;
-            Vector2 PTmp = MathUtil.PntProjectedOnSegment(_P1, _P2, _P3);
+            Vector2 PTmp = MathUtil.PntProjectedOnLine(_P1, _P2, _P3);
             fRes = Vector2.Distance(_P1, PTmp);
             return Vector2.Distance(_P2, _P3) * fRes / 2.0f;
         }
