@@ -207,6 +207,7 @@ namespace TalreLin.BigNumbers.Core.Market
             GO.transform.localPosition = m_Icon1.transform.localPosition;
             GO.transform.localScale = m_Icon1.transform.localScale;
             Destroy(m_Icon1);
+            m_Icon1 = GO;
             m_IconEnum1 = _Icon;
             }
 
@@ -217,6 +218,7 @@ namespace TalreLin.BigNumbers.Core.Market
             GO.transform.localPosition = m_Icon2.transform.localPosition;
             GO.transform.localScale = m_Icon2.transform.localScale;
             Destroy(m_Icon2);
+            m_Icon2 = GO;
             m_IconEnum2 = _Icon;
             }
 
