@@ -41,6 +41,9 @@ namespace TalreLin.BigNumbers.Core.Models.Apples
 
             InitializePointer();
 
+            if (m_Packer == null)
+                return;
+
             int diamondCountInConst = ScTreasure.Inst.GetStage<TalreLin.BigNumbers.Core.Models.Diamonds.DiamondStage>().GetConstellation().Diamonds.Count;
 
             if (m_Packer.m_Logic.m_State == GeneratorBase.State.Closed && diamondCountInConst <= 4)
