@@ -21,7 +21,7 @@ namespace TalreLin.BigNumbers.Core.Basket
     		// for last line (ResultLine), compute sum
     		if(_LineNbr == lLevel.m_TrayMgr.m_NbLine - 1)
     		{
-    			for(int currentLine = 0 ; currentLine < lLevel.m_TrayMgr.m_NbLine - 2; ++currentLine)
+    			for(int currentLine = 0 ; currentLine < lLevel.m_TrayMgr.m_NbLine - 1; ++currentLine)
     			{
     				ResultInThisLine += GetNumberInLine(_Bask, currentLine);
     			}
