@@ -118,7 +118,7 @@ namespace TalreLin.BigNumbers.Core.Basket
 		void UpdateBlinkUnknown()
 		{
 			bool showUnknown = m_Logic.GetTotalUnknown() > 0;
-			if(ScTreasure.Inst.m_CurrentStage)
+			if(ScTreasure.Inst != null && ScTreasure.Inst.m_CurrentStage)
 				showUnknown &= ScTreasure.Inst.m_CurrentStage.ShowUnknownInCounter();
 
 			if(BkBasket.Inst.m_IsOpen)
