@@ -196,7 +196,7 @@ namespace TalreLin.BigNumbers.Core.Progression
                 h = new HouseSave(house.HouseName);
                 save.houseSaves.Add(h);
             }
-            else if (!h.Initialized())
+            if (!h.Initialized())
             {
                 h.Load(controller);
             }
