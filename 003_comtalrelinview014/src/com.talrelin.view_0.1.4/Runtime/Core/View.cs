@@ -49,7 +49,7 @@ namespace valrovia.ViewSystem
                 if (!initializer.Equals(this)) initializer.Initialize(visible);
             }
 
-            if (initializers.Length == 0)
+            if (initializers.All(i => i.Equals(this)))
             {
                 this.root.gameObject.SetActive(visible);
             }
