@@ -43,6 +43,8 @@ namespace TalreLin.Zenject.SceneContextHierarchy
         [Inject(Optional = true)] 
         private ISceneLoaderAnimation loaderAnimation;
 
+        private bool isLoading;
+
         private void Awake()
         {
             if (settings.loadOnEvent == LoadEvent.Awake)
@@ -79,6 +81,12 @@ namespace TalreLin.Zenject.SceneContextHierarchy
                 Logger.LogWarning($"Scene {SceneToLoad} already loaded, skipping load");
                 return;
             }
+            if (isLoading)
+            {
+                return;
+            }
+            isLoading = true;
+            bool introRan = false;
             try
             {
                 if (loaderAnimation != null)
@@ -86,6 +94,7 @@ namespace TalreLin.Zenject.SceneContextHierarchy
                     await loaderAnimation.Animate();
                 }
                 if(settings.transitionEnabled) await transitioner.Intro();
+                introRan = settings.transitionEnabled;
                 if (string.IsNullOrEmpty(AncestorContextContractOrSceneName))
                 {
                     await loader.LoadSceneAsync(SceneToLoad, Parameters, Relationship, settings.extraBindings);
@@ -94,12 +103,18 @@ namespace TalreLin.Zenject.SceneContextHierarchy
                 {
                     await loader.LoadSceneInAncestorContext(AncestorContextContractOrSceneName, SceneToLoad, Parameters, Relationship, settings.extraBindings);
                 }
+                introRan = false;
                 if(settings.transitionEnabled) await transitioner.Outro();
                 IsLoaded = true;
             }
             catch (Exception e)
             {
                 Logger.LogException(e);
+                if (introRan) await transitioner.Outro();
+            }
+            finally
+            {
+                isLoading = false;
             }
         }
 
