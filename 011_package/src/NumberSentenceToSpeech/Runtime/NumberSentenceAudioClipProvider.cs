@@ -152,7 +152,7 @@ namespace VALROVIA.NumberSentenceToSpeech
 
             if (Array.IndexOf(sharedSfxFiles, numberInfo.Name) != -1)
             {
-                numberInfo.Path = resourcesDir + "/int/" + numberInfo.Name;
+                numberInfo.Path = "Sound/Numbers/int/" + numberInfo.Name;
                 return true;
             }
 
