@@ -266,7 +266,7 @@ public class NumberSentenceDecomposer : INumberSentenceDecomposer {
                 decomposedNumberInfoList.Add(d100NumberInfo);
             }
         }
-        else if (d100 == 0 && number >= 1000 && d1000 != 0) {
+        else if (d100 == 0 && number >= 1000 && d1000 != 0 && number % 100 != 0) {
             var zeroNumberInfo = new NumberInfo("0", Option.LIAISON);
             if (audioClipProvider.HasAudioClipForNumber(zeroNumberInfo, currentLanguageConfig)) {
                 decomposedNumberInfoList.Add(zeroNumberInfo);
@@ -294,7 +294,7 @@ public class NumberSentenceDecomposer : INumberSentenceDecomposer {
                 stringBuilder.Append('_');
             }
             else if (uc != UnicodeCategory.NonSpacingMark) {
-                stringBuilder.Append((char) (c + 'A' - 'a'));
+                stringBuilder.Append(char.ToUpperInvariant(c));
             }
         }
 
