@@ -50,6 +50,25 @@ namespace Tests
         }
 
         [Fact]
+        public void P7_NumberToSpeech_TwoSentencesAtOnce_EachTellsItsOwnWordsAndIsPlayingUntilItsOwnEnd()
+        {
+            (NumberSentenceToSpeechPlayer player, Transform camera) = Speaker();
+            player.InitializeLanguage(new CultureInfo("en-US")).Forget();
+            var first = new List<int>();
+            var second = new List<int>();
+
+            int id = player.PlayNumber(16025, Option.BASE, first.Add);
+            Host.RunFrames(1);
+            player.PlayNumber(7, Option.BASE, second.Add);
+            Host.RunFrames(1);
+            Assert.True(player.IsPlayingSentence(id));
+            Host.RunFrames(120);
+
+            Assert.Equal(new[] { 0, 1, 2 }, first);
+            Assert.Equal(new[] { 0 }, second);
+        }
+
+        [Fact]
         public async Task P7_NumberToSpeech_SpeaksOnlyInASupportedLanguageAndSaysPlusForAnUnknownWord()
         {
             (NumberSentenceToSpeechPlayer player, Transform camera) = Speaker();

@@ -10,7 +10,7 @@ namespace VALROVIA.NumberSentenceToSpeech {
 /// Bridge AudioPlayer to AudioPlayerType for easier usage
 /// </summary>
 public class NumberSentenceToSpeechPlayer : INumberSentenceToSpeechPlayer {
-    private Action<int> startPlayCallBack;
+    private readonly Dictionary<int, Action<int>> startPlayCallbacks = new Dictionary<int, Action<int>>();
 
     private INumberSentenceToSpeechAudioPlayerBridge audioPlayerBridge;
     private readonly List<NumberSentencePlaybackData> sentencesCurrentlyPlaying = new List<NumberSentencePlaybackData>();
@@ -101,7 +101,7 @@ public class NumberSentenceToSpeechPlayer : INumberSentenceToSpeechPlayer {
 
     private async UniTask<int> PlayNumberSentenceTask(NumberSentencePlaybackData sentencePlaybackData,
         Action<int> startPlayCallback = null) {
-        startPlayCallBack = startPlayCallback;
+        startPlayCallbacks[sentencePlaybackData.Id] = startPlayCallback;
         PlayNextWord(sentencePlaybackData);
 
         sentencesCurrentlyPlaying.Add(sentencePlaybackData);
@@ -131,6 +131,7 @@ public class NumberSentenceToSpeechPlayer : INumberSentenceToSpeechPlayer {
             if (sentencesCurrentlyPlaying[i].IsSentencePlaybackInProgress) continue;
 
             audioClipProvider.UnloadSentenceAudioClips(sentencesCurrentlyPlaying[i]);
+            startPlayCallbacks.Remove(sentencesCurrentlyPlaying[i].Id);
             sentencesCurrentlyPlaying.Remove(sentencesCurrentlyPlaying[i]);
 
             break;
@@ -142,7 +143,7 @@ public class NumberSentenceToSpeechPlayer : INumberSentenceToSpeechPlayer {
             return false;
         }
 
-        return sentencesCurrentlyPlaying.Count > 0 && !sentencesCurrentlyPlaying.Last().IsCurrentWordPlaybackComplete();
+        return sentencesCurrentlyPlaying.Any(sentenceData => sentenceData.Id == sentenceID);
     }
 
     public int CountRemainingWordsToPlayInSentence(int sentenceID) {
@@ -209,6 +210,7 @@ public class NumberSentenceToSpeechPlayer : INumberSentenceToSpeechPlayer {
 
     private void AbortSentencePlayback(NumberSentencePlaybackData sentence) {
         sentence.PlaybackCancellationTokenSource.Cancel();
+        startPlayCallbacks.Remove(sentence.Id);
         if (sentence.AudioSource != null) {
             sentence.AudioSource.Stop();
         }
@@ -222,8 +224,9 @@ public class NumberSentenceToSpeechPlayer : INumberSentenceToSpeechPlayer {
             return false;
         }
 
-        if (startPlayCallBack != null) {
-            startPlayCallBack(sentencePlaybackData.CurrentWordToPlay);
+        if (startPlayCallbacks.TryGetValue(sentencePlaybackData.Id, out var sentenceStartPlayCallback) &&
+            sentenceStartPlayCallback != null) {
+            sentenceStartPlayCallback(sentencePlaybackData.CurrentWordToPlay);
         }
 
         var numberInfo = sentencePlaybackData.Words[sentencePlaybackData.CurrentWordToPlay];
