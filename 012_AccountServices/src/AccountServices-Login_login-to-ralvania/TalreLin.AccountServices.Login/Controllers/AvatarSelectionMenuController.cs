@@ -55,7 +55,7 @@ namespace TalreLin.AccountServices.Login.Controllers
                 viewData.avatar = profileAvatarBundle.GetAvatar(profile.GetAvatar());
             }
 
-            if (viewData.avatar == null && string.IsNullOrEmpty(profile.GetAvatar()))
+            if (viewData.avatar == null)
             {
                 Debug.LogException(new System.InvalidOperationException($"BugFix: empty avatar selected {profile}"));
                 viewData.avatar = profileAvatarBundle.GetRandomAvatar();
