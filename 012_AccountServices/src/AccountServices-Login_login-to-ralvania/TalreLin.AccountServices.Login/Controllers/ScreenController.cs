@@ -30,9 +30,10 @@ namespace TalreLin.AccountServices.Login.Controllers
             });
             
             complete = false;
-            await UniTask.Delay(TimeSpan.FromSeconds(delay), cancellationToken: cancellationTokenSource.Token);
+            using var linkedSource = CancellationTokenSource.CreateLinkedTokenSource(cancellationTokenSource.Token, cancellationToken);
+            await UniTask.Delay(TimeSpan.FromSeconds(delay), cancellationToken: linkedSource.Token);
             await screen.SetVisibleAsync(true).ToUniTask(this);
-            await UniTask.WaitUntil(() => complete, cancellationToken: cancellationTokenSource.Token);
+            await UniTask.WaitUntil(() => complete, cancellationToken: linkedSource.Token);
         }
 
         protected void Complete()
