@@ -213,6 +213,11 @@ namespace TalreLin.AccountServices.Login.Utilities
             {
                 OnCancelClick();
             }
+            void OnCloseClick()
+            {
+                cancellationSource.Cancel();
+                view.OnClose -= OnCloseClick;
+            }
             try
             {
                 try
@@ -229,11 +234,6 @@ namespace TalreLin.AccountServices.Login.Utilities
                 {
                     
                     view.OnClose += OnCloseClick;
-                    void OnCloseClick()
-                    {
-                        cancellationSource.Cancel();
-                        view.OnClose -= OnCloseClick;
-                    }
 
                     await controller.Logout(cancellationSource.Token);
                     
@@ -288,6 +288,7 @@ namespace TalreLin.AccountServices.Login.Utilities
                 }
             }finally
             {
+                view.OnClose -= OnCloseClick;
                 cancellationSource.Dispose();
             }
             
