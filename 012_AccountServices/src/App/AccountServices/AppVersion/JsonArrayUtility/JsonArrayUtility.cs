@@ -6,7 +6,7 @@ namespace TalreLin.AccountServices.AppVersion.JsonArrayUtility
 {
     public static class JsonArrayUtility
     {
-        private const string replacementPattern = @"^\s?{\s?""items"":\s?(?<json>.+)\s?}\s?$";
+        private const string replacementPattern = @"(?s)^\s*{\s*""items"":\s*(?<json>.+?)\s*}\s*$";
         private const string replacer = "${json}";
 
          public static T[] FromJsonArray<T>(string json)
