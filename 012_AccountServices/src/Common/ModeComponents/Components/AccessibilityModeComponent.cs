@@ -14,7 +14,7 @@ namespace TalreLin.AccountServices.ModeComponents
 
         protected override bool ShouldBeActive()
         {
-            return !manager.UseStub && !shouldDisableWithAccessibility;
+            return shouldDisableWithAccessibility ? manager.UseStub : !manager.UseStub;
         }
     }
 }
