@@ -180,7 +180,7 @@ namespace TalreLin.AccountServices.Profiles.Views
         public void OrderBy(Func<ProfileViewData, string> keySelector)
         {
             var ids = ProfileItems.Select(i => i.Profile).OrderBy(keySelector).Select(i => i.id).ToArray();
-            foreach (var item in ProfileItems)
+            foreach (var item in ProfileItems.OrderBy(i => ids.IndexOf(i.Profile.id)).ToArray())
             {
                 var index = ids.IndexOf(item.Profile.id);
                 if (index >= 0)
