@@ -30,7 +30,7 @@ namespace TalreLin.AccountServices.Profiles.Views
         
         private string CurrentTab => 
             toggleGroup.GetComponentsInChildren<Toggle>()
-                .First(t => t.isOn).name;
+                .FirstOrDefault(t => t.isOn)?.name;
         
         public Settings Setting
         {
