@@ -28,7 +28,7 @@ namespace TalreLin.AccountServices.Login.Controllers
 
         private CancellationTokenSource refreshCancellation;
         private CancellationTokenSource loginCancellation;
-        private readonly SingleAssignmentDisposable userDialogSubscription = new SingleAssignmentDisposable();
+        private readonly SerialDisposable userDialogSubscription = new SerialDisposable();
 
         public void Initialize() => Play();
 
