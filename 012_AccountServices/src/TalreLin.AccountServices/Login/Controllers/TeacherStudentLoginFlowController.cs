@@ -126,7 +126,7 @@ namespace TalreLin.AccountServices.Login.Controllers
                     return;
                 }
 
-                await StartTeacherSession(cancellationToken);
+                await StartTeacherSession(composite.Token);
             }
             catch (LoginException)
             {
@@ -134,7 +134,7 @@ namespace TalreLin.AccountServices.Login.Controllers
                 await spinnerView.SetVisibleAsync(false).ToUniTask(PlayerLoopTiming.Update, cancellationToken: composite.Token);
                 await UniTask.Delay(200, cancellationToken: composite.Token);
 
-                PlayUserTypeSelection(cancellationToken);
+                PlayUserTypeSelection(composite.Token).Forget();
             }
             catch (LoginAccessException)
             {
@@ -142,7 +142,7 @@ namespace TalreLin.AccountServices.Login.Controllers
                 await spinnerView.SetVisibleAsync(false).ToUniTask(PlayerLoopTiming.Update, cancellationToken: composite.Token);
                 await UniTask.Delay(200, cancellationToken: composite.Token);
 
-                PlayUserTypeSelection(cancellationToken);
+                PlayUserTypeSelection(composite.Token).Forget();
             }
             catch (OperationCanceledException)
             {
@@ -154,13 +154,14 @@ namespace TalreLin.AccountServices.Login.Controllers
                 await spinnerView.SetVisibleAsync(false).ToUniTask(PlayerLoopTiming.Update, cancellationToken: composite.Token);
                 await UniTask.Delay(200, cancellationToken: composite.Token);
 
-                PlayUserTypeSelection(cancellationToken);
+                PlayUserTypeSelection(composite.Token).Forget();
             }
         }
 
         private async UniTask StartStudentSession(CancellationToken cancellationToken)
         {
             Debug.unityLogger.Log(LoginLogType, $"===> StartStudentSession. Request Token {cancellationToken.GetHashCode()}");
+            cancellationToken.ThrowIfCancellationRequested();
 
             await userPlaySessionManager.Start();
         }
@@ -168,10 +169,11 @@ namespace TalreLin.AccountServices.Login.Controllers
         private async UniTask StartTeacherSession(CancellationToken cancellationToken)
         {
             Debug.unityLogger.Log(LoginLogType, $"===> StartTeacherSession. Request Token {cancellationToken.GetHashCode()}");
+            cancellationToken.ThrowIfCancellationRequested();
 
             foreach (var profile in profileManager)
             {
-                profileManager.Synchronize(profile, cancellationToken).Forget();
+                profileManager.Synchronize(profile).Forget();
             }
 
             await userPlaySessionManager.Start();
@@ -188,6 +190,7 @@ namespace TalreLin.AccountServices.Login.Controllers
             }
             catch (Exception e)
             {
+                if (cancellationToken.IsCancellationRequested) throw;
                 if (loginAccess.LoggedIn)
                 {
                     await loginAccessForceLogout.ForceLogout();
@@ -261,6 +264,7 @@ namespace TalreLin.AccountServices.Login.Controllers
             catch (Exception e)
             {
                 Debug.unityLogger.Log(LoginLogType, $"===> PlayUserTypeSelection: Unexpected error, restart login. Request Token {token.GetHashCode()}. Exception {e.Message} \n Stack: {e.StackTrace}");
+                if (token.IsCancellationRequested) return;
                 userTypeSelectionController.Refresh();
                 PlayUserTypeSelection(token);
             }
