@@ -48,6 +48,7 @@ namespace VALROVIA.LoginAccess
 
         private State state;
         private bool granting;
+        private int forcedLogouts;
 
         public LoginAccessController(VALROVIA.Backend.OAuth.IOAuthManager oauthManager, IUserService<IUserInfo> userService, IFullDataStorage storage, Settings settings)
         {
@@ -73,6 +74,7 @@ namespace VALROVIA.LoginAccess
                 throw new LoginAccessException("A login is already in progress");
 
             LoggingIn = true;
+            var forcedLogoutsAtStart = forcedLogouts;
             try
             {
                 var token = await Grant(oauthManager.Authenticate, cancellationToken);
@@ -86,6 +88,13 @@ namespace VALROVIA.LoginAccess
                     oauthManager.RevokeToken();
                     oauthManager.CurrentToken = state?.token;
                     throw;
+                }
+                if (forcedLogouts != forcedLogoutsAtStart)
+                {
+                    oauthManager.CurrentToken = token;
+                    oauthManager.RevokeToken();
+                    oauthManager.CurrentToken = state?.token;
+                    throw new LoginAccessException("The login was ended by a logout");
                 }
                 SetState(new State { userInfo = userInfo, token = token });
                 return userInfo;
@@ -123,6 +132,7 @@ namespace VALROVIA.LoginAccess
             {
                 if (!forceLogout)
                     return UniTask.FromException<IUserInfo>(new LoginAccessException("A login is in progress"));
+                forcedLogouts++;
                 oauthManager.CancelAuthentication();
             }
 
