@@ -20,7 +20,7 @@ namespace TalreLin.AccountServices.Localization
         {
             if (!IsReady) return fallback;
 
-            return Get(key);
+            return Get(key) ?? fallback;
         }
         
         private static string Get(string key)
