@@ -92,7 +92,7 @@ namespace TellaRel.Video
                         continue;
                 }
 
-                cachedText += line;
+                cachedText += (cachedText.Length > 0 && !string.IsNullOrEmpty(line) ? "\n" : string.Empty) + line;
 
                 //At the end of the text or if line is empty, we need to wrap and cache the parsed values into a new subtitle entity
                 if (string.IsNullOrEmpty(line) || i == lines.Length - 1)
