@@ -81,19 +81,21 @@ namespace Tests
         public void T13_SrtParser_ReadsIndexedBlocksWithCommaMilliseconds_AndSkipsMalformedTimes()
         {
             var parser = new SRTParser();
-            parser.LoadFromString("1\n00:00:01,000 --> 00:00:02,500\nOne\n\n2\n00:00:03 -> 00:00:04\nBroken\n\n3\n00:00:05,000 --> 00:00:06,000\nThree\n");
+            parser.LoadFromString("1\n00:00:01,000 --> 00:00:02,500\nOne\n\n2\n00:00:03 -> 00:00:04\nBroken\n\n3\n00:00:05,000 --> 00:00:06,000\nThree\n\n4\n00:00:07,000 --> 00:00:08,000\nTwo\nlines\n");
 
             Assert.Equal("One", parser.GetForTime(1.2).Text);
             Assert.Equal("Three", parser.GetForTime(5.5).Text);
+            Assert.Equal("Two\nlines", parser.GetForTime(7.5).Text);
         }
 
         [Fact]
         public void T13_VttParser_KeepsACueWithSettingsAfterItsTime()
         {
             var parser = new VTTParser();
-            parser.LoadFromString("WEBVTT\n\n00:01.000 --> 00:03.000 align:start line:90%\nUnten links\n");
+            parser.LoadFromString("WEBVTT\n\n00:01.000 --> 00:03.000 align:start line:90%\nUnten links\n\n00:04.000 --> 00:05.000\nZwei\nZeilen\n");
 
             Assert.Equal("Unten links", parser.GetForTime(2).Text);
+            Assert.Equal("Zwei\nZeilen", parser.GetForTime(4.5).Text);
         }
     }
 }

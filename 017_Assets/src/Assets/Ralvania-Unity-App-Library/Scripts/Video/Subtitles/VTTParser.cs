@@ -89,7 +89,7 @@ namespace TellaRel.Video
                         state = eReadState.Text;
                         continue;
                     case eReadState.Text:
-                        cachedText += rawLine;
+                        cachedText += (cachedText.Length > 0 && rawLine.Length > 0 ? "\n" : string.Empty) + rawLine;
 
                         //At the end of the text or if line is empty, we need to wrap and cache the parsed values into a new subtitle entity
                         if (string.IsNullOrEmpty(rawLine) || i == lines.Length - 1)
