@@ -74,16 +74,28 @@ namespace TellaRel
         {
             var cancellationToken = System.Threading.CancellationTokenSource.CreateLinkedTokenSource(this.cancellationToken, this.GetCancellationTokenOnDestroy());
 
-            spinnerScreen.SetVisible(true);
-            await UniTask.Delay(350, cancellationToken: cancellationToken.Token);
+            try
+            {
+                spinnerScreen.SetVisible(true);
+                await UniTask.Delay(350, cancellationToken: cancellationToken.Token);
 
-            await task(cancellationToken.Token, progress).SuppressCancellationThrow();
+                await task(cancellationToken.Token, progress).SuppressCancellationThrow();
 
-            await UniTask.Delay(TimeSpan.FromSeconds(pause), cancellationToken: cancellationToken.Token);
+                await UniTask.Delay(TimeSpan.FromSeconds(pause), cancellationToken: cancellationToken.Token);
 
-            spinnerScreen.SetVisible(false);
-            await UniTask.Delay(300, cancellationToken: cancellationToken.Token);
-            Destroy(gameObject);
+                spinnerScreen.SetVisible(false);
+                await UniTask.Delay(300, cancellationToken: cancellationToken.Token);
+                Destroy(gameObject);
+            }
+            catch (OperationCanceledException)
+            {
+                if (this != null)
+                {
+                    spinnerScreen.SetVisible(false);
+                    Destroy(gameObject);
+                }
+                throw;
+            }
         }
     }
 }
