@@ -97,6 +97,11 @@ namespace TellaRel
                 Screen.orientation = nonAmbiguousOrientation;
                 await UniTask.Delay(1000);
             }
+
+            if (settings.orientation == ScreenOrientation.AutoRotation)
+            {
+                Screen.orientation = ScreenOrientation.AutoRotation;
+            }
         }
 
         static bool ScreenOrientationMatch(ScreenOrientation a, ScreenOrientation b)
