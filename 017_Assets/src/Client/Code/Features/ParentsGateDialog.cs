@@ -109,7 +109,7 @@ namespace TellaRel
 
 		async UniTask PassedAgeValidation()
 		{
-			analytics.LogEvent("Parent Gate Passed Age Validation");
+			analytics?.LogEvent("Parent Gate Passed Age Validation");
 			inputField.interactable = false;
 			if(inputField.touchScreenKeyboard != null){inputField.touchScreenKeyboard.active = false;}
 			await UniTask.Delay(250, false, PlayerLoopTiming.LastUpdate);
@@ -122,7 +122,7 @@ namespace TellaRel
 
 		async UniTask FailedValidation()
 		{
-			analytics.LogEvent("Parent Gate Failed Age Validation");
+			analytics?.LogEvent("Parent Gate Failed Age Validation");
 			inputField.interactable = false;
 			if(inputField.touchScreenKeyboard != null){inputField.touchScreenKeyboard.active = false;}
 			await UniTask.Delay(250, false, PlayerLoopTiming.LastUpdate);
@@ -132,7 +132,7 @@ namespace TellaRel
 
 		void HandleClose()
 		{
-			analytics.LogEvent("Parent Gate Closed Without Verifying Age");
+			analytics?.LogEvent("Parent Gate Closed Without Verifying Age");
 			observer.OnNext(ParentsGateDialogResult.CloseWithoutVerifyingAge);
 			observer.OnCompleted();
 
