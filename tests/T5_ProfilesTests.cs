@@ -47,10 +47,22 @@ namespace Tests
         }
 
         [Fact]
+        public void T5_Profiles_TheEnterKeyCreatesTheProfile()
+        {
+            OpenProfilesAsAna();
+
+            Account.Type($"{Creator}/Input", "Mia");
+            Host.PressKey(KeyCode.Return);
+            Host.RunFrames(200);
+
+            Assert.Equal("Mia", Family.Manager.ProfileManager.Current.Nickname);
+        }
+
+        [Fact]
         public void T5_Profiles_NicknameRule_AndTheCapFromAccess()
         {
             OpenProfilesAsAna();
-            foreach (string refused in new[] { "", "Thirteen chars", "🙂" })
+            foreach (string refused in new[] { "", "Thirteen chars", "🙂", "<Mia>" })
             {
                 Account.Type($"{Creator}/Input", refused);
                 Host.RunFrames(2);

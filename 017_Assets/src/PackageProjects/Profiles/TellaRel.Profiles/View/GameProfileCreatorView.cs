@@ -9,7 +9,7 @@ namespace TellaRel.Profiles.View {
         public event GameProfileViewEventHandler OnGameProfileValidated;
         public event Action OnGameProfileCancelled;
 
-        private static readonly string nickNameValidationPattern = "[\\p{L}\\p{Zs}\\p{P}\\p{N}]+";
+        private static readonly string nickNameValidationPattern = "^[\\p{L}\\p{Zs}\\p{P}\\p{N}]+\\z";
 
         [SerializeField]
         private InputField input;
@@ -52,10 +52,10 @@ namespace TellaRel.Profiles.View {
                 this.lastInputText = this.input.text;
                 bool valid = this.IsValidNickName(this.input.text);
                 this.validate.interactable = valid;
-                if (valid) {
-                    if (Input.GetKeyUp(KeyCode.KeypadEnter) || Input.GetKeyUp(KeyCode.Return)) {
-                        this.NotifyGameProfileValidation();
-                    }
+            }
+            if (this.validate.interactable) {
+                if (Input.GetKeyUp(KeyCode.KeypadEnter) || Input.GetKeyUp(KeyCode.Return)) {
+                    this.NotifyGameProfileValidation();
                 }
             }
         }
