@@ -113,6 +113,7 @@ namespace Start
             ((RectTransform)comparison.transform.Find("FeatureList")).sizeDelta = new Vector2(1000, 1000);
             Set(menu.GetComponentInChildren<PurchaseFlowController>(true), "Icons", new List<AppIcon> { new() { bundleId = Application.identifier } });
             var sellingPoints = menu.GetComponentInChildren<SellingPointsView>(true);
+            Boxed(sellingPoints.transform.Find("EntryPointFeatureLabel"), "EntryPointFeature");
             Set(sellingPoints, "Apps", new List<SellingPointsView.AppInfo>
             {
                 new()

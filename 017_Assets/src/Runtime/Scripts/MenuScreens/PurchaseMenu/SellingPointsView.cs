@@ -114,10 +114,10 @@ namespace TellaRel.PurchaseMenu
         public void SetEntryPointFeature(string text)
         {
             var entryPointFeatureHidden = string.IsNullOrEmpty(text);
-            EntryPointFeatureLabel.transform.parent.gameObject.SetActive(entryPointFeatureHidden);
+            EntryPointFeatureLabel.transform.parent.gameObject.SetActive(!entryPointFeatureHidden);
             EntryPointFeatureLabel.text = text;
 
-            USPListBackground.sprite = entryPointFeatureHidden ? USPListBackgroundSpriteEntryPointFeatureVisible : USPListBackgroundSpriteEntryPointFeatureHidden;
+            USPListBackground.sprite = entryPointFeatureHidden ? USPListBackgroundSpriteEntryPointFeatureHidden : USPListBackgroundSpriteEntryPointFeatureVisible;
 
         }
 
