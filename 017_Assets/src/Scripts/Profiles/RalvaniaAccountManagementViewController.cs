@@ -26,10 +26,10 @@ namespace TellaRel.Profiles.View
         TellaRelManager tellaRelManager;
 
         private string email = string.Empty;
-        private string AfterLogoutRequireInternet = Localize("not_connected_to_internet");
-        private string AfterLogoutRequireInternetMessage = Localize("verify_internet_connection");
-        private string TryAgain = Localize("retry");
-        private string QuitApp = Localize("quit_app");
+        private string AfterLogoutRequireInternet => Localize("not_connected_to_internet");
+        private string AfterLogoutRequireInternetMessage => Localize("verify_internet_connection");
+        private string TryAgain => Localize("retry");
+        private string QuitApp => Localize("quit_app");
         private const string TableReference = "TellaRel";
 
         private IDisposable logoutAttempt;
