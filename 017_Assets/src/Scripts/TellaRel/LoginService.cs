@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Runtime.ExceptionServices;
 using System.Threading;
 using Cysharp.Threading.Tasks;
 using TalreLin.Analytics;
@@ -320,11 +321,12 @@ namespace TellaRel
             if (exception is LoginException && ((LoginException)exception).Retryable)
             {
                 await onRetry();
+                return;
             }
             
 
             Debug.Log("Login Failed");
-            throw exception;
+            ExceptionDispatchInfo.Capture(exception).Throw();
         }
     }
 }
