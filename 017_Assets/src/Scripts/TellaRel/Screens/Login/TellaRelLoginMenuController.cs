@@ -113,6 +113,10 @@ namespace TellaRel.Login
                 {
                     GoToWebLoginParentGate();
                 }
+                else
+                {
+                    OnLoginFailed();
+                }
             } 
         }
         
