@@ -196,6 +196,7 @@ namespace TellaRel.Login
             Session.Data.idToken = null;
             Session.Data.cachedStudentPassFeatureCoupon = null;
             Session.Save();
+            onAuthenticatorSet?.Invoke(null);
         }
 
         public void AttemptAuthenticate()
