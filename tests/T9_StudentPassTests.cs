@@ -1,3 +1,4 @@
+using Cysharp.Threading.Tasks;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -20,6 +21,20 @@ namespace Tests
             Assert.True(UnityEngine.SceneManagement.SceneManager.GetSceneByName("RalvaniaStudentPassMenu").isLoaded);
             Assert.True(Family.Manager.AccessService.HasStudentPassAccessToCurrentApp);
             Assert.True(Family.Manager.AccessService.HasAccessToGame);
+        }
+
+        [Fact]
+        public void T9_StudentPass_ALaunchLinkWhileLoggedOut_AsksToSignInFirst()
+        {
+            Family.Boot();
+            Family.Manager.LoginAccessController.Logout().Forget();
+            Host.RunFrames(60);
+
+            Host.OpenDeepLink("com.talrelin.bignumbers://studentpasses?userId=" + Start.Servers.TellaRel.UserId("ana"));
+            Host.RunFrames(300);
+
+            Assert.False(UnityEngine.SceneManagement.SceneManager.GetSceneByName("RalvaniaStudentPassMenu").isLoaded);
+            Assert.NotNull(FamilyDialog.Shown());
         }
 
         [Fact]

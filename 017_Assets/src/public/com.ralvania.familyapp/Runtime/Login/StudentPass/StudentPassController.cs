@@ -102,7 +102,7 @@ namespace TellaRel.StudentPass
         {
             Debug.Log("ConfirmStudentPassUserIsSignedIn");
             LaunchIsPending = false;
-            if (tellaRelManager.LoginAccessController.LoggedIn && !tellaRelManager.LoginAccessController.CurrentUserID.Equals(userId))
+            if (!tellaRelManager.LoginAccessController.LoggedIn || !tellaRelManager.LoginAccessController.CurrentUserID.Equals(userId))
             {
                 this.OnSignedInWithTheWrongUser(onSignedInWithTheCorrectUser, onSignedInWithWrongUser);
             }
