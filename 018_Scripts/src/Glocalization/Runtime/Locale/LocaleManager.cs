@@ -88,6 +88,8 @@ namespace VALROVIA.Glocalization {
 			DefaultLocaleUI = localeSettings.DefaultLocaleUI;
 			CurrentLocale = localeSettings.DefaultLocale;
 			CurrentLocaleUI = localeSettings.DefaultLocaleUI;
+
+			NotifyLocaleHandlers();
         }
         #endregion
         #region Locale Manager methods
