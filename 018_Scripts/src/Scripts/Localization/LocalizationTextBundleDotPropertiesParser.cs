@@ -18,6 +18,7 @@ namespace VALROVIA.Glocalization.Plugin
             if (source == null || source.text == null)
             {
                 Debug.LogError("No text found for resource: " + bundlePath);
+                return ScriptableObject.CreateInstance<LocalizationTextBundle>();
             }
             LocalizationTextBundle bundle = ScriptableObject.CreateInstance<LocalizationTextBundle>();
 
