@@ -48,7 +48,7 @@ namespace VALROVIA.Glocalization.Plugin
 
         public virtual bool ContainsKey(string key)
         {
-            return ContainsKey(key, locale);
+            return ContainsKey(key, localeUI);
         }
 
         public virtual bool ContainsKey(string key, Glocale locale)
@@ -154,7 +154,7 @@ namespace VALROVIA.Glocalization.Plugin
         public IEnumerable<string> GetKeys(Glocale locale)
         {
             var _loc = locale;
-            var repository = localeRepository;
+            LocalizationRepository<T> repository = null;
             bool found = false;
             while (!found && _loc != null && repository == null)
             {
