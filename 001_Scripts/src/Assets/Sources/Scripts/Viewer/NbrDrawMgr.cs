@@ -360,7 +360,7 @@ public class NbrDrawMgr : Touchable
         if ( m_HandTuto != null )
         {
             NbrDrawTutoHand component = gameObject.AddComponent<NbrDrawTutoHand>();
-            component.m_KLAD = this;
+            component.m_DrawMgr = this;
             component.m_Hand = m_HandTuto;
         }
     }

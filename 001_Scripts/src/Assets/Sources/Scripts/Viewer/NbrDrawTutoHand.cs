@@ -9,7 +9,7 @@ public class NbrDrawTutoHand : MonoBehaviour
 
     private float m_Timer = 2f;
     public GameObject m_Hand;
-    public NbrDrawMgr m_KLAD;
+    public NbrDrawMgr m_DrawMgr;
     float m_TimeStamp;
     private bool m_ExplosionStarted;
     ActionManager mActManager = new ActionManager();
@@ -25,7 +25,7 @@ public class NbrDrawTutoHand : MonoBehaviour
     {
 
         mActManager.Update();
-        if ( m_KLAD.GetState() == NbrDrawMgr.State.Tutor )
+        if ( m_DrawMgr.GetState() == NbrDrawMgr.State.Tutor )
         {
             m_TimeStamp = Time.time;
             return;
@@ -34,7 +34,7 @@ public class NbrDrawTutoHand : MonoBehaviour
 
 
 
-        if ( m_KLAD.GetState() == NbrDrawMgr.State.Finger )
+        if ( m_DrawMgr.GetState() == NbrDrawMgr.State.Finger )
         {
 
             if ( mActManager.GetNbAction() > 0 )
@@ -68,7 +68,7 @@ public class NbrDrawTutoHand : MonoBehaviour
                 }
             }
         }
-        else if ( m_KLAD.GetState() == NbrDrawMgr.State.Explosion && !m_ExplosionStarted )
+        else if ( m_DrawMgr.GetState() == NbrDrawMgr.State.Explosion && !m_ExplosionStarted )
         {
             m_ExplosionStarted = true;
             mActManager.Clear();
@@ -88,7 +88,7 @@ public class NbrDrawTutoHand : MonoBehaviour
 
     public void StartTuto()
     {
-        List<Vector3> LPnt = m_KLAD.GetLPnt();
+        List<Vector3> LPnt = m_DrawMgr.GetLPnt();
         Vector3 SPnt = LPnt[0];
         SPnt.z -= 1.1f;
         m_Hand.transform.position = SPnt;
@@ -99,7 +99,7 @@ public class NbrDrawTutoHand : MonoBehaviour
     private ActionBase ComputeAction_LL()
     {
         var serie = new ActionSerie();
-        List<Vector3> LPnt = m_KLAD.GetLPnt();
+        List<Vector3> LPnt = m_DrawMgr.GetLPnt();
 
 
 
