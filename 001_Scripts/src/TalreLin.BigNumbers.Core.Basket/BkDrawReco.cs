@@ -296,7 +296,7 @@ namespace TalreLin.BigNumbers.Core.Basket
 					}
 					if (m_UseMorphing || (!flag3 && m_UseMorphingForInversed))
 					{
-						m_Morph.StartMorph(m_Reco.m_MaxHypoKRM, foundLetCropBox, m_MorphDuration, m_DurationAfterMorph);
+						m_Morph.StartMorph(m_Reco.m_MaxHypo, foundLetCropBox, m_MorphDuration, m_DurationAfterMorph);
 						m_IsMorphing = true;
 					}
 					return flag3;

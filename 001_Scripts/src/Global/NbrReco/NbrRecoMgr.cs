@@ -12,7 +12,7 @@ public class NbrRecoMgr
 
     public bool m_LetterFound;
     public int m_NumLetterFound = -1;
-    public NbrRecoOneModel m_MaxHypoKRM;
+    public NbrRecoOneModel m_MaxHypo;
 
     // _LLPnt: the strokes, centred in a box of NbrRecoLetterBk.k_Size (LLPntUtil.ResizeAndCenterLLP).
     // _DebugLevel > 0 logs the distance to each model; _Tolerance scales the accepted distance.
@@ -20,7 +20,7 @@ public class NbrRecoMgr
     {
         m_LetterFound = false;
         m_NumLetterFound = -1;
-        m_MaxHypoKRM = null;
+        m_MaxHypo = null;
 
         List<List<Vector2>> LDrawn = new List<List<Vector2>>();
         foreach (List<Vector2> LPnt in _LLPnt)
@@ -62,10 +62,10 @@ public class NbrRecoMgr
             {
                 BestDistance = Distance;
                 m_NumLetterFound = l;
-                m_MaxHypoKRM = new NbrRecoOneModel() { m_Name = Model.m_Name, m_LStroke = LModelStroke };
+                m_MaxHypo = new NbrRecoOneModel() { m_Name = Model.m_Name, m_LStroke = LModelStroke };
                 foreach (List<Vector2> LPnt in LMatched)
                 {
-                    m_MaxHypoKRM.m_LStrokeDrawn.Add(new NbrRecoStrokeBase() { m_LPnt = LPnt.ConvertAll(P => new NbrRecoPnt(P)) });
+                    m_MaxHypo.m_LStrokeDrawn.Add(new NbrRecoStrokeBase() { m_LPnt = LPnt.ConvertAll(P => new NbrRecoPnt(P)) });
                 }
             }
         }
