@@ -193,7 +193,7 @@ namespace TalreLin.AccountServices.Login.Utilities
                 
                 view.OnCancel -= OnCancelClick;
                 view.OnValidate -= OnValidateClick;
-                view.OnVisibleChange -= OnDivErebelVisibleChange;
+                view.OnVisibleChange -= OnViewVisibleChange;
                 confirmTask?.TrySetCanceled();
                 confirmTask = null;
             }
@@ -202,14 +202,14 @@ namespace TalreLin.AccountServices.Login.Utilities
             {
                 view.OnCancel -= OnCancelClick;
                 view.OnValidate -= OnValidateClick;
-                view.OnVisibleChange -= OnDivErebelVisibleChange;
+                view.OnVisibleChange -= OnViewVisibleChange;
                 confirmTask?.TrySetResult();
                 confirmTask = null;
             }
 
             view.OnClose += OnCancelClick;
-            view.OnVisibleChange += OnDivErebelVisibleChange;
-            void OnDivErebelVisibleChange(valrovia.ViewSystem.IView v)
+            view.OnVisibleChange += OnViewVisibleChange;
+            void OnViewVisibleChange(valrovia.ViewSystem.IView v)
             {
                 OnCancelClick();
             }
