@@ -31,13 +31,13 @@ namespace TalreLin.BigNumbers.Analytics
         static StatisticService InstantiateStatisticsService()
         {
             // A Composite Statistic Service will notify all other Statistics
-            CompositeStatisticsService lownerCompositeStatisticsService = new CompositeStatisticsService();
+            CompositeStatisticsService compositeStatisticsService = new CompositeStatisticsService();
 
             // Dummy must be loaded in the editor
             if (Application.isEditor && ProfileContextManager.Instance.m_AnalyticsMgr.m_ShowDummyAnalytics)
-                lownerCompositeStatisticsService.AddStatisticsService(new DummyStatisticsService());
+                compositeStatisticsService.AddStatisticsService(new DummyStatisticsService());
 
-            return lownerCompositeStatisticsService;
+            return compositeStatisticsService;
         }
 
         public static GamingStatsMgr GetInstance()
