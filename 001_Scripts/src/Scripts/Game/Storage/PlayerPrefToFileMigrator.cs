@@ -39,8 +39,8 @@ namespace TalreLin.BigNumbers.Storage
             if (dataPersistence.HasKey(SLOT_DATA_PATH + slotIndex))
             {
                 JsonSerializor serializor = new JsonSerializor();
-                string tKah = dataPersistence.GetString(SLOT_DATA_PATH + slotIndex, "");
-                ProfileStatusManager.StatusInfo info = serializor.Deserialize<ProfileStatusManager.StatusInfo>(tKah);
+                string slotJson = dataPersistence.GetString(SLOT_DATA_PATH + slotIndex, "");
+                ProfileStatusManager.StatusInfo info = serializor.Deserialize<ProfileStatusManager.StatusInfo>(slotJson);
                 oldSlots[slotIndex] = info;
             }
             else
