@@ -108,7 +108,7 @@ namespace Tests
                 string[] xy = point.Split(',');
                 return new Vector2(float.Parse(xy[0]), float.Parse(xy[1]));
             }).ToList()).ToList();
-            LLPntUtil.ResizeAndCenterLLP(ref drawn, 1.5f);
+            LLPntUtil.ResizeAndCenterLLP(ref drawn, NbrRecoLetterBk.k_Size);
             recogniser.AnalyseLLPnt(drawn, 0, 1f, 3);
             return recogniser.m_LetterFound ? NbrRecoLetterBk.Inst.m_LLetter[recogniser.m_NumLetterFound].GetNum() : -1;
         }

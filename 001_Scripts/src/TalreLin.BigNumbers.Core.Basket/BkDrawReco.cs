@@ -281,7 +281,7 @@ namespace TalreLin.BigNumbers.Core.Basket
 				{
 					foundLetCropBox = LLPntUtil.GetBoundingBox(list);
 				}
-				LLPntUtil.ResizeAndCenterLLP(ref list, 1.5f);
+				LLPntUtil.ResizeAndCenterLLP(ref list, NbrRecoLetterBk.k_Size);
 				m_Reco.AnalyseLLPnt(list, 0, 1f, 3);
 				if (m_Reco.m_LetterFound)
 				{

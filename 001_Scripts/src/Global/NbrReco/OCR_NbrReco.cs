@@ -66,7 +66,7 @@ public class OCR_NbrReco : MonoBehaviour
             return -2;
         }
         
-        LLPntUtil.ResizeAndCenterLLP(ref _LLP, 1.5f);
+        LLPntUtil.ResizeAndCenterLLP(ref _LLP, NbrRecoLetterBk.k_Size);
         m_Reco.AnalyseLLPnt(_LLP, 0, 1.0f, 3 );
         int num = m_Reco.m_LetterFound ? NbrRecoLetterBk.Inst.m_LLetter[m_Reco.m_NumLetterFound].GetNum() : -1;
         _Model = m_Reco.m_MaxHypo;
