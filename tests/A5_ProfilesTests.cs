@@ -110,6 +110,7 @@ namespace Tests
             Assert.Contains("not saved online", Account.Dialog()?.message);
             Answer("Ok");
             Assert.Equal(new[] { "Tom (Local)" }, Listed());
+            Assert.True(GameObject.Find("Canvas/User/Status/Ok") != null, "the deleted profile's failed synchronization still counts");
         }
 
         [Fact]

@@ -3,6 +3,8 @@ using System.Globalization;
 using System.IO;
 using Ralvania.Profiles.Synchronization;
 using Start;
+using TalreLin.BigNumbers.App;
+using TalreLin.BigNumbers.Localization;
 using TalreLin.AccountServices.Profiles;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -32,6 +34,7 @@ namespace Tests
                 Account.Tap("Canvas/AvatarSelection/Editor/Validate", 120);
 
                 Assert.Equal("fr", ProjectContext.Instance.Container.Resolve<ISyncProfileManager>().Current.GetCultureName());
+                Assert.Equal(TextManager.Language.French, ProfileContextManager.Instance.AppPrefManager.CurrentLanguage);
             });
         }
 

@@ -1,6 +1,7 @@
 using TellaRel.UserDialogSystem;
 using UniRx;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 namespace Tests
@@ -43,6 +44,8 @@ namespace Tests
             bool? answer = null;
             Family.Manager.UserDialogManager.RequestChoice("Title", "Sure?", "Yes", "No").Subscribe(a => answer = a);
             Host.RunFrames(30);
+            Transform dialog = FamilyDialog.Shown();
+            Assert.Equal(("Title", "Sure?"), (dialog.Find("TitleText").GetComponent<Text>().text, dialog.Find("MessageText").GetComponent<Text>().text));
             FamilyDialog.Tap("CancelButton");
             Assert.False(answer);
         }

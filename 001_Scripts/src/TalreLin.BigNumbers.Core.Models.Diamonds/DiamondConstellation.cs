@@ -128,7 +128,7 @@ namespace TalreLin.BigNumbers.Core.Models.Diamonds
         /// </summary>
         public Diamond GetDiamond()
         {
-            return diamonds[achieved];
+            return GetDiamond(achieved);
         }
 
         /// <summary>

@@ -1,14 +1,16 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.Linq;
 using Newtonsoft.Json;
+using Newtonsoft.Json.Serialization;
 using UnityEngine;
 
 namespace VALROVIA.Persistence
 {
     // The key-value model of a data storage. Json.NET writes the dictionary, each value (and each member of it held
     // under a base type) with its type's name, so that it reads back the classes it was given; JsonUtility, which
-    // cannot write a dictionary, writes the entries list.
+    // cannot write a dictionary, writes the entries list. Either reads back only the types that the program saves.
     [Serializable]
     public class DataPersistenceObjectModel : ISerializationCallbackReceiver
     {
@@ -24,7 +26,8 @@ namespace VALROVIA.Persistence
         {
             private static readonly JsonSerializer typed = JsonSerializer.Create(new JsonSerializerSettings
             {
-                TypeNameHandling = TypeNameHandling.Auto
+                TypeNameHandling = TypeNameHandling.Auto,
+                SerializationBinder = new SavedTypesBinder()
             });
 
             public override void WriteJson(JsonWriter writer, Dictionary<string, object> value, JsonSerializer serializer)
@@ -36,6 +39,17 @@ namespace VALROVIA.Persistence
                 bool hasExistingValue, JsonSerializer serializer)
             {
                 return typed.Deserialize<Dictionary<string, object>>(reader);
+            }
+        }
+
+        private class SavedTypesBinder : DefaultSerializationBinder
+        {
+            public override Type BindToType(string assemblyName, string typeName)
+            {
+                var type = base.BindToType(assemblyName, typeName);
+                if (!IsSaved(type))
+                    throw new JsonSerializationException($"{type} is not a type that the program saves");
+                return type;
             }
         }
 
@@ -79,7 +93,7 @@ namespace VALROVIA.Persistence
             {
                 var type = Type.GetType(entry.type);
 
-                if (type == null)
+                if (type == null || !IsSaved(type))
                 {
                     Debug.LogWarning($"{nameof(DataPersistenceObjectModel)}: unknown type {entry.type} of {entry.key}, kept as text");
                     data[entry.key] = entry.value;
@@ -93,6 +107,19 @@ namespace VALROVIA.Persistence
             }
 
             entries = new List<Entry>();
+        }
+
+        // The program's own classes, and the primitives, arrays and System collections of them: no other class of the
+        // framework, whose constructors and setters a save must not run
+        private static bool IsSaved(Type type)
+        {
+            if (type.IsArray)
+                return IsSaved(type.GetElementType());
+            if (type.IsGenericType && type.Namespace == "System.Collections.Generic")
+                return type.GetGenericArguments().All(IsSaved);
+
+            var space = type.Namespace ?? string.Empty;
+            return IsText(type) || space != "System" && !space.StartsWith("System.") && !space.StartsWith("Microsoft.");
         }
 
         private static bool IsText(Type type)

@@ -49,6 +49,16 @@ namespace Ralvania.Profiles.Synchronization
             return synchronizer;
         }
 
+        // The profile is gone: its synchronizer stops and no longer counts in the state
+        public void Remove(IProfile profile)
+        {
+            if (profile != null && synchronizers.Remove(profile.Id, out var synchronizer))
+            {
+                (synchronizer as IDisposable)?.Dispose();
+                RefreshState();
+            }
+        }
+
         public SynchronizationState GetState()
         {
             var states = synchronizers.Values.Select(synchronizer => synchronizer.State).ToList();

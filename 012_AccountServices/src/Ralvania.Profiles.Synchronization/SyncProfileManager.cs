@@ -64,7 +64,11 @@ namespace Ralvania.Profiles.Synchronization
 
         public void Add(IProfile profile) => manager.Add(profile);
 
-        public void Remove(IProfile profile) => manager.Remove(profile);
+        public void Remove(IProfile profile)
+        {
+            manager.Remove(profile);
+            synchronizerManager.Remove(profile);
+        }
 
         public void Update(IProfile profile) => manager.Update(profile);
 

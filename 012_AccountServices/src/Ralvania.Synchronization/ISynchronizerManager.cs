@@ -8,6 +8,8 @@ namespace Ralvania.Synchronization
 
         ISynchronizer<T> GetOrCreate(T entity);
 
+        void Remove(T entity);
+
         SynchronizationState GetState();
 
         IUniTaskAsyncEnumerable<SynchronizationState> GetStateStream();

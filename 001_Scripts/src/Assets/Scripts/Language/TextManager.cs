@@ -39,6 +39,7 @@ namespace TalreLin.BigNumbers.Localization
         private static readonly Dictionary<string, Tuple<Language, SubLanguage>> cultureToLanguageMap = new Dictionary<string, Tuple<Language, SubLanguage>>
         {
             {"fr-FR", new Tuple<Language, SubLanguage>(Language.French, SubLanguage.None)},
+            {"fr", new Tuple<Language, SubLanguage>(Language.French, SubLanguage.None)},
             {"nb-NO", new Tuple<Language, SubLanguage>(Language.Norwegian, SubLanguage.None)},
             {"nn-NO", new Tuple<Language, SubLanguage>(Language.Norwegian, SubLanguage.Riksmal)},
             {"fi-FI", new Tuple<Language, SubLanguage>(Language.Finnish, SubLanguage.None)},

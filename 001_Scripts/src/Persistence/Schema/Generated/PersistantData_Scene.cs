@@ -31,15 +31,15 @@ public class PersistantData_Scene : Stage.StageBase_Logic
 		{
 			Stage l_Stage = (Stage)_obj;
 			if(l_Stage is GoldStage)
-				((GoldStage.Save)((GoldStage)l_Stage).m_Logic).ExportObjToData((PersistantData_GoldStage)this);
+				((PersistantData_GoldStage)this).ExportObjToData(l_Stage);
 			else if(l_Stage is StStage)
-				((StStage)l_Stage).m_Logic.ExportObjToData((PersistantData_StoneStage)this);
+				((PersistantData_StoneStage)this).ExportObjToData(l_Stage);
 			else if(l_Stage is AppleStage)
-				((AppleStage)l_Stage).m_Logic.ExportObjToData((PersistantData_AppleStage)this);
+				((PersistantData_AppleStage)this).ExportObjToData(l_Stage);
 			else if(l_Stage is FishStage)
-				((FishStage)l_Stage).m_Logic.ExportObjToData((PersistantData_FishStage)this);
+				((PersistantData_FishStage)this).ExportObjToData(l_Stage);
 			else if(l_Stage is MarketStage)
-				((MarketStage)l_Stage).m_Logic.ExportObjToData((PersistantData_MarketStage)this);
+				((PersistantData_MarketStage)this).ExportObjToData(l_Stage);
 		}
 
 		public override void UpgradeData()

@@ -59,6 +59,10 @@ public class PersistantData_TsGeneratorMgr : GeneratorManager.Logic
 			{
 				po_DataCounter = new PersistantData_MktGeneratorShop();
 			}
+			else if(_DataCounter is ApplePacker)
+			{
+				po_DataCounter = new PersistantData_ApToolPacker();
+			}
 			else
 				po_DataCounter = new PersistantData_TsGeneratorBase();
 			

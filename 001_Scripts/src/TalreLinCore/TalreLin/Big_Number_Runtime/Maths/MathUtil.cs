@@ -501,7 +501,7 @@ namespace TalreLin.BigNumbers.Maths
 
         public static int[] GetArrayFromNumber(int n)
         {
-            var number_of_digits = (int) Mathf.Floor (Mathf.Log10(n)) + 1;
+            var number_of_digits = (int) Mathf.Floor (Mathf.Log10(Mathf.Max(1, Mathf.Abs(n)))) + 1;
             var result = new int[number_of_digits];
             for (int i = 0; i < number_of_digits; ++i)
             {

@@ -26,6 +26,9 @@ namespace TellaRel.UserDialogSystem
 			cancelButton.gameObject.SetActive(Cancellable);
 			overlayButton.interactable = Cancellable;
 
+			titleText.text = parameters.ContainsKey("title") ? (string)parameters["title"] : string.Empty;
+			messageText.text = (string)parameters["message"];
+
 			okButton.GetComponentInChildren<Text>().text = (string)parameters["ok"];
 			okButton.onClick.AddListener(HandleConfirmation);
 
